@@ -1,0 +1,102 @@
+using UnityEngine;
+
+public class ArmourPiece : MonoBehaviour
+{
+	[Header("Visuals")]
+	public Material material;
+
+	public Mesh heroMesh;
+
+	public HeroAvatar heroAvatar;
+
+	public WigId wigId;
+
+	[Header("Audio")]
+	public HeroAudio heroAudio;
+
+	[Header("Attach Point")]
+	public HeroAttachPointId attachPoint;
+
+	public Renderer[] renderers;
+
+	[Header("Effects")]
+	public GameObject impactEffect;
+
+	public GameObject flyOffEffect;
+
+	public Mesh customFlyOffMesh;
+
+	public Material customFlyOffMaterial;
+
+	public HeroAttachPointId flyFromSpawnPoint;
+
+	public string flyOffObjective = "";
+
+	public void Attach(Transform attachTransform)
+	{
+		Attach(attachTransform, Vector3.zero);
+	}
+
+	public void Attach(Transform attachTransform, Vector3 localPosition)
+	{
+		base.transform.parent = attachTransform;
+		base.transform.localScale = Vector3.one;
+		base.transform.localRotation = Quaternion.identity;
+		base.transform.localPosition = localPosition;
+	}
+
+	public void ShowAttachment(bool show)
+	{
+		base.gameObject.SetActive(show);
+	}
+
+	public GameObject SpawnFlyOffEffect(Transform spawn, Vector3 velocity, bool isKinematic)
+	{
+		if (!string.IsNullOrEmpty(flyOffObjective))
+		{
+			Objective.TriggerObjectiveEvent(flyOffObjective, 1f);
+		}
+		if (flyOffEffect != null)
+		{
+			GameObject gameObject = ObjectPoolManager.InstantiatePooled(flyOffEffect, spawn.position, spawn.rotation);
+			Rigidbody component = gameObject.GetComponent<Rigidbody>();
+			if (component != null)
+			{
+				component.isKinematic = isKinematic;
+				if (!isKinematic)
+				{
+					component.AddForce(velocity, ForceMode.VelocityChange);
+					component.angularVelocity = Random.onUnitSphere * 10f;
+				}
+			}
+			if (customFlyOffMesh != null)
+			{
+				MeshFilter component2 = gameObject.GetComponent<MeshFilter>();
+				if (component2 != null)
+				{
+					component2.mesh = customFlyOffMesh;
+				}
+				MeshCollider component3 = gameObject.GetComponent<MeshCollider>();
+				if (component3 != null)
+				{
+					component3.sharedMesh = customFlyOffMesh;
+				}
+			}
+			if (customFlyOffMaterial != null)
+			{
+				Renderer component4 = gameObject.GetComponent<Renderer>();
+				if (component4 != null)
+				{
+					component4.sharedMaterial = customFlyOffMaterial;
+				}
+			}
+			return gameObject;
+		}
+		return null;
+	}
+
+	public void SpawnFlyOffEffect(Hero hero)
+	{
+		SpawnFlyOffEffect(hero.GetAttachPoint(flyFromSpawnPoint), (Vector3.up - hero.transform.forward) * 3f, isKinematic: false);
+	}
+}

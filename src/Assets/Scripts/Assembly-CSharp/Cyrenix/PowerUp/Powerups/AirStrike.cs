@@ -1,0 +1,97 @@
+using System.Collections;
+using UnityEngine;
+
+public class AirStrike : MonoBehaviour
+{
+    public Weapon weapon;
+
+    public GameObject activationEffect;
+
+    public AudioClip activatedClip;
+
+    public AudioClip fireClip;
+
+    private PowerUp powerUp;
+
+    public Vector3 strikeDirection = new Vector3(20, 0, 0);
+
+    public float bombSpeed = 20;
+
+    public float strikeHeight = 20;
+
+    public void Awake()
+    {
+        Debug.LogWarning("GetComponent<PowerUp>();", gameObject);
+        powerUp = GetComponent<PowerUp>();
+        powerUp.onActivate += OnActivate;
+        powerUp.onReset += OnReset;
+    }
+
+    private void OnDisable()
+    {
+        if (powerUp != null)
+        {
+            powerUp.Reset();
+        }
+    }
+
+    private void OnActivate()
+    {
+        StartCoroutine(Activate());
+    }
+
+    private void OnReset()
+    {
+        StopAllCoroutines();
+    }
+
+    private IEnumerator Activate()
+    {
+        // Do the sound and feedback immediately.
+        SoundEffectManager.Play(activatedClip);
+
+        while(InputManager.inputData.Count == 0 || (!InputManager.inputData[0].processed && InputManager.inputData[0].phase != TouchPhase.Began))
+        {
+            yield return null;
+        }
+
+        SoundEffectManager.Play(fireClip);
+        InputManager.inputData[0].processed = true;
+
+        Ray aimRay = HeroCamera.Instance.aimCamera.ScreenPointToRay(InputManager.inputData[0].position);
+        TargetingInfo targetingInfo = Hero.GetHero().GetTargetingInfo(ref aimRay, weapon, true);
+        Vector3 strikeTargetPosition = targetingInfo.GetTargetingPosition();
+
+        // Target position.
+        Vector3 strikeCenter = strikeTargetPosition + Vector3.up * strikeHeight;
+        float height = strikeHeight;
+        float dropDuration = Mathf.Sqrt(height/Physics.gravity.magnitude);
+        strikeCenter = strikeCenter - (strikeDirection * dropDuration);
+
+        // adjust targeting info
+        aimRay.direction = strikeTargetPosition - strikeCenter;
+
+        float strikeTime = weapon.ammoMax/weapon.bulletsPerSecond;
+
+        Vector3 strikeStart = strikeCenter - (strikeTime * strikeDirection * 0.5f);
+        Vector3 strikeEnd = strikeCenter + (strikeTime * strikeDirection * 0.5f);
+
+        weapon.muzzel.position = strikeStart;
+        aimRay.origin = strikeStart;
+        weapon.OnTriggerPressed(aimRay, targetingInfo);
+
+        while (weapon.HasAmmo())
+        {
+            weapon.muzzel.position = Vector3.Lerp(strikeStart, strikeEnd, 1f - (weapon.Ammo / (float)weapon.ammoMax));
+            aimRay.origin = weapon.muzzel.position;
+            weapon.OnTriggerHeld(aimRay, targetingInfo);
+            yield return null;
+        }
+
+        weapon.muzzel.position = strikeEnd;
+        aimRay.origin = strikeEnd;
+        weapon.OnTriggerReleased(aimRay, targetingInfo);
+
+        weapon.EndReload();
+    }
+}

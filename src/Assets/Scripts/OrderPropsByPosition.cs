@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class OrderPropsByPosition : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

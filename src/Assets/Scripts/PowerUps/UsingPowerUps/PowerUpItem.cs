@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PowerUpItem : MonoBehaviour
+{
+    public PowerUp powerUpPrefab;
+    private InventoryItem inventoryItem;
+    PowerUp instance;
+
+    private void Awake()
+    {
+    }
+    
+    private void OnEquppied()
+    {
+        
+    }
+
+
+}

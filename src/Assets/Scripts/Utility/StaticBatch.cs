@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StaticBatch : MonoBehaviour
+{
+    void Awake()
+    {
+        StaticBatchingUtility.Combine(this.gameObject);
+    }
+}

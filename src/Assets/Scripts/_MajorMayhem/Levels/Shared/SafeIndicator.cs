@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SafeIndicator : MonoBehaviour
+{
+    public static GameObject instance = null;
+
+    private void Awake()
+    {
+        instance = gameObject;
+        gameObject.SetActive(false);
+    }
+}

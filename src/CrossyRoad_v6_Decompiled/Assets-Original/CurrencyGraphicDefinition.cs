@@ -1,0 +1,9 @@
+using TMPro;
+using UnityEngine;
+
+public class CurrencyGraphicDefinition : MonoBehaviour
+{
+	public VertexGradient textGradient;
+
+	public Color textColor => textGradient.topLeft;
+}

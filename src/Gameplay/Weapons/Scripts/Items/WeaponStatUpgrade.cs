@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WeaponStatUpgrade : WeaponModifier
+{
+	public WeaponStatDefinition weaponStat;
+
+	public int[] upgrades;
+}

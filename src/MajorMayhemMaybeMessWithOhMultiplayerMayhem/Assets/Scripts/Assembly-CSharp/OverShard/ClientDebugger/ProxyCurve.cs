@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ProxyCurve : MonoBehaviour
+{
+	public AnimationCurve curve;
+}

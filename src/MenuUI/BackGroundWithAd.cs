@@ -1,0 +1,17 @@
+using UnityEngine;
+using UIMenuManager;
+
+public class BackGroundWithAd : MonoBehaviour
+{
+	public static BackGroundWithAd GetInstance(
+		StackOptions stackOptions = StackOptions.Pop)
+	{
+		return UIPopupMananger.ShowPopup<BackGroundWithAd>("PopupBackgroundNoPause",
+			stackOptions);
+	}
+
+	public void Dimiss()
+	{
+		UIPopupMananger.Dismiss(this, TransitionType.Forward);
+	}
+}

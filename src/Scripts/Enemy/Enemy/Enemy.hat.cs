@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class Enemy
+{
+    private EnemyHat hatInstance;
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class ObjectiveStatChangeTracker : MonoBehaviour
+{
+    public StatID statToTrack;
+
+    StatCounter counter;
+    Objective objective;
+
+    void Awake() 
+    {
+        counter = StatCounter.GetStatCounter(statToTrack);
+
+        objective = GetComponent<Objective>();
+        objective.onStateChanged += OnStateChanged;
+
+        OnStateChanged(objective);
+    }
+
+
+    bool tracking = false;
+    void OnStateChanged( Objective objective )
+    {
+        if( !tracking && objective.state == Objective.ObjectiveState.Active )
+        {
+            tracking = true;
+            counter.onChanged += OnStatChanged;
+        }
+        else if( tracking && objective.state != Objective.ObjectiveState.Active )
+        {
+            tracking = false;
+            counter.onChanged -= OnStatChanged;
+        }
+    }
+        
+    void OnStatChanged( StatCounter counter, float oldValue, float newValue )
+    {
+        if( objective.state == Objective.ObjectiveState.Active )
+        {
+            objective.value += Mathf.Max( 0, newValue - oldValue );
+            objective.OnProgressChanged();
+        }
+    }
+}

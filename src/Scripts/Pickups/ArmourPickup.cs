@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ArmourPickup : MonoBehaviour
+{
+    public Pickup pickup;
+
+    void OnPickedUp()
+    {
+        Hero.GetHero().ArmourController.AddLowestLayerArmour();
+    }
+
+    void Awake()
+    {
+        pickup.onPickedUp += OnPickedUp;
+    }
+    
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ScreenFlashEffect : MonoBehaviour
+{
+	public void Start()
+	{
+		Flash();
+	}
+
+	public void Flash()
+	{
+		HeroCamera.StartFlashScreenEffect();
+	}
+}

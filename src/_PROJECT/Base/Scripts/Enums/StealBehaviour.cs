@@ -1,0 +1,6 @@
+public enum StealBehaviour
+{
+	Oldest,
+	LowestPriority,
+	DoNotPlay
+}

@@ -1,0 +1,10 @@
+public enum StoreSection
+{
+	DailyBlueprints,
+	SpecialOffers,
+	Gems,
+	Coins,
+	Energy,
+	GemsAd,
+	SuperCases
+}

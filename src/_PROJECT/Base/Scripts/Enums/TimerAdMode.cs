@@ -1,0 +1,5 @@
+public enum TimerAdMode
+{
+	SpeedUpTime,
+	SkipTime
+}

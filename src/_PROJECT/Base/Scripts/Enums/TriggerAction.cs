@@ -1,0 +1,6 @@
+public enum TriggerAction
+{
+	Pressed,
+	Released,
+	Held
+}

@@ -1,0 +1,6 @@
+public enum TriggerActivationType
+{
+	OneHanded,
+	TwoHanded,
+	DualWield
+}

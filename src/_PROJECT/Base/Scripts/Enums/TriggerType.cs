@@ -1,0 +1,6 @@
+public enum TriggerType
+{
+	TriggerPressedAndHeld,
+	TriggerPressed,
+	TriggerReleased
+}

@@ -1,0 +1,7 @@
+public enum TriggerWhen
+{
+	Never,
+	Custom,
+	OnEnter,
+	OnExit
+}

@@ -1,0 +1,7 @@
+public enum TutorialIds
+{
+	TUTORIAL_INTRO,
+	TUTORIAL_SHOOTING,
+	TUTORIAL_INTRO_JUMP,
+	NONE
+}

@@ -1,0 +1,6 @@
+public enum TutorialLogType
+{
+	Start,
+	Step,
+	Complete
+}

@@ -1,0 +1,11 @@
+public enum VictomType
+{
+	Generic,
+	Enemy,
+	EnemyHead,
+	Hat,
+	Chicken,
+	Vehicle,
+	Shield,
+	None
+}

@@ -1,0 +1,10 @@
+public enum WeaponAimState
+{
+	WeaponSelected,
+	HangSecondaryArm,
+	MotorcycleSecondaryArm,
+	NoAim,
+	GrenadeAim,
+	HangPrimaryArm,
+	Count
+}

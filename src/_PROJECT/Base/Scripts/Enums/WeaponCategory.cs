@@ -1,0 +1,12 @@
+public enum WeaponCategory
+{
+	None,
+	All,
+	Pistol,
+	SubMachineGun,
+	Shotgun,
+	Assault,
+	Sniper,
+	Heavy,
+	Hunting
+}

@@ -1,0 +1,8 @@
+public enum WigId
+{
+	FullWig,
+	HatWig,
+	HelmetWig,
+	HatWigAlt,
+	Count
+}

@@ -1,0 +1,9 @@
+public enum World
+{
+	None,
+	Ocean,
+	Jungle,
+	Alpine,
+	RocketBase,
+	Moon
+}

@@ -1,0 +1,5 @@
+public enum YouAreHereTagSide
+{
+	Left,
+	Right
+}

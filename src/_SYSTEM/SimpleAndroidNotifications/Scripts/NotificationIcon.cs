@@ -1,0 +1,10 @@
+namespace Assets.SimpleAndroidNotifications;
+public enum NotificationIcon
+{
+	Bell,
+	Clock,
+	Event,
+	Heart,
+	Message,
+	Star
+}

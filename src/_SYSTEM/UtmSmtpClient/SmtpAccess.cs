@@ -1,0 +1,8 @@
+namespace UT.System.Net.Mail;
+
+public enum SmtpAccess
+{
+	None,
+	Connect,
+	ConnectToUnrestrictedPort
+}

@@ -1,0 +1,7 @@
+namespace UT.System.Net.Mail;
+
+public enum SmtpDeliveryFormat
+{
+	SevenBit,
+	International
+}

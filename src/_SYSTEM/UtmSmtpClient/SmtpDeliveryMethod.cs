@@ -1,0 +1,8 @@
+namespace UT.System.Net.Mail;
+
+public enum SmtpDeliveryMethod
+{
+	Network,
+	SpecifiedPickupDirectory,
+	PickupDirectoryFromIis
+}
