@@ -1,5 +1,5 @@
 using UnityEngine;
-using UIMenuManager;
+using static UIMenuManager;
 
 public class BackGroundWithAd : MonoBehaviour
 {

@@ -42,6 +42,8 @@ public class AmbientSoundController : MonoBehaviour {
 
 	void PlayAmbientSound()
 	{
+		if (audioSource.clip != null)
+			audioSource.Play();
 	}
 	
 	enum FadeState

@@ -60,6 +60,7 @@ public class	UIElement : MonoBehaviour
 		Normal,
 		Hover,
 		Active,
+		Ignored,
 	}
 
 	[Serializable]

@@ -5,6 +5,9 @@ public class PlayerPrefKeys
 		public static string RATE_VERSION = "RATE_VERSION";
 		public static string RATE_DELAY = "RATE_DELAY";
 		public static string RATE_NEVER = "RATE_NEVER";
+		public static string QUALITY_LEVEL = "QUALITY_LEVEL";
+		public static string LOW_FPS = "LOW_FPS";
+		public static string FRAME_RATE_CHECKED = "FRAME_RATE_CHECKED";
 	}
 
 public class RateGamePopup : MonoBehaviour 
@@ -66,7 +69,7 @@ public class RateGamePopup : MonoBehaviour
 			return;
 		}
 		
-		if (ApplicationVariables.CompareVersions(lastRatedVersion, requestRateVersion) < 0 && ApplicationVariables.CompareMajorVersions(lastRatedVersion, Application.version) == 0)
+		if (ApplicationVariables.CompareVersions(lastRatedVersion, requestRateVersion) >= 0 && ApplicationVariables.CompareMajorVersions(lastRatedVersion, Application.version) == 0)
 		{
 			return;
 		}

@@ -10,7 +10,7 @@ public class HelmetItem : InventoryItem
 	
 	public override void MountIcon(WeaponUIMount mount)
 	{
-		GameObject instance = helmet.SpawnFlyOffEffect(mount.transform, Vector3.zero);	
+		GameObject instance = helmet.SpawnFlyOffEffect(mount.transform, Vector3.zero, true);	
 		mount.MountInstanceOfPrefab(instance, false);
 	}
 

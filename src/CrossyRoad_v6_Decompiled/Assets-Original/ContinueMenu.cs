@@ -94,7 +94,7 @@ public class ContinueMenu : MonoBehaviour
 			bubble = null;
 		}
 		bubble = Object.Instantiate(bubblePrefab);
-		bubble.Show("ID_TUTORIAL_REVIVE_01", bubblePosition, flip: false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right);
+		bubble.Show("ID_TUTORIAL_REVIVE_01", bubblePosition, showTag: false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right);
 	}
 
 	private void TutorialEnd()
@@ -122,7 +122,7 @@ public class ContinueMenu : MonoBehaviour
 				}
 				bubble = Object.Instantiate(bubblePrefab);
 				string str = LocalisationManager.InsertValueString(LocalisationManager.GetLocalisedString("ID_TUTORIAL_REVIVE_02"), LocalisationManager.GetPluralString(hero.GetComponentInChildren<RoboMayhem>().duration, "PLURAL_SECOND"));
-				bubble.Show(str, bubblePosition, flip: false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right, PopupAvatarType.Default, 1f, forceFlip: true);
+				bubble.Show(str, bubblePosition, showTag: false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right, PopupAvatarType.Default, 1f);
 				while (!bubble.Dismissed)
 				{
 					yield return null;
@@ -364,7 +364,7 @@ public class ContinueMenu : MonoBehaviour
 			return;
 		}
 		string text = LocalisationManager.InsertValueString(LocalisationManager.GetLocalisedString("[ID_PURCHASE_REVIVE_INFO]"));
-		VirtualCurrencyManager.TryPurchaseWithVirtualCurrency(GetReviveCurrency(), GetReviveCost(), "revive", text, ContinuePurchaseResult, flexSale: true, PlacementId);
+		VirtualCurrencyManager.TryPurchaseWithVirtualCurrency(GetReviveCurrency(), GetReviveCost(), "revive", text, ContinuePurchaseResult, autoPurchaseIfShortfallResolved: true, PlacementId);
 	}
 
 	public void TryWatchReviveAd()

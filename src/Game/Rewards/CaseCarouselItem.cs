@@ -1,10 +1,5 @@
 using UnityEngine;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using CI.QuickSave;
 using TMPro;
-using FullSerializer;
-using Zenject;
 
 public class CaseMenuItemSimple : MonoBehaviour
 {

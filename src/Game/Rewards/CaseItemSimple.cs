@@ -269,12 +269,12 @@ public class CaseMenuItem : MonoBehaviour
 					}
 				}
 
-				if (rewardCase.timeStamps.Count > 1 && RewardCaseManager.TimerAdMode == RewardCase.TimerAdMode.MultiplyTimerRewardRate)
+				if (rewardCase.timeStamps.Count > 1 && RewardCaseManager.TimerAdMode == TimerAdMode.SpeedUpTime)
 				{
 					timerMultiplier.gameObject.SetLayerRecursively(gameObject.layer);
 					timerMultiplier.text = LocalisationManager.GetLocalisedString("ID_CASE_TIMER_MULTIPLIER", rewardCase.timeStamps.Count.ToStringLookup());
 				}
-				else if (showMultiplierTextAtRegularSpeed && rewardCase.timeStamps.Count == 1 && RewardCaseManager.TimerAdMode == RewardCase.TimerAdMode.MultiplyTimerRewardRate)
+				else if (showMultiplierTextAtRegularSpeed && rewardCase.timeStamps.Count == 1 && RewardCaseManager.TimerAdMode == TimerAdMode.SpeedUpTime)
 				{
 					timerMultiplier.gameObject.SetLayerRecursively(gameObject.layer);
 					timerMultiplier.text = LocalisationManager.GetLocalisedString("ID_CASE_TIMER_UNLOCKING", rewardCase.timeStamps.Count.ToStringLookup());

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ProgressionBlueprints;
 
 public struct RewardItem
 {

@@ -35,7 +35,7 @@ public class DebugSoakTestButton : MonoBehaviour {
 	}
 
 	private void OnStateChanged(UIElement element) {
-		if ( gameObject.activeInHierarchy && element.State != UIElementState.Disabled ) {
+		if ( gameObject.activeInHierarchy && element.State != UIElement.UIElementState.Disabled ) {
 			if ( !targets.Contains( this ) ) {
 				targets.Add( this );
 			}

@@ -39,9 +39,9 @@ public class FlipBookMaterialTexture : MonoBehaviour {
 	private float CurrentTime {
 		get {
 			if ( realTime ) {
-				return Time.time;
+				return Time.realtimeSinceStartup;
 			}
-			return Time.realtimeSinceStartup;
+			return Time.time;
 		}
 	}
 

@@ -136,6 +136,7 @@ public class ExplosionWarhead : Warhead
 
             if (impact.shootable == null)
             {
+                impact.rigidbody = collider.attachedRigidbody;
                 impacts.Add(impact);
             }
             else

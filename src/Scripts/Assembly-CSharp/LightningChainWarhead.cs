@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameplayEvents;
 using System.Collections.Generic;
 
 public class LightningChainWarhead : Warhead
@@ -121,7 +120,7 @@ public class LightningChainWarhead : Warhead
         #region apply force
         if (shootable != null)
         {
-            if (projectileInfo.hitCount == 0 || !shootable.immuneToPowerShots)
+            if (projectileInfo.hitCount == 1 || !shootable.immuneToPowerShots)
             {
                 this.impactInfo.Reset();
                 this.impactInfo.point = hitInfos[0].point;

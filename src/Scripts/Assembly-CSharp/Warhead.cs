@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameplayEvents;
 
 public class Warhead : MonoBehaviour
 {

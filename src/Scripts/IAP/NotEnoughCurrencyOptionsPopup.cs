@@ -200,7 +200,7 @@ public class NotEnoughCurrencyOptionsPopup : MonoBehaviour
 
 
         IAPTitleText.gameObject.SetActive(true);
-        IAPTitleText.text = LocalisationManager.InsertValueString(LocalisationManager.GetLocalisedString("ID_GET_CURRENCY_TITLE"), new string[] { VirtualCurrencyManager.GetCurrencyIconPlural(currencyId) });
+        IAPTitleText.text = LocalisationManager.InsertValueString(LocalisationManager.GetLocalisedString("ID_GET_CURRENCY_TITLE"), new string[] { VirtualCurrencyManager.GetCurrencyIconPlural(currencyId, 0, false) });
         IAPTitleText.ForceMeshUpdate();
 
         IAPInfoText.gameObject.SetActive(false);

@@ -18,6 +18,14 @@ public class Objective : MonoBehaviour
         ShowNothing,
     }
 
+    public static class ObjectiveEvents
+    {
+        public const string MedalsEarned = "MedalsEarned";
+        public const string Highscore = "Highscore";
+        public const string CoinsDoubled = "CoinsDoubled";
+        public const string MayhemDoubled = "MayhemDoubled";
+    }
+
     [Header("State")]
     public float value = 0;
     public ObjectiveState state = ObjectiveState.Disabled;

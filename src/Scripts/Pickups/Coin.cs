@@ -126,7 +126,7 @@ public class Coin : MonoBehaviour
 		
     bool bumpCounter = false;
     CoinTweenTarget coinTweenTarget = null;
-    public Coin SpawnCoins( CoinTweenTarget target, Vector3 position, int quantity, float delayPerCoin, bool playSound, Camera startCamera = null, bool bumpCounter = false )
+    public Coin SpawnCoins( CoinTweenTarget target, Vector3 position, int quantity = 1, float delayPerCoin = 0.05f, bool playSound = true, Camera startCamera = null, bool bumpCounter = false )
     {
         if (DebugMajorMayhem.CinematicMode)
         {

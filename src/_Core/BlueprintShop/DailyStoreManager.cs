@@ -188,7 +188,7 @@ public class DailyBlueprintItemsManager : MonoBehaviour
         // Get first common item
         for (int i = 0; i < availableWeapons.Count; i++)
         {
-            if (availableWeapons[i].tier == ItemRarity.Common)
+            if (availableWeapons[i].tier == ItemRarity.Standard)
             {
                 blueprintItems.Add(availableWeapons[i]);
                 lastWeapon = availableWeapons[i];
@@ -200,7 +200,7 @@ public class DailyBlueprintItemsManager : MonoBehaviour
         // Get Heroic
         for (int i = 0; i < availableWeapons.Count; i++)
         {
-            if (availableWeapons[i].tier == ItemRarity.Heroic && RJUnbiasedTime.UtcNow().DayOfYear % 2 == 0 || availableWeapons[i].tier == ItemRarity.Common && RJUnbiasedTime.UtcNow().DayOfYear % 2 != 0)
+            if (availableWeapons[i].tier == ItemRarity.Heroic && RJUnbiasedTime.UtcNow().DayOfYear % 2 == 0 || availableWeapons[i].tier == ItemRarity.Standard && RJUnbiasedTime.UtcNow().DayOfYear % 2 != 0)
             {
                 blueprintItems.Add(availableWeapons[i]);
                 lastWeapon = availableWeapons[i];

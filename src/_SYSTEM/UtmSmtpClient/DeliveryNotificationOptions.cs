@@ -1,6 +1,7 @@
 using System;
 
-namespace UT.System.Net.Mail;
+namespace UT.System.Net.Mail
+{
 
 [Flags]
 public enum DeliveryNotificationOptions
@@ -10,4 +11,5 @@ public enum DeliveryNotificationOptions
 	OnFailure = 2,
 	Delay = 4,
 	Never = 0x8000000
+}
 }

@@ -1,5 +1,7 @@
 using System.ComponentModel;
 
-namespace UT.System.Net.Mail;
+namespace UT.System.Net.Mail
+{
 
 public delegate void SendCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
+}

@@ -1,8 +1,10 @@
-namespace UT.System.Net.Mail;
+namespace UT.System.Net.Mail
+{
 
 public enum SmtpAccess
 {
 	None,
 	Connect,
 	ConnectToUnrestrictedPort
+}
 }

@@ -1,7 +1,9 @@
-namespace UT.System.Net.Mail;
+namespace UT.System.Net.Mail
+{
 
 public enum SmtpDeliveryFormat
 {
 	SevenBit,
 	International
+}
 }

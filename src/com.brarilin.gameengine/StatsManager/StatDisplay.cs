@@ -1,6 +1,4 @@
 using UnityEngine;
-using BrariLin.IO;
-using BrariLin.Level;
 
 public class OnOffStatDisplay : StatDisplayBase{
     public float threshold;

@@ -12,7 +12,7 @@ public class EffectDefinition : MonoBehaviour
 
 	public AttachedEffect attachedEffect;
 
-	public DamageScreenEffect damageScreenEffect;
+	public DamageVignette damageScreenEffect;
 
 	public GameObject spawnObject;
 

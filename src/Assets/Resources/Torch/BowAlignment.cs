@@ -18,7 +18,7 @@ public class BowAlignment : MonoBehaviour
         if (hero == null)
             return;
 
-        if (hero.WeaponAimState == Hero.WeaponAimStates.ReadyToAim && weapon.TriggerAction != TriggerAction.Released)
+        if (hero.WeaponAimState == WeaponAimState.WeaponSelected && weapon.TriggerAction != TriggerAction.Released)
         {
             bow.forward = arrow.forward;
         }

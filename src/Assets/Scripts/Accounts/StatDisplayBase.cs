@@ -14,7 +14,7 @@ public class StatDisplayBase : MonoBehaviour
 
 	void Awake()
 	{
-		if (displayStat != StatID.INVALID)
+		if (displayStat != StatID.None)
 			statCounter = StatCounter.GetStatCounter(displayStat);
 
 		// Initialise.

@@ -433,8 +433,8 @@ public class ObjectPoolManager : MonoBehaviour
 		}
 
 		var pool = poolPool.GetObject();
-		pool.GameObject = gameObject;
-		pool.Transform = gameObject.transform;
+		pool.GameObject = new GameObject("Pool");
+		pool.Transform = pool.GameObject.transform;
 		pool.Prefab = prefab;
 		
 		return pool;		

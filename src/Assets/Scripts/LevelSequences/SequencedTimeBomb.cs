@@ -12,6 +12,7 @@ public class SequencedTimeBomb : LevelSequence
 
     public void StartSound(LevelSequence sequence)
     {
+        TimeBombTimer.duration = timeBombDuration;
         TimeBombTimer.StartTimer();
     }
 

@@ -15,14 +15,14 @@ public class QualitySettingsManager : MonoBehaviour
 
 			int currentQL = QualitySettings.GetQualityLevel();
 
-            if (PlayerPrefs.HasKey(PlayerPrefsKeys.QUALITY_LEVEL))
+            if (PlayerPrefs.HasKey(PlayerPrefKeys.QUALITY_LEVEL))
             {
-                QualitySettings.SetQualityLevel(PlayerPrefs.GetInt(PlayerPrefsKeys.QUALITY_LEVEL), true);
+                QualitySettings.SetQualityLevel(PlayerPrefs.GetInt(PlayerPrefKeys.QUALITY_LEVEL), true);
             }
 
-            if (PlayerPrefs.HasKey(PlayerPrefsKeys.LOW_FPS))
+            if (PlayerPrefs.HasKey(PlayerPrefKeys.LOW_FPS))
             {
-                batterySaver = PlayerPrefs.GetInt(PlayerPrefsKeys.LOW_FPS) == 1;
+                batterySaver = PlayerPrefs.GetInt(PlayerPrefKeys.LOW_FPS) == 1;
             }                
             if (batterySaver)
             {
@@ -69,7 +69,7 @@ public class QualitySettingsManager : MonoBehaviour
     {
         if (isSingleton)
         {
-            if (PlayerPrefs.HasKey(PlayerPrefsKeys.FRAME_RATE_CHECKED) == false)
+            if (PlayerPrefs.HasKey(PlayerPrefKeys.FRAME_RATE_CHECKED) == false)
             {
                 LevelController.onLevelStart += StartFrameRateCheck;
             }
@@ -85,7 +85,7 @@ public class QualitySettingsManager : MonoBehaviour
 
         if (checking == false)
         {
-            if (PlayerPrefs.HasKey(PlayerPrefsKeys.FRAME_RATE_CHECKED) == false)
+            if (PlayerPrefs.HasKey(PlayerPrefKeys.FRAME_RATE_CHECKED) == false)
             {
                 checking = true;
                 instance.StartCoroutine(instance.CheckFrameRate());
@@ -126,7 +126,7 @@ public class QualitySettingsManager : MonoBehaviour
                 }
 
                 checkFrameRate = 0;
-                PlayerPrefs.SetInt(PlayerPrefsKeys.FRAME_RATE_CHECKED, 1);
+                PlayerPrefs.SetInt(PlayerPrefKeys.FRAME_RATE_CHECKED, 1);
 
                 GenericPopup.GetInstance(UIMenuManager.StackOptions.Push).ShowPopupAndTranslate("ID_LOW_FRAMERATE_DETECTED", "", null,
                     "ID_SETTINGS", ShowSettings, true);
@@ -147,7 +147,7 @@ public class QualitySettingsManager : MonoBehaviour
 		}
 		
 		QualitySettings.SetQualityLevel(level, true);
-        PlayerPrefs.SetInt(PlayerPrefsKeys.QUALITY_LEVEL, level);        
+        PlayerPrefs.SetInt(PlayerPrefKeys.QUALITY_LEVEL, level);        
     }
 
     public static bool BatterySaver
@@ -166,12 +166,12 @@ public class QualitySettingsManager : MonoBehaviour
 
         if (batterySaver)
         {
-            PlayerPrefs.SetInt(PlayerPrefsKeys.LOW_FPS, 1);
+            PlayerPrefs.SetInt(PlayerPrefKeys.LOW_FPS, 1);
             Application.targetFrameRate = 30;
         }
         else
         {
-            PlayerPrefs.SetInt(PlayerPrefsKeys.LOW_FPS, 0);
+            PlayerPrefs.SetInt(PlayerPrefKeys.LOW_FPS, 0);
             Application.targetFrameRate = 60;
         }
 

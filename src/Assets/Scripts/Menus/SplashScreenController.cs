@@ -67,7 +67,7 @@ public class SplashScreenController : MonoBehaviour
         }
 			
         Application.backgroundLoadingPriority = ThreadPriority.Low;
-        SceneManager.LoadScene(1, LoadSceneMode.Additive);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(1, LoadSceneMode.Additive);
 			
         yield return null;
         yield return null;
@@ -82,14 +82,14 @@ public class SplashScreenController : MonoBehaviour
             LoadSaveManager.NewGame();
             TutorialManager.MarkTutorialStart("TUTORIAL_LEVEL");
             LevelController.SetSelectedLevel(tutorialLevelDefinition);
-            var async = SceneManager.LoadSceneAsync(tutorialLevelDefinition.gameObject.name, LoadSceneMode.Additive);
+            var async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(tutorialLevelDefinition.gameObject.name, LoadSceneMode.Additive);
 			
             if (!async.isDone)
             {
                 yield return async;
             }
 					
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(tutorialLevelDefinition.gameObject.name));
+            UnityEngine.SceneManagement.SceneManager.SetActiveScene(UnityEngine.SceneManagement.SceneManager.GetSceneByName(tutorialLevelDefinition.gameObject.name));
         }
 			
         //splash off

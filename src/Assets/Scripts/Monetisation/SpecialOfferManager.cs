@@ -8,8 +8,10 @@ using TMPro;
 public enum SpecialOfferType
 {
     RespawnBased,
+    LimitedTime = RespawnBased,
     TimePlayedBased,
-    Unknown
+    Unknown,
+    Instant
 }
 
 public class SpecialOffer : MonoBehaviour {

@@ -25,7 +25,7 @@ public class EnergyModeToggle : MonoBehaviour
 
     void SetActive()
     {
-        if (requiredMode == EnergyMode.StandardEnergy)
+        if (EnergyManager.EnergyMode == requiredMode)
         {
             gameObject.SetActive(true);
         }

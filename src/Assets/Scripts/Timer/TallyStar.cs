@@ -1,5 +1,4 @@
 using UnityEngine;
-using ScoreModifier = ScoreMultiplier.ScoreModifier;
 
 public class TallyStar : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using Prime31.StateKit;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class TimeBombTimer : MonoBehaviour
@@ -23,7 +22,7 @@ public class TimeBombTimer : MonoBehaviour
 
     private static float timerLeft;
 
-    private const float duration = 40;
+    public static float duration = 40;
 
     static bool pendingStart;
 

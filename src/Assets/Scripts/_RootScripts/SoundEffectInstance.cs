@@ -254,7 +254,7 @@ public class SoundEffectInstance : MonoBehaviour
                     
                     float volume = audioSource.volume;
                     audioSource.volume = 0.0f;
-                    AudioSource.time = 0.0f;
+                    audioSource.time = 0.0f;
                     audioSource.enabled = true;
                     audioSource.Play();
                     audioSource.volume = volume;

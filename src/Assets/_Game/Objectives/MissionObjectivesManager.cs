@@ -431,6 +431,11 @@ public class MissionObjectivesManager : MonoBehaviour
         }
 
         MMNotificationManager.AddPendingNotification(completedGoal);
+
+        if (onGoalComplete != null)
+        {
+            onGoalComplete(completedGoal);
+        }
     }
     
     public static int ObjectivesRemaining()

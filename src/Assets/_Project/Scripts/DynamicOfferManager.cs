@@ -197,7 +197,7 @@ public class DynamicOfferManager : MonoBehaviour
                 offer.offerType = SpecialOfferType.Instant;
                 offer.canRepeat = true;
                 offer.allowLockedItem = true;
-                offer.OfferId = "offer_standard_" + bigInstantOfferWeapons[i].ItemId;
+                offer.OfferId = "offer_big_" + bigInstantOfferWeapons[i].ItemId;
                 offer.weaponItem = bigInstantOfferWeapons[i];
                 offer.inAppPurchase.currencyType = CurrencyType.VirtualCurrency;
                 offer.inAppPurchase.virtualCurrencyId = bigInstantOfferWeapons[i].purchaseCurrency;
@@ -300,7 +300,7 @@ public class DynamicOfferManager : MonoBehaviour
 
     void TryShowRandomOffer(string placement, bool forceOffer = false)
     {
-        if (!forceOffer && offersThisSession > maxOffersPerSession)
+        if (!forceOffer && offersThisSession >= maxOffersPerSession)
         {
             return;
         }

@@ -30,7 +30,7 @@ public class YouAreHereTag : MonoBehaviour
 
         Vector3 offset = Vector3.zero;
 
-        if (selector.youAreHereTagSide == MapLevelSelector.YouAreHereTagSide.Left)
+        if (selector.youAreHereTagSide == YouAreHereTagSide.Left)
         {
             offset.x = -0.35f;
             leftSide.gameObject.SetActive(true);

@@ -224,7 +224,7 @@ public class EnemyAwards : MonoBehaviour
             shotRegistered = true;
             if (lastHeadshotRoundIndex == result.impactInfo.weaponProjectileInfo.roundIndex &&
                result.victomType == VictomType.EnemyHead &&
-               result.impactInfo.type == ImpactInfoType.Lethal &&
+               result.impactInfo.type == ImpactType.Lethal &&
                !headShotCounted)
             {
 
@@ -242,7 +242,7 @@ public class EnemyAwards : MonoBehaviour
                 }
             }
             else if (result.victomType == VictomType.Hat &&
-               result.impactInfo.type == ImpactInfoType.Lethal)
+               result.impactInfo.type == ImpactType.Lethal)
             {
                 headshotThisFrame = true;
             }

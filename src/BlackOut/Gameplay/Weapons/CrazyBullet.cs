@@ -60,7 +60,7 @@ public class CrazyBullet : Projectile
 		}
 		speed += Time.deltaTime * acceleration;
 		speed = Mathf.Clamp(speed, 0f, maxSpeed);
-		Vector3 targetingPosition = projectileInfo.targetingInfo.GetTargetingPosition(position, direction * speed);
+		Vector3 targetingPosition = projectileInfo.targetingInfo.GetTargetingPosition(position, this.direction * speed);
 		Vector3 direction = targetingPosition - position;
 		float num = speed * Time.deltaTime;
 		bool flag = false;

@@ -3,21 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-class HitComparer : IComparer<RaycastHit>
-{
-  private List<int> layerPriority;
-
-  public HitComparer(List<int> layerPriority)
-  {
-    this.layerPriority = layerPriority;
-  }
-
-  public int Compare(RaycastHit hit1, RaycastHit hit2)
-  {
-    return UIElementManager.CompareLayerPriority(hit1, hit2, layerPriority);
-  }
-}
-
 public class UIElementManager : MonoBehaviour
 {
   [Serializable]

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Gm;
 using TMPro;
-using ProgressionBlueprints;
 
 public class BlueprintPrize : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenject;
 using TMPro;
 
 public class LanguageCharacterSetTest : MonoBehaviour 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using SuperSplines;
-using VacuumShaders.TheAmazingWireframeShader;
 
 
 
@@ -508,7 +506,7 @@ public partial class Enemy : MonoBehaviour
 
         if (enemy.SpawnParameters.enemyPrefab.randomiseHat)
         {
-            float chanceMultipler = (Hero.GetHero().GamePlayState == GameplayState.BattleOfHatArms) ? 1.0f : 0.5f;
+            float chanceMultipler = (Hero.GetHero().GamePlayState == HeroGamePlayState.BattleOfHatArms) ? 1.0f : 0.5f;
             enemy.SpawnParameters.hasHat = UnityEngine.Random.value <= enemy.SpawnParameters.SpawnPrefab.hatChance * chanceMultipler;
         }
 

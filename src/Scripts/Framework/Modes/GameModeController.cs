@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using RJ.CinematixTwo;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
@@ -394,10 +393,10 @@ public class GameModeController : MonoBehaviour
 
 	public static void SelectNextLevel()
 	{
-		var currentSceneIndex = SceneManager.GetActiveScene().buildIndex;
+		var currentSceneIndex = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 		var nextSceneIndex = currentSceneIndex + 1;
 		
-		if(nextSceneIndex >= SceneManager.sceneCountInBuildSettings)
+		if(nextSceneIndex >= UnityEngine.SceneManagement.SceneManager.sceneCountInBuildSettings)
 		{
 			UIFlowController.ShowMainMenu();
 			return;

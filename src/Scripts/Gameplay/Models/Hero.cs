@@ -1074,7 +1074,7 @@ public class Hero : MonoBehaviour
         {
             weapon.onProjectileLaunched -= OnWeaponFired;
             weapon.onPreLaunchedProjectile -= OnPreWeaponFired;
-            weapon.onDryFire -= onDryFire;
+            weapon.onDryFire -= OnWeaponDryFire;
         }
 
         // Only change weapon if its an override or matching non 0 override
@@ -1084,7 +1084,7 @@ public class Hero : MonoBehaviour
         }
 
         weapon.onProjectileLaunched += OnWeaponFired;
-        weapon.onDryFire += onDryFire;
+        weapon.onDryFire += OnWeaponDryFire;
         weapon.onPreLaunchedProjectile += OnPreWeaponFired;
 
         Animator.SetFloat(HeroAnimationHelper.Hash(HeroAnimationProperty.WeaponTypeBlend), HeroAnimationHelper.Int(weapon.heroWeaponAnimationType));
@@ -1935,7 +1935,7 @@ public class Hero : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Clear))
             {
                 // Restart
-                SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
             }
             if (Input.GetKeyDown(KeyCode.G) && !IsGrenadeActive && CanThrowGrenade)
             {
@@ -3011,14 +3011,13 @@ public class Hero : MonoBehaviour
             return;
         }
 
-        previewState = heroState;
-
         Animator anim = GetComponentInChildren<Animator>();
 
         if (heroState != previewState)
         {
             anim.Rebind();
         }
+        previewState = heroState;
         if (anim.isInitialized && anim.runtimeAnimatorController != null)
         {
             anim.Play(HeroAnimationHelper.Hash(previewState), 0, 0);
@@ -3248,7 +3247,7 @@ public class Hero : MonoBehaviour
             {
                 return PCAutoAimScalar;
             }
-            else if (Screen.dpi * Screen.height > 3)
+            else if (Screen.height / Screen.dpi > 3)
             {
                 return tabletAutoAimScalar;
             }

@@ -55,7 +55,7 @@ public class MapLevelSelector : MonoBehaviour
 	{
 		LevelController.SetSelectedLevel(levelDefinition);
 		mapController.ZoomInToLevel(transform);
-		UIMenuManager.GetInstance().TransitionMenuBackground(null, UIMenuManager.TransitionType.Forward, UIMenuManager.TransitionOptions.TransitionBoth);
+		UIMenuManager.GetInstance().TransitionMenuBackground((UIMenu)null, UIMenuManager.TransitionType.Forward, UIMenuManager.TransitionOptions.TransitionBoth);
 
 		// wait 0.8s for the level web to open up
 		float delay = 0.8f;

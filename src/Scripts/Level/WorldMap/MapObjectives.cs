@@ -309,7 +309,7 @@ public class MapObjectives : MonoBehaviour
 			{
 				SlideOn();
 				animator.Update(0.0f);
-				delay = animator.GetCurrentAnimatorClipInfo(0).Length;
+				delay = animator.GetCurrentAnimatorStateInfo(0).length;
 				while (delay > 0.0f)
 				{
 					delay -= Time.unscaledDeltaTime;
@@ -348,7 +348,7 @@ public class MapObjectives : MonoBehaviour
 			{
 				SlideOn();
 				animator.Update(0.0f);
-				delayOn = animator.GetCurrentAnimatorClipInfo(0).Length;
+				delayOn = animator.GetCurrentAnimatorStateInfo(0).length;
 				while (delayOn > 0.0f)
 				{
 					delayOn -= Time.unscaledDeltaTime;
@@ -357,7 +357,7 @@ public class MapObjectives : MonoBehaviour
 			}
 			animator.Play("ObjectivesComplete", 0, 0);
 			animator.Update(0.0f);
-			delay = animator.GetCurrentAnimatorClipInfo(0).Length;
+			delay = animator.GetCurrentAnimatorStateInfo(0).length;
 			while (delay > 0.0f)
 			{
 				delay -= Time.unscaledDeltaTime;
@@ -372,7 +372,7 @@ public class MapObjectives : MonoBehaviour
 			delay = 0.1f;
 			animator.Play("PrizeSlideOff", 0, 0);
 			animator.Update(0.0f);
-			float animationDelay = animator.GetCurrentAnimatorClipInfo(0).Length - delay;
+			float animationDelay = animator.GetCurrentAnimatorStateInfo(0).length - delay;
 			while (delay > 0.0f)
 			{
 				delay -= Time.unscaledDeltaTime;

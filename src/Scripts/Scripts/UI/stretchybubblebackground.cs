@@ -52,12 +52,6 @@ public class StretchyBubbleBackground : MonoBehaviour
 	public bool includeColliders = true;
 	public SpeechBubbleTagPosition speechBubbleTagDirection = SpeechBubbleTagPosition.Left;
 
-	public enum SpeechBubbleTagPosition
-	{
-		Left,
-		Center
-	}
-
 	Vector3[] verticies = new Vector3[16];
 	Vector2[] uv = new Vector2[16];
 	Vector2[] uv2 = new Vector2[16];

@@ -398,7 +398,7 @@ public class InventoryItem : MonoBehaviour
 			if (itemLevelCounter == null)
 			{ 
 				itemLevelCounter = StatCounter.GetStatCounter(ItemLevelId);
-				SaveStatsManager.RegisterSaveStat(ItemLevelId, MergeMethod.AddChange);
+				SaveStatsManager.RegisterSaveStat(ItemLevelId, MergeMethod.Max);
 				
 			}
 			return itemLevelCounter;

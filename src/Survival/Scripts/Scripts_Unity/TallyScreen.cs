@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
 using UnityEngine;
 using TMPro;
 using Syvovio.GDT;
-using Pada1.BBCore;
 
 /// <summary>
 ///  Controls the tallying of metda and scores and rewards
@@ -209,7 +207,7 @@ public class TallyScreen : MonoBehaviour
 
     public IEnumerator Tally()
     {
-        if (GameModeController.SelectedMode == GameMode.Level)
+        if (GameModeController.SelectedMode == GameMode.Story)
         {
             yield return StartCoroutine(TallyMedals());
             yield return StartCoroutine(TallyRewards());
@@ -324,7 +322,7 @@ public class TallyScreen : MonoBehaviour
             if (cc != tallyLevelScoreCounter.IntValue && Time.time >= tallyScoreCounterPlayedTime + tallyScoreSoundInterval)
             {
                 tallyScoreCounterPlayedTime = Time.time;
-                SoundEffect se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
+                SoundEffectInstance se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
                 se.AudioSource.pitch = Mathf.Lerp(tallyScoreSound.pitchRange.Min, tallyScoreSound.pitchRange.Max, tallyScaler);
             }
 
@@ -559,7 +557,7 @@ public class TallyScreen : MonoBehaviour
             if (cc != tallyLevelCoinCounter.IntValue && Time.time >= tallyCoinCounterPlayedTime + tallyCoinSoundInterval)
             {
                 tallyCoinCounterPlayedTime = Time.time;
-                SoundEffect se = SoundEffectManager.Play(tallyCoinSound, coinCounterSoundObject);
+                SoundEffectInstance se = SoundEffectManager.Play(tallyCoinSound, coinCounterSoundObject);
                 se.AudioSource.pitch = Mathf.Lerp(tallyCoinSound.pitchRange.Min, tallyCoinSound.pitchRange.Max, tallyScaler);
             }
 
@@ -597,7 +595,7 @@ public class TallyScreen : MonoBehaviour
             if (cc != levelMayhemCounter.IntValue && Time.time >= tallyScoreCounterPlayedTime + tallyScoreSoundInterval)
             {
                 tallyScoreCounterPlayedTime = Time.time;
-                SoundEffect se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
+                SoundEffectInstance se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
                 se.AudioSource.pitch = Mathf.Lerp(tallyScoreSound.pitchRange.Min, tallyScoreSound.pitchRange.Max, tallyScaler);
             }
 
@@ -668,7 +666,7 @@ public class TallyScreen : MonoBehaviour
                     if (cc != tallyLevelCoinCounter.IntValue && Time.time >= tallyCoinCounterPlayedTime + tallyCoinSoundInterval)
                     {
                         tallyCoinCounterPlayedTime = Time.time;
-                        SoundEffect se = SoundEffectManager.Play(tallyCoinSound, coinCounterSoundObject);
+                        SoundEffectInstance se = SoundEffectManager.Play(tallyCoinSound, coinCounterSoundObject);
                         se.AudioSource.pitch = tallyCoinSound.pitchRange.Max;
                     }
 
@@ -684,7 +682,7 @@ public class TallyScreen : MonoBehaviour
                     if (xc != levelMayhemCounter.IntValue && Time.time >= tallyScoreCounterPlayedTime + tallyScoreSoundInterval)
                     {
                         tallyScoreCounterPlayedTime = Time.time;
-                        SoundEffect se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
+                        SoundEffectInstance se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
                         se.AudioSource.pitch = tallyScoreSound.pitchRange.Max;
                     }
 
@@ -834,7 +832,7 @@ public class TallyScreen : MonoBehaviour
                     if (cc != levelMayhemCounter.IntValue && Time.time >= tallyScoreCounterPlayedTime + tallyScoreSoundInterval)
                     {
                         tallyScoreCounterPlayedTime = Time.time;
-                        SoundEffect se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
+                        SoundEffectInstance se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
                         se.AudioSource.pitch = Mathf.Lerp(tallyScoreSound.pitchRange.Min, tallyScoreSound.pitchRange.Max, tallyScaler);
                     }
                     yield return null;
@@ -921,7 +919,7 @@ public class TallyScreen : MonoBehaviour
                     if (cc != levelMayhemCounter.IntValue && Time.time >= tallyScoreCounterPlayedTime + tallyScoreSoundInterval)
                     {
                         tallyScoreCounterPlayedTime = Time.time;
-                        SoundEffect se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
+                        SoundEffectInstance se = SoundEffectManager.Play(tallyScoreSound, scoreCounterSoundObject);
                         se.AudioSource.pitch = Mathf.Lerp(tallyScoreSound.pitchRange.Min, tallyScoreSound.pitchRange.Max, tallyScaler);
                     }
 

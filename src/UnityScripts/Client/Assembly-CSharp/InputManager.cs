@@ -305,7 +305,7 @@ public class InputManager : MonoBehaviour
                     {
                         touchObject.deltaTime = touchObject.frameTime - oldTouchObject.frameTime;
 
-                        if (oldTouchObject.phase != TouchPhase.Ended || oldTouchObject.phase != TouchPhase.Canceled)
+                        if (oldTouchObject.phase != TouchPhase.Ended && oldTouchObject.phase != TouchPhase.Canceled)
                         {
                             touchObject.totalTime = oldTouchObject.totalTime + touchObject.deltaTime;
                         }

@@ -1,4 +1,5 @@
-namespace Assets.SimpleAndroidNotifications;
+namespace Assets.SimpleAndroidNotifications
+{
 public enum NotificationIcon
 {
 	Bell,
@@ -7,4 +8,5 @@ public enum NotificationIcon
 	Heart,
 	Message,
 	Star
+}
 }

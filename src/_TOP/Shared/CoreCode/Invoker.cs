@@ -281,7 +281,7 @@ public class Invoker
 						internalInvokeParameters[j] = parameters[j].stringParameter;
 						continue;
 					case Invoker.Parameter.ParameterType.Vector2:
-						internalInvokeParameters[j] = parameters[j].vector4Parameter.y;
+						internalInvokeParameters[j] = parameters[j].vector2Parameter;
 						continue;
 					case Invoker.Parameter.ParameterType.Vector4:
 						internalInvokeParameters[j] = parameters[j].vector4Parameter;

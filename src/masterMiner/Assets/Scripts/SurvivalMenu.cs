@@ -1,4 +1,3 @@
-using Syvovio.GDT;
 using System;
 using System.Collections;
 using TMPro;
@@ -240,7 +239,7 @@ public class SurvivalMenu : MonoBehaviour
 		{
 			string shopDescription = LocalisationManager.GetLocalisedString("ID_SURVIVAL_ENERGY_ITEM");
 
-			VirtualCurrencyManager.TryPurchaseWithVirtualCurrency(this.GetPlayCurrency(), price, "SurvivalRun", shopDescription, StartSurvival, bReportPurchaseToServer: true, "startSurvivalEnergy", true, false);
+			VirtualCurrencyManager.TryPurchaseWithVirtualCurrency(this.GetPlayCurrency(), price, "SurvivalRun", shopDescription, StartSurvival, autoPurchaseIfShortfallResolved: true, "startSurvivalEnergy", true, false);
 		}
 	}
 

@@ -34,7 +34,7 @@ public static class AudioSourceExtensions
 		return 0f;
     }
     
-	public static AudioSource AddAudioSource(GameObject go)
+	public static AudioSource AddAudioSource(this GameObject go)
 	{
 		if (SoundEffectDefinition.DebugSound)
 		{
@@ -44,7 +44,7 @@ public static class AudioSourceExtensions
 		return AddAudioSource(go, AudioController.DefaultAudioSourceSettings);
     }
 
-	public static AudioSource AddAudioSource(GameObject go, SoundEffectDefinition defaultSourceSettings)
+	public static AudioSource AddAudioSource(this GameObject go, SoundEffectDefinition defaultSourceSettings)
 	{
 		AudioSource result = go.AddComponent<AudioSource>();
 		result.playOnAwake = false;

@@ -278,7 +278,7 @@ public class SoundEffect : MonoBehaviour {
 		}
 		lastAnimationVolumeScalar = animationVolumeScalar;
 		lastVolume = newGlobalVolume;
-
+		if (soundEffectInstance != null) soundEffectInstance.Volume = newGlobalVolume;
 	}
 
 	float lastAnimationVolumeScalar;

@@ -25,7 +25,7 @@ public class ShopCurrencyAdButton : MonoBehaviour
     {
         if (VirtualCurrencyManager.GetTotal(StatID.CurrencyEnergy) <= 2 && 
             ShopCurrencyAdItem.GetAdAvailable(StatID.CurrencyEnergy) && 
-            EnergyManager.EnergyMode == EnergyManager.CurrentEnergyMode.Normal)
+            EnergyManager.EnergyMode == EnergyMode.StandardEnergy)
         {
             //体力不足2点时，优先展示体力兑换广告；
             energyAdButton.SetActive(true);
@@ -47,7 +47,7 @@ public class ShopCurrencyAdButton : MonoBehaviour
             coinsAdButton.SetActive(true);
         }
         else if (ShopCurrencyAdItem.GetAdAvailable(StatID.CurrencyEnergy) && 
-                 EnergyManager.EnergyMode == EnergyManager.CurrentEnergyMode.Normal)
+                 EnergyManager.EnergyMode == EnergyMode.StandardEnergy)
         {
             gemsAdButton.SetActive(false);
             energyAdButton.SetActive(true);

@@ -13,7 +13,7 @@ public class SpecialOffersPanel : MonoBehaviour {
         {
             placements[i].gameObject.SetActive(false);
             placements[i].transform.SetParent(null);
-            GameObject.Destroy(placements[i]);
+            GameObject.Destroy(placements[i].gameObject);
         }
 
         placements.Clear();

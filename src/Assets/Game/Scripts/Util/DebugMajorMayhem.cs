@@ -1,5 +1,4 @@
 using AlmostEngine.Screenshot;
-using MedievalProps;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -85,9 +84,9 @@ public class DebugMajorMayhem : MonoBehaviour
   {
     LoadSaveManager.ActiveUserID = "";
     LoadSaveManager.NewGame();
-    if (SceneManager.GetActiveScene().buildIndex != SceneHelper.Index(Scene.Beach01))
+    if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex != SceneHelper.Index(Scene.Beach01))
     {
-      LevelDefinition levelDefinition = LevelController.GetLevelDefinition(SceneManager.GetActiveScene().name);
+      LevelDefinition levelDefinition = LevelController.GetLevelDefinition(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
       if ((UnityEngine.Object) levelDefinition != (UnityEngine.Object) null)
         levelDefinition.Unlock();
       LevelController.SetSelectedLevel(levelDefinition);

@@ -850,7 +850,7 @@ namespace ZenteBex
 
                     if (callback != null)
                     {
-                        callback(products);
+                        callback(lossProducts);
                     }
                 });
 

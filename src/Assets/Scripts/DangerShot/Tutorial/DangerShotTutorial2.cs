@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using TMPro;
-using S = I2.Loc.ScriptLocalization;
 
 public class DangerShotTutorial2 : MonoBehaviour {
 
@@ -362,13 +361,13 @@ public class DangerShotTutorial2 : MonoBehaviour {
 		bool bubbleAllowIndicators = (bubble == null || bubble.Dismissed);
 
 		if (vulnerableIndicator.activeSelf || safeIndicator.activeSelf) {
-			if (vulnerableIndicator.activeSelf != ((hero.IsAlive && hero.GamePlayState == GamePlayState.None && !hero.InCover) && bubbleAllowIndicators)) {
-				vulnerableIndicator.SetActive((hero.IsAlive && hero.GamePlayState == GamePlayState.None && !hero.InCover) && bubbleAllowIndicators);
+			if (vulnerableIndicator.activeSelf != ((hero.IsAlive && hero.GamePlayState == HeroGamePlayState.None && !hero.InCover) && bubbleAllowIndicators)) {
+				vulnerableIndicator.SetActive((hero.IsAlive && hero.GamePlayState == HeroGamePlayState.None && !hero.InCover) && bubbleAllowIndicators);
 			}
 		}
 
-		if (safeIndicator.activeSelf != ((hero.IsAlive && hero.GamePlayState == GamePlayState.None && hero.InCover) && bubbleAllowIndicators)) {
-			safeIndicator.SetActive((hero.IsAlive && hero.GamePlayState == GamePlayState.None && hero.InCover) && bubbleAllowIndicators);
+		if (safeIndicator.activeSelf != ((hero.IsAlive && hero.GamePlayState == HeroGamePlayState.None && hero.InCover) && bubbleAllowIndicators)) {
+			safeIndicator.SetActive((hero.IsAlive && hero.GamePlayState == HeroGamePlayState.None && hero.InCover) && bubbleAllowIndicators);
 		}
 	}
 

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using TMPro;
-using S = I2.Loc.ScriptLocalization;
 
 public class GrenadeTutorial : MonoBehaviour {	
 	public SpeechBubble bubblePrefab;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using System;
-using BrasaVia.Localization;
 using Syvovio.GDT;
 
 public class CrateRewardSummaryPopup : MonoBehaviour
@@ -293,7 +292,7 @@ public class CrateRewardSummaryPopup : MonoBehaviour
                 {
                     int parts = 1;
 
-                    if (bonusItem.tier == ItemRarity.Common)
+                    if (bonusItem.tier == ItemRarity.Standard)
                     {
                         parts += (UnityEngine.Random.Range(0, int.MaxValue) % 3);
                     }

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using BrasaVia.Localization;
-using SimpleGameAnalytics;
 using UnityEngine;
 using UnityEngine.Events;
-using VerticalKeyboard;
 
 public class RewardCase : MonoBehaviour
 {
@@ -53,7 +50,7 @@ public class RewardCase : MonoBehaviour
 			{
 				return new TimeSpan(0L);
 			}
-			if (RewardCaseManager.TimerAdMode == RewardCaseManager.TimerAdState.AdsSpeedUpTimer)
+			if (RewardCaseManager.TimerAdMode == TimerAdMode.SpeedUpTime)
 			{
 				TimeSpan timeSpan = new TimeSpan(0, (int)this.timerMinutes, (int)this.timerSeconds);
 				for (int i = 0; i < this.timeStamps.Count; i++)
@@ -84,7 +81,7 @@ public class RewardCase : MonoBehaviour
 				return new TimeSpan(0L);
 			}
 			TimeSpan timeSpan = new TimeSpan(0, (int)this.timerMinutes, (int)this.timerSeconds);
-			if (RewardCaseManager.TimerAdMode == RewardCaseManager.TimerAdState.AdsSpeedUpTimer)
+			if (RewardCaseManager.TimerAdMode == TimerAdMode.SpeedUpTime)
 			{
 				for (int i = 0; i < this.timeStamps.Count; i++)
 				{

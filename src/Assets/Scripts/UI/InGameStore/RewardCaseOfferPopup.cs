@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TMPro;
-using I2.Loc;
 
 public class RewardCaseOfferPopup : MonoBehaviour
 {
@@ -128,7 +127,7 @@ public class RewardCaseOfferPopup : MonoBehaviour
         teirText.text = LocalisationManager.GetLocalisedString("ID_CASE_POPUP_TEIR_TEXT", new string[] { tierDefinition[num].GetLocalisedPlural(rewardCase.rewards.TotalOfTeir, true)});
         coinsCount.text = LocalisationManager.GetLocalisedString("ID_CASE_COINS_COUNT", new string[] { rewardCase.rewards.coins.Min.ToString(), rewardCase.rewards.coins.Max.ToString() });
 
-        int num2 = Mathf.Min(rewardCase.rewards.numRewardItems, LoadoutManager.GetBlueprintsAvailable());
+        int num2 = Mathf.Min(rewardCase.rewards.numRewardItems, LoadoutManager.GetBlueprintsAvailable(ItemRarity.All));
         blueprintsCount.text = LocalisationManager.GetLocalisedString("ID_CASE_BLUEPRINTS_COUNT", new string[] { num2.ToStringLookup() });
 
         callToAction = LocalisationManager.GetLocalisedString("ID_SPECIAL_OFFER_CALL_TO_ACTION_" + (UnityEngine.Random.Range(0, 3) + 1).ToString("D2"));

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TMPro;
-using I2.Loc;
 
 public class RewardCaseOfferStoreItem : MonoBehaviour
 {

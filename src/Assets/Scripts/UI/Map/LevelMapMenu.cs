@@ -8,7 +8,7 @@ public class LevelMapMenu : MonoBehaviour
 
     void OnDisable()
 	{
-		GetComponent<UIMenu>().onTransitionOff += OnTransitionOff;
+		GetComponent<UIMenu>().onTransitionOff -= OnTransitionOff;
 		AudioMixerController.RestoreMusicMixerVolumeStatic(1.0f);
 	}
 
@@ -29,6 +29,7 @@ public class LevelMapMenu : MonoBehaviour
 		{
 			return;
 		}
+		GetComponent<UIMenu>().onTransitionOff += OnTransitionOff;
 
 		// ensure we aren't in podium mode
 		GameModeController.SelectedMode = GameMode.Story;

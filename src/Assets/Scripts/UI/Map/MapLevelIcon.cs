@@ -39,7 +39,7 @@ public class MapLevelIcon : MonoBehaviour
 			textureBlock = new MaterialPropertyBlock();
 		}
 
-		if(mapSelector != null)
+		if(mapSelector == null)
 		{
 			mapSelector = GetComponentInParent<MapLevelSelector>();
 		}

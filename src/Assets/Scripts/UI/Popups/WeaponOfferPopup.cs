@@ -98,7 +98,7 @@ public class WeaponOfferPopup : MonoBehaviour
             offerTitleBackground.MakeBubbleFitContent();
         }
 			
-        if (currentOffer != null && currentOffer.offerType == OfferType.Timed)
+        if (currentOffer != null && currentOffer.offerType == SpecialOfferType.LimitedTime)
         {
             if (currentOffer.canRepeat)
             {
@@ -155,7 +155,7 @@ public class WeaponOfferPopup : MonoBehaviour
 
     private void Update()
     {
-        if (currentOffer != null && currentOffer.offerType == OfferType.Timed)
+        if (currentOffer != null && currentOffer.offerType == SpecialOfferType.LimitedTime)
         {
             var time = currentOffer.GetOfferTimeLeft();
             if (time.TotalSeconds > 0)

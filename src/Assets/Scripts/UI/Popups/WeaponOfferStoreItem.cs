@@ -51,7 +51,7 @@ public class WeaponOfferStoreItem : MonoBehaviour
             oneTimeOfferObject.SetActive(false);
         }
 
-        if (currentOffer != null && currentOffer.offerType == OfferType.Timed)
+        if (currentOffer != null && currentOffer.offerType == SpecialOfferType.LimitedTime)
         {
             if (timerObject != null)
             {
@@ -71,7 +71,7 @@ public class WeaponOfferStoreItem : MonoBehaviour
 
     private void Update()
     {
-        if (currentOffer != null && currentOffer.offerType == OfferType.Timed)
+        if (currentOffer != null && currentOffer.offerType == SpecialOfferType.LimitedTime)
         {
             var time = currentOffer.GetOfferTimeLeft();
             if (time.TotalSeconds > 0)

@@ -20,21 +20,21 @@ public class ActionButton : MonoBehaviour
         LevelDefinition currentLevel = LevelController.CurrentLevel;
         if (currentLevel == null || currentLevel.levelType == LevelType.Default || currentLevel.levelType == LevelType.FinalCutScene)
         {
-            if (uiElement.State != UIElement.ButtonStates.Disabled)
+            if (uiElement.State != UIElement.UIElementState.Disabled)
                 uiElement.Disable();
         }
         else if (HeroInstance != null && HeroInstance.NonInteractable)
         {
-            if (uiElement.State != UIElement.ButtonStates.Disabled)
+            if (uiElement.State != UIElement.UIElementState.Disabled)
                 uiElement.Disable();
         }
-        else if (state == HeroActionState.Disabled && uiElement.State != UIElement.ButtonStates.Disabled)
+        else if (state == HeroActionState.Disabled && uiElement.State != UIElement.UIElementState.Disabled)
         {
             uiElement.Disable();
         }
         else
         {
-            if (state == HeroActionState.Disabled || uiElement.State != UIElement.ButtonStates.Disabled)
+            if (state == HeroActionState.Disabled || uiElement.State != UIElement.UIElementState.Disabled)
                 return;
             uiElement.Enable();
         }

@@ -31,7 +31,7 @@ public class MayhemMeterManager : MonoBehaviour
 
 	private static void OnMerge(LoadSaveManager.PrivateSaveData primaryData, LoadSaveManager.PrivateSaveData mergeData)
 	{
-		if (GlobalDataManagerMergeHelper.MergeMax<int>(primaryData.globalData, ref mergeData.globalData, "MAYHEM_METER_LEVEL"))
+		if (GlobalDataManagerMergeHelper.MergeMax<int>(primaryData.globalData, ref mergeData.globalData, "MAYHEM_METER_LEVEL", 0))
 		{
 			mergeData.globalData.SetValueForKey("MAYHEM_METER_PROGRESS", primaryData.globalData.GetValueForKey("MAYHEM_METER_PROGRESS"));
 		}

@@ -96,7 +96,7 @@ public class MMUIHelpers : MonoBehaviour
 			{
 				if (abortLine.Length > 0)
 					abortLine += ", ";
-				abortLine += LocalisationManager.GetPluralString(scoreCounter.IntValue, "PLURAL_MAYHEM", IngameCountWordDisplayed: true);
+				abortLine += LocalisationManager.GetPluralString(scoreCounter.IntValue, "PLURAL_MAYHEM", includeValue: true);
 			}
 			var message = LocalisationManager.GetLocalisedString(messageId, abortLine);
 

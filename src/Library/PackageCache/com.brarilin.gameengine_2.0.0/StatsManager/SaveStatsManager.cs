@@ -1,4 +1,3 @@
-using BrariLin.IO;
 using System.Collections.Generic;
 
 public class SaveStatsManager {

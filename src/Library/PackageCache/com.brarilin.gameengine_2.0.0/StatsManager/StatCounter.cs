@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.Storage;
 using System;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;

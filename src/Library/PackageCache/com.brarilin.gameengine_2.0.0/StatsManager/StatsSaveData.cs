@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrariLin.IO;
 using System.Collections.Generic;
 
 [System.Serializable]

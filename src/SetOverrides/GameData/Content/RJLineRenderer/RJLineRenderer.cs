@@ -321,7 +321,7 @@ public class RJLineRenderer : MonoBehaviour {
             this.coloursDirty = true;
 
             for (var i = 0; i < this.colours.Length; ++i) {
-               this.colours[i].a -= inverseFadeTime * Time.deltaTime;
+               this.colours[i].a -= inverseFadeTime * (realtime ? TimeController.deltaRealtime : Time.deltaTime);
             }
 
             yield return null;

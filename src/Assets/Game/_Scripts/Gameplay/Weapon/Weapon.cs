@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using VacuumShaders.TheAmazingWireframeShader;
 
 public class Weapon : MonoBehaviour
 {
@@ -423,7 +422,7 @@ public class Weapon : MonoBehaviour
             ActionCallout.DisplayText(ActionCalloutText.Reload);
         }
 
-        if (triggerType == TriggerType.Automatic && IgnoreFireIntervalOnTriggerPressed)
+        if (triggerType == TriggerType.TriggerPressedAndHeld && IgnoreFireIntervalOnTriggerPressed)
         {
             if (FireIntervalElapsed())
             {
@@ -437,7 +436,7 @@ public class Weapon : MonoBehaviour
 
         TriggerAction = global::TriggerAction.Pressed;
 		WarmUp();
-        if (triggerType == TriggerType.TriggerPressed || triggerType == TriggerType.Automatic)
+        if (triggerType == TriggerType.TriggerPressed || triggerType == TriggerType.TriggerPressedAndHeld)
         {
             if (FireIntervalElapsed() || IgnoreFireIntervalOnTriggerPressed)
             {
@@ -463,7 +462,7 @@ public class Weapon : MonoBehaviour
     {
         TriggerAction = global::TriggerAction.Held;
         WarmUp();
-        if (FireIntervalElapsed() && (triggerType == TriggerType.Automatic))
+        if (FireIntervalElapsed() && (triggerType == TriggerType.TriggerPressedAndHeld))
         {
             AttemptFire(aimRay, targetingInfo);
         }
@@ -624,12 +623,12 @@ public class Weapon : MonoBehaviour
 
     public bool CanAim()
     {
-        return (triggerType == TriggerType.Automatic) || (triggerType == TriggerType.TriggerPressed) || FireIntervalElapsed() || (!HasAmmo());
+        return (triggerType == TriggerType.TriggerPressedAndHeld) || (triggerType == TriggerType.TriggerPressed) || FireIntervalElapsed() || (!HasAmmo());
     }
 
     public bool WillFire(TriggerAction action)
     {
-        if (triggerType == TriggerType.Automatic)
+        if (triggerType == TriggerType.TriggerPressedAndHeld)
         {
             bool fireIntervalElapsed = FireIntervalElapsed();
 

@@ -512,7 +512,7 @@ public class Hostage : MonoBehaviour
 	{
 		if (definition != null && voiceAudioSource != null)
 		{
-			SoundEffectDefinition.SetAudioSourceSettings(definition, voiceAudioSource, looping: true);
+			SoundEffectDefinition.SetAudioSourceSettings(definition, voiceAudioSource, setClip: true);
 			if (!voiceSet)
 			{
 				voiceSet = true;

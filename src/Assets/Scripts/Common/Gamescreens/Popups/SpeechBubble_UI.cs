@@ -44,7 +44,7 @@ public class SpeechBubble : MonoBehaviour
             minReadTime, dismissable, autoDismiss, portraitAlignment);
     }
 
-    public void Show(string textId, Vector3 viewportPosition, bool showTag = true, SpeechBubbleTagPosition tagPosition = SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition tagDirection = SpeechBubbleTagPosition.Right, Material portraitMaterial = null, float minReadTime = 1.0f, bool dismissable = true, bool autoDismiss = false, int portraitAlignment = 1)
+    public void Show(string textId, Vector3 viewportPosition, bool showTag, SpeechBubbleTagPosition tagPosition, SpeechBubbleTagPosition tagDirection, Material portraitMaterial, float minReadTime = 1.0f, bool dismissable = true, bool autoDismiss = false, int portraitAlignment = 1)
         {
 		speechText.gameObject.SetActive(textId != "");
         speechText.text = LocalisationManager.GetLocalisedString(textId);

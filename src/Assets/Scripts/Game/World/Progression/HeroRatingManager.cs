@@ -103,7 +103,7 @@ public class HeroRatingManager : MonoBehaviour
 				}
 				else
 				{
-					return (Target / 1000000).ToString("#,##0") + "." + ((Target-1000000) / 100000) + "<size=60%>Mil</size>";
+					return (Target / 1000000).ToString("#,##0") + "." + ((Target % 1000000) / 100000) + "<size=60%>Mil</size>";
 				}
 			}
 			else if ( Target >= 100000 )

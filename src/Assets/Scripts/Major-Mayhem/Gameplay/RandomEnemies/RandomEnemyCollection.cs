@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Ghost;
 using UnityEngine;
 
 public class RandomEnemyCollection : MonoBehaviour
@@ -98,7 +97,7 @@ public class RandomEnemyCollection : MonoBehaviour
       if (DebugMajorMayhem.ScreenshotMode)
         return 1f;
       float chance = this.chance;
-      if (heroToAttack.GamePlayState != GamePlayStates.Mission)
+      if (heroToAttack.GamePlayState != HeroGamePlayState.Mission)
         chance *= this.runNGunChance;
       return chance;
     }

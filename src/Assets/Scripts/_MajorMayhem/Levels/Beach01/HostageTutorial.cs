@@ -49,7 +49,7 @@ public class HostageTutorial : MonoBehaviour
 
     private void OnProgress(SequencedHostage.ProgressionEvent progressEvent)
     {
-        if (progressEvent == SequencedHostage.ProgressionEvent.OnKidnapped)
+        if (progressEvent == SequencedHostage.ProgressionEvent.OnSpawned)
             HostageSpawned();
         else if (progressEvent == SequencedHostage.ProgressionEvent.OnRescue)
             PickupSpawned();

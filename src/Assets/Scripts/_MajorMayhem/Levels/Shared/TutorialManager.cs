@@ -23,7 +23,7 @@ public class TutorialManager
         get
         {
             if (!TutorialSectionActive)
-                return SceneManager.GetActiveScene().name == tutorialScene.ToString();
+                return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == tutorialScene.ToString();
             return true;
         }
     }
@@ -71,7 +71,7 @@ public class TutorialManager
         if (LevelController.CurrentLevel.IsComplete)
             return true;
         int a = LevelController.CurrentLevel.LevelIndex;
-        if (GameModeController.SelectedMode == GameModeType.RunNGun && (hero.CanJump || hero.CanRoll))
+        if (hero.GamePlayState == HeroGamePlayState.RunNGun && (hero.CanJump || hero.CanRoll))
         {
             if (Time.time < nextRunNGunDangerShotTime)
                 return false;
@@ -88,7 +88,7 @@ public class TutorialManager
     {
         int a = levelHeroDeaths.IntValue;
         int b = LevelController.CurrentLevel.LevelIndex;
-        if (GameModeController.SelectedMode == GameModeType.RunNGun && (hero.CanJump || hero.CanRoll))
+        if (hero.GamePlayState == HeroGamePlayState.RunNGun && (hero.CanJump || hero.CanRoll))
             b -= runNGunKillableMissionCountModifier;
         if (invincibleMissionCount > b)
             return false;

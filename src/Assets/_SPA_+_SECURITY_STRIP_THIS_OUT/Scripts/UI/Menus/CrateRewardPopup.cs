@@ -1,4 +1,3 @@
-using CC;
 using Easing;
 using JetBrains.Annotations;
 using System.Collections;

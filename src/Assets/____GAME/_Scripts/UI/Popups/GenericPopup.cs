@@ -189,7 +189,7 @@ public class GenericPopup : MonoBehaviour
         return ShowPopupAndTranslate(infoText, "", null, "", null, showCancelButton);
     }
 
-    public GenericPopup ShowPopupAndTranslate(string infoText, string leftButtonText, Action leftButtonAction, string rightButtonText, Action rightButtonAction, bool showCancelButton = false)
+    public GenericPopup ShowPopupAndTranslate(string infoText, string leftButtonText, Action leftButtonAction, string rightButtonText, Action rightButtonAction = null, bool showCancelButton = false)
 	{
 		return Show(LocalisationManager.GetLocalisedString(infoText), LocalisationManager.GetLocalisedString(leftButtonText), leftButtonAction, LocalisationManager.GetLocalisedString(rightButtonText), rightButtonAction, showCancelButton);
     }

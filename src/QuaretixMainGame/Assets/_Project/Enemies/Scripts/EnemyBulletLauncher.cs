@@ -233,6 +233,7 @@ public class EnemyBulletLauncher : MonoBehaviour
 
 		bool canSpawnDangerBullet = isHarmless == false;
 		bool dangerShot = IsDangerShot(canSpawnDangerBullet);
+		firstShot = false;
 
 		burstShotIndex = 0;
 		int burstCount = burst.RandomRangeInt();
@@ -273,7 +274,6 @@ public class EnemyBulletLauncher : MonoBehaviour
 			var time = delay + ((float)i * burstInterval);
 			if ((Time.time + time) < (nextShotTime - 0.05f))
 			{
-				i++;
 				continue;
 			}
 

@@ -44,6 +44,8 @@ public class HeroTime : MonoBehaviour
         if (hero != null)
         {
             hero.ArmourController.Invincible = false;
+            hero.Herotime = false;
+            TimeController.BlendToTimeScale(1f, 0.3f);
         }
 
         if (AudioController.GetInstance().musicSource.CurrentTrack == powerUpMusicClip)
@@ -56,7 +58,7 @@ public class HeroTime : MonoBehaviour
 
     private IEnumerator Activate()
     {
-        Hero hero = Hero.GetHero();
+        hero = Hero.GetHero();
         if(hero == null)
         {
             yield break;

@@ -164,13 +164,13 @@ public class LightningBolt : Projectile
 		var uvs = lineRenderer.UV;
 		float dist = 0;
 		float totalDist = 1f / Vector3.Distance(start, end);
-		Rect flipBookFrame = GetFlipBookFrame();
+		Rect frameRect = GetFlipBookFrame();
 		for(int i = 0; i < uvs.Length; i += 2)
 		{
-			float v = Mathf.Lerp(flipBookFrame.xMin, flipBookFrame.xMax, dist * totalDist);
+			float v = Mathf.Lerp(frameRect.xMin, frameRect.xMax, dist * totalDist);
 			uvs[i].x = uvs[i + 1].x = v;
-			uvs[i].y = flipBookFrame.yMax;
-			uvs[i + 1].y = flipBookFrame.yMin;
+			uvs[i].y = frameRect.yMax;
+			uvs[i + 1].y = frameRect.yMin;
 			if(index + 1 < points.Length)
 			{
 				dist += Vector3.Distance(points[index], points[index + 1]);

@@ -81,7 +81,7 @@ public class StoreMenu : MonoBehaviour
 			elements.Add (blueprintsElement);
 		}
 		elements.Add(coinsElement);
-		if (EnergyManager.EnergyMode == EnergyManager.Mode.Off)
+		if (EnergyManager.EnergyMode == EnergyMode.StandardEnergy)
 		{
 			elements.Add (energyElement);
 		}
@@ -113,7 +113,7 @@ public class StoreMenu : MonoBehaviour
 			element = coinsElement;
 			break;
 		case StoreSection.Energy:
-			if (EnergyManager.EnergyMode == EnergyManager.Mode.Off)
+			if (EnergyManager.EnergyMode == EnergyMode.StandardEnergy)
 			{
 				element = energyElement;
 			}

@@ -280,7 +280,7 @@ public class VirtualCurrencyManager : MonoBehaviour
 		return "PLURAL_ICON_" + currencyId.Name().ToUpper();
 	}
 	
-	public static string GetCurrencyIconPlural(StatID currencyId, int quantity, bool includeValue)
+	public static string GetCurrencyIconPlural(StatID currencyId, int quantity, bool includeValue = true)
 	{
 		return LocalisationManager.GetPluralString(quantity, GetCurrencyIconPluralId(currencyId), includeValue, "#,##0", " ");
 	}
@@ -682,7 +682,7 @@ public class VirtualCurrencyPurchase : MonoBehaviour, IInAppPurchaseDescripter
 				VirtualCurrencyManager.VirutalCurrencySourceType.RewardedVideo
 				);
 		}
-        else if (inAppPurchase.currencyType == InAppPurchase.VirtualCurrencyType.RealMoney)
+        else if (inAppPurchase.currencyType == CurrencyType.RealMoney)
         {
 			VirtualCurrencyManager.SourceCurrency(
 				currencyId,

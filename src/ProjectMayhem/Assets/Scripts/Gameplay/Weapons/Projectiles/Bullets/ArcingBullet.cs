@@ -53,7 +53,7 @@ public class ArcingBullet : Projectile
         if (rangeSpeed.Max > speed && floorTest.magnitude > calcRange)
         {
             floorTest = floorTest.normalized * calcRange;
-            projectileInfo.targetingInfo = projectileInfo.targetingInfo.MoveTargetingPoint(transform.position + floorTest);
+            projectileInfo.targetingInfo = this.projectileInfo.targetingInfo = projectileInfo.targetingInfo.MoveTargetingPoint(transform.position + floorTest);
         }
 
         direction = floorTest.normalized;
