@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public struct EffectInstance
+{
+	public AttachedEffect attachedEffectInstance;
+
+	public GameObject spawnObjectInstance;
+}

@@ -1,0 +1,4 @@
+public interface IEventHandler
+{
+    void OnEvent(DefenseEventType type, object data);
+}

@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MaterialPair
+{
+	public Material Key;
+
+	public Material Value;
+}

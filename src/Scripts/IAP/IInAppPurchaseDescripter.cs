@@ -1,0 +1,8 @@
+public interface IInAppPurchaseDescripter
+{
+	string GetDescription();
+
+	string GetDescriptionConnector();
+
+	int GetDescriptionOrder();
+}

@@ -1,0 +1,15 @@
+public enum ActionCalloutText
+{
+	Inactive,
+	Hide,
+	Action,
+	Reload,
+	Rescue,
+	Sneak,
+	TimeBomb,
+	RunNGun,
+	TakeCover,
+	Gunship,
+	Destroy,
+	ZeroG
+}

@@ -1,0 +1,5 @@
+public enum AnchorType
+{
+	AnchorToContent,
+	AnchorOnBackground
+}

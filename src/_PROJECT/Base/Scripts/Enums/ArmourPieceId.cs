@@ -1,0 +1,9 @@
+public enum ArmourPieceId
+{
+	Naked,
+	Pants,
+	Kevlar,
+	Helmet,
+	RoboMayhem,
+	Count
+}

@@ -1,0 +1,5 @@
+public enum AttachType
+{
+	Global,
+	Attached
+}

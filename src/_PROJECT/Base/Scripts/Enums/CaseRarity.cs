@@ -1,0 +1,8 @@
+public enum CaseRarity
+{
+	Training,
+	Common,
+	Heroic,
+	Epic,
+	Elite
+}

@@ -1,0 +1,6 @@
+public enum ClipSelectionType
+{
+	RandomNoRepeat,
+	Sequential,
+	SequentialManualReset
+}

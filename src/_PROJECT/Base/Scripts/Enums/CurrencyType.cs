@@ -1,0 +1,7 @@
+public enum CurrencyType
+{
+	VirtualCurrency,
+	RealMoney,
+	Native = RealMoney,
+	Custom
+}

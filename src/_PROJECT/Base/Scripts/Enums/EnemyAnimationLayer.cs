@@ -1,0 +1,5 @@
+public enum EnemyAnimationLayer
+{
+	BaseLayer,
+	ShootingLayer
+}

@@ -1,0 +1,11 @@
+public enum EnemyAnimationState
+{
+	Default,
+	Spawn,
+	Idle,
+	Attack,
+	Despawn,
+	Death,
+	Shoot,
+	Static
+}

@@ -1,0 +1,9 @@
+public enum EnemyTrackHeroType
+{
+	None,
+	Track,
+	TrackFlat,
+	FaceFlat,
+	FaceHalfFlat,
+	TrackFlatLocalSpace
+}

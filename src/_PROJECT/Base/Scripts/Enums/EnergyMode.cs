@@ -1,0 +1,5 @@
+public enum EnergyMode
+{
+	StandardEnergy,
+	NoEnergy
+}

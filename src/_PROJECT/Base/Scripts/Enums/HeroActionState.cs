@@ -1,0 +1,6 @@
+public enum HeroActionState
+{
+	None,
+	Disabled,
+	PreviousState
+}

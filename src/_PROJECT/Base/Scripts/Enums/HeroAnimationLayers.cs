@@ -1,0 +1,6 @@
+public enum HeroAnimationLayers
+{
+	BaseLayer,
+	Weapon,
+	AimMixer
+}

@@ -1,0 +1,11 @@
+public enum HeroAttachPointId
+{
+	Root,
+	Hip,
+	Spine,
+	Chest,
+	Neck,
+	Head,
+	LeftHand,
+	RightHand
+}

@@ -1,0 +1,8 @@
+public enum HeroEmotion
+{
+	Excitement,
+	Scream,
+	Confused,
+	Effort,
+	Chickens
+}

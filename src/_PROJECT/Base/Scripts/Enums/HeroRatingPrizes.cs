@@ -1,0 +1,7 @@
+public enum HeroRatingPrizes
+{
+	StandardCase,
+	HeroicCase,
+	EpicCase,
+	EliteCase
+}

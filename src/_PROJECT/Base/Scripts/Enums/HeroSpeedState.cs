@@ -1,0 +1,11 @@
+public enum HeroSpeedState
+{
+	Stopped,
+	Walk,
+	Run,
+	Roll,
+	Jump,
+	Explode,
+	LadderClimb,
+	LadderStopped
+}

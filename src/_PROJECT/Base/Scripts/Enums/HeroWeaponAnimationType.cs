@@ -1,0 +1,7 @@
+public enum HeroWeaponAnimationType
+{
+	Pistol,
+	Rifle,
+	Heavy,
+	Shoulder
+}

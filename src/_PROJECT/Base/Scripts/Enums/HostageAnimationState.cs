@@ -1,0 +1,7 @@
+public enum HostageAnimationState
+{
+	Spawn,
+	Idle,
+	Rescued,
+	DefaultState
+}

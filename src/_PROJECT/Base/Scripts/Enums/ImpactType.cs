@@ -1,0 +1,10 @@
+public enum ImpactType
+{
+	Bullet,
+	Explosion,
+	Plasma,
+	Lightning,
+	Flame,
+	Pin,
+	Lethal
+}

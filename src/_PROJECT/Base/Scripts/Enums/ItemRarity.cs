@@ -1,0 +1,8 @@
+public enum ItemRarity
+{
+	Standard,
+	Heroic,
+	Epic,
+	Elite,
+	All
+}

@@ -1,0 +1,5 @@
+public enum LeftTimeType
+{
+	Gems,
+	Coins
+}

@@ -1,0 +1,9 @@
+public enum LevelType
+{
+	Default,
+	Normal = Default,
+	Mission,
+	Briefing,
+	Tutorial,
+	FinalCutScene
+}

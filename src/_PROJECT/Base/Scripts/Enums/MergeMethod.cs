@@ -1,0 +1,8 @@
+public enum MergeMethod
+{
+	AddChange,
+	Max,
+	Min,
+	Newest,
+	Oldest
+}

@@ -1,0 +1,13 @@
+public enum PlayWhen
+{
+	OnStart,
+	OnEnable,
+	OnVisible,
+	OnCollision,
+	OnInput,
+	OnInputDown,
+	OnInputUp,
+	MenuTransitionOn,
+	MenuTransitionOff,
+	Custom
+}

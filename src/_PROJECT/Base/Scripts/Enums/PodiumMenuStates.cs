@@ -1,0 +1,5 @@
+public enum PodiumMenuStates
+{
+	Victory,
+	Fail
+}

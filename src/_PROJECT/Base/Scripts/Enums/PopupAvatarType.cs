@@ -1,0 +1,5 @@
+public enum PopupAvatarType
+{
+	Default,
+	Distressed
+}

@@ -1,0 +1,5 @@
+public enum ReloadType
+{
+	Clip,
+	SingleShell
+}

@@ -1,0 +1,6 @@
+public enum RewardCaseState
+{
+	Locked,
+	Unlocking,
+	Unlocked
+}

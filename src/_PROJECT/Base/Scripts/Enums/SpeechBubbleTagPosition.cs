@@ -1,0 +1,6 @@
+public enum SpeechBubbleTagPosition
+{
+	Left,
+	Center,
+	Right
+}
