@@ -17,7 +17,7 @@ public static class GameObjectExtensions
 	public static Bounds CalculateBounds(this GameObject gameObject, Space space = Space.World, Vector3 padding = default(Vector3), bool includeColliders = false, bool includeDisabled = false)
 	{
 		Transform root = gameObject.transform;
-		int disabledLayer = LayerManager.GetDisabledLayer();
+		int disabledLayer = LayerMask.NameToLayer("Disabled");
 		bool found = false;
 		Bounds result = new Bounds(space == Space.World ? root.position : Vector3.zero, Vector3.zero);
 
