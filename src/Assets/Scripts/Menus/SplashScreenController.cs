@@ -73,6 +73,7 @@ public class SplashScreenController : MonoBehaviour
         yield return null;
 
 
+        LoadSaveManager.RegisterCloudSaveDataManager(new CloudSaveDataManager());
         LoadSaveManager.Load();
 			
         var firstRun = !UnlockablesManager.IsUnlocked("TUTORIAL_LEVEL");
