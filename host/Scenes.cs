@@ -1,5 +1,5 @@
 // The host's scene builders for scene 0 (splash, with the persistent managers that InitialisationController spawns)
-// and scene 1 (the menus: the main UIMenuManager with its menus and the popup manager with its popups).
+// and scene 1 (the menus: the main UIMenuManager with its menus and the popup manager with its popups, and the input).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,12 +22,47 @@ public static partial class GameAssets
 		splash.yodo1_splash.SetActive(false);
 	}
 
+	// Scene 1 holds its own InitialisationController, as each scene of the game does: it spawns the UI (cameras, menu and
+	// popup managers, input) once into the persistent controller, so the menus outlive the level scenes loaded after it.
 	static void BuildMenuScene()
 	{
-		var uiCamera = Add<Camera>("UICamera");
-		uiCamera.orthographic = true;
+		var initialisation = Add<InitialisationController>("InitialisationController");
+		initialisation.initialisationOrder = new List<InitialisationParameters> { new InitialisationParameters { prefab = UI, singleton = true, activated = true } };
 
-		var manager = Add<UIMenuManager>("UIMenuManager");
+		var defaultMenu = Add<SetDefaultMenu>("SetDefaultMenu");
+		defaultMenu.menu = Assets.menus.Find(m => m.name == "MainMenu").GetComponent<UIMenu>();
+
+		foreach (var part in Assets.menuScene)
+		{
+			part();
+		}
+	}
+
+	static GameObject ui;
+
+	// The UI prefab: the UI camera, the main UIMenuManager with the catalog's menus, the popup manager with its popups, and
+	// the input: InputManager, then UIElementManager raycasting touches through the UI camera onto the UI layers.
+	static GameObject UI
+	{
+		get
+		{
+			if (ui == null)
+			{
+				ui = Prefab("UI", BuildUI);
+			}
+			return ui;
+		}
+	}
+
+	static void BuildUI(GameObject root)
+	{
+		var uiCamera = Add<Camera>("UICamera", root.transform);
+		uiCamera.tag = "UICamera";
+		uiCamera.orthographic = true;
+		uiCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		uiCamera.cullingMask = LayerMask.GetMask("UI", "UIOverlay", "UIPopup");
+
+		var manager = Add<UIMenuManager>("UIMenuManager", root.transform);
 		manager.mainUIMenuManager = true;
 		manager.hideAllOnStart = true;
 		manager.menusPrefabs = Assets.menus.ToArray();
@@ -35,9 +70,10 @@ public static partial class GameAssets
 		manager.menuTransform = manager.transform;
 		manager.AudioSource = manager.gameObject.AddComponent<AudioSource>();
 		manager.mainUICamera = uiCamera;
-		manager.controlEnabledCameras = new Camera[0];
+		manager.controlEnabledCameras = new[] { uiCamera };
 
-		var popups = Add<UIMenuManager>("UIPopupManager");
+		var popups = Add<UIMenuManager>("UIPopupManager", root.transform);
+		popups.transform.localPosition = new Vector3(0f, 0f, -2f);
 		popups.mainUIMenuManager = false;
 		popups.preInstanceMenus = false;
 		popups.menusPrefabs = Assets.popups.ToArray();
@@ -48,10 +84,16 @@ public static partial class GameAssets
 		popups.controlEnabledCameras = new Camera[0];
 		popups.gameObject.AddComponent<UIPopupMananger>();
 
-		foreach (var part in Assets.menuScene)
-		{
-			part();
-		}
+		var input = Add<InputManager>("InputManager", root.transform);
+		input.inputType = InputManager.InputType.TouchInput;
+		input.totalMovedThreshold = 10;
+		input.frameMovedThreshold = 1;
+
+		var elements = Add<UIElementManager>("UIElementManager", root.transform);
+		elements.inputCameras = new[] { new UIElementManager.InputCameraParameters { camera = uiCamera, cameraTag = "UICamera", layers = LayerMask.GetMask("UI", "UIOverlay", "UIPopup"), raycastAllCheck = true } };
+		elements.disabledUILayer = LayerMask.GetMask("Disabled");
+		elements.priorityLayers = new LayerMask[] { LayerMask.GetMask("UIPopup"), LayerMask.GetMask("UIOverlay"), LayerMask.GetMask("UI") };
+		elements.uiMenuManager = manager;
 	}
 
 	// A UIMenu prefab named after its menu, with on/off transitions of the given length for each transition type.
