@@ -1,5 +1,6 @@
 // The host's boot assets (J1): the persistent managers that InitialisationController spawns in the splash scene,
-// and the menus the boot ends on ("MainMenu", "HUDSimpleMenu").
+// and the menus the boot ends on ("MainMenu" over its "MainMenuBackground", "HUDSimpleMenu").
+using System.Collections.Generic;
 using UnityEngine;
 
 static class BootAssets
@@ -13,9 +14,44 @@ static class BootAssets
 		Persistent(c, "QualitySettingsManager", go => go.AddComponent<QualitySettingsManager>());
 		Persistent(c, "GDTYodo1SDK", go => go.AddComponent<Syvovio.GDT.GDTYodo1SDK>());
 		Persistent(c, "ObjectPoolManager", go => go.AddComponent<ObjectPoolManager>());
+		Persistent(c, "LayerManager", Layers);
 
-		c.menus.Add(GameAssets.Menu("MainMenu", go => go.AddComponent<MainMenu>().lightningInterval = new MinMaxValue(4f, 8f)));
+		var background = GameAssets.Menu("MainMenuBackground");
+		c.menus.Add(background);
+		c.menus.Add(GameAssets.Menu("MainMenu", go => MainMenu(go, background.GetComponent<UIMenu>())));
 		c.menus.Add(GameAssets.Menu("HUDSimpleMenu"));
+	}
+
+	static void Layers(GameObject go)
+	{
+		var layers = go.AddComponent<LayerManager>();
+		foreach (var field in typeof(LayerManager).GetFields())
+		{
+			if (!field.IsStatic && field.FieldType == typeof(ProxyLayerMask))
+			{
+				field.SetValue(layers, new ProxyLayerMask());
+			}
+		}
+	}
+
+	// The title screen: tap to start (sign-in, then the map or the armoury), settings and "more games" in the top bar,
+	// and the back button (Escape) asking to leave the game.
+	static void MainMenu(GameObject go, UIMenu background)
+	{
+		go.GetComponent<UIMenu>().menuBackground = background;
+		var menu = go.AddComponent<MainMenu>();
+		menu.lightningInterval = new MinMaxValue(4f, 8f);
+		menu.lightningArc = new MinMaxValue(-30f, 30f);
+		menu.startGameIndicator = GameAssets.Object("StartGameIndicator", go.transform);
+		var helpers = go.AddComponent<MMUIHelpers>();
+		MenuAssets.Button("StartButton", go.transform, new Vector3(0f, -3f, 0f), new Vector2(8f, 2f), helpers, "StartGame");
+
+		var topBar = GameAssets.Object("TopBar", go.transform);
+		topBar.AddComponent<HideWhenPopupsActive>().exceptions = new List<UIMenu> { MenuAssets.PopupBackgroundNoPause.GetComponent<UIMenu>() };
+		MenuAssets.Button("SettingsButton", topBar.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplaySettingsMenu");
+		menu.moreGameButton = MenuAssets.Button("MoreGameButton", topBar.transform, new Vector3(-7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "OpenMoreGame").gameObject;
+
+		MenuAssets.KeyButton("BackButton", go.transform, KeyCode.Escape, go.AddComponent<AndroidExitGame>(), "QuitApp");
 	}
 
 	public static void Persistent(GameAssets.Catalog c, string name, System.Action<GameObject> build)
