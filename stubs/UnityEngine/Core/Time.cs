@@ -25,6 +25,8 @@ namespace UnityEngine
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float maximumParticleDeltaTime { get; set; } = 0.03f;
 
+        static int s_ResetFrame;
+
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -32,7 +34,7 @@ namespace UnityEngine
             s_Unscaled += dt;
             s_Delta = Math.Min(dt, maximumDeltaTime) * s_TimeScale;
             s_Time += s_Delta;
-            s_Smooth = frameCount == 1 ? s_Delta : s_Smooth + (s_Delta - s_Smooth) * 0.2f;
+            s_Smooth = frameCount == s_ResetFrame + 1 ? s_Delta : s_Smooth + (s_Delta - s_Smooth) * 0.2f;
             FrameTimingManager.Record(dt);
         }
 
@@ -45,7 +47,8 @@ namespace UnityEngine
             fixedDeltaTime = 0.02f;
             maximumDeltaTime = 1f / 3f;
             maximumParticleDeltaTime = 0.03f;
-            frameCount = 0;
+            // frameCount keeps counting across resets, so frame numbers the game keeps in statics never lie ahead.
+            s_ResetFrame = frameCount;
             FrameTimingManager.s_History.Clear();
         }
     }
