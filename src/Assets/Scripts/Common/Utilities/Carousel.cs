@@ -215,6 +215,7 @@ public class Carousel : MonoBehaviour
 			p += elementSpacingVector;
 		}
 
+		dragScroll.SetLandingPoints(landingPoints);
 		dragScroll.GenerateScrollLimit();
 	}
 
