@@ -158,25 +158,29 @@ public static class MenuAssets
 		{
 			name = state, toggleStateObject = GameAssets.Object(state, toggle.transform), deactivatedLayerMask = LayerMask.GetMask("Disabled"),
 		});
+		Array.ForEach(toggle.toggleStates, state => state.toggleStateObject.layer = toggle.gameObject.layer);
 		return toggle;
 	}
 
 	// A swipe zone: dragging across it in the direction fires the activate event once per touch.
-	public static UISlideActivate Swipe(string name, Transform parent, Vector3 position, Vector2 size, Vector3 direction, Component target, string method)
+	public static UISlideActivate Swipe(string name, Transform parent, Vector3 position, Vector2 size, Vector3 direction, Component target, string method, params Invoker.Parameter[] parameters)
 	{
 		var swipe = Element(name, parent, position, size).gameObject.AddComponent<UISlideActivate>();
 		swipe.activateDirection = direction;
-		swipe.onActivateEvent = Event("On Activate Event", target, method);
+		swipe.onActivateEvent = Event("On Activate Event", target, method, parameters);
 		return swipe;
 	}
 
-	// A drag scroll: touches on its area move its contents along the axis, with inertia, and it snaps to landing points.
+	// A drag scroll: touches on its area (behind its contents) move its contents along the axis, with inertia, and it snaps
+	// to landing points.
 	public static UIDragScroll DragScroll(string name, Transform parent, Vector3 position, Vector2 visibleSize, Vector3 axis)
 	{
 		var scroll = GameAssets.Object(name, parent);
 		scroll.layer = LayerMask.NameToLayer("UI");
 		scroll.transform.localPosition = position;
-		scroll.AddComponent<BoxCollider>().size = new Vector3(visibleSize.x, visibleSize.y, 0.1f);
+		var area = scroll.AddComponent<BoxCollider>();
+		area.size = new Vector3(visibleSize.x, visibleSize.y, 0.1f);
+		area.center = new Vector3(0f, 0f, 0.2f);
 		scroll.AddComponent<UIElement>().transitions = new UIElement.UIElementTransition[0];
 		var drag = scroll.AddComponent<UIDragScroll>();
 		drag.contents = GameAssets.Object("Contents", scroll.transform).transform;
@@ -207,10 +211,12 @@ public static class MenuAssets
 		return element;
 	}
 
-	// A horizontal carousel over a drag scroll; it focuses the element the scroll comes to rest on.
+	// A horizontal carousel over a drag scroll; it focuses the element the scroll comes to rest on, which may be any
+	// element from the first to the last (its scroll limits are the elements' extents).
 	public static Carousel Carousel(string name, Transform parent, Vector3 position, Vector2 visibleSize, float spacing)
 	{
 		var drag = DragScroll(name, parent, position, visibleSize, Vector3.right);
+		drag.visiableArea = new Bounds();
 		var carousel = drag.gameObject.AddComponent<Carousel>();
 		carousel.dragScroll = drag;
 		carousel.elementSpacingVector = new Vector3(spacing, 0f, 0f);
@@ -223,11 +229,11 @@ public static class MenuAssets
 		return carousel;
 	}
 
-	// An element of a carousel: a button that brings it to the middle.
+	// An element of a carousel: a button that brings it to the middle; a drag starting on it goes to the carousel.
 	public static CarouselElement CarouselItem(string name, Transform parent, Vector2 size)
 	{
 		var element = Element(name, parent, Vector3.zero, size).gameObject.AddComponent<CarouselElement>();
-		Tap(element.gameObject, element, "OnClick");
+		Tap(element.gameObject, element, "OnClick").ignoreInputOnMove = true;
 		return element;
 	}
 }
