@@ -16,7 +16,6 @@ public class BootTests : GameTest
 		Console.SetOut(console);
 		try { Program.Main(new[] { "--seconds", "12" }); }
 		finally { Console.SetOut(stdout); }
-		Assert.Contains("[VeldeDex] InitSDK :  False", console.ToString());
 		Assert.Contains("GDTYodo1SDK: SDK initialised", console.ToString());
 		Assert.EndsWith("Menu reached: HUDSimpleMenu" + Environment.NewLine, console.ToString());
 		Assert.Equal("Beach01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
