@@ -23,6 +23,8 @@ static class BootAssets
 		c.menus.Add(GameAssets.Menu("HUDSimpleMenu"));
 	}
 
+	// The layer indices the UI and the game read (LayerManager.uiLayer, uiPopupLayer ...); its gameplay layer masks are
+	// empty until the areas that cast against them set them here.
 	static void Layers(GameObject go)
 	{
 		var layers = go.AddComponent<LayerManager>();

@@ -1,4 +1,5 @@
-// The host's UI assets (J2, J3): the generic popups (GenericPopup, PopupBackgroundNoPause), the menu scene's camera that
+// The host's UI assets (J2, J3): the generic popups (GenericPopup, PopupBackgroundNoPause, and the support and share
+// popups that MMUIHelpers opens), the menu scene's camera that
 // full-screen menu backgrounds switch off, and the builders of the widgets the game's menus hold (buttons, toggles, input
 // blockers, swipe and screen zones, drag scrolls with scrolling lists, carousels). Each widget is a UIElement with a
 // collider on a UI layer, which UIElementManager's raycast through the UI camera finds; its events are Invokers.
@@ -7,12 +8,25 @@ using UnityEngine;
 
 public static class MenuAssets
 {
-	public const float PopupDepth = 1f;
+	const float PopupDepth = 1f;
 
 	static void AddTo(GameAssets.Catalog c)
 	{
 		c.popups.Add(GenericPopup);
 		c.popups.Add(PopupBackgroundNoPause);
+		c.popups.Add(SimplePopup("SupportPopup", (go, content) =>
+		{
+			var helpers = go.AddComponent<MMUIHelpers>();
+			Button("FAQButton", content, new Vector3(-3f, 0.5f, 0f), new Vector2(2.5f, 1f), helpers, "OpenFAQPage");
+			Button("EmailButton", content, new Vector3(0f, 0.5f, 0f), new Vector2(2.5f, 1f), helpers, "SendSupportEmail");
+			Button("PrivacyButton", content, new Vector3(3f, 0.5f, 0f), new Vector2(2.5f, 1f), go.AddComponent<UIHelper>(), "ShowPrivacyPolicy");
+			Button("TwitterButton", content, new Vector3(-1.5f, -1f, 0f), new Vector2(2.5f, 1f), helpers, "OpenTwitterPage");
+			Button("FacebookButton", content, new Vector3(1.5f, -1f, 0f), new Vector2(2.5f, 1f), helpers, "OpenFacebookPage");
+		}));
+		c.popups.Add(SimplePopup("ShareRewardedPopup", (go, content) =>
+		{
+			Button("ShareButton", content, new Vector3(0f, -1f, 0f), new Vector2(3f, 1f), go.AddComponent<MMUIHelpers>(), "ShareNativeGameLink");
+		}));
 		c.menuScene.Add(MenuCamera);
 	}
 
@@ -39,7 +53,8 @@ public static class MenuAssets
 
 	static GameObject genericPopup, popupBackground;
 
-	// The plain background popup (BackGroundWithAd) that menus raise above it name among their exceptions.
+	// The plain background popup (BackGroundWithAd); objects naming it among their HideWhenPopupsActive exceptions stay
+	// above it.
 	public static GameObject PopupBackgroundNoPause
 	{
 		get { return popupBackground ?? (popupBackground = Popup("PopupBackgroundNoPause", go => go.AddComponent<BackGroundWithAd>())); }
@@ -70,6 +85,23 @@ public static class MenuAssets
 			popup.centerText = GameAssets.Text("Text", popup.centerButton.transform);
 			popup.dismissButton = Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
 			popup.loadingIcon = GameAssets.Object("LoadingIcon", content.transform);
+		});
+	}
+
+	// A SimplePopup: a heading, a close button and the content the build adds, in a bubble, with a dismiss button (the
+	// corner cross that Show(true) shows).
+	public static GameObject SimplePopup(string name, Action<GameObject, Transform> build)
+	{
+		return Popup(name, go =>
+		{
+			var popup = go.AddComponent<SimplePopup>();
+			var content = GameAssets.Object("Content", go.transform);
+			popup.background = Bubble("Background", go.transform, content.transform);
+			popup.heading = GameAssets.Text("Heading", content.transform);
+			popup.heading.transform.localPosition = new Vector3(0f, 2f, 0f);
+			popup.dismissButton = Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
+			Button("CloseButton", content.transform, new Vector3(0f, -2.5f, 0f), new Vector2(3f, 1f), popup, "Dismiss");
+			build(go, content.transform);
 		});
 	}
 
@@ -108,6 +140,7 @@ public static class MenuAssets
 		return element;
 	}
 
+	// A flat quad mesh of the given size, centred on the object, with its renderer.
 	public static void Quad(GameObject go, Vector2 size)
 	{
 		var mesh = new Mesh { name = "Quad" };
@@ -224,8 +257,7 @@ public static class MenuAssets
 		carousel.activateObject = GameAssets.Object("Background", drag.transform);
 		carousel.carouselOnClip = GameAssets.Clip("CarouselOn", 0.3f);
 		carousel.animator = GameAssets.AnimatorWith(drag.gameObject, GameAssets.Clip("CarouselDefaultOn", 0.3f), carousel.carouselOnClip);
-		var controller = (AnimatorControllerStandIn)carousel.animator.runtimeAnimatorController;
-		controller.AddBool("CarouselOn", false);
+		((AnimatorControllerStandIn)carousel.animator.runtimeAnimatorController).AddBool("CarouselOn");
 		return carousel;
 	}
 

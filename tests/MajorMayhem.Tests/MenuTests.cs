@@ -120,6 +120,31 @@ public class MenuTests : GameTest
 		Assert.False(loading.centerButton.gameObject.activeSelf || loading.dismissButton.activeSelf);
 	}
 
+	// MMUIHelpers opens the support popup (a SimplePopup), whose buttons open the game's pages; its close button closes it.
+	[Fact]
+	public void TheSupportPopupOpensTheGamesPagesAndIsDismissed()
+	{
+		var log = new List<string>();
+		Engine.LogHandler = (type, message) => log.Add(message);
+		try
+		{
+			BootToTitle(Restart);
+			Menus.GetMenu("MainMenu").GetComponent<MMUIHelpers>().DisplaySupportSettingsMenu();
+			var popup = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<SimplePopup>();
+			Assert.Equal("SupportPopup", popup.name);
+			Assert.False(popup.dismissButton.activeSelf);
+			Engine.Run(0.3f, 1f / 30f);
+			Touches.Tap(popup.transform.Find("Content/FAQButton").position);
+			Assert.Contains("Application.OpenURL: https://www.gamestudio.example/majormayhem2faq", log);
+
+			Touches.Tap(popup.transform.Find("Content/CloseButton").position);
+			Engine.Run(0.3f, 1f / 30f);
+			Assert.True(popup == null);
+			Assert.False(UIPopupMananger.IsShowingPopup);
+		}
+		finally { Engine.LogHandler = null; }
+	}
+
 	// The title's background covers the menu scene, whose camera is off until the title gives way; the title's top bar
 	// rises to the popup layer over the popups it names (the ad background), not over the others.
 	[Fact]
