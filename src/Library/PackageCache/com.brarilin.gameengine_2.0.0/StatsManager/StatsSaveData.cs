@@ -81,16 +81,16 @@ public class StatsSaveData {
                     entry.Value = currentValue - fromValue;
                     break;
                 case MergeMethod.Min:
-                    entry.Value = Mathf.Min( currentValue, fromValue ) - currentValue;
+                    entry.Value = currentValue;
                     break;
                 case MergeMethod.Max:
-                    entry.Value = Mathf.Max( currentValue, fromValue ) - currentValue;
+                    entry.Value = currentValue;
                     break;
                 case MergeMethod.Newest:
-                    entry.Value = currentValue - currentValue;
+                    entry.Value = currentValue;
                     break;
                 case MergeMethod.Oldest:
-                    entry.Value = fromValue - currentValue;
+                    entry.Value = currentValue;
                     break;
             }
 
@@ -114,10 +114,27 @@ public class StatsSaveData {
                 this.savedStats.Add( patch.savedStats[ i ] );
             } else {
                 int otherIndex = this.IndexOf( patch.savedStats[ i ].StatID );
-                this.savedStats[ otherIndex ].Value += patch.savedStats[ i ].Value;
+                this.savedStats[ otherIndex ].Value = Merge( patch.savedStats[ i ].StatID, this.savedStats[ otherIndex ].Value, patch.savedStats[ i ].Value );
             }
         }
 
         return this;
+    }
+
+    // The cloud's value merged with a local patch entry: AddChange adds the local change, the others hold the local value.
+    static float Merge ( string statId, float cloudValue, float localValue ) {
+        MergeMethod mergeMethod;
+        SaveStatsManager.saveStatMergeMethods.TryGetValue( statId, out mergeMethod );
+        switch ( mergeMethod ) {
+            case MergeMethod.Max:
+                return Mathf.Max( cloudValue, localValue );
+            case MergeMethod.Min:
+                return Mathf.Min( cloudValue, localValue );
+            case MergeMethod.Newest:
+                return localValue;
+            case MergeMethod.Oldest:
+                return cloudValue;
+        }
+        return cloudValue + localValue;
     }
 }
