@@ -25,6 +25,7 @@ namespace UnityEngine
         public static Action<LogType, string> LogHandler { get; set; }
         public static bool QuitRequested { get; set; }
         public static string Version { get; set; } = "1.0.0";
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string DataPath { get; set; } = Environment.GetEnvironmentVariable("MAJORMAYHEM_DATA_PATH") is string p && p.Length > 0

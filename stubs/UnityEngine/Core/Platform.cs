@@ -35,7 +35,7 @@ namespace UnityEngine
         public static bool isEditor => Engine.IsEditor;
         public static bool isMobilePlatform => true;
         public static bool isFocused => s_Focused;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static RuntimePlatform platform => Engine.Platform;
         public static string version => Engine.Version;
         public static string identifier => "com.syletro.majormayhem";
         public static string productName => "Major Mayhem";
