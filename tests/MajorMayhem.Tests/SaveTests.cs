@@ -14,6 +14,8 @@ using Xunit;
 // listeners left by objects of the last run.
 static class FreshProcess
 {
+	const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
 	public static void Start()
 	{
 		UnlockablesManager.ClearAllUnlockableData();
@@ -25,28 +27,33 @@ static class FreshProcess
 		Reset(typeof(SessionManager));
 		Reset(typeof(DebugSoakTest));
 		Reset(typeof(DebugMajorMayhem));
+		Reset(typeof(UIPopupMananger));
+		DropDeadListeners(typeof(LevelController));
 	}
 
 	// Strings keep their values unless given; other fields go to their defaults or the given start values.
 	static void Reset(Type type, params object[] startValues)
 	{
-		const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-		foreach (var field in type.GetFields(statics).Where(f => !f.IsLiteral && !f.IsInitOnly && f.FieldType != typeof(string)))
+		DropDeadListeners(type);
+		foreach (var field in type.GetFields(Statics).Where(f => !f.IsLiteral && !f.IsInitOnly && f.FieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(f.FieldType)))
 		{
-			var value = field.GetValue(null);
-			if (value is Delegate listeners)
-			{
-				value = Delegate.Combine(listeners.GetInvocationList().Where(l => !(l.Target is UnityEngine.Object o) || o != null).ToArray());
-			}
-			else
-			{
-				value = field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null;
-			}
-			field.SetValue(null, value);
+			field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
 		}
 		for (int i = 0; i < startValues.Length; i += 2)
 		{
-			type.GetField((string)startValues[i], statics).SetValue(null, startValues[i + 1]);
+			type.GetField((string)startValues[i], Statics).SetValue(null, startValues[i + 1]);
+		}
+	}
+
+	static void DropDeadListeners(Type type)
+	{
+		foreach (var field in type.GetFields(Statics).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+		{
+			var listeners = (Delegate)field.GetValue(null);
+			if (listeners != null)
+			{
+				field.SetValue(null, Delegate.Combine(listeners.GetInvocationList().Where(l => !(l.Target is UnityEngine.Object o) || o != null).ToArray()));
+			}
 		}
 	}
 }
