@@ -1,5 +1,5 @@
 // J34: the debug tools work in a debug build (grant currency, skip the tutorial and levels, run a soak) and remove
-// themselves in a release build, the default.
+// themselves in a release build, the default. DebugTimeControl answers the keypad in the editor only.
 using System;
 using UnityEngine;
 using Xunit;
@@ -14,12 +14,13 @@ public class DebugToolsTests : GameTest, IDisposable
 	public new void Dispose()
 	{
 		Engine.IsDebugBuild = false;
+		Engine.IsEditor = false;
 		FreshProcess.Start();
 		base.Dispose();
 	}
 
 	[Fact]
-	public void InADebugBuildTheToolsGrantCoinsSkipTheTutorialAndLevelsAndRunASoak()
+	public void InADebugBuildTheToolsGrantCoinsSkipTheTutorialAndLevelsRunASoakAndScaleTime()
 	{
 		Engine.IsDebugBuild = true;
 		Boot(12f);
@@ -29,7 +30,7 @@ public class DebugToolsTests : GameTest, IDisposable
 		UnityEngine.Object.FindObjectOfType<DebugBoostCoins>().BoostCoins();
 		Assert.Equal(coins + 990, StatCounter.GetStatCounter(StatID.CurrencyCoins).IntValue);
 
-		// The tutorial's skip button: SkipStatic, then the main menu.
+		// The tutorial's skip button runs SkipStatic, then UIFlowController.ShowMainMenu (which needs J26's music).
 		var skipTutorial = UnityEngine.Object.FindObjectOfType<SkipTutorial>();
 		SkipTutorial.SkipStatic();
 		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_LEVEL"));
@@ -54,6 +55,13 @@ public class DebugToolsTests : GameTest, IDisposable
 		Assert.True(Engine.RunUntil(() => InputManager.inputData.Exists(t => t.type == InputData.InputDataType.SoakModeTouch), 5f, 1f / 30f));
 		soak.StopSoak();
 		Assert.False(DebugSoakTest.IsEnabled);
+
+		soak.DoubleTime();
+		Assert.Equal(2f, TimeController.DebugTimeControl);
+		Engine.IsEditor = true;
+		Engine.SetKey(KeyCode.KeypadMinus, true);
+		Engine.Step();
+		Assert.Equal(1.9f, TimeController.DebugTimeControl, 3);
 	}
 
 	[Fact]
