@@ -1,0 +1,111 @@
+// J8: the hero's weapons fire by their trigger modes, spend ammo, reload, and their projectiles detonate warheads that
+// lower the target's health by the shot's damage.
+using UnityEngine;
+using Xunit;
+
+// Stands in for the Hero's part in firing (the Hero prefab is built elsewhere): it holds the weapon instance and calls
+// the weapon's late update each frame, as Hero.LateUpdate does.
+public class WeaponOwner : MonoBehaviour
+{
+	public Weapon weapon;
+
+	void LateUpdate()
+	{
+		weapon.WeaponLateUpdate();
+	}
+}
+
+public abstract class CombatTest : GameTest
+{
+	protected const float Frame = 1f / 30f;
+
+	// Boots the game into the tutorial level as the host does, with the level camera the hero camera holds.
+	protected static void BootToLevel()
+	{
+		Boot(12f);
+		if (HeroCamera.Instance == null)
+		{
+			var rig = new GameObject("HeroCamera");
+			rig.SetActive(false);
+			var heroCamera = rig.AddComponent<HeroCamera>();
+			heroCamera.cameraNode = heroCamera.aimCamera = GameAssets.Add<Camera>("Camera", rig.transform);
+			heroCamera.cameraNode.gameObject.tag = "MainCamera";
+			heroCamera.heroOnTopCamera = GameAssets.Add<Camera>("HeroOnTop", rig.transform);
+			rig.transform.position = new Vector3(0f, 1f, -10f);
+			rig.SetActive(true);
+		}
+	}
+
+	// A weapon instanced from its prefab as Hero.ChangeWeaponFromPrefab does, held at the origin.
+	protected static Weapon Equip(WeaponId id)
+	{
+		var weapon = Object.Instantiate(CombatAssets.Weapons[id].gameObject).GetComponent<Weapon>();
+		weapon.gameObject.AddComponent<WeaponOwner>().weapon = weapon;
+		return weapon;
+	}
+
+	protected static GameObject Crate(Vector3 at)
+	{
+		return Object.Instantiate(CombatAssets.Crate, at, Quaternion.identity);
+	}
+
+	// One trigger call as the Hero makes it from the touch (aim ray from the muzzle, targeting point and target).
+	protected static void Trigger(Weapon weapon, TriggerAction action, Vector3 target, Shootable aimed = null)
+	{
+		var ray = new Ray(weapon.muzzel.position, target - weapon.muzzel.position);
+		var info = new TargetingInfo(target, aimed, false);
+		if (action == TriggerAction.Pressed) weapon.OnTriggerPressed(ray, info);
+		if (action == TriggerAction.Held) weapon.OnTriggerHeld(ray, info);
+		if (action == TriggerAction.Released) weapon.OnTriggerReleased(ray, info);
+	}
+
+	// A tap: press, hold for the given time (one trigger call a frame), release, then let the shots land.
+	protected static void Shoot(Weapon weapon, Vector3 target, float hold = 0f, float settle = 1.5f)
+	{
+		Trigger(weapon, TriggerAction.Pressed, target);
+		for (float t = 0f; t < hold; t += Frame)
+		{
+			Engine.Step(Frame);
+			Trigger(weapon, TriggerAction.Held, target);
+		}
+		Engine.Step(Frame);
+		Trigger(weapon, TriggerAction.Released, target);
+		Engine.Run(settle, Frame);
+	}
+
+	// Pooled effects and callouts in play (each carries a RecycleObject that returns it to its pool).
+	protected static int ActiveCopies(string name)
+	{
+		return System.Linq.Enumerable.Count(Object.FindObjectsOfType<RecycleObject>(), r => r.name == name + "(Clone)");
+	}
+}
+
+public class WeaponTests : CombatTest
+{
+	[Fact]
+	public void EachShotSpendsAmmoAndLowersHealthByItsDamageUntilTheKillFiresOnDeathAndAPooledEffect()
+	{
+		BootToLevel();
+		var pistol = Equip(WeaponId.Pistol);
+		var crate = Crate(new Vector3(0f, 0f, 20f));
+		var health = crate.GetComponent<Health>();
+		int deaths = 0;
+		health.onDeath += () => deaths++;
+
+		Shoot(pistol, crate.transform.position);
+		Assert.Equal(11, pistol.Ammo);
+		Assert.Equal(2f, health.CurrentHealth);
+
+		Shoot(pistol, crate.transform.position);
+		Shoot(pistol, crate.transform.position, settle: 0.5f);
+		Assert.Equal(9, pistol.Ammo);
+		Assert.Equal(1, deaths);
+		Assert.Equal(1, ActiveCopies("ExplosionFlash"));
+		Engine.Run(1.5f, Frame);
+		Assert.Equal(0, ActiveCopies("ExplosionFlash"));
+
+		Shoot(pistol, new Vector3(5f, 0f, 20f));
+		Assert.Equal(8, pistol.Ammo);
+		Assert.Equal(1, deaths);
+	}
+}
