@@ -164,7 +164,7 @@ public static class CombatAssets
 			w.reloadType = ReloadType.SingleShell;
 			w.burstPattern = new List<Vector3> { Vector3.zero, new Vector3(2f, 1f, 0f), new Vector3(-2f, 1f, 0f), new Vector3(2f, -1f, 0f), new Vector3(-2f, -1f, 0f) };
 		});
-		Weapon(WeaponId.Bow, TriggerType.TriggerReleased, 1, 2f, 2f, arrow, Ray<CameraRayWarhead>(), ImpactType.Pin, 40f, w =>
+		Weapon(WeaponId.Bow, TriggerType.TriggerReleased, 1, 2f, 2f, arrow, Ray<CameraRayWarhead>(), ImpactType.Pin, 30f, w =>
 		{
 			w.requiresWarmUp = true;
 			w.warmUpDuration = 0.5f;

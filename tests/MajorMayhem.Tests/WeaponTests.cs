@@ -108,4 +108,73 @@ public class WeaponTests : CombatTest
 		Assert.Equal(8, pistol.Ammo);
 		Assert.Equal(1, deaths);
 	}
+
+	[Theory]
+	[InlineData(WeaponId.M4)]
+	[InlineData(WeaponId.Shotgun)]
+	[InlineData(WeaponId.Bow)]
+	[InlineData(WeaponId.GrenadeLauncher)]
+	[InlineData(WeaponId.Bazooka)]
+	[InlineData(WeaponId.LightningGun)]
+	public void EachProjectileTypeFliesToTheTargetAndDetonatesItsWarhead(WeaponId id)
+	{
+		BootToLevel();
+		var weapon = Equip(id);
+		var health = Crate(new Vector3(0f, 0f, 12f)).GetComponent<Health>();
+		health.maxHealth = 100;
+		health.ResetHealth();
+
+		Shoot(weapon, health.transform.position, hold: id == WeaponId.Bow ? 0.6f : 0f, settle: 2f);
+
+		Assert.True(health.CurrentHealth < 100f, id + " did no damage");
+		Assert.Equal(weapon.ammoMax - 1, weapon.Ammo);
+	}
+
+	[Fact]
+	public void TriggerModesDecideWhenAShotLeaves()
+	{
+		BootToLevel();
+		var pistol = Equip(WeaponId.Pistol);
+		var rifle = Equip(WeaponId.M4);
+		var bow = Equip(WeaponId.Bow);
+		var target = new Vector3(0f, 0f, 30f);
+
+		Shoot(pistol, target, hold: 1f);
+		Shoot(rifle, target, hold: 1f);
+		Shoot(bow, target, hold: 0.2f);
+		Assert.Equal(11, pistol.Ammo);
+		Assert.InRange(rifle.Ammo, 19, 21);
+		Assert.Equal(1, bow.Ammo);
+
+		Shoot(bow, target, hold: 0.6f);
+		Assert.Equal(0, bow.Ammo);
+	}
+
+	[Fact]
+	public void AnEmptyClipDryFiresAndAsksForAReloadWhichRefillsByClipOrByShell()
+	{
+		BootToLevel();
+		var bazooka = Equip(WeaponId.Bazooka);
+		var shotgun = Equip(WeaponId.Shotgun);
+		int dryFires = 0, launched = 0;
+		bazooka.onDryFire += () => dryFires++;
+		bazooka.onProjectileLaunched += p => launched++;
+
+		Shoot(bazooka, new Vector3(0f, 0f, 30f));
+		Shoot(bazooka, new Vector3(0f, 0f, 30f));
+		Assert.Equal(1, launched);
+		Assert.Equal(1, dryFires);
+		Assert.Contains("RELOAD", Object.FindObjectOfType<ActionCallout>().textMeshPro.text);
+
+		bazooka.StartReload();
+		bazooka.EndReload();
+		Assert.Equal(1, bazooka.Ammo);
+
+		Shoot(shotgun, new Vector3(0f, 0f, 30f));
+		Shoot(shotgun, new Vector3(0f, 0f, 30f));
+		Assert.Equal(4, shotgun.Ammo);
+		shotgun.EndReload();
+		Assert.Equal(5, shotgun.Ammo);
+		Assert.False(shotgun.Reloading);
+	}
 }

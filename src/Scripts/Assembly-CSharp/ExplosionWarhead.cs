@@ -247,7 +247,7 @@ public class ExplosionWarhead : Warhead
 
                 if (impact.rigidbody != null)
                 {
-                    if ((impact.shootable.Health != null || !impact.rigidbody.isKinematic))
+                    if (((impact.shootable != null && impact.shootable.Health != null) || !impact.rigidbody.isKinematic))
                     {
                         spawnPosition = impact.rigidbody.worldCenterOfMass;
                         base.SpawnTargetAttachedEffect(targetingTransform, spawnPosition, Quaternion.LookRotation(worldImpactDirection));
