@@ -155,16 +155,21 @@ public static class CombatAssets
 			lightning.lifeTime = 0.2f;
 		}).GetComponent<Projectile>();
 
-		Weapon(WeaponId.Pistol, TriggerType.TriggerPressed, 12, 4f, 1f, bullet, Ray<CameraRayWarhead>(), ImpactType.Bullet, 80f);
-		Weapon(WeaponId.M4, TriggerType.TriggerPressedAndHeld, 30, 10f, 1f, bullet, Ray<CameraRayWarhead>(), ImpactType.Bullet, 100f, w => w.automatic = true);
-		Weapon(WeaponId.Shotgun, TriggerType.TriggerPressed, 6, 1.5f, 1f, bullet, Ray<CameraRayWarhead>(), ImpactType.Bullet, 80f, w =>
+		var ray = WarheadAsset<CameraRayWarhead>();
+		var blast = WarheadAsset<ExplosionWarhead>();
+		var chain = WarheadAsset<LightningChainWarhead>();
+		var flash = Pooled("MuzzleFlash", 0.1f);
+
+		Weapon(WeaponId.Pistol, TriggerType.TriggerPressed, 12, 4f, 1f, bullet, ray, ImpactType.Bullet, 80f, flash);
+		Weapon(WeaponId.M4, TriggerType.TriggerPressedAndHeld, 30, 10f, 1f, bullet, ray, ImpactType.Bullet, 100f, flash, w => w.automatic = true);
+		Weapon(WeaponId.Shotgun, TriggerType.TriggerPressed, 6, 1.5f, 1f, bullet, ray, ImpactType.Bullet, 80f, flash, w =>
 		{
 			w.burst = 5;
 			w.burstConsumesAmmo = false;
 			w.reloadType = ReloadType.SingleShell;
 			w.burstPattern = new List<Vector3> { Vector3.zero, new Vector3(2f, 1f, 0f), new Vector3(-2f, 1f, 0f), new Vector3(2f, -1f, 0f), new Vector3(-2f, -1f, 0f) };
 		});
-		Weapon(WeaponId.Bow, TriggerType.TriggerReleased, 1, 2f, 2f, arrow, Ray<CameraRayWarhead>(), ImpactType.Pin, 30f, w =>
+		Weapon(WeaponId.Bow, TriggerType.TriggerReleased, 1, 2f, 2f, arrow, ray, ImpactType.Pin, 30f, flash, w =>
 		{
 			w.requiresWarmUp = true;
 			w.warmUpDuration = 0.5f;
@@ -172,13 +177,14 @@ public static class CombatAssets
 			w.headshotDamageBonus = 1f;
 			w.reloadType = ReloadType.SingleShell;
 		});
-		Weapon(WeaponId.GrenadeLauncher, TriggerType.TriggerPressed, 6, 1.5f, 2f, grenade, Blast(5f), ImpactType.Explosion, 20f, w => w.warheadRadius = 5f);
-		Weapon(WeaponId.Bazooka, TriggerType.TriggerPressed, 1, 1f, 3f, rocket, Blast(6f), ImpactType.Explosion, 30f, w => w.warheadRadius = 6f);
-		Weapon(WeaponId.LightningGun, TriggerType.TriggerPressedAndHeld, 20, 5f, 1f, bolt, Ray<LightningChainWarhead>(), ImpactType.Lightning, 100f);
+		Weapon(WeaponId.GrenadeLauncher, TriggerType.TriggerPressed, 6, 1.5f, 2f, grenade, blast, ImpactType.Explosion, 20f, flash, w => w.warheadRadius = 5f);
+		Weapon(WeaponId.Bazooka, TriggerType.TriggerPressed, 1, 1f, 3f, rocket, blast, ImpactType.Explosion, 30f, flash, w => w.warheadRadius = 6f);
+		Weapon(WeaponId.LightningGun, TriggerType.TriggerPressedAndHeld, 20, 5f, 1f, bolt, chain, ImpactType.Lightning, 100f, flash);
 	}
 
-	// A weapon prefab as the weapon's asset holds it: the Weapon on the root, its muzzle, and the warhead prefab it fires.
-	static void Weapon(WeaponId id, TriggerType trigger, int ammo, float rate, float damage, Projectile projectile, Warhead warhead, ImpactType impactType, float speed, System.Action<Weapon> extra = null)
+	// A weapon prefab as the weapon's asset holds it: the Weapon on the root (also its primary attachment, which the Hero
+	// parents to its hand), its muzzle, the projectile and warhead prefabs it fires and the effects it spawns.
+	static void Weapon(WeaponId id, TriggerType trigger, int ammo, float rate, float damage, Projectile projectile, Warhead warhead, ImpactType impactType, float speed, GameObject muzzleFlash, System.Action<Weapon> extra = null)
 	{
 		Weapons[id] = GameAssets.Prefab(id.ToString(), go =>
 		{
@@ -194,7 +200,7 @@ public static class CombatAssets
 			weapon.impactType = impactType;
 			weapon.impactForce = 10f;
 			weapon.warheadImpactEffect = impactType == ImpactType.Explosion ? Explosion : BulletImpact;
-			weapon.fireEffect = Pooled("MuzzleFlash", 0.1f);
+			weapon.fireEffect = muzzleFlash;
 			weapon.muzzel = GameAssets.Object("Muzzle", go.transform).transform;
 			weapon.muzzel.localPosition = new Vector3(0f, 0f, 0.5f);
 			weapon.primaryAttachment = go.transform;
@@ -210,14 +216,10 @@ public static class CombatAssets
 		}).GetComponent<Weapon>();
 	}
 
-	static Warhead Ray<T>() where T : Warhead
+	// Warheads are prefab assets the weapons point at; an explosion's radius comes from the weapon's warheadRadius.
+	static Warhead WarheadAsset<T>() where T : Warhead
 	{
 		return GameAssets.Prefab(typeof(T).Name, go => go.AddComponent<T>()).GetComponent<Warhead>();
-	}
-
-	static Warhead Blast(float radius)
-	{
-		return GameAssets.Prefab("ExplosionWarhead", go => go.AddComponent<ExplosionWarhead>().radius = radius).GetComponent<Warhead>();
 	}
 
 	static void AddCallouts(GameAssets.Catalog c)
@@ -325,10 +327,14 @@ public static class CombatAssets
 		return recycler;
 	}
 
+	static readonly UnityEngine.Audio.AudioMixerGroup Sfx = new UnityEngine.Audio.AudioMixer("Combat").AddGroup("SFX");
+
 	static SoundEffectDefinition SoundDefinition(GameObject owner, string clip)
 	{
 		var definition = GameAssets.Add<SoundEffectDefinition>(clip, owner.transform);
 		definition.clips = new List<AudioClip> { GameAssets.Sound(clip) };
+		definition.attachType = AttachType.Attached;
+		definition.audioMixerGroup = Sfx;
 		return definition;
 	}
 

@@ -62,10 +62,7 @@ public class PickupTests : CombatTest
 		Engine.Run(5f, Frame);
 		Assert.True(waiting.activeSelf);
 
-		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
-		LoadSaveManager.Save();
-		Restart();
-		BootToLevel();
+		RestartAsReturningPlayer();
 		var pickup = ObjectPoolManager.InstantiatePooled(CombatAssets.CoinsPickup, new Vector3(0f, 1f, 10f), Quaternion.identity);
 		var renderer = pickup.GetComponent<MeshRenderer>();
 

@@ -19,10 +19,25 @@ public abstract class CombatTest : GameTest
 {
 	protected const float Frame = 1f / 30f;
 
-	// Boots the game into the tutorial level as the host does, with the level camera the hero camera holds.
+	// Boots the game into the tutorial level as the host does on a first run (a new game), with the level camera the
+	// hero camera holds.
 	protected static void BootToLevel()
 	{
 		Boot(12f);
+		AddCamera();
+	}
+
+	// The next run of a player who finished the tutorial: the save is loaded and the game starts at the main menu.
+	protected void RestartAsReturningPlayer()
+	{
+		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
+		LoadSaveManager.Save();
+		Restart();
+		BootToLevel();
+	}
+
+	static void AddCamera()
+	{
 		if (HeroCamera.Instance == null)
 		{
 			var rig = new GameObject("HeroCamera");
