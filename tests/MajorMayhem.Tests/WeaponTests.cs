@@ -64,11 +64,11 @@ public abstract class CombatTest : GameTest
 		return Object.Instantiate(CombatAssets.Crate, at, Quaternion.identity);
 	}
 
-	// One trigger call as the Hero makes it from the touch (aim ray from the muzzle, targeting point and target).
-	protected static void Trigger(Weapon weapon, TriggerAction action, Vector3 target, Shootable aimed = null)
+	// One trigger call as the Hero makes it from the touch (aim ray from the muzzle and the targeting point).
+	protected static void Trigger(Weapon weapon, TriggerAction action, Vector3 target)
 	{
 		var ray = new Ray(weapon.muzzel.position, target - weapon.muzzel.position);
-		var info = new TargetingInfo(target, aimed, false);
+		var info = new TargetingInfo(target, null, false);
 		if (action == TriggerAction.Pressed) weapon.OnTriggerPressed(ray, info);
 		if (action == TriggerAction.Held) weapon.OnTriggerHeld(ray, info);
 		if (action == TriggerAction.Released) weapon.OnTriggerReleased(ray, info);
@@ -119,9 +119,10 @@ public class WeaponTests : CombatTest
 		Engine.Run(1.5f, Frame);
 		Assert.Equal(0, ActiveCopies("ExplosionFlash"));
 
+		var aside = Crate(new Vector3(-5f, 0f, 20f)).GetComponent<Health>();
 		Shoot(pistol, new Vector3(5f, 0f, 20f));
 		Assert.Equal(8, pistol.Ammo);
-		Assert.Equal(1, deaths);
+		Assert.Equal(3f, aside.CurrentHealth);
 	}
 
 	[Theory]
@@ -171,9 +172,10 @@ public class WeaponTests : CombatTest
 		BootToLevel();
 		var bazooka = Equip(WeaponId.Bazooka);
 		var shotgun = Equip(WeaponId.Shotgun);
-		int dryFires = 0, launched = 0;
+		int dryFires = 0, launched = 0, pellets = 0;
 		bazooka.onDryFire += () => dryFires++;
 		bazooka.onProjectileLaunched += p => launched++;
+		shotgun.onProjectileLaunched += p => pellets++;
 
 		Shoot(bazooka, new Vector3(0f, 0f, 30f));
 		Shoot(bazooka, new Vector3(0f, 0f, 30f));
@@ -188,6 +190,7 @@ public class WeaponTests : CombatTest
 		Shoot(shotgun, new Vector3(0f, 0f, 30f));
 		Shoot(shotgun, new Vector3(0f, 0f, 30f));
 		Assert.Equal(4, shotgun.Ammo);
+		Assert.Equal(2 * 5, pellets);
 		shotgun.EndReload();
 		Assert.Equal(5, shotgun.Ammo);
 		Assert.False(shotgun.Reloading);
