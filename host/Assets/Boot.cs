@@ -23,8 +23,8 @@ static class BootAssets
 		c.menus.Add(GameAssets.Menu("HUDSimpleMenu"));
 	}
 
-	// The layer indices the UI and the game read (LayerManager.uiLayer, uiPopupLayer ...); its gameplay layer masks are
-	// empty until the areas that cast against them set them here.
+	// The layer indices the UI and the game read (LayerManager.uiLayer, uiPopupLayer ...) and its gameplay layer masks:
+	// shootables, cover and props sit on Default, the hero on Hero (the stand-in's TagManager); masks not set are empty.
 	static void Layers(GameObject go)
 	{
 		var layers = go.AddComponent<LayerManager>();
@@ -35,6 +35,15 @@ static class BootAssets
 				field.SetValue(layers, new ProxyLayerMask());
 			}
 		}
+		int shootables = LayerMask.GetMask("Default");
+		layers.heroShootableLayers.layerMask = shootables;
+		layers.autoAimLayers.layerMask = shootables;
+		layers.comboPropLayers.layerMask = shootables;
+		layers.heroLayers.layerMask = LayerMask.GetMask("Hero");
+		layers.explodableLayers.layerMask = shootables;
+		layers.explosionBlockingLayers.layerMask = shootables;
+		layers.collisionFXLayers.layerMask = LayerMask.GetMask("Water");
+		layers.enemyBulletObstructionLayers.layerMask = shootables;
 	}
 
 	// The music and ambient sources that the title (MainMenu) and UIFlowController fade; the sound area fills them in.

@@ -12,24 +12,8 @@ public static class CombatAssets
 	public static GameObject Explosion, BulletImpact, Crate, CoinsPickup, ArmourPickup;
 	public static Coin Coin;
 
-	// Layers of the project (the stand-in's TagManager): shootables, cover and props sit on Default, the hero on Hero.
-	static int Mask(params string[] layers) => LayerMask.GetMask(layers);
-
 	static void AddTo(GameAssets.Catalog c)
 	{
-		BootAssets.Persistent(c, "LayerManager", go =>
-		{
-			var layers = go.AddComponent<LayerManager>();
-			layers.heroShootableLayers = Proxy(Mask("Default"));
-			layers.autoAimLayers = Proxy(Mask("Default"));
-			layers.autoAimAlwaysHitLayers = Proxy(0);
-			layers.comboPropLayers = Proxy(Mask("Default"));
-			layers.heroLayers = Proxy(Mask("Hero"));
-			layers.explodableLayers = Proxy(Mask("Default"));
-			layers.explosionBlockingLayers = Proxy(Mask("Default"));
-			layers.collisionFXLayers = Proxy(Mask("Water"));
-			layers.enemyBulletObstructionLayers = Proxy(Mask("Default"));
-		});
 
 		BulletImpact = Pooled("BulletImpact", 0.3f);
 		Explosion = GameAssets.Prefab("Explosion", go =>
@@ -336,10 +320,5 @@ public static class CombatAssets
 		definition.attachType = AttachType.Attached;
 		definition.audioMixerGroup = Sfx;
 		return definition;
-	}
-
-	static ProxyLayerMask Proxy(int mask)
-	{
-		return new ProxyLayerMask { layerMask = mask };
 	}
 }
