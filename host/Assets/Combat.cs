@@ -14,7 +14,6 @@ public static class CombatAssets
 
 	static void AddTo(GameAssets.Catalog c)
 	{
-
 		BulletImpact = Pooled("BulletImpact", 0.3f);
 		Explosion = GameAssets.Prefab("Explosion", go =>
 		{
