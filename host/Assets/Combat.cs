@@ -238,7 +238,7 @@ public static class CombatAssets
 	}
 
 	// A callout prefab: its text faces the camera at a set distance, it adds its bonus when it starts, and is pooled again.
-	static Callout Callout(string name, int priority, int score, int multiplier, int damage = 0)
+	public static Callout Callout(string name, int priority, int score, int multiplier, int damage = 0)
 	{
 		return GameAssets.Prefab(name, go =>
 		{
@@ -312,7 +312,7 @@ public static class CombatAssets
 
 	static readonly UnityEngine.Audio.AudioMixerGroup Sfx = new UnityEngine.Audio.AudioMixer("Combat").AddGroup("SFX");
 
-	static SoundEffectDefinition SoundDefinition(GameObject owner, string clip)
+	public static SoundEffectDefinition SoundDefinition(GameObject owner, string clip)
 	{
 		var definition = GameAssets.Add<SoundEffectDefinition>(clip, owner.transform);
 		definition.clips = new List<AudioClip> { GameAssets.Sound(clip) };

@@ -12,8 +12,22 @@ namespace UnityEngine
         public bool isLooping { get; set; }
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt) => events = events.Append(evt).OrderBy(e => e.time).ToArray();
 
         public void SampleAnimation(GameObject go, float time) { }
+    }
+
+    // An event of a clip: the Animator calls functionName on the scripts of its GameObject when the clip's time passes it.
+    public sealed class AnimationEvent
+    {
+        public string functionName;
+        public float time;
+        public int intParameter;
+        public float floatParameter;
+        public string stringParameter;
+        public Object objectReferenceParameter;
     }
 
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }

@@ -983,6 +983,10 @@ public partial class Enemy : MonoBehaviour
         {
             Debug.LogWarning(name + " AddComponent RigidbodyEvents", gameObject);
             rigidbodyEvents = Rigidbody.gameObject.AddComponent<RigidbodyEvents>();
+        }
+
+        if (rigidbodyEvents != null)
+        {
             rigidbodyEvents.onCollisionEnter += OnCollisionEnter;
         }
 
