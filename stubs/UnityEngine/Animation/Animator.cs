@@ -199,39 +199,6 @@ namespace UnityEngine
             }
         }
 
-        // Moves a state's time on and fires the events of its clip passed in [from, to), each loop of a looping clip.
-        void Advance(Run r, StateRun s, float step)
-        {
-            float from = s.time;
-            s.time += step;
-            var clip = r.source.Resolve(s.def.clip);
-            if (clip == null || clip.events.Length == 0 || step <= 0f) return;
-            float len = clip.length;
-            int first = clip.isLooping && len > 0f ? Mathf.FloorToInt(from / len) : 0, last = clip.isLooping && len > 0f ? Mathf.FloorToInt(s.time / len) : 0;
-            for (int k = first; k <= last; k++)
-                foreach (var e in clip.events)
-                {
-                    float t = e.time + k * len;
-                    if (t >= from && t < s.time && run == r) SendEvent(clip, e);
-                }
-        }
-
-        void SendEvent(AnimationClip clip, AnimationEvent e)
-        {
-            bool received = false;
-            foreach (var script in GetComponents<MonoBehaviour>())
-            {
-                var m = Messages.Find(script.GetType(), e.functionName, 1) ?? Messages.Find(script.GetType(), e.functionName, 0);
-                if (m == null) continue;
-                received = true;
-                var p = m.GetParameters();
-                var t = p.Length == 1 ? p[0].ParameterType : null;
-                object arg = t == typeof(int) ? e.intParameter : t == typeof(float) ? e.floatParameter : t == typeof(string) ? e.stringParameter : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
-                Messages.Call(script, m, t == null ? null : new[] { arg });
-            }
-            if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' has no receiver! Are you missing a component?");
-        }
-
         void Apply(Run r, LayerRun L, int li, Request q)
         {
             bool keepTime = float.IsNegativeInfinity(q.offset);
@@ -427,6 +394,39 @@ namespace UnityEngine
             => Goto(stateHashName, layer, fixedTimeOffset, true, fixedTransitionDuration, true, true);
 
         void Warn(string message) { if (logWarnings) Debug.LogWarning(message); }
+
+        // Moves a state's time on and fires the events of its clip passed in [from, to), each loop of a looping clip.
+        void Advance(Run r, StateRun s, float step)
+        {
+            float from = s.time;
+            s.time += step;
+            var clip = r.source.Resolve(s.def.clip);
+            if (clip == null || clip.events.Length == 0 || step <= 0f) return;
+            float len = clip.length;
+            int first = clip.isLooping && len > 0f ? Mathf.FloorToInt(from / len) : 0, last = clip.isLooping && len > 0f ? Mathf.FloorToInt(s.time / len) : 0;
+            for (int k = first; k <= last; k++)
+                foreach (var e in clip.events)
+                {
+                    float t = e.time + k * len;
+                    if (t >= from && t < s.time && run == r) SendEvent(clip, e);
+                }
+        }
+
+        void SendEvent(AnimationClip clip, AnimationEvent e)
+        {
+            bool received = false;
+            foreach (var script in GetComponents<MonoBehaviour>())
+            {
+                var m = Messages.Find(script.GetType(), e.functionName, 1) ?? Messages.Find(script.GetType(), e.functionName, 0);
+                if (m == null) continue;
+                received = true;
+                var p = m.GetParameters();
+                var t = p.Length == 1 ? p[0].ParameterType : null;
+                object arg = t == typeof(int) ? e.intParameter : t == typeof(float) ? e.floatParameter : t == typeof(string) ? e.stringParameter : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+                Messages.Call(script, m, t == null ? null : new[] { arg });
+            }
+            if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' has no receiver! Are you missing a component?");
+        }
 
         Param Par(int id, string name, AnimatorControllerParameterType type)
         {
