@@ -116,6 +116,13 @@ namespace UnityEngine
             public float defaultWeight;
             public State defaultState;
             public readonly List<State> states = new List<State>();
+            public readonly List<Transition> anyState = new List<Transition>();
+
+            public Layer AddAnyStateTransition(State to, string condition, float duration = 0.1f)
+            {
+                anyState.Add(new Transition { to = to, condition = condition, duration = duration });
+                return this;
+            }
 
             internal Layer(string name, float defaultWeight) { this.name = name; this.defaultWeight = defaultWeight; }
 
@@ -133,6 +140,13 @@ namespace UnityEngine
             internal State Find(int hash) => states.Find(s => s.shortNameHash == hash || s.fullPathHash == hash);
         }
 
+        public sealed class Transition
+        {
+            public State to;
+            public string condition;
+            public float exitTime = -1f, duration;
+        }
+
         public sealed class State
         {
             public string name { get; }
@@ -143,6 +157,15 @@ namespace UnityEngine
             public int shortNameHash { get; }
             public int fullPathHash { get; }
             internal readonly List<Func<StateMachineBehaviour>> behaviours = new List<Func<StateMachineBehaviour>>();
+            public readonly List<Transition> transitions = new List<Transition>();
+
+            // A transition taken when its bool/trigger parameter is set (a trigger is consumed) and, with an exit
+            // time, once the state's normalised time reaches it.
+            public State AddTransition(State to, string condition = null, float exitTime = -1f, float duration = 0.1f)
+            {
+                transitions.Add(new Transition { to = to, condition = condition, exitTime = exitTime, duration = duration });
+                return this;
+            }
 
             internal State(Layer layer, string name, AnimationClip clip, float speed, string tag)
             {

@@ -194,9 +194,33 @@ namespace UnityEngine
                     if (L.fadeElapsed >= L.fadeDuration) { var old = L.cur; L.cur = L.next; L.next = null; Exit(r, old, li); }
                 }
                 if (run != r) return;
+                if (L.next == null && TakeTransition(r, L, li) && run != r) return;
                 Call(r, L.cur, li, 1);
                 if (L.next != null) Call(r, L.next, li, 1);
             }
+        }
+
+        bool TakeTransition(Run r, LayerRun L, int li)
+        {
+            foreach (var t in L.def.anyState)
+                if (t.to != L.cur.def && Met(r, t, L.cur)) return Take(r, L, li, t);
+            foreach (var t in L.cur.def.transitions)
+                if (Met(r, t, L.cur)) return Take(r, L, li, t);
+            return false;
+        }
+
+        bool Met(Run r, AnimatorControllerStandIn.Transition t, StateRun s)
+        {
+            if (t.exitTime >= 0f && Info(r, s).normalizedTime < t.exitTime) return false;
+            if (t.condition == null) return t.exitTime >= 0f;
+            return r.pars.TryGetValue(StringToHash(t.condition), out var p) && p.b;
+        }
+
+        bool Take(Run r, LayerRun L, int li, AnimatorControllerStandIn.Transition t)
+        {
+            if (t.condition != null && r.pars.TryGetValue(StringToHash(t.condition), out var p) && p.def.type == AnimatorControllerParameterType.Trigger) p.b = false;
+            Apply(r, L, li, new Request { target = t.to, offset = 0f, duration = t.duration, fixedDuration = true, fade = true });
+            return true;
         }
 
         void Apply(Run r, LayerRun L, int li, Request q)
