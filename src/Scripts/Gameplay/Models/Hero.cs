@@ -1522,6 +1522,7 @@ public class Hero : MonoBehaviour
 
         InheritGlobalMovement = false;
         LoadoutManager.onWeaponChanged += UpdateWeapon;
+        LevelController.onLevelStart += Spawn;
     }
 
     void SetupShootable()
@@ -3045,6 +3046,7 @@ public class Hero : MonoBehaviour
     void OnDestroy()
     {
         LoadoutManager.onWeaponChanged -= UpdateWeapon;
+        LevelController.onLevelStart -= Spawn;
     }
 
     void OnDrawGizmos()

@@ -1,0 +1,309 @@
+// The host's hero assets (J7): the Hero prefab as the game's hero prefab would hold it (CharacterController, the
+// Animator with its controller, the rig's attach points, armour, audio), the starting weapon with its bullet, and the
+// persistent managers the hero needs (LoadoutManager with the default items, LayerManager, InputManager).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+static class HeroAssets
+{
+	// The Hero prefab, for every scene that holds the hero (the levels, and the armoury's podium).
+	public static GameObject Prefab;
+	public static Weapon Pistol;
+
+	static void AddTo(GameAssets.Catalog c)
+	{
+		var bullet = GameAssets.Prefab("Bullet", go => go.AddComponent<Bullet>().Filled());
+		var warhead = GameAssets.Prefab("BulletWarhead", go => go.AddComponent<CameraRayWarhead>().Filled());
+		Pistol = GameAssets.Prefab("Pistol", go => BuildPistol(go, bullet.GetComponent<Projectile>(), warhead.GetComponent<Warhead>())).GetComponent<Weapon>();
+		var pieces = new Dictionary<ArmourPieceId, ArmourPiece>();
+		foreach (var id in new[] { ArmourPieceId.Naked, ArmourPieceId.Pants, ArmourPieceId.Kevlar, ArmourPieceId.Helmet })
+		{
+			pieces[id] = GameAssets.Prefab("Armour" + id, go => BuildArmourPiece(go, id)).GetComponent<ArmourPiece>();
+		}
+		Prefab = GameAssets.Prefab("Hero", go => BuildHero(go, pieces));
+
+		var pistolItem = GameAssets.Prefab("PistolItem", go =>
+		{
+			var item = go.AddComponent<WeaponItem>().Filled();
+			item.ItemId = "Pistol";
+			item.unlockedByDefault = true;
+			item.weaponPrefab = Pistol;
+			item.weaponCategory = WeaponCategory.Pistol;
+		}).GetComponent<WeaponItem>();
+		var kevlarItem = GameAssets.Prefab("KevlarItem", go =>
+		{
+			var item = go.AddComponent<KevlarItem>().Filled();
+			item.ItemId = "Kevlar";
+			item.unlockedByDefault = true;
+			item.naked = pieces[ArmourPieceId.Naked];
+			item.pants = pieces[ArmourPieceId.Pants];
+			item.kevlar = pieces[ArmourPieceId.Kevlar];
+		}).GetComponent<KevlarItem>();
+		var helmetItem = GameAssets.Prefab("HelmetItem", go =>
+		{
+			var item = go.AddComponent<HelmetItem>().Filled();
+			item.ItemId = "Helmet";
+			item.unlockedByDefault = true;
+			item.helmet = pieces[ArmourPieceId.Helmet];
+		}).GetComponent<HelmetItem>();
+
+		BootAssets.Persistent(c, "LayerManager", go =>
+		{
+			var layers = go.AddComponent<LayerManager>().Filled();
+			layers.heroShootableLayers.layerMask = LayerMask.GetMask("Default");
+			layers.autoAimLayers.layerMask = LayerMask.GetMask("Default");
+			layers.heroLayers.layerMask = LayerMask.GetMask("Hero");
+			layers.explodableLayers.layerMask = LayerMask.GetMask("Default");
+			layers.explosionBlockingLayers.layerMask = LayerMask.GetMask("Default");
+			layers.enemyBulletObstructionLayers.layerMask = LayerMask.GetMask("Default");
+		});
+		BootAssets.Persistent(c, "InputManager", go => go.AddComponent<InputManager>().inputType = InputManager.InputType.TouchInput);
+		BootAssets.Persistent(c, "LoadoutManager", go =>
+		{
+			var loadout = go.AddComponent<LoadoutManager>();
+			loadout.defaultWeapon = pistolItem;
+			loadout.defaultKevlar = kevlarItem;
+			loadout.defaultHelmet = helmetItem;
+		});
+	}
+
+	static void BuildPistol(GameObject go, Projectile bullet, Warhead warhead)
+	{
+		var weapon = go.AddComponent<Weapon>().Filled();
+		weapon.weaponId = WeaponId.Pistol;
+		weapon.triggerType = TriggerType.TriggerPressed;
+		weapon.reloadType = ReloadType.Clip;
+		weapon.bulletsPerSecond = 4f;
+		weapon.ammoMax = 6;
+		weapon.projectile = bullet;
+		weapon.warhead = warhead;
+		weapon.reloadAnimation = GameAssets.Clip("PistolReload", 1f);
+		weapon.heroWeaponAnimationType = HeroWeaponAnimationType.Pistol;
+		weapon.triggerActivationType = TriggerActivationType.OneHanded;
+		weapon.primaryAttachment = GameAssets.Object("PistolGrip", go.transform).transform;
+		weapon.muzzel = GameAssets.Object("Muzzle", weapon.primaryAttachment).transform;
+		weapon.muzzel.localPosition = new Vector3(0f, 0.1f, 0.3f);
+		weapon.renderers = new Renderer[] { weapon.primaryAttachment.gameObject.AddComponent<MeshRenderer>() };
+	}
+
+	static void BuildArmourPiece(GameObject go, ArmourPieceId id)
+	{
+		var piece = go.AddComponent<ArmourPiece>().Filled();
+		piece.material = new Material(Shader.Find("Hero")) { name = "Hero" + id };
+		piece.heroMesh = new Mesh { name = "Hero" + id };
+		piece.attachPoint = id == ArmourPieceId.Helmet ? HeroAttachPointId.Head : HeroAttachPointId.Chest;
+		piece.flyFromSpawnPoint = piece.attachPoint;
+		piece.renderers = new Renderer[] { go.AddComponent<MeshRenderer>() };
+	}
+
+	static void BuildHero(GameObject go, Dictionary<ArmourPieceId, ArmourPiece> pieces)
+	{
+		go.layer = LayerMask.NameToLayer("Hero");
+		go.tag = "Player";
+		// The Hero reads the swipes after shooting, so its component comes first (the prefab's execution order).
+		var hero = go.AddComponent<Hero>().Filled();
+		var controller = go.AddComponent<CharacterController>();
+		controller.center = new Vector3(0f, 1f, 0f);
+		controller.height = 2f;
+		controller.radius = 0.4f;
+		go.AddComponent<HeroActiveJump>();
+		go.AddComponent<HeroActiveRoll>();
+		var armour = go.AddComponent<HeroArmourController>().Filled();
+		var costume = go.AddComponent<HeroCostume>().Filled();
+		var shootable = go.AddComponent<Shootable>().Filled();
+		shootable.isFriendly = true;
+		shootable.isTarget = false;
+		shootable.Collider = controller;
+		var avatar = go.AddComponent<HeroAvatar>().Filled();
+
+		var rig = GameAssets.Object("Avatar", go.transform);
+		rig.layer = go.layer;
+		var animator = rig.AddComponent<Animator>();
+		animator.runtimeAnimatorController = Controller();
+		rig.AddComponent<HeroAnimator>();
+		var body = rig.AddComponent<SkinnedMeshRenderer>();
+		body.sharedMaterial = pieces[ArmourPieceId.Naked].material;
+		var rendererExtra = rig.AddComponent<RendererExtra>();
+		var bones = new Dictionary<HeroAttachPointId, Transform>();
+		Transform parent = rig.transform;
+		foreach (var id in new[] { HeroAttachPointId.Root, HeroAttachPointId.Hip, HeroAttachPointId.Spine, HeroAttachPointId.Chest, HeroAttachPointId.Neck, HeroAttachPointId.Head })
+		{
+			parent = bones[id] = GameAssets.Object(id.ToString(), id == HeroAttachPointId.Head ? bones[HeroAttachPointId.Neck] : parent).transform;
+		}
+		bones[HeroAttachPointId.Hip].localPosition = new Vector3(0f, 1f, 0f);
+		bones[HeroAttachPointId.Chest].localPosition = new Vector3(0f, 0.4f, 0f);
+		bones[HeroAttachPointId.Head].localPosition = new Vector3(0f, 0.3f, 0f);
+		bones[HeroAttachPointId.LeftHand] = GameAssets.Object("LeftHand", bones[HeroAttachPointId.Chest]).transform;
+		bones[HeroAttachPointId.RightHand] = GameAssets.Object("RightHand", bones[HeroAttachPointId.Chest]).transform;
+		bones[HeroAttachPointId.LeftHand].localPosition = new Vector3(-0.3f, 0f, 0.3f);
+		bones[HeroAttachPointId.RightHand].localPosition = new Vector3(0.3f, 0f, 0.3f);
+
+		hero.defaultHeroAvatar = avatar;
+		hero.Animator = animator;
+		hero.ArmourController = armour;
+		hero.leftHand = GameAssets.Object("WaponAttatchLeft", bones[HeroAttachPointId.LeftHand]).transform;
+		hero.rightHand = GameAssets.Object("WeaponAttatchRight", bones[HeroAttachPointId.RightHand]).transform;
+		hero.aimOrigin = bones[HeroAttachPointId.Chest];
+		hero.rootNode = bones[HeroAttachPointId.Hip];
+		hero.rendererExtra = rendererExtra;
+		hero.Collider = controller;
+		hero.controller = controller;
+		hero.defaultWeapon = Pistol;
+
+		armour.hero = hero;
+		armour.costume = costume;
+		armour.shootable = shootable;
+		armour.defaultArmour = pieces[ArmourPieceId.Naked];
+		armour.invulnerability = go.AddComponent<HeroInvulnerability>();
+		armour.invulnerability.hero = hero;
+		costume.naked = pieces[ArmourPieceId.Naked];
+		costume.pants = pieces[ArmourPieceId.Pants];
+		costume.kevlar = pieces[ArmourPieceId.Kevlar];
+		costume.helmet = pieces[ArmourPieceId.Helmet];
+		avatar.avatar = rig;
+		avatar.animationController = animator.runtimeAnimatorController;
+
+		var audio = go.AddComponent<HeroAudioController>().Filled();
+		audio.audioSource = go.AddComponent<AudioSource>();
+		audio.defaultAudio = go.AddComponent<HeroAudio>().Filled();
+		audio.defaultEnvironementAudio = go.AddComponent<HeroAudio>().Filled();
+		hero.HeroAudio = audio;
+	}
+
+	// The hero's Animator controller: one state per HeroAnimationStates name on the base layer, the weapon layer's aim
+	// and reload states, the AimMixer layer, the HeroAnimationProperty parameters, and the transitions the triggers take.
+	static AnimatorControllerStandIn Controller()
+	{
+		var controller = new AnimatorControllerStandIn("Hero");
+		var states = new Dictionary<HeroAnimationStates, AnimatorControllerStandIn.State>();
+		var baseLayer = controller.AddLayer(HeroAnimationLayers.BaseLayer.ToString());
+		foreach (HeroAnimationStates state in Enum.GetValues(typeof(HeroAnimationStates)))
+		{
+			if (state != HeroAnimationStates.None)
+			{
+				bool loop = state != HeroAnimationStates.Jump && state != HeroAnimationStates.Roll && state != HeroAnimationStates.Land;
+				states[state] = baseLayer.AddState(state.ToString(), state == HeroAnimationStates.Jump ? 0.6f : 0.5f, loop);
+			}
+		}
+		baseLayer.defaultState = states[HeroAnimationStates.IdleStand];
+		Parameters(states[HeroAnimationStates.IdleStand], HeroSpeedState.Stopped, HeroGamePlayState.None);
+		Parameters(states[HeroAnimationStates.Run], HeroSpeedState.Run, HeroGamePlayState.RunNGun);
+		Parameters(states[HeroAnimationStates.Walk], HeroSpeedState.Walk, HeroGamePlayState.RunNGun);
+		Parameters(states[HeroAnimationStates.CoverStand], HeroSpeedState.Stopped, HeroGamePlayState.None, p => p.isCoverState = true);
+		Parameters(states[HeroAnimationStates.Jump], HeroSpeedState.Jump, HeroGamePlayState.PreviousState, p => { p.jumpState = true; p.canJump = false; p.canRoll = false; });
+		Parameters(states[HeroAnimationStates.Roll], HeroSpeedState.Roll, HeroGamePlayState.PreviousState, p => { p.isDodgeState = true; p.canShoot = false; p.canJump = false; p.canRoll = false; p.soundId = AnimationStateSound.Roll; });
+		Parameters(states[HeroAnimationStates.Land], HeroSpeedState.Run, HeroGamePlayState.PreviousState, p => p.triggerFollowOnState = true);
+		foreach (var death in new[] { HeroAnimationStates.Death, HeroAnimationStates.FallDeath, HeroAnimationStates.VehicleDeath })
+		{
+			Parameters(states[death], HeroSpeedState.Stopped, HeroGamePlayState.PreviousState, p => { p.canShoot = false; p.canJump = false; p.canRoll = false; p.canReload = false; p.soundId = AnimationStateSound.Death; });
+		}
+		Parameters(states[HeroAnimationStates.Podium], HeroSpeedState.Stopped, HeroGamePlayState.Podium, p => { p.canShoot = false; p.canJump = false; p.canRoll = false; p.attach = true; p.isKinematic = true; p.weaponAimState = WeaponAimState.NoAim; });
+		baseLayer.AddAnyStateTransition(states[HeroAnimationStates.Jump], HeroAnimationProperty.Jump.ToString());
+		baseLayer.AddAnyStateTransition(states[HeroAnimationStates.Roll], HeroAnimationProperty.Roll.ToString());
+		states[HeroAnimationStates.Jump].AddTransition(states[HeroAnimationStates.Land], exitTime: 1f);
+		states[HeroAnimationStates.Roll].AddTransition(states[HeroAnimationStates.Land], exitTime: 1f);
+
+		var weaponLayer = controller.AddLayer(HeroAnimationLayers.Weapon.ToString(), 0f);
+		var idle = weaponLayer.AddState(HeroAnimationStates.WeaponIdle.ToString(), 0.5f, true);
+		weaponLayer.AddState(HeroAnimationStates.Aim.ToString(), 0.25f).AddTransition(idle, exitTime: 1f);
+		weaponLayer.AddState(HeroAnimationStates.Reload.ToString(), 1f).AddBehaviour<ReloadAnimationState>()
+			.AddTransition(idle, exitTime: 1f);
+		controller.AddLayer(HeroAnimationLayers.AimMixer.ToString(), 0f).AddState(HeroAnimationStates.Aim.ToString(), 0.25f, true);
+
+		foreach (HeroAnimationProperty property in Enum.GetValues(typeof(HeroAnimationProperty)))
+		{
+			int i = (int)property;
+			if (i >= 18 && i < 27)
+			{
+				controller.AddTrigger(property.ToString());
+			}
+			else if (property == HeroAnimationProperty.GrenadeState)
+			{
+				controller.AddInt(property.ToString());
+			}
+			else if (property == HeroAnimationProperty.Grounded || property == HeroAnimationProperty.BelowLastGroundedHeight || property == HeroAnimationProperty.Mirror
+				|| property == HeroAnimationProperty.Herotime || property == HeroAnimationProperty.Shooting || property == HeroAnimationProperty.Sneaking)
+			{
+				controller.AddBool(property.ToString());
+			}
+			else
+			{
+				controller.AddFloat(property.ToString(), property == HeroAnimationProperty.ReloadSpeed ? 1f : 0f);
+			}
+		}
+		return controller;
+	}
+
+	static void Parameters(AnimatorControllerStandIn.State state, HeroSpeedState speed, HeroGamePlayState gameplay, Action<HeroMovementStateParameters> configure = null)
+	{
+		state.AddBehaviour<HeroMovementStateParameters>(p =>
+		{
+			p.movementSpeed = speed;
+			p.gameplayState = gameplay;
+			p.heroActionState = HeroActionState.None;
+			p.triggerState = (HeroAnimationStates)Enum.Parse(typeof(HeroAnimationStates), state.name);
+			p.objectiveTrigger = "";
+			configure?.Invoke(p);
+		});
+	}
+}
+
+// Fills the serialized fields a prefab file always holds (empty strings, arrays and lists, serializable class
+// instances, curves) where the builder leaves them unset, as Unity's deserialisation of a prefab does.
+static class Serialized
+{
+	public static T Filled<T>(this T target) where T : class
+	{
+		Fill(target, 0);
+		return target;
+	}
+
+	static void Fill(object target, int depth)
+	{
+		for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+		{
+			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.GetValue(target) != null)
+				{
+					continue;
+				}
+				object value = New(field.FieldType, depth);
+				if (value != null)
+				{
+					field.SetValue(target, value);
+				}
+			}
+		}
+	}
+
+	static object New(Type type, int depth)
+	{
+		if (type == typeof(string))
+		{
+			return "";
+		}
+		if (type.IsArray)
+		{
+			return Array.CreateInstance(type.GetElementType(), 0);
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			return Activator.CreateInstance(type);
+		}
+		if (type == typeof(AnimationCurve) || type == typeof(Gradient))
+		{
+			return Activator.CreateInstance(type);
+		}
+		if (depth < 4 && type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type)
+			&& !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+		{
+			object value = Activator.CreateInstance(type);
+			Fill(value, depth + 1);
+			return value;
+		}
+		return null;
+	}
+}
