@@ -133,7 +133,7 @@ public class MMUIHelpers : MonoBehaviour
 
 		LevelController.AbortLevel ();
 		UIFlowController.ShowArmoury (UIMenuManager.TransitionType.Forward, () => {
-			TimeController.PauseStatic (false);
+			TimeController.UnpauseStatic (true);
 		}, true, true);
 	}
 

@@ -1,0 +1,317 @@
+// The host's level assets (J6, J7, J28): the objects every level scene holds (the UI with its menu managers, the
+// ground and the spline path, the hero, the hero camera rig, the end-of-level podium, and the level's LevelSequence
+// tree made of the game's Sequenced* steps), the in-level menus (HUDMenu, PauseMenu, ContinueMenu, TallyMenu) and the
+// GameModeController that runs the story mode. Level design is not in the code, so every level gets a plain sequence:
+// start, run along the path, a few waves, a slow-motion beat, the podium and the end of the level.
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+static class LevelAssets
+{
+	// Enemy prefabs for the waves; while there are none, each wave is a timed step.
+	public static readonly List<Enemy> Enemies = new List<Enemy>();
+	public const float WaveSeconds = 6f;
+	public const float PathLength = 200f;
+
+	static readonly UnityEngine.Audio.AudioMixerGroup sfx = new UnityEngine.Audio.AudioMixer("Game").AddGroup("SFX");
+	static GameObject pauseMenu;
+	static GameObject armouryLights;
+	static AudioTheme defaultTheme;
+
+	static void AddTo(GameAssets.Catalog c)
+	{
+		BootAssets.Persistent(c, "GameModeController", go => go.AddComponent<GameModeController>().Filled());
+		BootAssets.Persistent(c, "AudioController", go =>
+		{
+			var music = GameAssets.Add<MusicController>("MusicController", go.transform).Filled();
+			music.musicSource = music.gameObject.AddComponent<AudioSource>();
+			music.oneShotSoundSource = music.gameObject.AddComponent<AudioSource>();
+			var ambient = GameAssets.Add<AmbientSoundController>("AmbientSoundController", go.transform).Filled();
+			ambient.audioSource = ambient.gameObject.AddComponent<AudioSource>();
+			var audio = go.AddComponent<AudioController>().Filled();
+			audio.musicSource = music;
+			audio.ambientSource = ambient;
+			audio.defaultAudioSourceSettings = Sound("DefaultAudioSourceSettings", go.transform);
+		});
+		armouryLights = GameAssets.Prefab("ArmouryLights", go => Lighting(go));
+		defaultTheme = GameAssets.Prefab("DefaultAudioTheme", go => go.AddComponent<AudioTheme>().Filled().musicThemes = new[] { GameAssets.Sound("MenuTheme", 30f) }).GetComponent<AudioTheme>();
+		pauseMenu = GameAssets.Menu("PauseMenu", BuildPauseMenu);
+		c.menus.Add(GameAssets.Menu("HUDMenu", BuildHudMenu));
+		c.menus.Add(pauseMenu);
+		c.menus.Add(GameAssets.Menu("ContinueMenu", BuildContinueMenu));
+		c.menus.Add(GameAssets.Menu("TallyMenu", BuildTallyMenu));
+		c.levelScene.Add(BuildLevel);
+	}
+
+	static void BuildLevel(LevelDefinition level)
+	{
+		BuildUI();
+		Lighting(GameAssets.Object("LightingSettings"));
+		var theme = GameAssets.Add<AudioTheme>("LevelAudioTheme").Filled();
+		theme.musicThemes = new[] { GameAssets.Sound("LevelTheme", 30f) };
+		theme.defaultTheme = defaultTheme;
+		theme.defaultMusicTheme = theme.autoPlay = true;
+
+		var ground = GameAssets.Add<BoxCollider>("Ground");
+		ground.size = new Vector3(PathLength + 60f, 1f, 20f);
+		ground.transform.position = new Vector3(PathLength * 0.5f, -0.5f, 0f);
+
+		var path = GameAssets.Add<Spline>("HeroPath");
+		path.rotationMode = Spline.RotationMode.None;
+		for (int i = 0; i <= 4; i++)
+		{
+			GameAssets.Object("Point" + i, path.transform).transform.localPosition = new Vector3(PathLength * i / 4f, 0f, 0f);
+		}
+
+		var hero = Object.Instantiate(HeroAssets.Prefab, new Vector3(0f, 0.05f, 0f), Quaternion.LookRotation(Vector3.right));
+		hero.name = "Hero";
+		BuildCameraRig(hero.GetComponent<Hero>());
+		var podium = BuildPodium();
+		GameAssets.Add<LevelObjectivesHelper>("LevelObjectivesHelper");
+		BuildSequence(level, path, podium);
+	}
+
+	// The UI root every scene holds: the UI camera, the main menu manager with the game's menus and the popup manager.
+	static void BuildUI()
+	{
+		var uiCamera = GameAssets.Add<Camera>("UICamera");
+		uiCamera.orthographic = true;
+		uiCamera.transform.position = new Vector3(0f, 0f, -1000f);
+
+		var manager = GameAssets.Add<UIMenuManager>("UIMenuManager");
+		manager.mainUIMenuManager = true;
+		manager.hideAllOnStart = true;
+		manager.menusPrefabs = GameAssets.Assets.menus.ToArray();
+		manager.menus = new UIMenu[0];
+		manager.menuTransform = manager.transform;
+		manager.AudioSource = manager.gameObject.AddComponent<AudioSource>();
+		manager.mainUICamera = uiCamera;
+		manager.controlEnabledCameras = new Camera[0];
+
+		var popups = GameAssets.Add<UIMenuManager>("UIPopupManager");
+		popups.mainUIMenuManager = false;
+		popups.preInstanceMenus = false;
+		popups.menusPrefabs = GameAssets.Assets.popups.ToArray();
+		popups.menus = new UIMenu[0];
+		popups.menuTransform = popups.transform;
+		popups.AudioSource = popups.gameObject.AddComponent<AudioSource>();
+		popups.mainUICamera = uiCamera;
+		popups.controlEnabledCameras = new Camera[0];
+		popups.gameObject.AddComponent<UIPopupMananger>();
+	}
+
+	static void Lighting(GameObject go)
+	{
+		var lighting = go.AddComponent<LightingSettings>().Filled();
+		lighting.rimLight = new Texture2D(1, 1);
+		lighting.heroRimLight = new Texture2D(1, 1);
+	}
+
+	// HeroCamera follows the hero; under it the pivot and pan it blends, the focus-moment and shake offsets, the cover
+	// displacement and the zoom, which carries the rendering camera. The aim camera stays on the pan, unshaken.
+	static void BuildCameraRig(Hero hero)
+	{
+		var heroCamera = GameAssets.Add<HeroCamera>("HeroCamera");
+		heroCamera.transform.position = hero.transform.position;
+		heroCamera.animator = GameAssets.AnimatorWith(heroCamera.gameObject, GameAssets.Clip("DefaultState", 1f, true));
+		heroCamera.hero = hero;
+		heroCamera.cameraCullingMask = -1;
+		heroCamera.shakeDistanceFalloff = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+		heroCamera.gameObject.AddComponent<HeroCameraSettings>();
+		heroCamera.dynamicPivot = GameAssets.Object("DynamicPivot", heroCamera.transform).transform;
+		heroCamera.dynamicPan = GameAssets.Object("DynamicPan", heroCamera.dynamicPivot).transform;
+		var focus = GameAssets.Add<CameraFocusMoment>("CameraFocusMoment", heroCamera.dynamicPan);
+		heroCamera.cameraShake = GameAssets.Add<CameraShake>("CameraShake", focus.transform);
+		var cover = GameAssets.Add<CoverCamera>("CoverCamera", heroCamera.cameraShake.transform);
+		heroCamera.cameraZoom = GameAssets.Add<CameraZoom>("CameraZoom", cover.transform);
+		heroCamera.cameraNode = GameAssets.Add<Camera>("MainCamera", heroCamera.cameraZoom.transform);
+		heroCamera.cameraNode.tag = "MainCamera";
+		heroCamera.aimCamera = GameAssets.Add<Camera>("AimCamera", heroCamera.dynamicPan);
+		heroCamera.heroOnTopCamera = GameAssets.Add<Camera>("HeroOnTopCamera", heroCamera.cameraZoom.transform);
+
+		heroCamera.damageVignette = GameAssets.Add<DamageVignette>("DamageVignette", heroCamera.cameraNode.transform);
+		heroCamera.damageVignette.Renderer = heroCamera.damageVignette.gameObject.AddComponent<MeshRenderer>();
+		heroCamera.damageVignette.animationCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 2f));
+		heroCamera.screenFlashVignette = GameAssets.Add<ScreenFlashVignette>("ScreenFlashVignette", heroCamera.cameraNode.transform);
+		heroCamera.screenFlashVignette.Renderer = heroCamera.screenFlashVignette.gameObject.AddComponent<MeshRenderer>();
+		heroCamera.screenFlashVignette.animationCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.3f, 0f));
+	}
+
+	// The end-of-level podium, hidden until the level's sequence shows it: the hero stands on it for the tally.
+	static GameObject BuildPodium()
+	{
+		var podium = GameAssets.Object("Podium");
+		podium.SetActive(false);
+		podium.transform.position = new Vector3(PathLength + 10f, 0f, 0f);
+		var background = podium.AddComponent<PodiumMenuBackground>().Filled();
+		background.podiumClip = GameAssets.Clip("Podium", 1f, true);
+		background.animator = GameAssets.AnimatorWith(podium, background.podiumClip);
+		background.heroAttachNode = GameAssets.Object("HeroAttachNode", podium.transform).transform;
+		background.armouryLightingSettings = armouryLights.GetComponent<LightingSettings>();
+		var cameraPoint = GameAssets.Object("PodiumCamera", podium.transform).transform;
+		foreach (var settings in new[] { background.defaultCamera, background.tallyCamera, background.armouryCamera, background.customeCamera, background.mapCamera, background.survivalLevelsCamera })
+		{
+			settings.point = cameraPoint;
+			settings.crossfadeDuration = 0.5f;
+		}
+		return podium;
+	}
+
+	static LevelSequence Step<T>(string name, Transform parent) where T : LevelSequence
+	{
+		var step = GameAssets.Add<T>(name, parent).Filled();
+		return step;
+	}
+
+	// Start, run along the path, the waves in random order, a slow-motion beat, the podium, the end.
+	static void BuildSequence(LevelDefinition level, Spline path, GameObject podium)
+	{
+		var root = Step<LevelSequence>("LevelSequence", null);
+		root.startSelf = true;
+		// The level's intro: the start step comes after the loader's simple HUD, which it replaces.
+		Step<SequencedStartLevel>("SequencedStartLevel", root.transform).startDelay = new MinMaxValue(1f, 2f);
+
+		var run = Step<HeroEnvironmentTriggerSequence>("RunNGun", root.transform);
+		var trigger = run.gameObject.AddComponent<HeroMovementStateTrigger>();
+		trigger.triggerState = HeroAnimationStates.Run;
+		trigger.followSpline = path;
+
+		var waves = Step<LevelSequence>("Waves", root.transform);
+		waves.subSequenceOrdering = LevelSequence.SubSequenceOrdering.RandomOrder;
+		int waveCount = 3 + (level != null ? level.difficulty : 0);
+		for (int i = 0; i < waveCount; i++)
+		{
+			var wave = Step<LevelSequence>("Wave" + i, waves.transform);
+			wave.subSequenceExecution = LevelSequence.SubSequenceExecution.Simultaneous;
+			if (Enemies.Count == 0)
+			{
+				wave.startDelay = new MinMaxValue(WaveSeconds, WaveSeconds * 2f);
+				continue;
+			}
+			for (int j = 0; j < 2; j++)
+			{
+				var enemy = (SequencedEnemy)Step<SequencedEnemy>("SequencedEnemy" + j, wave.transform);
+				enemy.enemyParameters.enemyPrefab = Enemies[(i + j) % Enemies.Count];
+				enemy.transform.position = new Vector3(PathLength * (i + 1) / (waveCount + 1) + 15f, 0f, 6f + 3f * j);
+			}
+		}
+
+		var slowMotion = (SequencedSlowMotionEffect)Step<SequencedSlowMotionEffect>("SequencedSlowMotionEffect", root.transform);
+		slowMotion.timeScale = 0.3f;
+		slowMotion.realTimeSlowMotionDuration = 1f;
+		var showPodium = (SequencedShowObject)Step<SequencedShowObject>("SequencedShowObject - Podium", root.transform);
+		showPodium.hideObject = podium;
+		Step<SequencedEndLevel>("SequencedEndLevel", root.transform);
+	}
+
+	static void BuildHudMenu(GameObject go)
+	{
+		var score = go.AddComponent<ScoreCounter>().Filled();
+		score.scoreCounter = GameAssets.Text("Score", go.transform);
+		score.AudioSources = new[] { go.AddComponent<AudioSource>() };
+		go.AddComponent<ShowMenuOnSuspend>().menu = pauseMenu.GetComponent<UIMenu>();
+
+		var crosshair = GameAssets.Object("Crosshair", go.transform).AddComponent<Crosshair>().Filled();
+		crosshair.transform.localPosition = new Vector3(0f, 0f, 10f);
+		crosshair.Renderer = GameAssets.Object("CrosshairImage", crosshair.transform).AddComponent<MeshRenderer>();
+		crosshair.Renderer.sharedMaterial = new Material(Shader.Find("UI")) { name = "Crosshair" };
+		crosshair.scaleCurve = new AnimationCurve(new Keyframe(0f, 1.5f), new Keyframe(1f, 1f));
+	}
+
+	// The pause menu pauses time while it is on; it names the mission and offers restart and abort.
+	static void BuildPauseMenu(GameObject go)
+	{
+		var pause = go.AddComponent<TimeControllerHelper>();
+		pause.pauseWhenEnabled = true;
+		pause.pauseSoundAsWell = true;
+		go.AddComponent<MMUIHelpers>().Filled();
+		var heading = go.AddComponent<PauseMissionHeading>();
+		heading.textMeshPro = GameAssets.Text("MissionTitle", go.transform);
+		heading.subtitleText = GameAssets.Text("MissionSubtitle", go.transform);
+		GameAssets.Object("AbortMissionButton", go.transform).AddComponent<AbortMissionButton>();
+		GameAssets.Object("SkipBriefingButton", go.transform).AddComponent<SkipBriefing>();
+	}
+
+	static void BuildContinueMenu(GameObject go)
+	{
+		var menu = go.AddComponent<ContinueMenu>().Filled();
+		menu.counter = GameAssets.Text("Counter", go.transform);
+		menu.counter.fontSize = 10f;
+		menu.buttonText = GameAssets.Text("ButtonText", go.transform);
+		menu.buttonText2 = GameAssets.Text("ButtonText2", go.transform);
+		menu.proTipText = GameAssets.Text("ProTip", go.transform);
+		menu.timerLowMaterial = new Material(Shader.Find("UI")) { name = "TimerLow" };
+		menu.scaleCurve = new AnimationCurve(new Keyframe(0f, 1.5f), new Keyframe(1f, 1f));
+		menu.heartBeatSound = GameAssets.Sound("HeartBeat");
+		menu.gameOverSound = GameAssets.Sound("GameOver");
+		menu.gameOverAnimation = GameAssets.Clip("GameOver", 1f);
+		menu.Animator = GameAssets.AnimatorWith(GameAssets.Object("GameOverPanel", go.transform), menu.gameOverAnimation);
+		foreach (var field in new[] { "adNotifier", "freeReviveButton", "paidReviveButtons", "adWatchButton", "adWatchButtonNoAd", "newAddFreeButton", "originContinueButton" })
+		{
+			typeof(ContinueMenu).GetField(field).SetValue(menu, GameAssets.Object(field, go.transform));
+		}
+	}
+
+	static SoundEffectDefinition Sound(string name, Transform parent)
+	{
+		var sound = GameAssets.Add<SoundEffectDefinition>(name, parent).Filled();
+		sound.clips.Add(GameAssets.Sound(name));
+		sound.attachType = AttachType.Attached;
+		sound.onePlayPerFrame = false;
+		sound.audioMixerGroup = sfx;
+		return sound;
+	}
+
+	static void BuildTallyMenu(GameObject go)
+	{
+		var tally = go.AddComponent<TallyScreen>().Filled();
+		tally.menu = go.GetComponent<UIMenu>();
+		foreach (var field in new[] { "scoresPanel", "rewardsPanel", "rewardsDoubledObject", "xpPanelObject", "xpPrizeObject", "mayhemCoinsObject", "coinPile", "scoreCounterSoundObject", "coinCounterSoundObject" })
+		{
+			typeof(TallyScreen).GetField(field).SetValue(tally, GameAssets.Object(field, go.transform));
+		}
+		tally.doublerButton = GameAssets.Add<UIElement>("DoublerButton", go.transform).Filled();
+		tally.noThanksButton = GameAssets.Add<UIElement>("NoThanksButton", go.transform).Filled();
+		tally.continueButton = GameAssets.Add<UIElement>("ContinueButton", go.transform).Filled();
+		tally.rewardsOn = GameAssets.Clip("RewardsOn", 0.3f);
+		tally.rewardsOff = GameAssets.Clip("RewardsOff", 0.3f);
+		tally.rewardsDoubledAnimation = GameAssets.Clip("RewardsDoubled", 0.5f);
+		tally.highScoreAnimation = GameAssets.Clip("HighScore", 0.5f);
+		tally.animator = GameAssets.AnimatorWith(GameAssets.Object("TallyPanel", go.transform), tally.rewardsOn, tally.rewardsOff, tally.rewardsDoubledAnimation, tally.highScoreAnimation);
+		var medalFill = GameAssets.Clip("MedalFilled", 0.3f);
+		var medals = new TallyStar[3];
+		for (int i = 0; i < 3; i++)
+		{
+			var medal = medals[i] = GameAssets.Add<TallyStar>("Medal" + (i + 1), go.transform);
+			medal.starRenderer = GameAssets.Object("Star", medal.transform).AddComponent<MeshRenderer>();
+			medal.starRenderer.sharedMaterial = new Material(Shader.Find("Medal")) { name = "Medal" };
+			medal.notFilledShader = Shader.Find("MedalNotFilled");
+			medal.starFilledAnimation = medalFill;
+			medal.Animator = GameAssets.AnimatorWith(medal.gameObject, medalFill);
+		}
+		tally.medal1 = medals[0];
+		tally.medal2 = medals[1];
+		tally.medal3 = medals[2];
+		tally.gemMedalRewardIcon = GameAssets.Prefab("GemMedalRewardIcon", null);
+		tally.highScoreHeading = GameAssets.Text("HighScoreHeading", go.transform);
+		tally.xpBarFill = GameAssets.Object("XPBarFill", go.transform).transform;
+		tally.xpBarText = GameAssets.Text("XPBarText", go.transform);
+		tally.xpBarFillRenderer = tally.xpBarFill.gameObject.AddComponent<MeshRenderer>();
+		tally.xpBarFillRenderer.sharedMaterial = new Material(Shader.Find("UI")) { name = "XPBar" };
+		tally.mayhemCoinsFill = GameAssets.Object("MayhemCoinsFill", go.transform).transform;
+		tally.mayhemCoinsText = GameAssets.Text("MayhemCoinsText", go.transform);
+		tally.mayhemCoinsBarRenderer = tally.mayhemCoinsFill.gameObject.AddComponent<MeshRenderer>();
+		tally.coinsTransform = GameAssets.Object("Coins", go.transform).transform;
+		foreach (var field in new[] { "particles", "mayhemCoinsParticles", "levelUpXPReachedParticles" })
+		{
+			var emitter = GameAssets.Add<SharedParticleEmitter>(field, go.transform).Filled();
+			emitter.emitOnStart = emitter.emitOnEnable = false;
+			typeof(TallyScreen).GetField(field).SetValue(tally, emitter);
+		}
+		foreach (var field in new[] { "tallyScoreSound", "tallyCoinSound", "tallyGemSound", "earnCoinSound", "earnGemSound", "medalSound", "xpChargeSound", "mayhemCoinsCollectedSound" })
+		{
+			typeof(TallyScreen).GetField(field).SetValue(tally, Sound(field, go.transform));
+		}
+	}
+}

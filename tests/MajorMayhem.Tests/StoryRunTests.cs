@@ -1,0 +1,189 @@
+// J6: a story run plays its level's sequence, then completes (tally, medals, coins, save) or fails (continue menu).
+using System;
+using UnityEngine;
+using Xunit;
+
+// Starts a story run the way the level map's Play does, after a first boot has reached the tutorial level.
+public abstract class LevelTest : GameTest
+{
+	protected void StartStoryRun(string level)
+	{
+		Engine.SetScreen(1920, 1080, 326f);
+		Boot(0f);
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDSimpleMenu" && UnityEngine.Object.FindObjectOfType<SplashScreenController>() == null, 15f));
+		LevelController.SetSelectedLevelByName(level);
+		GameModeController.StartStoryRun();
+		Assert.True(RunUntil(() => ActiveScene() == level && !LoadingController.IsLoading && CurrentMenu() != null, 5f));
+	}
+
+	protected static string ActiveScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+	protected static bool RunUntil(Func<bool> done, float seconds, float step = 0.05f) => Engine.RunUntil(done, seconds, step);
+
+	protected static T Menu<T>(string name) => UIMenuManager.GetInstance().GetMenu(name).GetComponent<T>();
+
+	protected static int Stat(StatID id) => StatCounter.GetStatCounter(id).IntValue;
+}
+
+public class StoryRunTests : LevelTest
+{
+	[Fact]
+	public void AMissionRunsItsSequenceThenTalliesScoreMedalsAndCoinsAndSaves()
+	{
+		StartStoryRun("Ocean01");
+		LevelDefinition level = LevelController.CurrentLevel;
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.Equal(HeroGamePlayState.RunNGun, Hero.GetHero().GamePlayState);
+		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins), gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
+		ScoreCounter.AddScore(50000);
+		StatCounter.GetStatCounter(StatID.ModeRunCoins).IntValue = 120;
+
+		Assert.True(RunUntil(() => CurrentMenu() == "TallyMenu", 30f));
+		Assert.True(RunUntil(() => Hero.GetHero().GamePlayState == HeroGamePlayState.Podium, 1f));
+		Assert.True(level.IsComplete && LevelController.SelectedLevelCompleted);
+		var tally = Menu<TallyScreen>("TallyMenu");
+		Assert.True(RunUntil(() => { tally.ContinuePressed(); return tally.rewardsPanel.activeSelf; }, 10f));
+		Assert.Equal(50000, level.GetHighScore());
+		Assert.True(level.TargetScore1Complete && level.TargetScore2Complete && !level.TargetScore3Complete);
+		Assert.True(RunUntil(() => { tally.DoublerNoThanksPressed(); return VirtualCurrencyManager.GetTotal(StatID.CurrencyGems) == gems + 2; }, 10f));
+		Assert.Equal(coins + 120, VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins));
+
+		Restart();
+		Boot(8f);
+		Assert.Equal(50000, level.GetHighScore());
+		Assert.True(level.IsComplete);
+		Assert.Equal(2, LevelController.GetMedalEarnedCount());
+	}
+
+	[Fact]
+	public void ABriefingUnlocksAndLoadsTheNextLevel()
+	{
+		StartStoryRun("OceanBriefing01");
+		var next = LevelController.GetLevelDefinition("Ocean01");
+		Assert.False(next.IsUnlocked);
+		Assert.True(RunUntil(() => ActiveScene() == "Ocean01", 40f));
+		Assert.True(next.IsUnlocked);
+		Assert.True(LevelController.GetLevelDefinition("OceanBriefing01").IsComplete);
+		Assert.Same(next, LevelController.CurrentLevel);
+	}
+
+	[Fact]
+	public void TheHerosDeathGoesThroughTheContinueMenuToTheFailPath()
+	{
+		StartStoryRun("Ocean01");
+		LevelDefinition level = LevelController.CurrentLevel;
+		TutorialManager.MarkTutorialComplete("TUTORIAL_REVIVE");
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		var hero = Hero.GetHero();
+		for (int hit = 0; hit < 3; hit++)
+		{
+			Assert.True(hero.IsAlive);
+			hero.ArmourController.Damage();
+		}
+		Assert.False(hero.IsAlive);
+		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f));
+		var sequence = GameObject.Find("Waves").GetComponent<LevelSequence>();
+		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 15f));
+		Assert.False(sequence == null ? false : sequence.Ended);
+		Assert.True(LevelController.FailedMission);
+		Assert.False(LevelController.SelectedLevelCompleted || level.IsComplete);
+		Assert.Equal(0, level.GetHighScore());
+	}
+
+	[Fact]
+	public void ThePauseMenuRestartsAndAbortsTheMission()
+	{
+		StartStoryRun("Ocean01");
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		int restarts = 0, aborts = 0;
+		Action onRestart = () => restarts++, onAbort = () => aborts++;
+		LevelController.onLevelRestart += onRestart;
+		LevelController.onLevelAbort += onAbort;
+		try
+		{
+			var firstHero = Hero.GetHero();
+			Engine.Pause(true);
+			Engine.Pause(false);
+			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
+			Menu<MMUIHelpers>("PauseMenu").RestartMission();
+			Assert.True(RunUntil(() => Hero.GetHero() != null && Hero.GetHero() != firstHero && CurrentMenu() == "HUDMenu", 6f));
+			Assert.Equal(1, restarts);
+			Assert.False(TimeController.Paused);
+
+			Engine.Pause(true);
+			Engine.Pause(false);
+			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
+			Menu<MMUIHelpers>("PauseMenu").AbortMission();
+			Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene" && !TimeController.Paused, 6f));
+			Assert.Equal(1, aborts);
+			Assert.False(LevelController.CurrentLevel.IsComplete);
+		}
+		finally
+		{
+			LevelController.onLevelRestart -= onRestart;
+			LevelController.onLevelAbort -= onAbort;
+		}
+	}
+
+	// The sequence rules the level's tree rests on: sequential steps wait for each other, simultaneous ones start
+	// together, start delays count only while the hero lives, and an ended sequence starts again only if it repeats.
+	[Fact]
+	public void LevelSequencesRunSequentiallySimultaneouslyWithDelaysAndRepeats()
+	{
+		StartStoryRun("Ocean01");
+		LevelSequence sequential = null, simultaneous = null;
+		var started = new System.Collections.Generic.List<string>();
+		Engine.Build(() =>
+		{
+			sequential = Tree("Sequential", LevelSequence.SubSequenceExecution.Sequential, started);
+			simultaneous = Tree("Simultaneous", LevelSequence.SubSequenceExecution.Simultaneous, started);
+		});
+		sequential.StartSequence();
+		simultaneous.StartSequence();
+		Assert.Equal(new[] { "Simultaneous.B" }, started);
+		Engine.Run(0.9f, 0.05f);
+		Assert.Equal(new[] { "Simultaneous.B" }, started);
+		Assert.True(RunUntil(() => sequential.Ended && simultaneous.Ended, 0.5f));
+		Assert.Equal(new[] { "Sequential.A", "Sequential.B", "Simultaneous.A", "Simultaneous.B" }, Sorted(started));
+		Assert.True(started.IndexOf("Sequential.A") < started.IndexOf("Sequential.B"));
+
+		started.Clear();
+		sequential.StartSequence();
+		Engine.Run(2f, 0.05f);
+		Assert.Empty(started);
+
+		simultaneous.repeat = true;
+		simultaneous.ResetSequence();
+		simultaneous.StartSequence();
+		Assert.True(RunUntil(() => started.Count >= 4, 3f));
+		Hero.GetHero().ArmourController.IsAlive = false;
+		int count = started.Count;
+		Engine.Run(3f, 0.05f);
+		Assert.Equal(count, started.Count);
+		Hero.GetHero().ArmourController.IsAlive = true;
+		Assert.True(RunUntil(() => started.Count > count, 1.5f));
+	}
+
+	static string[] Sorted(System.Collections.Generic.List<string> list)
+	{
+		var copy = list.ToArray();
+		Array.Sort(copy, (a, b) => string.CompareOrdinal(a, b));
+		return copy;
+	}
+
+	// A parent with two steps: A ends after a 1 s start delay, B at once.
+	static LevelSequence Tree(string name, LevelSequence.SubSequenceExecution execution, System.Collections.Generic.List<string> started)
+	{
+		var root = new GameObject(name).AddComponent<LevelSequence>();
+		root.subSequenceExecution = execution;
+		foreach (var step in new[] { "A", "B" })
+		{
+			var child = new GameObject(step).AddComponent<LevelSequence>();
+			child.transform.SetParent(root.transform, false);
+			child.startDelay = step == "A" ? new MinMaxValue(1f, 2f) : new MinMaxValue(0f, 0f);
+			child.onSequenceStart += s => started.Add(name + "." + s.name);
+			child.onSequenceStart += s => s.EndSequence();
+		}
+		return root;
+	}
+}
