@@ -59,7 +59,13 @@ static class HeroAssets
 			layers.explosionBlockingLayers.layerMask = LayerMask.GetMask("Default");
 			layers.enemyBulletObstructionLayers.layerMask = LayerMask.GetMask("Default");
 		});
-		BootAssets.Persistent(c, "InputManager", go => go.AddComponent<InputManager>().inputType = InputManager.InputType.TouchInput);
+		// Input is read first each frame, before the time controller and the hero use it.
+		c.persistent.Insert(0, new InitialisationParameters
+		{
+			prefab = GameAssets.Prefab("InputManager", go => go.AddComponent<InputManager>().inputType = InputManager.InputType.TouchInput),
+			singleton = true,
+			activated = true
+		});
 		BootAssets.Persistent(c, "LoadoutManager", go =>
 		{
 			var loadout = go.AddComponent<LoadoutManager>();
@@ -266,7 +272,7 @@ static class Serialized
 		{
 			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.GetValue(target) != null)
+				if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.GetValue(target) != null)
 				{
 					continue;
 				}
@@ -297,7 +303,7 @@ static class Serialized
 		{
 			return Activator.CreateInstance(type);
 		}
-		if (depth < 4 && type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type)
+		if (depth < 4 && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(type)
 			&& !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
 		{
 			object value = Activator.CreateInstance(type);

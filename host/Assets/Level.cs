@@ -118,7 +118,6 @@ static class LevelAssets
 		heroCamera.hero = hero;
 		heroCamera.cameraCullingMask = -1;
 		heroCamera.shakeDistanceFalloff = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
-		heroCamera.gameObject.AddComponent<HeroCameraSettings>();
 		heroCamera.dynamicPivot = GameAssets.Object("DynamicPivot", heroCamera.transform).transform;
 		heroCamera.dynamicPan = GameAssets.Object("DynamicPan", heroCamera.dynamicPivot).transform;
 		var focus = GameAssets.Add<CameraFocusMoment>("CameraFocusMoment", heroCamera.dynamicPan);
@@ -158,10 +157,9 @@ static class LevelAssets
 		return podium;
 	}
 
-	static LevelSequence Step<T>(string name, Transform parent) where T : LevelSequence
+	static T Step<T>(string name, Transform parent) where T : LevelSequence
 	{
-		var step = GameAssets.Add<T>(name, parent).Filled();
-		return step;
+		return GameAssets.Add<T>(name, parent).Filled();
 	}
 
 	// Start, run along the path, the waves in random order, a slow-motion beat, the podium, the end.
@@ -191,16 +189,17 @@ static class LevelAssets
 			}
 			for (int j = 0; j < 2; j++)
 			{
-				var enemy = (SequencedEnemy)Step<SequencedEnemy>("SequencedEnemy" + j, wave.transform);
+				var enemy = Step<SequencedEnemy>("SequencedEnemy" + j, wave.transform);
 				enemy.enemyParameters.enemyPrefab = Enemies[(i + j) % Enemies.Count];
 				enemy.transform.position = new Vector3(PathLength * (i + 1) / (waveCount + 1) + 15f, 0f, 6f + 3f * j);
 			}
 		}
 
-		var slowMotion = (SequencedSlowMotionEffect)Step<SequencedSlowMotionEffect>("SequencedSlowMotionEffect", root.transform);
+		var slowMotion = Step<SequencedSlowMotionEffect>("SequencedSlowMotionEffect", root.transform);
 		slowMotion.timeScale = 0.3f;
 		slowMotion.realTimeSlowMotionDuration = 1f;
-		var showPodium = (SequencedShowObject)Step<SequencedShowObject>("SequencedShowObject - Podium", root.transform);
+		slowMotion.endDelay = new MinMaxValue(1f, 1f);
+		var showPodium = Step<SequencedShowObject>("SequencedShowObject - Podium", root.transform);
 		showPodium.hideObject = podium;
 		Step<SequencedEndLevel>("SequencedEndLevel", root.transform);
 	}

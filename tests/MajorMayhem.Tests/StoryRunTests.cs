@@ -105,6 +105,10 @@ public class StoryRunTests : LevelTest
 			Engine.Pause(true);
 			Engine.Pause(false);
 			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
+			var pauseMenu = Menu<Transform>("PauseMenu");
+			Assert.Equal(LevelController.CurrentLevel.GetLocalisedLevelName(), pauseMenu.GetComponent<PauseMissionHeading>().textMeshPro.text);
+			Assert.True(pauseMenu.GetComponentInChildren<AbortMissionButton>(true).gameObject.activeSelf);
+			Assert.False(pauseMenu.GetComponentInChildren<SkipBriefing>(true).gameObject.activeSelf);
 			Menu<MMUIHelpers>("PauseMenu").RestartMission();
 			Assert.True(RunUntil(() => Hero.GetHero() != null && Hero.GetHero() != firstHero && CurrentMenu() == "HUDMenu", 6f));
 			Assert.Equal(1, restarts);
@@ -131,12 +135,14 @@ public class StoryRunTests : LevelTest
 	public void LevelSequencesRunSequentiallySimultaneouslyWithDelaysAndRepeats()
 	{
 		StartStoryRun("Ocean01");
-		LevelSequence sequential = null, simultaneous = null;
+		LevelSequence sequential = null, simultaneous = null, random = null;
 		var started = new System.Collections.Generic.List<string>();
 		Engine.Build(() =>
 		{
 			sequential = Tree("Sequential", LevelSequence.SubSequenceExecution.Sequential, started);
 			simultaneous = Tree("Simultaneous", LevelSequence.SubSequenceExecution.Simultaneous, started);
+			random = Tree("Random", LevelSequence.SubSequenceExecution.Sequential, started);
+			random.subSequenceOrdering = LevelSequence.SubSequenceOrdering.RandomOrder;
 		});
 		sequential.StartSequence();
 		simultaneous.StartSequence();
@@ -145,6 +151,9 @@ public class StoryRunTests : LevelTest
 		Assert.Equal(new[] { "Simultaneous.B" }, started);
 		Assert.True(RunUntil(() => sequential.Ended && simultaneous.Ended, 0.5f));
 		Assert.Equal(new[] { "Sequential.A", "Sequential.B", "Simultaneous.A", "Simultaneous.B" }, Sorted(started));
+		random.StartSequence();
+		Assert.True(RunUntil(() => random.Ended, 1.5f));
+		Assert.Equal(new[] { "Random.A", "Random.B", "Sequential.A", "Sequential.B", "Simultaneous.A", "Simultaneous.B" }, Sorted(started));
 		Assert.True(started.IndexOf("Sequential.A") < started.IndexOf("Sequential.B"));
 
 		started.Clear();

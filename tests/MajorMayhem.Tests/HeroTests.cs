@@ -1,0 +1,176 @@
+// J7: touches fed through the engine drive the hero: taps aim (with auto-aim) and fire, an empty clip reloads, swipes
+// jump and roll; the hero follows the level's path and the hero camera follows and shakes.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class HeroTests : LevelTest
+{
+	Hero hero;
+
+	void StartRunning()
+	{
+		StartStoryRun("Ocean01");
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		hero = Hero.GetHero();
+	}
+
+	// A shootable target (as an enemy's body would be), ahead of the hero and in the camera's view.
+	Shootable Target(float ahead, float height = 1.5f)
+	{
+		var go = new GameObject("Target", typeof(BoxCollider));
+		go.transform.position = hero.transform.position + new Vector3(ahead, height, 0f);
+		go.AddComponent<Health>().maxHealth = 1000f;
+		return go.AddComponent<Shootable>();
+	}
+
+	static Vector2 OnScreen(Vector3 world) => HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
+
+	static Touch Finger(Vector2 position, TouchPhase phase, Vector2 delta = default) =>
+		new Touch { fingerId = 1, position = position, phase = phase, deltaPosition = delta, tapCount = 1 };
+
+	// A tap (touch began, then ended), returning the projectile the hero's weapon launched, if any.
+	Projectile Tap(Vector2 position)
+	{
+		Projectile launched = null;
+		System.Action<Projectile> onLaunched = p => launched = p;
+		hero.Weapon.onProjectileLaunched += onLaunched;
+		Engine.SetTouches(Finger(position, TouchPhase.Began));
+		Engine.Step(0.05f);
+		Engine.SetTouches(Finger(position, TouchPhase.Ended));
+		Engine.Step(0.05f);
+		Engine.SetTouches();
+		Engine.Step(0.05f);
+		hero.Weapon.onProjectileLaunched -= onLaunched;
+		return launched;
+	}
+
+	void Swipe(Vector2 start, Vector2 move)
+	{
+		Engine.SetTouches(Finger(start, TouchPhase.Began));
+		Engine.Step(0.03f);
+		Engine.SetTouches(Finger(start + move * 0.5f, TouchPhase.Moved, move * 0.5f));
+		Engine.Step(0.03f);
+		Engine.SetTouches(Finger(start + move, TouchPhase.Ended, move * 0.5f));
+		Engine.Step(0.03f);
+		Engine.SetTouches();
+	}
+
+	[Fact]
+	public void ATapFiresAtTheTappedTargetAndAnEmptyClipReloads()
+	{
+		StartRunning();
+		var target = Target(5f);
+		var shot = Tap(OnScreen(target.transform.position));
+		Assert.NotNull(shot);
+		Assert.Same(target, shot.projectileInfo.targetingInfo.targetedShootable);
+		Assert.Equal(hero.Weapon.ammoMax - 1, hero.Weapon.Ammo);
+
+		while (hero.Weapon.Ammo > 0)
+		{
+			Engine.Run(0.3f, 0.05f);
+			Assert.NotNull(Tap(OnScreen(target.transform.position)));
+		}
+		Assert.True(RunUntil(() => hero.IsReloading && hero.Weapon.Reloading, 1f));
+		Assert.Null(Tap(OnScreen(target.transform.position)));
+		Assert.True(RunUntil(() => hero.Weapon.Ammo == hero.Weapon.ammoMax && !hero.Weapon.Reloading, 2f));
+	}
+
+	[Fact]
+	public void AutoAimTakesTheTargetNearATapAndATouchElsewhereFiresNoShotAtIt()
+	{
+		StartRunning();
+		var target = Target(5f);
+		var nearTarget = OnScreen(target.transform.position + new Vector3(0f, 0.9f, 0f));
+		Assert.Same(target, Tap(nearTarget).projectileInfo.targetingInfo.targetedShootable);
+
+		Engine.Run(0.3f, 0.05f);
+		var elsewhere = Tap(new Vector2(200f, 1000f));
+		Assert.NotNull(elsewhere);
+		Assert.Null(elsewhere.projectileInfo.targetingInfo.targetedShootable);
+		Assert.True(Vector3.Distance(elsewhere.projectileInfo.targetingInfo.targetPoint, target.transform.position) > 5f);
+	}
+
+	[Fact]
+	public void ASwipeUpJumpsASwipeDownRollsAndAShortDragDoesNeither()
+	{
+		StartRunning();
+		int jumps = 0, rolls = 0;
+		hero.onJump += () => jumps++;
+		hero.onRoll += () => rolls++;
+		var start = new Vector2(960f, 300f);
+
+		Swipe(start, new Vector2(0f, 20f));
+		Engine.Run(0.5f, 0.05f);
+		Assert.Equal(0, jumps);
+
+		Swipe(start, new Vector2(0f, 120f));
+		float top = 0f;
+		Assert.False(RunUntil(() => { top = Mathf.Max(top, hero.transform.position.y); return false; }, 1f));
+		Assert.Equal(1, jumps);
+		Assert.True(top > 1f);
+		Assert.True(RunUntil(() => hero.Grounded && hero.CanRoll, 2f));
+
+		Swipe(start, new Vector2(0f, -120f));
+		Assert.Equal(1, rolls);
+		Assert.True(RunUntil(() => hero.IsDodging && hero.HeroSpeedState == HeroSpeedState.Roll, 0.5f));
+		Assert.True(RunUntil(() => !hero.IsDodging && hero.HeroSpeedState == HeroSpeedState.Run, 2f));
+		Assert.Equal(1, jumps);
+	}
+
+	[Fact]
+	public void TheHeroFollowsThePathAndTheCameraFollowsAndShakes()
+	{
+		StartRunning();
+		Vector3 from = hero.transform.position;
+		Engine.Run(2f, 0.05f);
+		Vector3 to = hero.transform.position;
+		Assert.InRange(to.x - from.x, 9f, 11f);
+		Assert.InRange(Mathf.Abs(to.z), 0f, 0.05f);
+		var heroCamera = HeroCamera.Instance;
+		Assert.True(Vector3.Distance(heroCamera.transform.position, to) < 1f);
+		Assert.True(heroCamera.cameraNode.transform.position.z < to.z - 5f);
+
+		var shake = heroCamera.cameraShake.transform;
+		Assert.Equal(Vector3.zero, shake.localPosition);
+		HeroCamera.ShakeOneshot(1f, 10f, 0.5f);
+		var offsets = new List<float>();
+		for (int i = 0; i < 6; i++)
+		{
+			Engine.Step(0.05f);
+			offsets.Add(shake.localPosition.magnitude);
+		}
+		Assert.Contains(offsets, o => o > 0.1f);
+		Engine.Run(0.5f, 0.05f);
+		Assert.Equal(Vector3.zero, shake.localPosition);
+
+		var focus = heroCamera.GetComponentInChildren<CameraFocusMoment>().transform;
+		var subject = new GameObject("Subject").transform;
+		subject.position = to + new Vector3(30f, 0f, 0f);
+		var moment = CameraFocusMomentParameters.Default();
+		moment.subjects = new[] { subject };
+		moment.duration = 1f;
+		moment.blendSpeed = 0.25f;
+		CameraFocusMoment.StartFocusMomentStatic(moment);
+		Engine.Run(0.5f, 0.05f);
+		Assert.True(focus.position.x > focus.parent.position.x + 5f);
+		Engine.Run(1f, 0.05f);
+		Assert.Equal(focus.parent.position, focus.position);
+	}
+
+	[Fact]
+	public void ACoverTriggerStopsTheHeroInCoverAndTheCoverCameraShifts()
+	{
+		StartRunning();
+		var cover = new GameObject("Cover").AddComponent<HeroMovementStateTrigger>();
+		cover.triggerState = HeroAnimationStates.CoverStand;
+		cover.transform.position = hero.transform.position;
+		cover.OnTrigger(hero);
+		Assert.True(RunUntil(() => hero.InCover, 0.5f));
+		Vector3 at = hero.transform.position;
+		Engine.Run(1f, 0.05f);
+		Assert.True(Vector3.Distance(at, hero.transform.position) < 0.1f);
+		Assert.True(HeroCamera.Instance.GetComponentInChildren<CoverCamera>().transform.localPosition.magnitude > 0.3f);
+		Assert.Equal(1, cover.TriggeredCount);
+	}
+}
