@@ -4,7 +4,6 @@
 // GameModeController that runs the story mode. Level design is not in the code, so every level gets a plain sequence:
 // start, run along the path, a few waves, a slow-motion beat, the podium and the end of the level.
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 
 static class LevelAssets

@@ -55,6 +55,19 @@ public class StoryRunTests : LevelTest
 		Assert.Equal(2, LevelController.GetMedalEarnedCount());
 	}
 
+	// Longer than one of the level's waves (LevelAssets.WaveSeconds).
+	const float WaveTime = 6.5f;
+
+	[Fact]
+	public void TheTutorialLevelCompletesToTheMainMenu()
+	{
+		Boot(0f);
+		Assert.True(RunUntil(() => ActiveScene() == "Beach01" && CurrentMenu() == "HUDSimpleMenu", 15f));
+		Assert.True(RunUntil(() => CurrentMenu() == "MainMenu", 40f));
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_LEVEL"));
+		Assert.True(LevelController.GetLevelDefinition("Beach01").IsComplete);
+	}
+
 	[Fact]
 	public void ABriefingUnlocksAndLoadsTheNextLevel()
 	{
@@ -81,10 +94,12 @@ public class StoryRunTests : LevelTest
 			hero.ArmourController.Damage();
 		}
 		Assert.False(hero.IsAlive);
+		var waves = GameObject.Find("Waves").GetComponent<LevelSequence>();
+		int wavesLeft = waves.ProgressLeft;
 		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f));
-		var sequence = GameObject.Find("Waves").GetComponent<LevelSequence>();
-		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 15f));
-		Assert.False(sequence == null ? false : sequence.Ended);
+		Engine.Run(WaveTime, 0.05f);
+		Assert.Equal(wavesLeft, waves.ProgressLeft);
+		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 10f));
 		Assert.True(LevelController.FailedMission);
 		Assert.False(LevelController.SelectedLevelCompleted || level.IsComplete);
 		Assert.Equal(0, level.GetHighScore());
