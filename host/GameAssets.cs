@@ -21,6 +21,9 @@ public static partial class GameAssets
 		public readonly List<GameObject> popups = new List<GameObject>();
 		// Objects of every level scene, built inside its scene load with the level's definition.
 		public readonly List<Action<LevelDefinition>> levelScene = new List<Action<LevelDefinition>>();
+		// What a new process of the game starts with (statics fresh, assets linked); run as the scenes are registered,
+		// which happens once per process (tests start several runs of the game in one process).
+		public readonly List<Action> processStart = new List<Action>();
 	}
 
 	static Catalog catalog;
@@ -47,6 +50,10 @@ public static partial class GameAssets
 	// Registers every scene of the build under its name and build index.
 	public static void RegisterScenes()
 	{
+		foreach (var part in Assets.processStart)
+		{
+			part();
+		}
 		Engine.RegisterScene(Scene.SplashScene.ToString(), (int)Scene.SplashScene, BuildSplashScene);
 		Engine.RegisterScene(Scene.ArmouryScene.ToString(), (int)Scene.ArmouryScene, BuildMenuScene);
 		foreach (Scene scene in Enum.GetValues(typeof(Scene)))

@@ -1,0 +1,444 @@
+// The host's armoury assets (J18): the armoury items as the game loads them (prefabs under Resources "ArmouryItems"),
+// the LoadoutManager, the "ArmouryMenu" and "CostumeMenu" menus, the weapon popups and the armoury's avatar, which wears
+// the equipped kevlar and helmet (HeroCostume). Named to follow BootAssets, so boot's managers spawn first.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+static class LoadoutAssets
+{
+	// The item list is game data the code does not hold: a plain working set, two weapons of each rarity (the first is
+	// the default weapon), two kevlars and two helmets. Weapons: id, category, rarity, mission that unlocks the
+	// blueprint, damage, bullets per second, clip, price in gems when it can be bought outright (0: blueprints only).
+	static readonly (string id, WeaponCategory category, ItemRarity tier, string mission, float damage, float rate, int clip, int gems)[] weapons =
+	{
+		("pistol", WeaponCategory.Pistol, ItemRarity.Standard, "Beach01", 10f, 4f, 12, 0),
+		("smg", WeaponCategory.SubMachineGun, ItemRarity.Standard, "Beach01", 6f, 12f, 40, 0),
+		("shotgun", WeaponCategory.Shotgun, ItemRarity.Heroic, "Ocean03", 30f, 1.5f, 8, 0),
+		("assault_rifle", WeaponCategory.Assault, ItemRarity.Heroic, "Ocean05", 12f, 8f, 30, 250),
+		("sniper_rifle", WeaponCategory.Sniper, ItemRarity.Epic, "Jungle01", 80f, 0.8f, 5, 0),
+		("grenade_launcher", WeaponCategory.Heavy, ItemRarity.Epic, "Jungle05", 60f, 1f, 6, 0),
+		("minigun", WeaponCategory.Heavy, ItemRarity.Elite, "AlpineRail01", 8f, 20f, 200, 800),
+		("railgun", WeaponCategory.Sniper, ItemRarity.Elite, "Moon01", 150f, 0.5f, 4, 0),
+	};
+
+	static readonly List<(InventoryItem item, string mission)> missions = new List<(InventoryItem, string)>();
+	static readonly Dictionary<string, Material> materials = new Dictionary<string, Material>();
+
+	static void AddTo(GameAssets.Catalog c)
+	{
+		var rarities = new RarityGraphicDefinition[4];
+		for (int i = 0; i < rarities.Length; i++)
+		{
+			string tier = ((ItemRarity)i).ToString().ToUpper();
+			rarities[i] = GameAssets.Prefab("Rarity" + (ItemRarity)i, go =>
+			{
+				var rarity = go.AddComponent<RarityGraphicDefinition>();
+				rarity.iconMaterial = Mat("RarityIcon" + tier);
+				rarity.textGradient = new VertexGradient(Color.white);
+				rarity.stringID = "ID_RARITY_" + tier;
+				rarity.pluralID = "PLURAL_RARITY_" + tier;
+			}).GetComponent<RarityGraphicDefinition>();
+		}
+
+		var bullet = GameAssets.Prefab("WeaponBullet", go => go.AddComponent<Projectile>());
+		WeaponItem defaultWeapon = null;
+		foreach (var w in weapons)
+		{
+			var weapon = Item<WeaponItem>(w.id, w.tier, w.mission, item =>
+			{
+				item.weaponCategory = w.category;
+				item.weaponPrefab = WeaponPrefab(w.id, w.damage, w.rate, w.clip, bullet.GetComponent<Projectile>());
+				item.damage.maxScalar = 3f;
+				item.damage.rounding = WeaponStat.Rounding.Round;
+				item.damage.headingId = "ID_WEAPON_STAT_DAMAGE";
+				item.bulletsPerSecond.maxScalar = 1.5f;
+				item.bulletsPerSecond.headingId = "ID_WEAPON_STAT_RATE_OF_FIRE";
+				item.capacity.maxScalar = 2f;
+				item.capacity.rounding = WeaponStat.Rounding.Round;
+				item.capacity.headingId = "ID_WEAPON_STAT_CAPACITY";
+				item.bulletVelocity.showStat = item.chargeTime.showStat = false;
+				item.burst.showStat = item.powerWeapon.showStat = item.isSeeker.showStat = item.grenadeLauncher.showStat = false;
+				item.scope.showStat = w.category == WeaponCategory.Sniper;
+				Attribute(item.scope, 1, "ID_WEAPON_ATTRIBUTE_SCOPE");
+				Attribute(item.headshot1, 3, "ID_WEAPON_ATTRIBUTE_HEADSHOT_1");
+				Attribute(item.headshot2, item.MaxLevel, "ID_WEAPON_ATTRIBUTE_HEADSHOT_2");
+				item.canBePurchased = w.gems > 0;
+				item.price = w.gems;
+			});
+			weapon.unlockedByDefault = defaultWeapon == null;
+			defaultWeapon = defaultWeapon ?? weapon;
+		}
+
+		var avatar = GameAssets.Prefab("CommandoAvatar", go =>
+		{
+			var heroAvatar = go.AddComponent<HeroAvatar>();
+			heroAvatar.avatar = Model("Body", go.transform, new Vector3(0.5f, 1.8f, 0.3f), "CommandoBody").gameObject;
+		}).GetComponent<HeroAvatar>();
+		var defaultKevlar = Kevlar("kevlar_default", ItemRarity.Standard, null);
+		Kevlar("kevlar_commando", ItemRarity.Heroic, avatar);
+		var defaultHelmet = Helmet("helmet_default", ItemRarity.Standard);
+		Helmet("helmet_beret", ItemRarity.Heroic);
+		defaultKevlar.unlockedByDefault = defaultHelmet.unlockedByDefault = true;
+
+		BootAssets.Persistent(c, "LoadoutManager", go =>
+		{
+			var loadout = go.AddComponent<LoadoutManager>();
+			loadout.defaultWeapon = defaultWeapon;
+			loadout.defaultKevlar = defaultKevlar;
+			loadout.defaultHelmet = defaultHelmet;
+		});
+
+		var purchaseOffer = GameAssets.Prefab("WeaponPurchaseOffer", go =>
+		{
+			var offer = Defaults(go.AddComponent<WeaponOffer>());
+			offer.inAppPurchase = Defaults(go.AddComponent<InAppPurchase>());
+			offer.inAppPurchase.currencyType = CurrencyType.VirtualCurrency;
+			offer.canRepeat = true;
+		}).GetComponent<WeaponOffer>();
+		var element = GameAssets.Prefab("WeaponCarouselElement", go => CarouselElement(go, rarities, purchaseOffer)).GetComponent<InventoryItemCarouselElement>();
+
+		c.menus.Add(GameAssets.Menu("ArmouryMenu", go =>
+		{
+			var armoury = Defaults(go.AddComponent<ArmouryMenu>());
+			armoury.weaponCarouselElementPrefab = element;
+			armoury.itemCounter = GameAssets.Text("ItemCounter", go.transform);
+			var scroll = GameAssets.Object("WeaponList", go.transform);
+			armoury.scrollingMenu = Defaults(scroll.AddComponent<ScrollingMenu>());
+			var drag = armoury.scrollingMenu.dragScroll = Defaults(scroll.AddComponent<UIDragScroll>());
+			drag.contents = GameAssets.Object("Contents", scroll.transform).transform;
+			drag.visiableArea = new Bounds(new Vector3(0f, -14.2f, 0f), new Vector3(60f, 28f, 2f));
+		}));
+		c.menus.Add(GameAssets.Menu("CostumeMenu", go =>
+		{
+			var costume = go.AddComponent<CostumeMenu>();
+			costume.helmetName = GameAssets.Text("HelmetName", go.transform);
+			costume.kevlarName = GameAssets.Text("KevlarName", go.transform);
+		}));
+		c.popups.Add(GameAssets.Menu("WeaponItemPopup", go => WeaponPopup(go, rarities)));
+		c.popups.Add(GameAssets.Menu("WeaponUpgradePopup", go => UpgradeDisplay(go)));
+
+		c.menuScene.Add(() =>
+		{
+			// The armoury's avatar on the podium wears the equipped kevlar and helmet.
+			GameAssets.Add<HeroCostume>("ArmouryAvatar");
+			// The armoury button's badge counts the weapon upgrades the player can afford.
+			var badge = Defaults(GameAssets.Add<WeaponsUpgradeBadge>("ArmouryButtonBadge"));
+			badge.counter = GameAssets.Text("Counter", badge.transform);
+			badge.activation = GameAssets.Object("Activation", badge.transform);
+		});
+
+		c.processStart.Add(() =>
+		{
+			LoadoutManager.items.Clear();
+			LoadoutManager.weaponItems.Clear();
+			LoadoutManager.kevlarItems.Clear();
+			LoadoutManager.helmetItems.Clear();
+			((IDictionary)typeof(LoadoutManager).GetField("inventoryItemMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			LoadoutManager.onWeaponChanged = LoadoutManager.onKevlarChanged = LoadoutManager.onHelmetChanged = null;
+			foreach (var link in missions)
+			{
+				link.item.missionRequired = LevelController.GetLevelDefinition(link.mission);
+			}
+			// The armoury refreshes the store's daily blueprints; the manager is added only where the store's own
+			// file gives none.
+			if (!c.persistent.Exists(p => p.prefab.GetComponent<DailyBlueprintItemsManager>() != null))
+			{
+				BootAssets.Persistent(c, "DailyBlueprintItemsManager", go => go.AddComponent<DailyBlueprintItemsManager>());
+			}
+		});
+	}
+
+	// An item prefab registered where LoadoutManager loads them (Resources.LoadAll("ArmouryItems")).
+	static T Item<T>(string id, ItemRarity tier, string mission, Action<T> build) where T : InventoryItem
+	{
+		var prefab = GameAssets.Prefab(id, go =>
+		{
+			var item = Defaults(go.AddComponent<T>());
+			item.ItemId = id;
+			item.tier = tier;
+			item.uiPriority = Resources.LoadAll<GameObject>("ArmouryItems").Length;
+			item.tierIcons = new[] { Mat("RarityIconSTANDARD"), Mat("RarityIconHEROIC"), Mat("RarityIconEPIC"), Mat("RarityIconELITE") };
+			build?.Invoke(item);
+		});
+		Engine.RegisterResource("ArmouryItems/" + id, prefab);
+		var registered = prefab.GetComponent<T>();
+		if (mission != null)
+		{
+			missions.Add((registered, mission));
+		}
+		return registered;
+	}
+
+	static KevlarItem Kevlar(string id, ItemRarity tier, HeroAvatar avatar)
+	{
+		return Item<KevlarItem>(id, tier, null, item =>
+		{
+			item.kevlar = Piece("Kevlar", item.transform, id, HeroAttachPointId.Chest);
+			item.kevlar.heroAvatar = avatar;
+			item.pants = Piece("Pants", item.transform, id, HeroAttachPointId.Hip);
+			item.naked = Piece("Naked", item.transform, id, HeroAttachPointId.Spine);
+			item.price = 100;
+		});
+	}
+
+	static HelmetItem Helmet(string id, ItemRarity tier)
+	{
+		return Item<HelmetItem>(id, tier, null, item =>
+		{
+			item.helmet = Piece("Helmet", item.transform, id, HeroAttachPointId.Head);
+			item.price = 50;
+		});
+	}
+
+	// An armour piece: the look it gives the hero and the piece that flies off when it is shot away.
+	static ArmourPiece Piece(string name, Transform item, string itemId, HeroAttachPointId attachPoint)
+	{
+		var piece = Defaults(GameAssets.Add<ArmourPiece>(name, item));
+		piece.material = Mat(itemId + name);
+		piece.heroMesh = Box(new Vector3(0.5f, 0.5f, 0.5f));
+		piece.attachPoint = piece.flyFromSpawnPoint = attachPoint;
+		piece.renderers = new Renderer[] { Model("Model", piece.transform, Vector3.one * 0.4f, itemId + name) };
+		piece.flyOffEffect = GameAssets.Prefab(itemId + name + "FlyOff", go =>
+		{
+			go.AddComponent<Rigidbody>();
+			Model("Model", go.transform, Vector3.one * 0.4f, itemId + name);
+		});
+		return piece;
+	}
+
+	static Weapon WeaponPrefab(string id, float damage, float rate, int clip, Projectile bullet)
+	{
+		return GameAssets.Prefab(id + "Weapon", go =>
+		{
+			var weapon = Defaults(go.AddComponent<Weapon>());
+			weapon.baseDamage = damage;
+			weapon.bulletsPerSecond = rate;
+			weapon.ammoMax = clip;
+			weapon.projectile = bullet;
+			weapon.automatic = rate > 5f;
+			var model = Model("Model", go.transform, new Vector3(0.15f, 0.3f, 1f), "Weapon");
+			model.gameObject.AddComponent<ProxyMesh>().mesh = model.GetComponent<MeshFilter>().sharedMesh;
+			weapon.primaryAttachment = model.transform;
+			weapon.renderers = new Renderer[] { model };
+			weapon.muzzel = GameAssets.Object("Muzzle", model.transform).transform;
+		}).GetComponent<Weapon>();
+	}
+
+	static void Attribute(WeaponAttribute attribute, int unlockLevel, string headingId)
+	{
+		attribute.unlockLevel = unlockLevel;
+		attribute.headingId = headingId;
+		attribute.icon = Mat(headingId);
+	}
+
+	// A weapon card of the armoury's list: icon, blueprint bar, price tag and rarity.
+	static void CarouselElement(GameObject go, RarityGraphicDefinition[] rarities, WeaponOffer purchaseOffer)
+	{
+		var menuElement = Defaults(go.AddComponent<ScrollingMenuElement>());
+		var card = Defaults(go.AddComponent<InventoryItemCarouselElement>());
+		card.menuElement = menuElement;
+		card.purchaseOffer = purchaseOffer;
+		card.backgroundRenderers = new Renderer[] { Model("Background", go.transform, new Vector3(3f, 1.5f, 0.1f), "CardBackground") };
+		menuElement.focusedActive = new[] { GameAssets.Object("FocusFrame", go.transform) };
+		card.weaponUIMount = Mount("Icon", go.transform);
+		card.bar = Bar("BlueprintBar", go.transform);
+		card.specialObject = GameAssets.Object("Special", go.transform);
+		card.specialTimer = GameAssets.Text("Timer", card.specialObject.transform);
+		card.priceTag = GameAssets.Object("PriceTag", go.transform);
+		card.priceText = GameAssets.Text("Price", card.priceTag.transform);
+		card.levelText = GameAssets.Text("Level", go.transform);
+		card.lockedIcon = GameAssets.Object("Locked", go.transform);
+		card.lockedIconName = GameAssets.Text("LockedName", go.transform);
+		card.tickIcon = GameAssets.Object("Tick", go.transform);
+		card.upgradeIconRenderer = Model("UpgradeIcon", go.transform, Vector3.one * 0.3f, "UpgradeIcon");
+		card.upgradeNotAvailabeMaterial = Mat("CardNoUpgrade");
+		card.upgradeAvailableMaterial = Mat("CardUpgradeAvailable");
+		card.upgradeAffordableMaterial = Mat("CardUpgradeAffordable");
+		card.lockedMaterial = Mat("CardLocked");
+		card.rarityDefinitions = rarities;
+		card.weaponTier = GameAssets.Text("Tier", go.transform);
+		card.teirIcon = Model("TierIcon", go.transform, Vector3.one * 0.3f, "TierIcon");
+	}
+
+	// The weapon's popup: stats, blueprint bar, assemble/upgrade and equip buttons (their Invokers call the methods).
+	static void WeaponPopup(GameObject go, RarityGraphicDefinition[] rarities)
+	{
+		var popup = Defaults(go.AddComponent<WeaponItemPopup>());
+		popup.menuAnimator = go.GetComponent<Animator>();
+		popup.menuOff = GameAssets.Clip("WeaponItemPopupOff", 0.25f);
+		popup.weaponDisplay = UpgradeDisplay(GameAssets.Object("WeaponDisplay", go.transform));
+		popup.centerAnchor = GameAssets.Object("CenterAnchor", go.transform).transform;
+		popup.panelAnchor = GameAssets.Object("PanelAnchor", go.transform).transform;
+		popup.panelAnchor.localPosition = new Vector3(-3f, 0f, 0f);
+		popup.leftPanel = GameAssets.Object("LeftPanel", go.transform);
+		popup.rightPanel = GameAssets.Object("RightPanel", go.transform);
+		var left = popup.leftPanel.transform;
+		var right = popup.rightPanel.transform;
+		popup.blueprintsHelp = GameAssets.Prefab("BlueprintsHelpTip", tip => GameAssets.Text("Text", tip.transform));
+		popup.weaponTitle = GameAssets.Text("Title", right);
+		popup.weaponTier = GameAssets.Text("Tier", right);
+		popup.teirIcon = Model("TierIcon", right, Vector3.one * 0.3f, "TierIcon");
+		popup.weaponTierBackground = new Material(Mat("TierBackground"));
+		popup.weaponLevel = GameAssets.Text("Level", right);
+		popup.weaponLevelCount = GameAssets.Text("LevelCount", right);
+		popup.weaponLevelTotal = GameAssets.Text("LevelTotal", right);
+		popup.equip = GameAssets.Object("EquipButton", right);
+		popup.equipDisabled = GameAssets.Object("EquipButtonDisabled", right);
+		popup.buyUpgrade = GameAssets.Object("UpgradeButton", right);
+		popup.upgradePrice = GameAssets.Text("Price", popup.buyUpgrade.transform);
+		popup.upgradeButtonText = GameAssets.Text("Text", popup.buyUpgrade.transform);
+		popup.lockedUpgrade = GameAssets.Object("UpgradeButtonLocked", right);
+		popup.lockedPrice = GameAssets.Text("Price", popup.lockedUpgrade.transform);
+		popup.upgradeButtonText2 = GameAssets.Text("Text", popup.lockedUpgrade.transform);
+		popup.partsBar = Bar("BlueprintBar", right);
+		popup.xpMultiplier = GameAssets.Text("XpMultiplier", left);
+		popup.xpMultiplier2 = GameAssets.Text("XpMultiplier2", left);
+		popup.xpMultiplierUpgrade = GameAssets.Text("XpMultiplierUpgrade", left);
+		for (int i = 0; i < 4; i++)
+		{
+			var stat = GameAssets.Add<WeaponStatDisplay>("Stat" + i, left);
+			stat.statName = GameAssets.Text("Name", stat.transform);
+			stat.value = GameAssets.Text("Value", stat.transform);
+			stat.upgradeValue = GameAssets.Text("Upgrade", stat.transform);
+			stat.iconRenderer = Model("Icon", stat.transform, Vector3.one * 0.3f, "StatIcon");
+		}
+		for (int i = 0; i < 3; i++)
+		{
+			var attribute = Defaults(GameAssets.Add<WeaponAttributeDisplay>("Attribute" + i, left));
+			attribute.statName = GameAssets.Text("Name", attribute.transform);
+			attribute.backgroundRenderer = Model("Background", attribute.transform, new Vector3(2f, 0.4f, 0.1f), "AttributeBackground");
+			attribute.backgroundLocked = Mat("AttributeLocked");
+			attribute.backgroundUnlocked = Mat("AttributeUnlocked");
+			attribute.iconRenderer = Model("Icon", attribute.transform, Vector3.one * 0.3f, "AttributeIcon");
+			attribute.tickIcon = GameAssets.Object("Tick", attribute.transform);
+			attribute.lockIcon = GameAssets.Object("Lock", attribute.transform);
+		}
+		popup.damageStatIcon = Mat("StatDamage");
+		popup.bulletsPerSecondIcon = Mat("StatRateOfFire");
+		popup.capacityIcon = Mat("StatCapacity");
+		popup.bulletSpeedIcon = Mat("StatBulletSpeed");
+		popup.chargeTimeIcon = Mat("StatChargeTime");
+		popup.tierDefinition = rarities;
+	}
+
+	// The weapon on show with its blueprint, animated by the unlock and upgrade clips.
+	static WeaponUpgradePopup UpgradeDisplay(GameObject go)
+	{
+		var display = Defaults(go.AddComponent<WeaponUpgradePopup>());
+		display.weapon = Mount("Weapon", go.transform);
+		display.blueprint = Mount("Blueprint", go.transform);
+		display.unlock = GameAssets.Clip("WeaponUnlock", 2f);
+		display.upgrade = GameAssets.Clip("WeaponUpgrade", 2.3f);
+		display.Animator = GameAssets.AnimatorWith(GameAssets.Object("Animation", go.transform), display.upgrade, display.unlock);
+		display.screenFlash = GameAssets.Prefab("ScreenFlash", flash => Model("Flash", flash.transform, new Vector3(20f, 12f, 0.1f), "ScreenFlash"));
+		return display;
+	}
+
+	static WeaponUIMount Mount(string name, Transform parent)
+	{
+		var mount = Defaults(GameAssets.Add<WeaponUIMount>(name, parent));
+		var pivot = GameAssets.Object("Pivot", mount.transform).transform;
+		mount.mount = GameAssets.Object("Mount", pivot).transform;
+		mount.primaryMount = GameAssets.Object("Primary", mount.mount).transform;
+		mount.secondaryMount = GameAssets.Object("Secondary", mount.mount).transform;
+		mount.iconBounds = new Bounds(Vector3.zero, new Vector3(2.5f, 1.2f, 1f));
+		mount.outlineMaterial = Mat("WeaponOutline");
+		mount.blueprintMaterial = Mat("WeaponBlueprint");
+		return mount;
+	}
+
+	static InventoryItemBar Bar(string name, Transform parent)
+	{
+		var bar = Defaults(GameAssets.Add<InventoryItemBar>(name, parent));
+		bar.upgradeBarText = GameAssets.Text("Text", bar.transform);
+		bar.fillRenderer = Model("Fill", bar.transform, new Vector3(1f, 0.2f, 0.05f), "BarFill");
+		bar.backgroundRenderer = Model("Background", bar.transform, new Vector3(1f, 0.2f, 0.05f), "BarBackground");
+		bar.iconRenderer = Model("Icon", bar.transform, Vector3.one * 0.3f, "BarIcon");
+		bar.iconAnimator = GameAssets.AnimatorWith(bar.iconRenderer.gameObject, GameAssets.Clip("Default", 1f, true), GameAssets.Clip("UpgradeAvailable", 1f, true));
+		bar.barAnimator = GameAssets.AnimatorWith(bar.gameObject, GameAssets.Clip("Idle", 1f, true), GameAssets.Clip("Full", 0.3f));
+		bar.noUpgradeFill = Mat("BarNoUpgradeFill");
+		bar.noUpgradeBackground = Mat("BarNoUpgradeBackground");
+		bar.noUpgradeIcon = Mat("BarNoUpgradeIcon");
+		bar.availableUpgradeFill = Mat("BarAvailableUpgradeFill");
+		bar.availableUpgradeBackground = Mat("BarAvailableUpgradeBackground");
+		bar.availableUpgradeIcon = Mat("BarAvailableUpgradeIcon");
+		bar.affordableUpgradeFill = Mat("BarAffordableUpgradeFill");
+		bar.affordableUpgradeBackground = Mat("BarAffordableUpgradeBackground");
+		bar.affordableUpgradeIcon = Mat("BarAffordableUpgradeIcon");
+		return bar;
+	}
+
+	// ---- small builders, also used by Billing.cs ----
+
+	// Unity serialises empty arrays and lists, "" strings and default instances of [Serializable] classes where a
+	// prefab sets nothing; components added here start the same way.
+	internal static T Defaults<T>(T component) where T : Component
+	{
+		for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
+		{
+			foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				var t = f.FieldType;
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(component) != null)
+				{
+					continue;
+				}
+				if (t == typeof(string))
+				{
+					f.SetValue(component, "");
+				}
+				else if (t.IsArray)
+				{
+					f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+				}
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					f.SetValue(component, Activator.CreateInstance(t));
+				}
+				else if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					f.SetValue(component, Activator.CreateInstance(t));
+				}
+			}
+		}
+		return component;
+	}
+
+	internal static Material Mat(string name)
+	{
+		if (!materials.TryGetValue(name, out var material))
+		{
+			materials[name] = material = new Material(Shader.Find("MajorMayhem/Unlit")) { name = name };
+		}
+		return material;
+	}
+
+	internal static MeshRenderer Model(string name, Transform parent, Vector3 size, string material)
+	{
+		var go = GameAssets.Object(name, parent);
+		go.AddComponent<MeshFilter>().sharedMesh = Box(size);
+		var renderer = go.AddComponent<MeshRenderer>();
+		renderer.sharedMaterial = Mat(material);
+		return renderer;
+	}
+
+	static Mesh Box(Vector3 size)
+	{
+		var mesh = new Mesh();
+		var e = size * 0.5f;
+		var v = new Vector3[8];
+		for (int i = 0; i < 8; i++)
+		{
+			v[i] = new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+		}
+		mesh.vertices = v;
+		mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+		mesh.RecalculateNormals();
+		return mesh;
+	}
+}

@@ -1,0 +1,111 @@
+// J18: the armoury lists the items; a card assembles or upgrades a weapon with coins and blueprint parts, or refuses when
+// short; the weapon popup equips; the equipped weapon, kevlar and helmet are saved and worn by the armoury's avatar.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ArmouryTests : GameTest
+{
+	static void OpenArmoury()
+	{
+		UIFlowController.ShowArmoury();
+		Engine.Run(3f, 0.1f);
+	}
+
+	static InventoryItemCarouselElement Card(string itemId)
+	{
+		return Object.FindObjectsOfType<InventoryItemCarouselElement>().Single(c => c.WeaponItem.ItemId == itemId);
+	}
+
+	static WeaponItemPopup Popup()
+	{
+		var popup = UIPopupMananger.GetInstance().GetCurrentMenu();
+		return popup != null ? popup.GetComponent<WeaponItemPopup>() : null;
+	}
+
+	static int Coins => VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
+
+	[Fact]
+	public void ACardAssemblesAWeaponFromPartsAndCoinsAndTheEquippedLoadoutIsSavedAndWorn()
+	{
+		Boot(12f);
+		OpenArmoury();
+		Assert.Equal("ArmouryMenu", CurrentMenu());
+		Assert.Equal(8, Object.FindObjectsOfType<InventoryItemCarouselElement>().Length);
+		Assert.Equal("pistol", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.True(Card("pistol").menuElement.InFocus);
+
+		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "smg");
+		smg.AddParts(1);
+		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 2000, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
+		Card("smg").OnClick();
+		Engine.Run(1f, 0.1f);
+		Assert.True(Popup().buyUpgrade.activeSelf);
+		Popup().TryUpgradeWeapon();
+		Engine.Run(4f, 0.1f);
+		Assert.Null(Popup());
+		Assert.Equal(1, smg.ItemLevel);
+		Assert.Equal(1500, Coins);
+		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
+
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		beret.Own();
+		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
+		Object.FindObjectOfType<CostumeMenu>().NextHelmet();
+		Object.FindObjectOfType<CostumeMenu>().NextKevlar();
+		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
+		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
+		LoadSaveManager.Save();
+
+		Restart();
+		Boot(12f);
+		OpenArmoury();
+		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.Equal(1, smg.ItemLevel);
+		Assert.Equal("helmet_beret", LoadoutManager.EquippedHelmet.ItemId);
+		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
+	}
+
+	[Fact]
+	public void AnUpgradeIsRefusedWhenCoinsOrPartsAreShortAndALockedBlueprintOnlySaysWhereToFindIt()
+	{
+		Boot(12f);
+		OpenArmoury();
+
+		Card("smg").OnClick();
+		var message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("smg").WeaponItem.GetLocalisedName()), message.info.text);
+		message.Dismiss();
+		Engine.Run(1f, 0.1f);
+		Card("shotgun").OnClick();
+		message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("shotgun").WeaponItem.GetLocalisedName()), message.info.text);
+		message.Dismiss();
+		Engine.Run(1f, 0.1f);
+
+		// The default pistol (level 1) needs 2 parts and, being standard, 500 coins a part to reach level 2.
+		var pistol = LoadoutManager.EquippedWeapon;
+		Card("pistol").OnClick();
+		Engine.Run(1f, 0.1f);
+		Assert.False(Popup().buyUpgrade.activeSelf);
+		Assert.True(Popup().lockedUpgrade.activeSelf);
+		pistol.AddParts(2);
+		Popup().Dismiss();
+		Engine.Run(1f, 0.1f);
+		Card("pistol").OnClick();
+		Engine.Run(1f, 0.1f);
+		Assert.True(Popup().buyUpgrade.activeSelf);
+		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
+		Popup().TryUpgradeWeapon();
+		Engine.Run(3f, 0.1f);
+		Assert.Equal(1, pistol.ItemLevel);
+		Assert.Equal(999, Coins);
+		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 1, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
+		Popup().TryUpgradeWeapon();
+		Engine.Run(3f, 0.1f);
+		Assert.Equal(2, pistol.ItemLevel);
+		Assert.Equal(0, Coins);
+		Assert.False(Popup().buyUpgrade.activeSelf);
+	}
+}
