@@ -1,5 +1,6 @@
 public enum LeftTimeType
 {
 	Gems,
-	Coins
+	Coins,
+	Energy
 }

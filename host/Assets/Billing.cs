@@ -1,0 +1,148 @@
+// The host's billing, ad and publisher-SDK assets (J20, J22, J32): the BillingManager with the real-money products
+// (GameChanger and RewardDoubler, each with its shop card), the AdManager, the free-currency ad buttons of the armoury,
+// the reward doubler's upsell popup, and the start panel with the agreement tick box (PrivacyHelpers) and the start
+// button (MMUIHelpers.StartGame). Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+static class MonetisationAssets
+{
+	static void AddTo(GameAssets.Catalog c)
+	{
+		BootAssets.Persistent(c, "BillingManager", go => go.AddComponent<BillingManager>());
+		BootAssets.Persistent(c, "AdManager", go => go.AddComponent<AdManager>());
+
+		var shopCard = GameAssets.Prefab("RealMoneyShopItem", go =>
+		{
+			LoadoutAssets.Defaults(go.AddComponent<ScrollingMenuElement>());
+			var card = go.AddComponent<RealMoneyShopItem>();
+			card.title = GameAssets.Text("Title", go.transform);
+			card.price = GameAssets.Text("Price", go.transform);
+			card.iconParent = GameAssets.Object("Icon", go.transform).transform;
+		}).GetComponent<RealMoneyShopItem>();
+		BootAssets.Persistent(c, "InAppPurchases", go =>
+		{
+			Product("GameChanger", 499, go.transform, shopCard).AddComponent<GameChangerPurchase>();
+			Product("RewardDoubler", 199, go.transform, shopCard).AddComponent<RewardDoublerPurchase>();
+		});
+
+		c.popups.Add(GameAssets.Menu("RewardDoublerUpsellPopup", go =>
+		{
+			var popup = go.AddComponent<RewardDoublerUpsellPopup>();
+			popup.background = Bubble("Background", go.transform, GameAssets.Text("Offer", go.transform).transform);
+			popup.dismissButton = GameAssets.Object("DismissButton", go.transform);
+			var buy = GameAssets.Add<InAppPurchaseButton>("BuyButton", go.transform);
+			buy.iapId = "RewardDoubler";
+			buy.buttonText = GameAssets.Text("Price", buy.transform);
+			popup.iapIconParent = GameAssets.Object("Icon", go.transform).transform;
+			popup.defaultIAPIcon = GameAssets.Prefab("RewardDoublerIcon", icon => LoadoutAssets.Model("Model", icon.transform, Vector3.one * 0.5f, "RewardDoublerIcon"));
+			var display = go.AddComponent<RewardDoublerActivatedDisplay>();
+			display.notActive = GameAssets.Object("NotActive", go.transform);
+			display.active = GameAssets.Object("Active", go.transform);
+		}));
+
+		var rewardCoin = GameAssets.Prefab("RewardCoin", go =>
+		{
+			go.AddComponent<Coin>();
+			LoadoutAssets.Model("Model", go.transform, Vector3.one * 0.2f, "Coin");
+		}).GetComponent<Coin>();
+		c.menuScene.Add(() =>
+		{
+			// The armoury's "free currency" button: the energy, gem or coin ad offer, whichever is due.
+			var ads = GameAssets.Add<ShopCurrencyAdButton>("FreeCurrencyAdButton");
+			ads.energyAdButton = AdItem("EnergyAd", ads.transform, StatID.CurrencyEnergy, LeftTimeType.Energy, rewardCoin);
+			ads.gemsAdButton = AdItem("GemsAd", ads.transform, StatID.CurrencyGems, LeftTimeType.Gems, rewardCoin);
+			ads.coinsAdButton = AdItem("CoinsAd", ads.transform, StatID.CurrencyCoins, LeftTimeType.Coins, rewardCoin);
+			var targets = new[] { CoinTweenTarget.TweenTarget.ArmouryEnergy, CoinTweenTarget.TweenTarget.ArmouryGems, CoinTweenTarget.TweenTarget.ArmouryCoins };
+			foreach (var target in targets)
+			{
+				GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
+			}
+
+			// The start panel: the agreement tick box and the start button.
+			var start = GameAssets.Add<MMUIHelpers>("StartPanel");
+			var privacy = start.gameObject.AddComponent<PrivacyHelpers>();
+			privacy.select = GameAssets.Object("AgreementTicked", start.transform);
+			privacy.noSelect = GameAssets.Object("AgreementNotTicked", start.transform);
+		});
+
+		c.processStart.Add(() =>
+		{
+			// A new process starts with no one-time reward doubler.
+			RewardDoublerManager.onRewardDoublerEnabled = RewardDoublerManager.onRewardDoublerDisabled = null;
+			RewardDoublerManager.SuspendOneTimeRewardDoubler();
+			// The popup the purchase failure shows in; added only where the menus' own file gives none.
+			if (!c.popups.Exists(p => p.name == "GenericPopup"))
+			{
+				c.popups.Add(GameAssets.Menu("GenericPopup", GenericPopupPrefab));
+			}
+		});
+	}
+
+	// A real-money product of the store, with its shop item (shown with the real-money card).
+	static GameObject Product(string id, int usdCents, Transform parent, RealMoneyShopItem card)
+	{
+		var go = GameAssets.Object(id, parent);
+		var purchase = LoadoutAssets.Defaults(go.AddComponent<InAppPurchase>());
+		purchase.id = id;
+		purchase.productType = InAppPurchase.ProductType.Nonconsumable;
+		purchase.currencyType = CurrencyType.RealMoney;
+		purchase.USDCents = usdCents;
+		var shopItem = LoadoutAssets.Defaults(go.AddComponent<ShopItem>());
+		shopItem.categories.Add(ShopItem.ShopItemCategory.Unlocks);
+		shopItem.titleId = "ID_TITLE_" + id.ToUpper();
+		shopItem.overridePrefab = card;
+		return go;
+	}
+
+	static GameObject AdItem(string name, Transform parent, StatID currency, LeftTimeType leftType, Coin rewardCoin)
+	{
+		var item = LoadoutAssets.Defaults(GameAssets.Add<ShopCurrencyAdItem>(name, parent));
+		item.currencyId = currency;
+		item.leftType = leftType;
+		item.rewardEffect = rewardCoin;
+		item.icon = GameAssets.Object("Icon", item.transform);
+		item.adsAvailable = GameAssets.Object("WatchAdButton", item.transform);
+		item.noAdsAvailable = GameAssets.Object("NoAds", item.transform);
+		item.rewardText = GameAssets.Text("Reward", item.adsAvailable.transform);
+		item.timerText = GameAssets.Text("Timer", item.noAdsAvailable.transform);
+		item.noAdsText = GameAssets.Text("NoAdsText", item.noAdsAvailable.transform);
+		if (leftType != LeftTimeType.Energy)
+		{
+			item.leftTimers_txt = GameAssets.Text("AdsLeftToday", item.transform);
+		}
+		return item.gameObject;
+	}
+
+	static void GenericPopupPrefab(GameObject go)
+	{
+		var popup = LoadoutAssets.Defaults(go.AddComponent<GenericPopup>());
+		var text = GameAssets.Object("Text", go.transform).transform;
+		popup.heading = GameAssets.Text("Heading", go.transform);
+		popup.info = GameAssets.Text("Info", text);
+		popup.textBubbleBackground = Bubble("TextBubble", go.transform, text);
+		popup.background = Bubble("Background", go.transform, text);
+		popup.leftButton = Button("LeftButton", go.transform, out popup.leftText);
+		popup.rightButton = Button("RightButton", go.transform, out popup.rightText);
+		popup.centerButton = Button("CenterButton", go.transform, out popup.centerText);
+		popup.dismissButton = GameAssets.Object("DismissButton", go.transform);
+		popup.loadingIcon = GameAssets.Object("LoadingIcon", go.transform);
+	}
+
+	static UIElement Button(string name, Transform parent, out TextMeshPro label)
+	{
+		var button = GameAssets.Object(name, parent, typeof(BoxCollider)).AddComponent<UIElement>();
+		label = GameAssets.Text("Label", button.transform);
+		return button;
+	}
+
+	static StretchyBubbleBackground Bubble(string name, Transform parent, Transform content)
+	{
+		var bubble = LoadoutAssets.Defaults(GameAssets.Add<StretchyBubbleBackground>(name, parent));
+		bubble.content = content;
+		bubble.gameObject.AddComponent<MeshFilter>();
+		bubble.gameObject.AddComponent<MeshRenderer>().sharedMaterial = LoadoutAssets.Mat("Bubble");
+		return bubble;
+	}
+}
