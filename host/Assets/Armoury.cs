@@ -118,6 +118,8 @@ static class LoadoutAssets
 			var costume = go.AddComponent<CostumeMenu>();
 			costume.helmetName = GameAssets.Text("HelmetName", go.transform);
 			costume.kevlarName = GameAssets.Text("KevlarName", go.transform);
+			costume.buyButton = GameAssets.Object("BuyButton", go.transform);
+			costume.buyPrice = GameAssets.Text("Price", costume.buyButton.transform);
 		}));
 		c.popups.Add(GameAssets.Menu("WeaponItemPopup", go => WeaponPopup(go, rarities)));
 		c.popups.Add(GameAssets.Menu("WeaponUpgradePopup", go => UpgradeDisplay(go)));

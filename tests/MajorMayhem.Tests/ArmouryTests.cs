@@ -9,7 +9,7 @@ public class ArmouryTests : GameTest
 	static void OpenArmoury()
 	{
 		UIFlowController.ShowArmoury();
-		Engine.Run(3f, 0.1f);
+		Engine.Run(3f, 1f / 30f);
 	}
 
 	static InventoryItemCarouselElement Card(string itemId)
@@ -39,22 +39,28 @@ public class ArmouryTests : GameTest
 		smg.AddParts(1);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 2000, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Card("smg").OnClick();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		Popup().TryUpgradeWeapon();
-		Engine.Run(4f, 0.1f);
+		Engine.Run(4f, 1f / 30f);
 		Assert.Null(Popup());
 		Assert.Equal(1, smg.ItemLevel);
 		Assert.Equal(1500, Coins);
 		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
+		foreach (var weapon in new[] { "pistol", "smg" })
+		{
+			Card(weapon).OnClick();
+			Engine.Run(1f, 1f / 30f);
+			Popup().EquipWeapon();
+			Engine.Run(1f, 1f / 30f);
+			Assert.Equal(weapon, LoadoutManager.EquippedWeapon.ItemId);
+		}
 
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
 		beret.Own();
 		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
 		Object.FindObjectOfType<CostumeMenu>().NextHelmet();
-		Object.FindObjectOfType<CostumeMenu>().NextKevlar();
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
-		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
 
@@ -64,6 +70,7 @@ public class ArmouryTests : GameTest
 		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
 		Assert.Equal(1, smg.ItemLevel);
 		Assert.Equal("helmet_beret", LoadoutManager.EquippedHelmet.ItemId);
+		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 	}
 
@@ -77,35 +84,71 @@ public class ArmouryTests : GameTest
 		var message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("smg").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 		Card("shotgun").OnClick();
 		message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("shotgun").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 
 		// The default pistol (level 1) needs 2 parts and, being standard, 500 coins a part to reach level 2.
 		var pistol = LoadoutManager.EquippedWeapon;
 		Card("pistol").OnClick();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 		Assert.False(Popup().buyUpgrade.activeSelf);
 		Assert.True(Popup().lockedUpgrade.activeSelf);
 		pistol.AddParts(2);
 		Popup().Dismiss();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 		Card("pistol").OnClick();
-		Engine.Run(1f, 0.1f);
+		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Popup().TryUpgradeWeapon();
-		Engine.Run(3f, 0.1f);
+		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(1, pistol.ItemLevel);
 		Assert.Equal(999, Coins);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 1, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Popup().TryUpgradeWeapon();
-		Engine.Run(3f, 0.1f);
+		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(2, pistol.ItemLevel);
 		Assert.Equal(0, Coins);
 		Assert.False(Popup().buyUpgrade.activeSelf);
+	}
+
+	[Fact]
+	public void ACostumeNotOwnedIsShownOnTheAvatarUntilBoughtWithGems()
+	{
+		Boot(12f);
+		OpenArmoury();
+		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
+		var menu = Object.FindObjectOfType<CostumeMenu>();
+		var avatar = Object.FindObjectOfType<HeroCostume>();
+		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "kevlar_commando");
+
+		menu.NextKevlar();
+		Assert.Same(commando.kevlar, avatar.kevlar);
+		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.True(menu.buyButton.activeSelf);
+		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
+		Assert.True(gems < commando.price);
+		menu.BuyItemOnTrial();
+		Assert.False(commando.IsOwned());
+
+		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
+		menu.BuyItemOnTrial();
+		Assert.True(commando.IsOwned());
+		Assert.Equal("kevlar_commando", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal(0, VirtualCurrencyManager.GetTotal(StatID.CurrencyGems));
+		Assert.False(menu.buyButton.activeSelf);
+
+		// Trying one on and leaving puts the worn one back.
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		menu.NextHelmet();
+		Assert.Same(beret.helmet, avatar.helmet);
+		UIMenuManager.GetInstance().PopTransitionMenu();
+		Engine.Run(1f, 1f / 30f);
+		Assert.Same(LoadoutManager.EquippedHelmet.helmet, avatar.helmet);
+		Assert.NotSame(beret.helmet, avatar.helmet);
 	}
 }

@@ -2,53 +2,88 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 
-// The "CostumeMenu" UIMenu: the podium turns to the costume camera and the owned helmets and kevlars can be worn.
+// The "CostumeMenu" UIMenu: the podium turns to the costume camera and the helmets and kevlars are tried on in turn.
+// Owned ones are worn; others are shown on the hero with their price until bought (InventoryItem.TryPurcahseItem).
 public class CostumeMenu : MonoBehaviour
 {
 	public TextMeshPro helmetName;
 	public TextMeshPro kevlarName;
+	public GameObject buyButton;
+	public TextMeshPro buyPrice;
+
+	InventoryItem onTrial;
+
+	void Awake()
+	{
+		GetComponent<UIMenu>().onTransitionOff += transition => TryOn(null);
+	}
 
 	public void DisplayCostumeMenu()
 	{
 		PodiumMenuBackground.TransitionsToCostumeState();
-		ShowEquipped();
+		TryOn(null);
 	}
 
 	public void NextHelmet()
 	{
-		WearNext(LoadoutManager.helmetItems, LoadoutManager.EquippedHelmet);
+		TryOn(Next(LoadoutManager.helmetItems, LoadoutManager.EquippedHelmet));
 	}
 
 	public void NextKevlar()
 	{
-		WearNext(LoadoutManager.kevlarItems, LoadoutManager.EquippedKevlar);
+		TryOn(Next(LoadoutManager.kevlarItems, LoadoutManager.EquippedKevlar));
 	}
 
-	void WearNext<T>(List<T> items, T equipped) where T : InventoryItem
+	public void BuyItemOnTrial()
 	{
-		int start = items.IndexOf(equipped);
-		for (int i = 1; i <= items.Count; i++)
+		InventoryItem item = onTrial;
+		item.TryPurcahseItem((success, error) =>
 		{
-			T item = items[(start + i) % items.Count];
-			if (item.IsOwned())
+			if (success)
 			{
-				item.Equip();
-				LoadSaveManager.MarkDirty();
-				break;
+				TryOn(item);
+			}
+		});
+	}
+
+	T Next<T>(List<T> items, T equipped) where T : InventoryItem
+	{
+		int start = items.IndexOf(onTrial as T ?? equipped);
+		return items[(start + 1) % items.Count];
+	}
+
+	void TryOn(InventoryItem item)
+	{
+		onTrial = item != null && !item.IsOwned() ? item : null;
+		if (item != null && item.IsOwned())
+		{
+			item.Equip();
+			LoadSaveManager.MarkDirty();
+		}
+		foreach (HeroCostume costume in FindObjectsOfType<HeroCostume>())
+		{
+			costume.UpdateCostumeFromLoadout();
+			if (onTrial is HelmetItem)
+			{
+				costume.PreviewHelmetItem((HelmetItem)onTrial);
+			}
+			else if (onTrial is KevlarItem)
+			{
+				costume.PreviewKevlarItem((KevlarItem)onTrial);
 			}
 		}
-		ShowEquipped();
-	}
-
-	void ShowEquipped()
-	{
-		if (helmetName != null && LoadoutManager.EquippedHelmet != null)
+		if (helmetName != null)
 		{
-			helmetName.text = LoadoutManager.EquippedHelmet.GetLocalisedName();
+			helmetName.text = (onTrial as HelmetItem ?? LoadoutManager.EquippedHelmet).GetLocalisedName();
 		}
-		if (kevlarName != null && LoadoutManager.EquippedKevlar != null)
+		if (kevlarName != null)
 		{
-			kevlarName.text = LoadoutManager.EquippedKevlar.GetLocalisedName();
+			kevlarName.text = (onTrial as KevlarItem ?? LoadoutManager.EquippedKevlar).GetLocalisedName();
+		}
+		if (buyButton != null)
+		{
+			buyButton.SetActive(onTrial != null);
+			buyPrice.text = onTrial != null ? onTrial.GetLocalisedPurchasePriceString() : "";
 		}
 	}
 }
