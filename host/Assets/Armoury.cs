@@ -102,11 +102,24 @@ static class LoadoutAssets
 		}).GetComponent<WeaponOffer>();
 		var element = GameAssets.Prefab("WeaponCarouselElement", go => CarouselElement(go, rarities, purchaseOffer)).GetComponent<InventoryItemCarouselElement>();
 
+		// The armoury's companion tells of cases to open before a mission, in a speech bubble.
+		var bubble = GameAssets.Prefab("ArmourySpeechBubble", go =>
+		{
+			var speech = Defaults(go.AddComponent<SpeechBubble>());
+			speech.onAnimation = GameAssets.Clip("SpeechBubbleOn", 0.3f);
+			speech.offAnimation = GameAssets.Clip("SpeechBubbleOff", 0.3f);
+			speech.animator = GameAssets.AnimatorWith(go, speech.onAnimation, speech.offAnimation);
+			speech.scaleNode = GameAssets.Object("Scale", go.transform).transform;
+			speech.bubble = GameAssets.Object("Bubble", speech.scaleNode).transform;
+			speech.speechText = GameAssets.Text("Text", speech.bubble);
+			speech.background = MonetisationAssets.Bubble("Background", speech.bubble, speech.speechText.transform);
+		}).GetComponent<SpeechBubble>();
 		c.menus.Add(GameAssets.Menu("ArmouryMenu", go =>
 		{
 			var armoury = Defaults(go.AddComponent<ArmouryMenu>());
 			armoury.weaponCarouselElementPrefab = element;
 			armoury.itemCounter = GameAssets.Text("ItemCounter", go.transform);
+			armoury.tutorialBubblePrefab = bubble;
 			var scroll = GameAssets.Object("WeaponList", go.transform);
 			armoury.scrollingMenu = Defaults(scroll.AddComponent<ScrollingMenu>());
 			var drag = armoury.scrollingMenu.dragScroll = Defaults(scroll.AddComponent<UIDragScroll>());
@@ -126,8 +139,9 @@ static class LoadoutAssets
 
 		c.menuScene.Add(() =>
 		{
-			// The armoury's avatar on the podium wears the equipped kevlar and helmet.
-			GameAssets.Add<HeroCostume>("ArmouryAvatar");
+			// The armoury's avatar on the podium wears the equipped kevlar and helmet; its companion talks.
+			var podium = GameAssets.Add<HeroCostume>("ArmouryAvatar");
+			podium.gameObject.AddComponent<Companion>().popupAvatars = new[] { Mat("CompanionDefault"), Mat("CompanionDistressed") };
 			// The armoury button's badge counts the weapon upgrades the player can afford.
 			var badge = Defaults(GameAssets.Add<WeaponsUpgradeBadge>("ArmouryButtonBadge"));
 			badge.counter = GameAssets.Text("Counter", badge.transform);
@@ -136,12 +150,8 @@ static class LoadoutAssets
 
 		c.processStart.Add(() =>
 		{
-			LoadoutManager.items.Clear();
-			LoadoutManager.weaponItems.Clear();
-			LoadoutManager.kevlarItems.Clear();
-			LoadoutManager.helmetItems.Clear();
-			((IDictionary)typeof(LoadoutManager).GetField("inventoryItemMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-			LoadoutManager.onWeaponChanged = LoadoutManager.onKevlarChanged = LoadoutManager.onHelmetChanged = null;
+			FreshStatics(typeof(LoadoutManager));
+			// The level definitions are made afresh in each process; the item prefabs point at them.
 			foreach (var link in missions)
 			{
 				link.item.missionRequired = LevelController.GetLevelDefinition(link.mission);
@@ -176,6 +186,7 @@ static class LoadoutAssets
 		return registered;
 	}
 
+	// Costumes are bought for gems in the costume menu; reward cases give weapon blueprints, the only ones that mount.
 	static KevlarItem Kevlar(string id, ItemRarity tier, HeroAvatar avatar)
 	{
 		return Item<KevlarItem>(id, tier, null, item =>
@@ -185,6 +196,7 @@ static class LoadoutAssets
 			item.pants = Piece("Pants", item.transform, id, HeroAttachPointId.Hip);
 			item.naked = Piece("Naked", item.transform, id, HeroAttachPointId.Spine);
 			item.price = 100;
+			item.canAppearInRewardCase = false;
 		});
 	}
 
@@ -194,6 +206,7 @@ static class LoadoutAssets
 		{
 			item.helmet = Piece("Helmet", item.transform, id, HeroAttachPointId.Head);
 			item.price = 50;
+			item.canAppearInRewardCase = false;
 		});
 	}
 
@@ -376,6 +389,27 @@ static class LoadoutAssets
 	}
 
 	// ---- small builders, also used by Billing.cs ----
+
+	// A type's statics as a new process has them, for types whose initialisers give empty collections and defaults.
+	internal static void FreshStatics(Type type)
+	{
+		foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (f.IsLiteral)
+			{
+				continue;
+			}
+			if (f.GetValue(null) is IList || f.GetValue(null) is IDictionary)
+			{
+				(f.GetValue(null) as IList)?.Clear();
+				(f.GetValue(null) as IDictionary)?.Clear();
+			}
+			else if (!f.IsInitOnly)
+			{
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+		}
+	}
 
 	// Unity serialises empty arrays and lists, "" strings and default instances of [Serializable] classes where a
 	// prefab sets nothing; components added here start the same way.

@@ -69,7 +69,8 @@ static class MonetisationAssets
 
 		c.processStart.Add(() =>
 		{
-			// A new process starts with no one-time reward doubler.
+			// A new process starts with no products registered and no one-time reward doubler.
+			LoadoutAssets.FreshStatics(typeof(BillingManager));
 			RewardDoublerManager.onRewardDoublerEnabled = RewardDoublerManager.onRewardDoublerDisabled = null;
 			RewardDoublerManager.SuspendOneTimeRewardDoubler();
 			// The popup the purchase failure shows in; added only where the menus' own file gives none.
@@ -137,7 +138,7 @@ static class MonetisationAssets
 		return button;
 	}
 
-	static StretchyBubbleBackground Bubble(string name, Transform parent, Transform content)
+	internal static StretchyBubbleBackground Bubble(string name, Transform parent, Transform content)
 	{
 		var bubble = LoadoutAssets.Defaults(GameAssets.Add<StretchyBubbleBackground>(name, parent));
 		bubble.content = content;

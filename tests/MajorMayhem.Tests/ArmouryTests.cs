@@ -108,7 +108,11 @@ public class ArmouryTests : GameTest
 		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(1, pistol.ItemLevel);
 		Assert.Equal(999, Coins);
+		var badge = Object.FindObjectOfType<WeaponsUpgradeBadge>();
+		Assert.False(badge.activation.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 1, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
+		Assert.True(badge.activation.activeSelf);
+		Assert.Equal("1", badge.counter.text);
 		Popup().TryUpgradeWeapon();
 		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(2, pistol.ItemLevel);

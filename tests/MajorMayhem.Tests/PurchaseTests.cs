@@ -1,6 +1,5 @@
 // J20: a real-money purchase goes from the shop card (InAppPurchase.InitiatePurcahse) to BillingManager; the store is
 // not initialised, so the game shows its failure message and grants nothing.
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,7 +23,7 @@ public class PurchaseTests : GameTest
 	{
 		OpenArmoury();
 		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
-		var shopItem = ShopItemManager.GetShopItemsByCategory(ShopItem.ShopItemCategory.Unlocks).Single(i => i.name == "GameChanger");
+		var shopItem = BillingManager.GetInAppPurchase("GameChanger").GetComponent<ShopItem>();
 		var card = (RealMoneyShopItem)ObjectPoolManager.InstantiatePooled<ShopMenuItem>(shopItem.overridePrefab, Vector3.zero, Quaternion.identity);
 		card.Initialise(shopItem);
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_NO_PRICE"), card.price.text);
