@@ -87,6 +87,7 @@ public static class CombatAssets
 		coins.transform.localPosition = new Vector3(-4f, 3f, 20f);
 
 		var timer = GameAssets.Add<TimeBombTimer>("TimeBombTimer", hud.transform);
+		timer.gameObject.layer = LayerMask.NameToLayer("UI");
 		timer.uiElement = timer.gameObject.AddComponent<UIElement>();
 		timer.uiElement.transitions = new UIElement.UIElementTransition[0];
 		timer.uiElement.startDisabled = true;

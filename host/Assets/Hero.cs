@@ -1,102 +1,28 @@
 // The host's hero assets (J7): the Hero prefab as the game's hero prefab would hold it (CharacterController, the
-// Animator with its controller, the rig's attach points, armour, audio), the starting weapon with its bullet, and the
-// persistent managers the hero needs (LoadoutManager with the default items, LayerManager, InputManager).
+// Animator with its controller, the rig's attach points, armour and its default pieces, audio). Its weapon is the one the
+// LoadoutManager has equipped (the armoury's items, the combat weapons).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 static class HeroAssets
 {
-	// The Hero prefab, for every scene that holds the hero (the levels, and the armoury's podium).
+	// The Hero prefab, for every scene that holds the hero.
 	public static GameObject Prefab;
-	public static Weapon Pistol;
 
 	static void AddTo(GameAssets.Catalog c)
 	{
-		var bullet = GameAssets.Prefab("Bullet", go => go.AddComponent<Bullet>().Filled());
-		var warhead = GameAssets.Prefab("BulletWarhead", go => go.AddComponent<CameraRayWarhead>().Filled());
-		Pistol = GameAssets.Prefab("Pistol", go => BuildPistol(go, bullet.GetComponent<Projectile>(), warhead.GetComponent<Warhead>())).GetComponent<Weapon>();
 		var pieces = new Dictionary<ArmourPieceId, ArmourPiece>();
 		foreach (var id in new[] { ArmourPieceId.Naked, ArmourPieceId.Pants, ArmourPieceId.Kevlar, ArmourPieceId.Helmet })
 		{
 			pieces[id] = GameAssets.Prefab("Armour" + id, go => BuildArmourPiece(go, id)).GetComponent<ArmourPiece>();
 		}
 		Prefab = GameAssets.Prefab("Hero", go => BuildHero(go, pieces));
-
-		var pistolItem = GameAssets.Prefab("PistolItem", go =>
-		{
-			var item = go.AddComponent<WeaponItem>().Filled();
-			item.ItemId = "Pistol";
-			item.unlockedByDefault = true;
-			item.weaponPrefab = Pistol;
-			item.weaponCategory = WeaponCategory.Pistol;
-		}).GetComponent<WeaponItem>();
-		var kevlarItem = GameAssets.Prefab("KevlarItem", go =>
-		{
-			var item = go.AddComponent<KevlarItem>().Filled();
-			item.ItemId = "Kevlar";
-			item.unlockedByDefault = true;
-			item.naked = pieces[ArmourPieceId.Naked];
-			item.pants = pieces[ArmourPieceId.Pants];
-			item.kevlar = pieces[ArmourPieceId.Kevlar];
-		}).GetComponent<KevlarItem>();
-		var helmetItem = GameAssets.Prefab("HelmetItem", go =>
-		{
-			var item = go.AddComponent<HelmetItem>().Filled();
-			item.ItemId = "Helmet";
-			item.unlockedByDefault = true;
-			item.helmet = pieces[ArmourPieceId.Helmet];
-		}).GetComponent<HelmetItem>();
-
-		BootAssets.Persistent(c, "LayerManager", go =>
-		{
-			var layers = go.AddComponent<LayerManager>().Filled();
-			layers.heroShootableLayers.layerMask = LayerMask.GetMask("Default");
-			layers.autoAimLayers.layerMask = LayerMask.GetMask("Default");
-			layers.heroLayers.layerMask = LayerMask.GetMask("Hero");
-			layers.explodableLayers.layerMask = LayerMask.GetMask("Default");
-			layers.explosionBlockingLayers.layerMask = LayerMask.GetMask("Default");
-			layers.enemyBulletObstructionLayers.layerMask = LayerMask.GetMask("Default");
-		});
-		// Input is read first each frame, before the time controller and the hero use it.
-		c.persistent.Insert(0, new InitialisationParameters
-		{
-			prefab = GameAssets.Prefab("InputManager", go => go.AddComponent<InputManager>().inputType = InputManager.InputType.TouchInput),
-			singleton = true,
-			activated = true
-		});
-		BootAssets.Persistent(c, "LoadoutManager", go =>
-		{
-			var loadout = go.AddComponent<LoadoutManager>();
-			loadout.defaultWeapon = pistolItem;
-			loadout.defaultKevlar = kevlarItem;
-			loadout.defaultHelmet = helmetItem;
-		});
-	}
-
-	static void BuildPistol(GameObject go, Projectile bullet, Warhead warhead)
-	{
-		var weapon = go.AddComponent<Weapon>().Filled();
-		weapon.weaponId = WeaponId.Pistol;
-		weapon.triggerType = TriggerType.TriggerPressed;
-		weapon.reloadType = ReloadType.Clip;
-		weapon.bulletsPerSecond = 4f;
-		weapon.ammoMax = 6;
-		weapon.projectile = bullet;
-		weapon.warhead = warhead;
-		weapon.reloadAnimation = GameAssets.Clip("PistolReload", 1f);
-		weapon.heroWeaponAnimationType = HeroWeaponAnimationType.Pistol;
-		weapon.triggerActivationType = TriggerActivationType.OneHanded;
-		weapon.primaryAttachment = GameAssets.Object("PistolGrip", go.transform).transform;
-		weapon.muzzel = GameAssets.Object("Muzzle", weapon.primaryAttachment).transform;
-		weapon.muzzel.localPosition = new Vector3(0f, 0.1f, 0.3f);
-		weapon.renderers = new Renderer[] { weapon.primaryAttachment.gameObject.AddComponent<MeshRenderer>() };
 	}
 
 	static void BuildArmourPiece(GameObject go, ArmourPieceId id)
 	{
-		var piece = go.AddComponent<ArmourPiece>().Filled();
+		var piece = go.AddComponent<ArmourPiece>();
 		piece.material = new Material(Shader.Find("Hero")) { name = "Hero" + id };
 		piece.heroMesh = new Mesh { name = "Hero" + id };
 		piece.attachPoint = id == ArmourPieceId.Helmet ? HeroAttachPointId.Head : HeroAttachPointId.Chest;
@@ -109,20 +35,20 @@ static class HeroAssets
 		go.layer = LayerMask.NameToLayer("Hero");
 		go.tag = "Player";
 		// The Hero reads the swipes after shooting, so its component comes first (the prefab's execution order).
-		var hero = go.AddComponent<Hero>().Filled();
+		var hero = go.AddComponent<Hero>();
 		var controller = go.AddComponent<CharacterController>();
 		controller.center = new Vector3(0f, 1f, 0f);
 		controller.height = 2f;
 		controller.radius = 0.4f;
 		go.AddComponent<HeroActiveJump>();
 		go.AddComponent<HeroActiveRoll>();
-		var armour = go.AddComponent<HeroArmourController>().Filled();
-		var costume = go.AddComponent<HeroCostume>().Filled();
-		var shootable = go.AddComponent<Shootable>().Filled();
+		var armour = go.AddComponent<HeroArmourController>();
+		var costume = go.AddComponent<HeroCostume>();
+		var shootable = go.AddComponent<Shootable>();
 		shootable.isFriendly = true;
 		shootable.isTarget = false;
 		shootable.Collider = controller;
-		var avatar = go.AddComponent<HeroAvatar>().Filled();
+		var avatar = go.AddComponent<HeroAvatar>();
 
 		var rig = GameAssets.Object("Avatar", go.transform);
 		rig.layer = go.layer;
@@ -156,7 +82,6 @@ static class HeroAssets
 		hero.rendererExtra = rendererExtra;
 		hero.Collider = controller;
 		hero.controller = controller;
-		hero.defaultWeapon = Pistol;
 
 		armour.hero = hero;
 		armour.costume = costume;
@@ -171,10 +96,10 @@ static class HeroAssets
 		avatar.avatar = rig;
 		avatar.animationController = animator.runtimeAnimatorController;
 
-		var audio = go.AddComponent<HeroAudioController>().Filled();
+		var audio = go.AddComponent<HeroAudioController>();
 		audio.audioSource = go.AddComponent<AudioSource>();
-		audio.defaultAudio = go.AddComponent<HeroAudio>().Filled();
-		audio.defaultEnvironementAudio = go.AddComponent<HeroAudio>().Filled();
+		audio.defaultAudio = go.AddComponent<HeroAudio>();
+		audio.defaultEnvironementAudio = go.AddComponent<HeroAudio>();
 		hero.HeroAudio = audio;
 	}
 
@@ -253,63 +178,5 @@ static class HeroAssets
 			p.objectiveTrigger = "";
 			configure?.Invoke(p);
 		});
-	}
-}
-
-// Fills the serialized fields a prefab file always holds (empty strings, arrays and lists, serializable class
-// instances, curves) where the builder leaves them unset, as Unity's deserialisation of a prefab does.
-static class Serialized
-{
-	public static T Filled<T>(this T target) where T : class
-	{
-		Fill(target, 0);
-		return target;
-	}
-
-	static void Fill(object target, int depth)
-	{
-		for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-		{
-			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.GetValue(target) != null)
-				{
-					continue;
-				}
-				object value = New(field.FieldType, depth);
-				if (value != null)
-				{
-					field.SetValue(target, value);
-				}
-			}
-		}
-	}
-
-	static object New(Type type, int depth)
-	{
-		if (type == typeof(string))
-		{
-			return "";
-		}
-		if (type.IsArray)
-		{
-			return Array.CreateInstance(type.GetElementType(), 0);
-		}
-		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-		{
-			return Activator.CreateInstance(type);
-		}
-		if (type == typeof(AnimationCurve) || type == typeof(Gradient))
-		{
-			return Activator.CreateInstance(type);
-		}
-		if (depth < 4 && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(type)
-			&& !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-		{
-			object value = Activator.CreateInstance(type);
-			Fill(value, depth + 1);
-			return value;
-		}
-		return null;
 	}
 }

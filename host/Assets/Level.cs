@@ -1,8 +1,9 @@
-// The host's level assets (J6, J7, J28): the objects every level scene holds (the UI with its menu managers, the
-// ground and the spline path, the hero, the hero camera rig, the end-of-level podium, and the level's LevelSequence
-// tree made of the game's Sequenced* steps), the in-level menus (HUDMenu, PauseMenu, ContinueMenu, TallyMenu) and the
-// GameModeController that runs the story mode. Level design is not in the code, so every level gets a plain sequence:
-// start, run along the path, a few waves, a slow-motion beat, the podium and the end of the level.
+// The host's level assets (J6, J7, J28): the objects every level scene holds (the ground and the spline path, the hero,
+// the hero camera rig, the end-of-level podium, the level's music theme and its LevelSequence tree made of the game's
+// Sequenced* steps), the in-level menus (PauseMenu, ContinueMenu, TallyMenu, and the pause button on the HUDMenu) and the
+// GameModeController that runs the story mode. The UI itself outlives the levels (the menu scene spawns it). Level design
+// is not in the code, so every level gets a plain sequence: start, run along the path, a few waves, a slow-motion beat,
+// the podium and the end of the level.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,41 +21,44 @@ static class LevelAssets
 
 	static void AddTo(GameAssets.Catalog c)
 	{
-		BootAssets.Persistent(c, "GameModeController", go => go.AddComponent<GameModeController>().Filled());
-		BootAssets.Persistent(c, "AudioController", go =>
-		{
-			var music = GameAssets.Add<MusicController>("MusicController", go.transform).Filled();
-			music.musicSource = music.gameObject.AddComponent<AudioSource>();
-			music.oneShotSoundSource = music.gameObject.AddComponent<AudioSource>();
-			var ambient = GameAssets.Add<AmbientSoundController>("AmbientSoundController", go.transform).Filled();
-			ambient.audioSource = ambient.gameObject.AddComponent<AudioSource>();
-			var audio = go.AddComponent<AudioController>().Filled();
-			audio.musicSource = music;
-			audio.ambientSource = ambient;
-			audio.defaultAudioSourceSettings = Sound("DefaultAudioSourceSettings", go.transform);
-		});
+		BootAssets.Persistent(c, "GameModeController", go => go.AddComponent<GameModeController>());
 		armouryLights = GameAssets.Prefab("ArmouryLights", go => Lighting(go));
-		defaultTheme = GameAssets.Prefab("DefaultAudioTheme", go => go.AddComponent<AudioTheme>().Filled().musicThemes = new[] { GameAssets.Sound("MenuTheme", 30f) }).GetComponent<AudioTheme>();
+		defaultTheme = GameAssets.Prefab("DefaultAudioTheme", go => Defaults(go.AddComponent<AudioTheme>()).musicThemes = new[] { GameAssets.Sound("MenuTheme", 30f) }).GetComponent<AudioTheme>();
 		pauseMenu = GameAssets.Menu("PauseMenu", BuildPauseMenu);
-		c.menus.Add(GameAssets.Menu("HUDMenu", BuildHudMenu));
+		// The HUD (the combat area's score and combo counters) gets its pause button, and the pause menu on app suspend.
+		var hud = c.menus.Find(m => m.name == "HUDMenu");
+		GameAssets.Prefab("HUDPause", BuildHudPause).transform.SetParent(hud.transform, false);
+		hud.AddComponent<ShowMenuOnSuspend>().menu = pauseMenu.GetComponent<UIMenu>();
 		c.menus.Add(pauseMenu);
 		c.menus.Add(GameAssets.Menu("ContinueMenu", BuildContinueMenu));
 		c.menus.Add(GameAssets.Menu("TallyMenu", BuildTallyMenu));
 		c.levelScene.Add(BuildLevel);
+		c.processStart.Add(IgnoreUICollisions);
+	}
+
+	// The project's collision matrix: the UI's colliders (which sit at the world origin, where levels start) only take
+	// raycasts, so the hero and the level's bodies pass through them.
+	static void IgnoreUICollisions()
+	{
+		foreach (var ui in new[] { "UI", "UIOverlay", "UIPopup" })
+		{
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer(ui), LayerMask.NameToLayer("Hero"));
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer(ui), LayerMask.NameToLayer("Default"));
+		}
 	}
 
 	static void BuildLevel(LevelDefinition level)
 	{
-		BuildUI();
 		Lighting(GameAssets.Object("LightingSettings"));
-		var theme = GameAssets.Add<AudioTheme>("LevelAudioTheme").Filled();
+		var theme = Defaults(GameAssets.Add<AudioTheme>("LevelAudioTheme"));
 		theme.musicThemes = new[] { GameAssets.Sound("LevelTheme", 30f) };
 		theme.defaultTheme = defaultTheme;
 		theme.defaultMusicTheme = theme.autoPlay = true;
 
+		// The ground the path runs on, its top just under the path.
 		var ground = GameAssets.Add<BoxCollider>("Ground");
-		ground.size = new Vector3(PathLength + 60f, 1f, 20f);
-		ground.transform.position = new Vector3(PathLength * 0.5f, -0.5f, 0f);
+		ground.size = new Vector3(PathLength + 60f, 1f, 6f);
+		ground.transform.position = new Vector3(PathLength * 0.5f, -0.55f, 0f);
 
 		var path = GameAssets.Add<Spline>("HeroPath");
 		path.rotationMode = Spline.RotationMode.None;
@@ -71,38 +75,9 @@ static class LevelAssets
 		BuildSequence(level, path, podium);
 	}
 
-	// The UI root every scene holds: the UI camera, the main menu manager with the game's menus and the popup manager.
-	static void BuildUI()
-	{
-		var uiCamera = GameAssets.Add<Camera>("UICamera");
-		uiCamera.orthographic = true;
-		uiCamera.transform.position = new Vector3(0f, 0f, -1000f);
-
-		var manager = GameAssets.Add<UIMenuManager>("UIMenuManager");
-		manager.mainUIMenuManager = true;
-		manager.hideAllOnStart = true;
-		manager.menusPrefabs = GameAssets.Assets.menus.ToArray();
-		manager.menus = new UIMenu[0];
-		manager.menuTransform = manager.transform;
-		manager.AudioSource = manager.gameObject.AddComponent<AudioSource>();
-		manager.mainUICamera = uiCamera;
-		manager.controlEnabledCameras = new Camera[0];
-
-		var popups = GameAssets.Add<UIMenuManager>("UIPopupManager");
-		popups.mainUIMenuManager = false;
-		popups.preInstanceMenus = false;
-		popups.menusPrefabs = GameAssets.Assets.popups.ToArray();
-		popups.menus = new UIMenu[0];
-		popups.menuTransform = popups.transform;
-		popups.AudioSource = popups.gameObject.AddComponent<AudioSource>();
-		popups.mainUICamera = uiCamera;
-		popups.controlEnabledCameras = new Camera[0];
-		popups.gameObject.AddComponent<UIPopupMananger>();
-	}
-
 	static void Lighting(GameObject go)
 	{
-		var lighting = go.AddComponent<LightingSettings>().Filled();
+		var lighting = Defaults(go.AddComponent<LightingSettings>());
 		lighting.rimLight = new Texture2D(1, 1);
 		lighting.heroRimLight = new Texture2D(1, 1);
 	}
@@ -142,7 +117,7 @@ static class LevelAssets
 		var podium = GameAssets.Object("Podium");
 		podium.SetActive(false);
 		podium.transform.position = new Vector3(PathLength + 10f, 0f, 0f);
-		var background = podium.AddComponent<PodiumMenuBackground>().Filled();
+		var background = Defaults(podium.AddComponent<PodiumMenuBackground>());
 		background.podiumClip = GameAssets.Clip("Podium", 1f, true);
 		background.animator = GameAssets.AnimatorWith(podium, background.podiumClip);
 		background.heroAttachNode = GameAssets.Object("HeroAttachNode", podium.transform).transform;
@@ -158,7 +133,7 @@ static class LevelAssets
 
 	static T Step<T>(string name, Transform parent) where T : LevelSequence
 	{
-		return GameAssets.Add<T>(name, parent).Filled();
+		return Defaults(GameAssets.Add<T>(name, parent));
 	}
 
 	// Start, run along the path, the waves in random order, a slow-motion beat, the podium, the end.
@@ -203,18 +178,21 @@ static class LevelAssets
 		Step<SequencedEndLevel>("SequencedEndLevel", root.transform);
 	}
 
-	static void BuildHudMenu(GameObject go)
-	{
-		var score = go.AddComponent<ScoreCounter>().Filled();
-		score.scoreCounter = GameAssets.Text("Score", go.transform);
-		score.AudioSources = new[] { go.AddComponent<AudioSource>() };
-		go.AddComponent<ShowMenuOnSuspend>().menu = pauseMenu.GetComponent<UIMenu>();
+	static T Defaults<T>(T component) where T : Component => LoadoutAssets.Defaults(component);
 
-		var crosshair = GameAssets.Object("Crosshair", go.transform).AddComponent<Crosshair>().Filled();
-		crosshair.transform.localPosition = new Vector3(0f, 0f, 10f);
-		crosshair.Renderer = GameAssets.Object("CrosshairImage", crosshair.transform).AddComponent<MeshRenderer>();
-		crosshair.Renderer.sharedMaterial = new Material(Shader.Find("UI")) { name = "Crosshair" };
-		crosshair.scaleCurve = new AnimationCurve(new Keyframe(0f, 1.5f), new Keyframe(1f, 1f));
+	static Invoker.Parameter Parameter(string value) => new Invoker.Parameter { stringParameter = value };
+
+	static Invoker.Parameter Parameter(System.Enum value)
+	{
+		var parameter = new Invoker.Parameter();
+		parameter.SetEnumParameter(value);
+		return parameter;
+	}
+
+	static void BuildHudPause(GameObject go)
+	{
+		var ui = go.AddComponent<UIHelper>();
+		MenuAssets.Button("PauseButton", go.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), ui, "ShowMenu", Parameter("PauseMenu"), Parameter(UIMenuManager.StackOptions.Push));
 	}
 
 	// The pause menu pauses time while it is on; it names the mission and offers restart and abort.
@@ -223,17 +201,23 @@ static class LevelAssets
 		var pause = go.AddComponent<TimeControllerHelper>();
 		pause.pauseWhenEnabled = true;
 		pause.pauseSoundAsWell = true;
-		go.AddComponent<MMUIHelpers>().Filled();
+		var helpers = go.AddComponent<MMUIHelpers>();
+		var ui = go.AddComponent<UIHelper>();
 		var heading = go.AddComponent<PauseMissionHeading>();
 		heading.textMeshPro = GameAssets.Text("MissionTitle", go.transform);
 		heading.subtitleText = GameAssets.Text("MissionSubtitle", go.transform);
-		GameAssets.Object("AbortMissionButton", go.transform).AddComponent<AbortMissionButton>();
-		GameAssets.Object("SkipBriefingButton", go.transform).AddComponent<SkipBriefing>();
+		MenuAssets.Blocker("Blocker", go.transform, new Vector3(0f, 0f, 1f), new Vector2(20f, 12f));
+		MenuAssets.Button("ResumeButton", go.transform, new Vector3(0f, 1f, 0f), new Vector2(4f, 1f), ui, "PopTransitionMenu");
+		MenuAssets.Button("RestartButton", go.transform, new Vector3(0f, -0.5f, 0f), new Vector2(4f, 1f), helpers, "ShowRestartMissionConfirmationDialog");
+		MenuAssets.Button("AbortButton", go.transform, new Vector3(0f, -2f, 0f), new Vector2(4f, 1f), helpers, "ShowAbortMissionConfirmationDialog")
+			.gameObject.AddComponent<AbortMissionButton>();
+		MenuAssets.Button("SkipBriefingButton", go.transform, new Vector3(0f, -3.5f, 0f), new Vector2(4f, 1f), helpers, "SelectNextLevel")
+			.gameObject.AddComponent<SkipBriefing>();
 	}
 
 	static void BuildContinueMenu(GameObject go)
 	{
-		var menu = go.AddComponent<ContinueMenu>().Filled();
+		var menu = Defaults(go.AddComponent<ContinueMenu>());
 		menu.counter = GameAssets.Text("Counter", go.transform);
 		menu.counter.fontSize = 10f;
 		menu.buttonText = GameAssets.Text("ButtonText", go.transform);
@@ -245,15 +229,19 @@ static class LevelAssets
 		menu.gameOverSound = GameAssets.Sound("GameOver");
 		menu.gameOverAnimation = GameAssets.Clip("GameOver", 1f);
 		menu.Animator = GameAssets.AnimatorWith(GameAssets.Object("GameOverPanel", go.transform), menu.gameOverAnimation);
-		foreach (var field in new[] { "adNotifier", "freeReviveButton", "paidReviveButtons", "adWatchButton", "adWatchButtonNoAd", "newAddFreeButton", "originContinueButton" })
+		foreach (var field in new[] { "adNotifier", "freeReviveButton", "paidReviveButtons", "adWatchButtonNoAd" })
 		{
 			typeof(ContinueMenu).GetField(field).SetValue(menu, GameAssets.Object(field, go.transform));
 		}
+		menu.originContinueButton = MenuAssets.Button("ContinueButton", go.transform, new Vector3(0f, -1f, 0f), new Vector2(4f, 1f), menu, "BuyRevivePressed").gameObject;
+		menu.newAddFreeButton = MenuAssets.Button("FreeContinueButton", go.transform, new Vector3(0f, -1f, 0f), new Vector2(4f, 1f), menu, "BuyRevivePressed").gameObject;
+		menu.adWatchButton = MenuAssets.Button("WatchAdButton", go.transform, new Vector3(0f, -2.5f, 0f), new Vector2(4f, 1f), menu, "TryWatchReviveAd").gameObject;
+		MenuAssets.Button("SpeedUpButton", go.transform, new Vector3(0f, 2f, 0f), new Vector2(6f, 3f), menu, "SpeedUpCountDown");
 	}
 
 	static SoundEffectDefinition Sound(string name, Transform parent)
 	{
-		var sound = GameAssets.Add<SoundEffectDefinition>(name, parent).Filled();
+		var sound = Defaults(GameAssets.Add<SoundEffectDefinition>(name, parent));
 		sound.clips.Add(GameAssets.Sound(name));
 		sound.attachType = AttachType.Attached;
 		sound.onePlayPerFrame = false;
@@ -263,15 +251,15 @@ static class LevelAssets
 
 	static void BuildTallyMenu(GameObject go)
 	{
-		var tally = go.AddComponent<TallyScreen>().Filled();
+		var tally = Defaults(go.AddComponent<TallyScreen>());
 		tally.menu = go.GetComponent<UIMenu>();
 		foreach (var field in new[] { "scoresPanel", "rewardsPanel", "rewardsDoubledObject", "xpPanelObject", "xpPrizeObject", "mayhemCoinsObject", "coinPile", "scoreCounterSoundObject", "coinCounterSoundObject" })
 		{
 			typeof(TallyScreen).GetField(field).SetValue(tally, GameAssets.Object(field, go.transform));
 		}
-		tally.doublerButton = GameAssets.Add<UIElement>("DoublerButton", go.transform).Filled();
-		tally.noThanksButton = GameAssets.Add<UIElement>("NoThanksButton", go.transform).Filled();
-		tally.continueButton = GameAssets.Add<UIElement>("ContinueButton", go.transform).Filled();
+		tally.doublerButton = MenuAssets.Button("DoublerButton", go.transform, new Vector3(-2.5f, -3.5f, 0f), new Vector2(4f, 1f), tally, "RewardDoublerClicked").GetComponent<UIElement>();
+		tally.noThanksButton = MenuAssets.Button("NoThanksButton", go.transform, new Vector3(2.5f, -3.5f, 0f), new Vector2(4f, 1f), tally, "DoublerNoThanksPressed").GetComponent<UIElement>();
+		tally.continueButton = MenuAssets.Button("ContinueButton", go.transform, new Vector3(0f, -3.5f, 0f), new Vector2(4f, 1f), tally, "ContinuePressed").GetComponent<UIElement>();
 		tally.rewardsOn = GameAssets.Clip("RewardsOn", 0.3f);
 		tally.rewardsOff = GameAssets.Clip("RewardsOff", 0.3f);
 		tally.rewardsDoubledAnimation = GameAssets.Clip("RewardsDoubled", 0.5f);
@@ -303,7 +291,7 @@ static class LevelAssets
 		tally.coinsTransform = GameAssets.Object("Coins", go.transform).transform;
 		foreach (var field in new[] { "particles", "mayhemCoinsParticles", "levelUpXPReachedParticles" })
 		{
-			var emitter = GameAssets.Add<SharedParticleEmitter>(field, go.transform).Filled();
+			var emitter = Defaults(GameAssets.Add<SharedParticleEmitter>(field, go.transform));
 			emitter.emitOnStart = emitter.emitOnEnable = false;
 			typeof(TallyScreen).GetField(field).SetValue(tally, emitter);
 		}

@@ -11,11 +11,11 @@ public class HeroTests : LevelTest
 	void StartRunning()
 	{
 		StartStoryRun("Ocean01");
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.True(RunUntil(InHud, 3f));
 		hero = Hero.GetHero();
 	}
 
-	// A shootable target (as an enemy's body would be), ahead of the hero and in the camera's view.
+	// A shootable target (as an enemy's body would be), ahead of the hero and in the camera's view, clear of the HUD.
 	Shootable Target(float ahead, float height = 1.5f)
 	{
 		var go = new GameObject("Target", typeof(BoxCollider));
@@ -60,7 +60,7 @@ public class HeroTests : LevelTest
 	public void ATapFiresAtTheTappedTargetAndAnEmptyClipReloads()
 	{
 		StartRunning();
-		var target = Target(5f);
+		var target = Target(3f, 1f);
 		var shot = Tap(OnScreen(target.transform.position));
 		Assert.NotNull(shot);
 		Assert.Same(target, shot.projectileInfo.targetingInfo.targetedShootable);
@@ -80,7 +80,7 @@ public class HeroTests : LevelTest
 	public void AutoAimTakesTheTargetNearATapAndATouchElsewhereFiresNoShotAtIt()
 	{
 		StartRunning();
-		var target = Target(5f);
+		var target = Target(3f, 1f);
 		var nearTarget = OnScreen(target.transform.position + new Vector3(0f, 0.9f, 0f));
 		Assert.Same(target, Tap(nearTarget).projectileInfo.targetingInfo.targetedShootable);
 

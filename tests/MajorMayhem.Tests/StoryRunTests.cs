@@ -16,6 +16,9 @@ public abstract class LevelTest : GameTest
 		Assert.True(RunUntil(() => ActiveScene() == level && !LoadingController.IsLoading && CurrentMenu() != null, 5f));
 	}
 
+	// The in-level HUD is up and no menu transition holds the input back.
+	protected static bool InHud() => CurrentMenu() == "HUDMenu" && !UIMenuManager.GetInstance().Transitioning;
+
 	protected static string ActiveScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
 	protected static bool RunUntil(Func<bool> done, float seconds, float step = 0.05f) => Engine.RunUntil(done, seconds, step);
@@ -32,7 +35,7 @@ public class StoryRunTests : LevelTest
 	{
 		StartStoryRun("Ocean01");
 		LevelDefinition level = LevelController.CurrentLevel;
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.True(RunUntil(InHud, 3f));
 		Assert.Equal(HeroGamePlayState.RunNGun, Hero.GetHero().GamePlayState);
 		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins), gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		ScoreCounter.AddScore(50000);
@@ -42,15 +45,17 @@ public class StoryRunTests : LevelTest
 		Assert.True(RunUntil(() => Hero.GetHero().GamePlayState == HeroGamePlayState.Podium, 1f));
 		Assert.True(level.IsComplete && LevelController.SelectedLevelCompleted);
 		var tally = Menu<TallyScreen>("TallyMenu");
-		Assert.True(RunUntil(() => { tally.ContinuePressed(); return tally.rewardsPanel.activeSelf; }, 10f));
-		Assert.Equal(50000, level.GetHighScore());
+		Assert.True(RunUntil(() => { Touches.Tap(tally.continueButton.transform.position); return tally.rewardsPanel.activeSelf; }, 10f));
+		int score = Stat(StatID.ModeRunScore);
+		Assert.InRange(score, 50000, 60000);
+		Assert.Equal(score, level.GetHighScore());
 		Assert.True(level.TargetScore1Complete && level.TargetScore2Complete && !level.TargetScore3Complete);
-		Assert.True(RunUntil(() => { tally.DoublerNoThanksPressed(); return VirtualCurrencyManager.GetTotal(StatID.CurrencyGems) == gems + 2; }, 10f));
+		Assert.True(RunUntil(() => { Touches.Tap(tally.noThanksButton.transform.position); return VirtualCurrencyManager.GetTotal(StatID.CurrencyGems) == gems + 2; }, 10f));
 		Assert.Equal(coins + 120, VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins));
 
 		Restart();
 		Boot(8f);
-		Assert.Equal(50000, level.GetHighScore());
+		Assert.Equal(score, level.GetHighScore());
 		Assert.True(level.IsComplete);
 		Assert.Equal(2, LevelController.GetMedalEarnedCount());
 	}
@@ -86,7 +91,7 @@ public class StoryRunTests : LevelTest
 		StartStoryRun("Ocean01");
 		LevelDefinition level = LevelController.CurrentLevel;
 		TutorialManager.MarkTutorialComplete("TUTORIAL_REVIVE");
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.True(RunUntil(InHud, 3f));
 		var hero = Hero.GetHero();
 		for (int hit = 0; hit < 3; hit++)
 		{
@@ -109,7 +114,7 @@ public class StoryRunTests : LevelTest
 	public void ThePauseMenuRestartsAndAbortsTheMission()
 	{
 		StartStoryRun("Ocean01");
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.True(RunUntil(InHud, 3f));
 		int restarts = 0, aborts = 0;
 		Action onRestart = () => restarts++, onAbort = () => aborts++;
 		LevelController.onLevelRestart += onRestart;
@@ -117,22 +122,21 @@ public class StoryRunTests : LevelTest
 		try
 		{
 			var firstHero = Hero.GetHero();
-			Engine.Pause(true);
-			Engine.Pause(false);
+			Touches.Tap(GameObject.Find("PauseButton").transform.position);
 			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
 			var pauseMenu = Menu<Transform>("PauseMenu");
 			Assert.Equal(LevelController.CurrentLevel.GetLocalisedLevelName(), pauseMenu.GetComponent<PauseMissionHeading>().textMeshPro.text);
 			Assert.True(pauseMenu.GetComponentInChildren<AbortMissionButton>(true).gameObject.activeSelf);
 			Assert.False(pauseMenu.GetComponentInChildren<SkipBriefing>(true).gameObject.activeSelf);
-			Menu<MMUIHelpers>("PauseMenu").RestartMission();
-			Assert.True(RunUntil(() => Hero.GetHero() != null && Hero.GetHero() != firstHero && CurrentMenu() == "HUDMenu", 6f));
+			Assert.True(RunUntil(() => !UIMenuManager.GetInstance().Transitioning, 1f));
+			Touches.Tap(pauseMenu.Find("RestartButton").position);
+			Assert.True(RunUntil(() => Hero.GetHero() != null && Hero.GetHero() != firstHero && InHud(), 6f));
 			Assert.Equal(1, restarts);
 			Assert.False(TimeController.Paused);
 
-			Engine.Pause(true);
-			Engine.Pause(false);
-			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
-			Menu<MMUIHelpers>("PauseMenu").AbortMission();
+			Touches.Tap(GameObject.Find("PauseButton").transform.position);
+			Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu" && !UIMenuManager.GetInstance().Transitioning, 1f));
+			Touches.Tap(pauseMenu.Find("AbortButton").position);
 			Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene" && !TimeController.Paused, 6f));
 			Assert.Equal(1, aborts);
 			Assert.False(LevelController.CurrentLevel.IsComplete);

@@ -9,11 +9,11 @@ public class TimeTests : LevelTest
 	public void ThePauseMenuStopsTimeAndTouchesUntilItCloses()
 	{
 		StartStoryRun("Ocean01");
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f));
+		Assert.True(RunUntil(InHud, 3f));
 		var hero = Hero.GetHero();
 		Engine.Pause(true);
 		Engine.Pause(false);
-		Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu", 1f));
+		Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu" && !UIMenuManager.GetInstance().Transitioning, 1f));
 		Assert.True(TimeController.Paused);
 		Assert.Equal(0f, Time.timeScale);
 
@@ -25,7 +25,7 @@ public class TimeTests : LevelTest
 		Assert.Equal(x, hero.transform.position.x);
 		Assert.Equal(ammo, hero.Weapon.Ammo);
 
-		UIMenuManager.GetInstance().PopTransitionMenu();
+		Touches.Tap(UIMenuManager.GetInstance().GetMenu("PauseMenu").transform.Find("ResumeButton").position);
 		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu" && !TimeController.Paused, 1f));
 		Assert.Equal(1f, Time.timeScale);
 		Engine.Run(0.5f, 0.05f);
