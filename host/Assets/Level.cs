@@ -17,11 +17,16 @@ static class LevelAssets
 	static readonly UnityEngine.Audio.AudioMixerGroup sfx = new UnityEngine.Audio.AudioMixer("Game").AddGroup("SFX");
 	static GameObject pauseMenu;
 	static GameObject armouryLights;
+	static GameObject tallyParticles;
 	static AudioTheme defaultTheme;
 
 	static void AddTo(GameAssets.Catalog c)
 	{
 		BootAssets.Persistent(c, "GameModeController", go => go.AddComponent<GameModeController>());
+		// The tally's particles are shared systems the SharedParticleManager loads from Resources "SharedParticles".
+		BootAssets.Persistent(c, "SharedParticleManager", go => go.AddComponent<SharedParticleManager>());
+		tallyParticles = GameAssets.Prefab("TallyParticles", go => go.AddComponent<ParticleSystem>());
+		Engine.RegisterResource("SharedParticles/TallyParticles", tallyParticles);
 		armouryLights = GameAssets.Prefab("ArmouryLights", go => Lighting(go));
 		defaultTheme = GameAssets.Prefab("DefaultAudioTheme", go => Defaults(go.AddComponent<AudioTheme>()).musicThemes = new[] { GameAssets.Sound("MenuTheme", 30f) }).GetComponent<AudioTheme>();
 		pauseMenu = GameAssets.Menu("PauseMenu", BuildPauseMenu);
@@ -293,6 +298,7 @@ static class LevelAssets
 		{
 			var emitter = Defaults(GameAssets.Add<SharedParticleEmitter>(field, go.transform));
 			emitter.emitOnStart = emitter.emitOnEnable = false;
+			emitter.particleSystemPrefab = tallyParticles.GetComponent<ParticleSystem>();
 			typeof(TallyScreen).GetField(field).SetValue(tally, emitter);
 		}
 		foreach (var field in new[] { "tallyScoreSound", "tallyCoinSound", "tallyGemSound", "earnCoinSound", "earnGemSound", "medalSound", "xpChargeSound", "mayhemCoinsCollectedSound" })

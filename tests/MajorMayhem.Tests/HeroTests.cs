@@ -36,11 +36,11 @@ public class HeroTests : LevelTest
 		System.Action<Projectile> onLaunched = p => launched = p;
 		hero.Weapon.onProjectileLaunched += onLaunched;
 		Engine.SetTouches(Finger(position, TouchPhase.Began));
-		Engine.Step(0.05f);
+		Engine.Step(Frame);
 		Engine.SetTouches(Finger(position, TouchPhase.Ended));
-		Engine.Step(0.05f);
+		Engine.Step(Frame);
 		Engine.SetTouches();
-		Engine.Step(0.05f);
+		Engine.Step(Frame);
 		hero.Weapon.onProjectileLaunched -= onLaunched;
 		return launched;
 	}
@@ -48,11 +48,11 @@ public class HeroTests : LevelTest
 	void Swipe(Vector2 start, Vector2 move)
 	{
 		Engine.SetTouches(Finger(start, TouchPhase.Began));
-		Engine.Step(0.03f);
+		Engine.Step(Frame);
 		Engine.SetTouches(Finger(start + move * 0.5f, TouchPhase.Moved, move * 0.5f));
-		Engine.Step(0.03f);
+		Engine.Step(Frame);
 		Engine.SetTouches(Finger(start + move, TouchPhase.Ended, move * 0.5f));
-		Engine.Step(0.03f);
+		Engine.Step(Frame);
 		Engine.SetTouches();
 	}
 
@@ -68,7 +68,7 @@ public class HeroTests : LevelTest
 
 		while (hero.Weapon.Ammo > 0)
 		{
-			Engine.Run(0.3f, 0.05f);
+			Engine.Run(0.3f, Frame);
 			Assert.NotNull(Tap(OnScreen(target.transform.position)));
 		}
 		Assert.True(RunUntil(() => hero.IsReloading && hero.Weapon.Reloading, 1f));
@@ -84,7 +84,7 @@ public class HeroTests : LevelTest
 		var nearTarget = OnScreen(target.transform.position + new Vector3(0f, 0.9f, 0f));
 		Assert.Same(target, Tap(nearTarget).projectileInfo.targetingInfo.targetedShootable);
 
-		Engine.Run(0.3f, 0.05f);
+		Engine.Run(0.3f, Frame);
 		var elsewhere = Tap(new Vector2(200f, 1000f));
 		Assert.NotNull(elsewhere);
 		Assert.Null(elsewhere.projectileInfo.targetingInfo.targetedShootable);
@@ -101,7 +101,7 @@ public class HeroTests : LevelTest
 		var start = new Vector2(960f, 300f);
 
 		Swipe(start, new Vector2(0f, 20f));
-		Engine.Run(0.5f, 0.05f);
+		Engine.Run(0.5f, Frame);
 		Assert.Equal(0, jumps);
 
 		Swipe(start, new Vector2(0f, 120f));
@@ -123,10 +123,10 @@ public class HeroTests : LevelTest
 	{
 		StartRunning();
 		Vector3 from = hero.transform.position;
-		Engine.Run(2f, 0.05f);
+		Engine.Run(2f, Frame);
 		Vector3 to = hero.transform.position;
 		Assert.InRange(to.x - from.x, 9f, 11f);
-		Assert.InRange(Mathf.Abs(to.z), 0f, 0.05f);
+		Assert.InRange(Mathf.Abs(to.z), 0f, Frame);
 		var heroCamera = HeroCamera.Instance;
 		Assert.True(Vector3.Distance(heroCamera.transform.position, to) < 1f);
 		Assert.True(heroCamera.cameraNode.transform.position.z < to.z - 5f);
@@ -137,11 +137,11 @@ public class HeroTests : LevelTest
 		var offsets = new List<float>();
 		for (int i = 0; i < 6; i++)
 		{
-			Engine.Step(0.05f);
+			Engine.Step(Frame);
 			offsets.Add(shake.localPosition.magnitude);
 		}
 		Assert.Contains(offsets, o => o > 0.1f);
-		Engine.Run(0.5f, 0.05f);
+		Engine.Run(0.5f, Frame);
 		Assert.Equal(Vector3.zero, shake.localPosition);
 
 		var focus = heroCamera.GetComponentInChildren<CameraFocusMoment>().transform;
@@ -152,9 +152,9 @@ public class HeroTests : LevelTest
 		moment.duration = 1f;
 		moment.blendSpeed = 0.25f;
 		CameraFocusMoment.StartFocusMomentStatic(moment);
-		Engine.Run(0.5f, 0.05f);
+		Engine.Run(0.5f, Frame);
 		Assert.True(focus.position.x > focus.parent.position.x + 5f);
-		Engine.Run(1f, 0.05f);
+		Engine.Run(1f, Frame);
 		Assert.Equal(focus.parent.position, focus.position);
 	}
 
@@ -168,7 +168,7 @@ public class HeroTests : LevelTest
 		cover.OnTrigger(hero);
 		Assert.True(RunUntil(() => hero.InCover, 0.5f));
 		Vector3 at = hero.transform.position;
-		Engine.Run(1f, 0.05f);
+		Engine.Run(1f, Frame);
 		Assert.True(Vector3.Distance(at, hero.transform.position) < 0.1f);
 		Assert.True(HeroCamera.Instance.GetComponentInChildren<CoverCamera>().transform.localPosition.magnitude > 0.3f);
 		Assert.Equal(1, cover.TriggeredCount);

@@ -21,7 +21,10 @@ public abstract class LevelTest : GameTest
 
 	protected static string ActiveScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-	protected static bool RunUntil(Func<bool> done, float seconds, float step = 0.05f) => Engine.RunUntil(done, seconds, step);
+	// Frames at 30 fps, the rate a phone keeps (slower frames make the game offer lower quality settings).
+	protected const float Frame = 1f / 30f;
+
+	protected static bool RunUntil(Func<bool> done, float seconds) => Engine.RunUntil(done, seconds, Frame);
 
 	protected static T Menu<T>(string name) => UIMenuManager.GetInstance().GetMenu(name).GetComponent<T>();
 
@@ -102,7 +105,7 @@ public class StoryRunTests : LevelTest
 		var waves = GameObject.Find("Waves").GetComponent<LevelSequence>();
 		int wavesLeft = waves.ProgressLeft;
 		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f));
-		Engine.Run(WaveTime, 0.05f);
+		Engine.Run(WaveTime, Frame);
 		Assert.Equal(wavesLeft, waves.ProgressLeft);
 		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 10f));
 		Assert.True(LevelController.FailedMission);
@@ -166,7 +169,7 @@ public class StoryRunTests : LevelTest
 		sequential.StartSequence();
 		simultaneous.StartSequence();
 		Assert.Equal(new[] { "Simultaneous.B" }, started);
-		Engine.Run(0.9f, 0.05f);
+		Engine.Run(0.9f, Frame);
 		Assert.Equal(new[] { "Simultaneous.B" }, started);
 		Assert.True(RunUntil(() => sequential.Ended && simultaneous.Ended, 0.5f));
 		Assert.Equal(new[] { "Sequential.A", "Sequential.B", "Simultaneous.A", "Simultaneous.B" }, Sorted(started));
@@ -177,7 +180,7 @@ public class StoryRunTests : LevelTest
 
 		started.Clear();
 		sequential.StartSequence();
-		Engine.Run(2f, 0.05f);
+		Engine.Run(2f, Frame);
 		Assert.Empty(started);
 
 		simultaneous.repeat = true;
@@ -186,7 +189,7 @@ public class StoryRunTests : LevelTest
 		Assert.True(RunUntil(() => started.Count >= 4, 3f));
 		Hero.GetHero().ArmourController.IsAlive = false;
 		int count = started.Count;
-		Engine.Run(3f, 0.05f);
+		Engine.Run(3f, Frame);
 		Assert.Equal(count, started.Count);
 		Hero.GetHero().ArmourController.IsAlive = true;
 		Assert.True(RunUntil(() => started.Count > count, 1.5f));

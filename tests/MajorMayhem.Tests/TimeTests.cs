@@ -20,7 +20,7 @@ public class TimeTests : LevelTest
 		float x = hero.transform.position.x;
 		int ammo = hero.Weapon.Ammo;
 		Engine.SetTouches(new Touch { fingerId = 1, position = new Vector2(960f, 600f), phase = TouchPhase.Began });
-		Engine.Run(1f, 0.05f);
+		Engine.Run(1f, Frame);
 		Engine.SetTouches();
 		Assert.Equal(x, hero.transform.position.x);
 		Assert.Equal(ammo, hero.Weapon.Ammo);
@@ -28,7 +28,7 @@ public class TimeTests : LevelTest
 		Touches.Tap(UIMenuManager.GetInstance().GetMenu("PauseMenu").transform.Find("ResumeButton").position);
 		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu" && !TimeController.Paused, 1f));
 		Assert.Equal(1f, Time.timeScale);
-		Engine.Run(0.5f, 0.05f);
+		Engine.Run(0.5f, Frame);
 		Assert.True(hero.transform.position.x > x + 1f);
 	}
 
@@ -38,9 +38,9 @@ public class TimeTests : LevelTest
 	{
 		StartStoryRun("Ocean01");
 		TimeController.BlendToTimeScale(0.5f, 1f);
-		Engine.Run(0.25f, 0.05f);
+		Engine.Run(0.25f, Frame);
 		Assert.InRange(Time.timeScale, 0.7f, 0.8f);
-		Engine.Run(0.35f, 0.05f);
+		Engine.Run(0.35f, Frame);
 		Assert.Equal(0.5f, Time.timeScale, 3);
 		Engine.Step(0.04f);
 		Assert.Equal(0.02f, Time.deltaTime, 4);
@@ -49,7 +49,7 @@ public class TimeTests : LevelTest
 		TimeController.PauseStatic(true, false);
 		Assert.Equal(0f, Time.timeScale);
 		TimeController.PauseStatic(false, false);
-		Engine.Run(0.2f, 0.05f);
+		Engine.Run(0.2f, Frame);
 		Assert.True(TimeController.Paused);
 		Assert.Equal(0f, Time.timeScale);
 		TimeController.PauseStatic(false, false);
@@ -93,7 +93,7 @@ public class TimeTests : LevelTest
 		powerUp.Reset();
 		Assert.False(hero.Herotime);
 		Assert.True(RunUntil(() => Time.timeScale == 1f, 0.5f));
-		Engine.Run(2.5f, 0.05f);
+		Engine.Run(2.5f, Frame);
 		Assert.False(hero.Herotime);
 		Assert.Equal(1f, Time.timeScale);
 	}
