@@ -7,8 +7,10 @@ using UnityEngine;
 
 static class HeroAssets
 {
-	// The Hero prefab, for every scene that holds the hero.
+	// The Hero prefab, for every scene that holds the hero, and its Animator controller (an avatar the hero changes to
+	// needs it too, with the same rig: attach point bones and the weapon hands).
 	public static GameObject Prefab;
+	public static RuntimeAnimatorController AnimatorController;
 
 	static void AddTo(GameAssets.Catalog c)
 	{
@@ -17,6 +19,7 @@ static class HeroAssets
 		{
 			pieces[id] = GameAssets.Prefab("Armour" + id, go => BuildArmourPiece(go, id)).GetComponent<ArmourPiece>();
 		}
+		AnimatorController = Controller();
 		Prefab = GameAssets.Prefab("Hero", go => BuildHero(go, pieces));
 	}
 
@@ -53,7 +56,7 @@ static class HeroAssets
 		var rig = GameAssets.Object("Avatar", go.transform);
 		rig.layer = go.layer;
 		var animator = rig.AddComponent<Animator>();
-		animator.runtimeAnimatorController = Controller();
+		animator.runtimeAnimatorController = AnimatorController;
 		rig.AddComponent<HeroAnimator>();
 		var body = rig.AddComponent<SkinnedMeshRenderer>();
 		body.sharedMaterial = pieces[ArmourPieceId.Naked].material;

@@ -72,7 +72,7 @@ static class LevelAssets
 			GameAssets.Object("Point" + i, path.transform).transform.localPosition = new Vector3(PathLength * i / 4f, 0f, 0f);
 		}
 
-		var hero = Object.Instantiate(HeroAssets.Prefab, new Vector3(0f, 0.05f, 0f), Quaternion.LookRotation(Vector3.right));
+		var hero = Object.Instantiate(HeroAssets.Prefab, Vector3.zero, Quaternion.LookRotation(Vector3.right));
 		hero.name = "Hero";
 		BuildCameraRig(hero.GetComponent<Hero>());
 		var podium = BuildPodium();
@@ -294,6 +294,7 @@ static class LevelAssets
 		tally.mayhemCoinsText = GameAssets.Text("MayhemCoinsText", go.transform);
 		tally.mayhemCoinsBarRenderer = tally.mayhemCoinsFill.gameObject.AddComponent<MeshRenderer>();
 		tally.coinsTransform = GameAssets.Object("Coins", go.transform).transform;
+		tally.coinPrefab = CombatAssets.Coin;
 		foreach (var field in new[] { "particles", "mayhemCoinsParticles", "levelUpXPReachedParticles" })
 		{
 			var emitter = Defaults(GameAssets.Add<SharedParticleEmitter>(field, go.transform));

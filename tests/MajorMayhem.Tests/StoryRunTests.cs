@@ -55,6 +55,8 @@ public class StoryRunTests : LevelTest
 		Assert.True(level.TargetScore1Complete && level.TargetScore2Complete && !level.TargetScore3Complete);
 		Assert.True(RunUntil(() => { Touches.Tap(tally.noThanksButton.transform.position); return VirtualCurrencyManager.GetTotal(StatID.CurrencyGems) == gems + 2; }, 10f));
 		Assert.Equal(coins + 120, VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins));
+		Assert.True(RunUntil(() => CurrentMenu() == "ArmouryMenu", 15f));
+		Assert.True(PodiumMenuBackground.Exists);
 
 		Restart();
 		Boot(8f);
