@@ -132,6 +132,11 @@ public class StoreMenu : MonoBehaviour
 		}
 	}
 
+	public void ShowDailyBlueprints(int index)
+	{
+		DailyBlueprintsPopup.ShowWeaponParts(index);
+	}
+
 	public void Dismiss()
 	{
 		UIPopupMananger.Dismiss<StoreMenu>(this, UIMenuManager.TransitionType.Forward);
