@@ -2,6 +2,10 @@
 // the game's scenes registered as the host registers them. The engine is global, so tests run one at a time.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +18,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Engine.Reset();
+		ResetGameStatics();
 		Engine.DataPath = dataPath;
 		Engine.ReloadPlayerPrefs();
 		GameAssets.RegisterScenes();
@@ -31,8 +36,33 @@ public abstract class GameTest : IDisposable
 	{
 		Engine.Quit();
 		Engine.Reset();
+		ResetGameStatics();
 		Engine.ReloadPlayerPrefs();
 		GameAssets.RegisterScenes();
+	}
+
+	// A new process starts the game's statics afresh: every static field of the game back to its initial value.
+	static void ResetGameStatics()
+	{
+		var types = typeof(LoadSaveManager).Assembly.GetTypes()
+			.Where(t => !t.ContainsGenericParameters && !t.IsDefined(typeof(CompilerGeneratedAttribute), false)).ToList();
+		types.ForEach(t => RuntimeHelpers.RunClassConstructor(t.TypeHandle));
+		foreach (var field in types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+		{
+			if (!field.IsLiteral && !field.IsInitOnly)
+			{
+				field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			}
+		}
+		// Field initialisers first, then the static constructors that may call into other types.
+		foreach (var initializer in types.OrderBy(t => !t.Attributes.HasFlag(TypeAttributes.BeforeFieldInit)).Select(t => t.TypeInitializer).Where(c => c != null))
+		{
+			var rerun = new DynamicMethod("Rerun" + initializer.DeclaringType.Name, null, Type.EmptyTypes, initializer.Module, true);
+			var il = rerun.GetILGenerator();
+			il.Emit(OpCodes.Call, initializer);
+			il.Emit(OpCodes.Ret);
+			rerun.Invoke(null, null);
+		}
 	}
 
 	protected static string CurrentMenu()
