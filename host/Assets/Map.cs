@@ -3,12 +3,11 @@
 // its icon and pins), placed in the menu scene as a scene menu so each node holds that run's LevelDefinition; the
 // StartLevelPopup and LevelLockedPopup. Buttons are UIButtons whose tap Invoker calls the game's method by name.
 using System;
-using Object = UnityEngine.Object;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using TMPro;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 static class MapAssets
 {
@@ -100,13 +99,6 @@ static class MapAssets
 		}
 	}
 
-	public static TextMeshPro Text(string name, Transform parent, string text = "")
-	{
-		var t = GameAssets.Text(name, parent);
-		t.text = text;
-		return t;
-	}
-
 	public static MeshRenderer Quad(string name, Transform parent)
 	{
 		var go = GameAssets.Object(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
@@ -121,7 +113,6 @@ static class MapAssets
 	{
 		var go = GameAssets.Object(name, parent, typeof(BoxCollider), typeof(UIElement));
 		var button = go.AddComponent<UIButton>();
-		button.Renderers = new Renderer[0];
 		button.onTappedEvent.listeners = new[]
 		{
 			new Invoker.Listener { listener = target.gameObject, subListenerTypeName = target.GetType().Name, methodName = method, methodNameSimple = method }
@@ -147,15 +138,15 @@ static class MapAssets
 
 	static void BuildMapMenu(GameObject go)
 	{
-		go.AddComponent<LevelMapMenu>().levelMedalCounter = Text("MedalCounter", go.transform);
+		go.AddComponent<LevelMapMenu>().levelMedalCounter = GameAssets.Text("MedalCounter", go.transform);
 
 		var energy = GameAssets.Object("EnergyBar", go.transform);
 		energy.AddComponent<EnergyModeToggle>().requiredMode = EnergyMode.StandardEnergy;
 		var counter = GameAssets.Add<EnergyCounterDisplay>("EnergyCounter", energy.transform);
 		counter.displayStat = StatID.CurrencyEnergy;
-		counter.textMesh = new[] { Text("Value", counter.transform) };
+		counter.textMesh = new[] { GameAssets.Text("Value", counter.transform) };
 		var timer = GameAssets.Add<EnergyTimerDisplay>("EnergyTimer", energy.transform);
-		timer.timerText = Text("Timer", timer.transform);
+		timer.timerText = GameAssets.Text("Timer", timer.transform);
 		Quad("TimerBackground", timer.transform);
 		Button("EnergyHelp", timer.transform, timer, "OnPressed");
 
@@ -252,10 +243,10 @@ static class MapAssets
 		objectives.animator = GameAssets.AnimatorWith(objectives.gameObject, GameAssets.Clip("SnapOff", 0.1f), GameAssets.Clip("SnapOn", 0.1f),
 			GameAssets.Clip("SlideOn", 0.3f), GameAssets.Clip("SlideOff", 0.3f), GameAssets.Clip("ObjectivesComplete", 1f),
 			GameAssets.Clip("PrizeSlideOff", 0.5f), GameAssets.Clip("ObjectivesSlideOn", 0.5f), GameAssets.Clip("Rerolled", 0.5f));
-		objectives.objectiveCounter = Text("Counter", objectives.transform);
+		objectives.objectiveCounter = GameAssets.Text("Counter", objectives.transform);
 		objectives.rerollButton = GameAssets.Object("RerollButton", objectives.transform);
-		objectives.rerollButtonText = Text("RerollPrice", objectives.rerollButton.transform);
-		objectives.prizeText = Text("Prize", objectives.transform);
+		objectives.rerollButtonText = GameAssets.Text("RerollPrice", objectives.rerollButton.transform);
+		objectives.prizeText = GameAssets.Text("Prize", objectives.transform);
 		objectives.xpToken = xpToken;
 		objectives.gemToken = gemToken;
 		return objectives;
@@ -277,8 +268,8 @@ static class MapAssets
 		return Prefab("MapInfoPin", go =>
 		{
 			var pin = go.AddComponent<MapInfoPin>();
-			pin.number = Text("Number", go.transform);
-			pin.numberShadow = Text("NumberShadow", go.transform);
+			pin.number = GameAssets.Text("Number", go.transform);
+			pin.numberShadow = GameAssets.Text("NumberShadow", go.transform);
 			pin.star1 = Quad("Star1", go.transform);
 			pin.star2 = Quad("Star2", go.transform);
 			pin.star3 = Quad("Star3", go.transform);
@@ -295,7 +286,7 @@ static class MapAssets
 		return Prefab("MapLockedPin", go =>
 		{
 			var pin = go.AddComponent<MapLockedPin>();
-			pin.number = Text("MedalsNeeded", go.transform);
+			pin.number = GameAssets.Text("MedalsNeeded", go.transform);
 			pin.Animator = OnOffAnimator(GameAssets.Object("Pin", go.transform));
 		}).GetComponent<MapLockedPin>();
 	}
@@ -307,18 +298,18 @@ static class MapAssets
 		var popup = go.AddComponent<StartLevelPopup>();
 		popup.background = Bubble(go);
 		var content = popup.background.content;
-		popup.levelTitle = Text("Title", content);
-		popup.bestScoreTitle = Text("BestScoreTitle", content);
-		popup.bestScore = Text("BestScore", content);
-		popup.medal1Score = Text("Medal1Score", content);
-		popup.medal2Score = Text("Medal2Score", content);
-		popup.medal3Score = Text("Medal3Score", content);
+		popup.levelTitle = GameAssets.Text("Title", content);
+		popup.bestScoreTitle = GameAssets.Text("BestScoreTitle", content);
+		popup.bestScore = GameAssets.Text("BestScore", content);
+		popup.medal1Score = GameAssets.Text("Medal1Score", content);
+		popup.medal2Score = GameAssets.Text("Medal2Score", content);
+		popup.medal3Score = GameAssets.Text("Medal3Score", content);
 		popup.medal1 = Quad("Medal1", content);
 		popup.medal2 = Quad("Medal2", content);
 		popup.medal3 = Quad("Medal3", content);
 		popup.greyShader = Shader.Find("Grey");
 		var play = Button("PlayButton", content, popup, "TryPlay");
-		popup.playButtonText = Text("PlayText", play.transform);
+		popup.playButtonText = GameAssets.Text("PlayText", play.transform);
 		popup.dismissButton = Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
 	}
 
@@ -327,11 +318,11 @@ static class MapAssets
 		var popup = go.AddComponent<LevelLockedPopup>();
 		popup.background = Bubble(go);
 		var content = popup.background.content;
-		popup.popupTitle = Text("Title", content);
-		popup.medalsRequired = Text("MedalsRequired", content);
-		popup.worldName = Text("WorldName", content);
+		popup.popupTitle = GameAssets.Text("Title", content);
+		popup.medalsRequired = GameAssets.Text("MedalsRequired", content);
+		popup.worldName = GameAssets.Text("WorldName", content);
 		var buy = Button("UnlockNowButton", content, popup, "BuyNow");
-		popup.unlockNowPrice = Text("Price", buy.transform);
+		popup.unlockNowPrice = GameAssets.Text("Price", buy.transform);
 		popup.dismissButton = Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
 	}
 }

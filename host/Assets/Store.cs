@@ -24,23 +24,45 @@ static class StoreAssets
 	static void AddTo(GameAssets.Catalog c)
 	{
 		var weapons = Resources.LoadAll<GameObject>("ArmouryItems").Select(p => p.GetComponent<WeaponItem>()).Where(w => w != null).ToList();
+		// The reward cases are the case manager's (its own file adds it, if any).
+		var caseManager = c.persistent.Select(p => p.prefab.GetComponent<RewardCaseManager>()).FirstOrDefault(m => m != null);
+		var cases = caseManager == null ? new RewardCase[0] : new[] { caseManager.heroicCase, caseManager.epicCase, caseManager.eliteCase };
 
-		MapAssets.Persistent(c, "BillingManager", go => go.AddComponent<BillingManager>());
+		// The BillingManager registers the virtual currencies with the save; billing's own file may already add it.
+		if (!c.persistent.Exists(p => p.prefab.GetComponent<BillingManager>() != null))
+		{
+			MapAssets.Persistent(c, "BillingManager", go => go.AddComponent<BillingManager>());
+		}
 		MapAssets.Persistent(c, "ShopItemManager", BuildShopItems);
 		MapAssets.Persistent(c, "DailyBlueprintItemsManager", go => go.AddComponent<DailyBlueprintItemsManager>());
-		MapAssets.Persistent(c, "SpecialOfferManager", go => BuildOfferManagers(go, weapons));
+		MapAssets.Persistent(c, "SpecialOfferManager", go => BuildOfferManagers(go, weapons, caseManager));
 
-		c.popups.Add(MapAssets.Menu("StoreMenu", BuildStoreMenu));
+		c.popups.Add(MapAssets.Menu("StoreMenu", go => BuildStoreMenu(go, cases)));
 		c.popups.Add(MapAssets.Menu("NotEnoughCurrencyOptionsPopup", BuildOptionsPopup));
-		c.popups.Add(MapAssets.Menu("NotEnoughCurrencyPopup", BuildNotEnoughCurrencyPopup));
 		c.popups.Add(MapAssets.Menu("DailyBlueprintsPopup", BuildDailyBlueprintsPopup));
 		c.popups.Add(MapAssets.Menu("WeaponOfferPopup", BuildWeaponOfferPopup));
 		c.popups.Add(MapAssets.Menu("FreeOfferPopup", BuildFreeOfferPopup));
+		c.popups.Add(MapAssets.Menu("RewardCaseOfferPopup", BuildRewardCaseOfferPopup));
+		c.menuScene.Add(() =>
+		{
+			// The store button's badge counts the daily blueprints still to buy, then the live offers.
+			var badge = GameAssets.Add<StoreBadge>("StoreButtonBadge");
+			badge.activation = GameAssets.Object("DailyActivation", badge.transform);
+			badge.counter = GameAssets.Text("DailyCounter", badge.activation.transform);
+			badge.specialActivation = GameAssets.Object("OffersActivation", badge.transform);
+			badge.specialCounter = GameAssets.Text("OffersCounter", badge.specialActivation.transform);
+		});
 	}
+
+	static readonly Dictionary<StatID, GameObject> icons = new Dictionary<StatID, GameObject>();
 
 	static GameObject Icon(StatID currency)
 	{
-		return MapAssets.Prefab(currency + "Icon", go => MapAssets.Quad("Icon", go.transform));
+		if (!icons.ContainsKey(currency))
+		{
+			icons[currency] = MapAssets.Prefab(currency + "Icon", go => MapAssets.Quad("Icon", go.transform));
+		}
+		return icons[currency];
 	}
 
 	static void BuildShopItems(GameObject go)
@@ -50,7 +72,6 @@ static class StoreAssets
 		{
 			var item = GameAssets.Add<ShopItem>(pack.id, go.transform);
 			item.categories = new List<ShopItem.ShopItemCategory> { pack.category };
-			item.titleId = item.descriptionId = item.priceTextId = item.buttonTextId = item.moreInfoId = "";
 			item.iconPrefab = Icon(pack.currency);
 			var purchase = item.gameObject.AddComponent<InAppPurchase>();
 			purchase.id = pack.id;
@@ -67,7 +88,7 @@ static class StoreAssets
 
 	// ---- special offers ----
 
-	static void BuildOfferManagers(GameObject go, List<WeaponItem> weapons)
+	static void BuildOfferManagers(GameObject go, List<WeaponItem> weapons, RewardCaseManager caseManager)
 	{
 		var dynamic = go.AddComponent<DynamicOfferManager>();
 		go.AddComponent<SpecialOfferManager>();
@@ -80,12 +101,32 @@ static class StoreAssets
 		dynamic.massiveInstantOneTimeOfferWeapons = buyable.Where(w => w.tier == ItemRarity.Elite).ToList();
 		dynamic.freeInstantOffers = new List<SpecialOffer>
 		{
-			FreeCurrencyOffer(go.transform, "free_gems", StatID.CurrencyGems, 20),
-			FreeCurrencyOffer(go.transform, "free_coins", StatID.CurrencyCoins, 500),
+			FreeCurrencyOffer(go.transform, "free_gems", "ID_FREE_OFFER_GEMS", StatID.CurrencyGems, 2),
+			FreeCurrencyOffer(go.transform, "free_coins", "ID_FREE_OFFER_COINS", StatID.CurrencyCoins, 500),
 		};
+		if (caseManager != null)
+		{
+			var freeCase = GameAssets.Add<FreeCaseOffer>("free_case", go.transform);
+			Free(freeCase, "free_case", "ID_FREE_OFFER_REWARD_CASE", caseManager.commonCase.gameObject);
+			freeCase.rewardCase = caseManager.commonCase;
+			dynamic.freeInstantOffers.Add(freeCase);
+		}
 	}
 
-	public static WeaponOffer WeaponOfferPrefab()
+	static void Free(FreeOffer offer, string id, string nameId, GameObject icon)
+	{
+		offer.offerType = SpecialOfferType.Instant;
+		offer.canRepeat = true;
+		offer.offerDurationHours = 0;
+		offer.nameId = nameId;
+		offer.descriptionId = nameId + "_DESCRIPTION";
+		offer.icon = icon;
+		offer.inAppPurchase = offer.gameObject.AddComponent<InAppPurchase>();
+		offer.inAppPurchase.id = id;
+		offer.inAppPurchase.currencyType = CurrencyType.Custom;
+	}
+
+	static WeaponOffer WeaponOfferPrefab()
 	{
 		return MapAssets.Prefab("WeaponOffer", go =>
 		{
@@ -95,20 +136,12 @@ static class StoreAssets
 		}).GetComponent<WeaponOffer>();
 	}
 
-	static FreeCurrencyOffer FreeCurrencyOffer(Transform parent, string id, StatID currency, int quantity)
+	static FreeCurrencyOffer FreeCurrencyOffer(Transform parent, string id, string nameId, StatID currency, int quantity)
 	{
 		var offer = GameAssets.Add<FreeCurrencyOffer>(id, parent);
-		offer.offerType = SpecialOfferType.Instant;
-		offer.canRepeat = true;
-		offer.offerDurationHours = 0;
+		Free(offer, id, nameId, Icon(currency));
 		offer.currency = currency;
-		offer.nameId = "ID_FREE_OFFER_" + currency.ToString().ToUpper();
-		offer.descriptionId = "ID_FREE_OFFER_DESCRIPTION";
-		offer.icon = Icon(currency);
 		offer.uiIconPrefab = MapAssets.Prefab(currency + "Token", t => t.AddComponent<Coin>()).GetComponent<Coin>();
-		offer.inAppPurchase = offer.gameObject.AddComponent<InAppPurchase>();
-		offer.inAppPurchase.id = id;
-		offer.inAppPurchase.currencyType = CurrencyType.Custom;
 		var gift = offer.gameObject.AddComponent<VirtualCurrencyPurchase>();
 		gift.currencyId = currency;
 		gift.quantity = quantity;
@@ -136,8 +169,8 @@ static class StoreAssets
 			var rarity = go.AddComponent<RarityGraphicDefinition>();
 			rarity.iconMaterial = new Material((Shader)null) { name = "Tier" + tier };
 			rarity.textGradient = new TMPro.VertexGradient(Color.white);
-			rarity.stringID = "ID_TIER_" + tier;
-			rarity.pluralID = "PLURAL_TIER_" + tier;
+			rarity.stringID = "ID_" + tier;
+			rarity.pluralID = "PLURAL_" + tier;
 		}).GetComponent<RarityGraphicDefinition>()).ToArray());
 	}
 
@@ -148,15 +181,15 @@ static class StoreAssets
 			var item = go.AddComponent<WeaponOfferStoreItem>();
 			item.scrollingMenuElement = go.AddComponent<ScrollingMenuElement>();
 			item.mount = Mount(go.transform);
-			item.price = MapAssets.Text("Price", go.transform);
-			item.oldPrice = MapAssets.Text("OldPrice", go.transform);
-			item.weaponName = MapAssets.Text("Name", go.transform);
+			item.price = GameAssets.Text("Price", go.transform);
+			item.oldPrice = GameAssets.Text("OldPrice", go.transform);
+			item.weaponName = GameAssets.Text("Name", go.transform);
 			item.tierIcon = MapAssets.Quad("TierIcon", go.transform);
 			item.oneTimeOfferObject = GameAssets.Object("OneTimeOffer", go.transform);
 			item.timerObject = GameAssets.Object("Timer", go.transform);
-			item.timerText = MapAssets.Text("TimerText", item.timerObject.transform);
+			item.timerText = GameAssets.Text("TimerText", item.timerObject.transform);
 			item.percentOffObject = GameAssets.Object("PercentOff", go.transform);
-			item.percentOffText = MapAssets.Text("PercentOffText", item.percentOffObject.transform);
+			item.percentOffText = GameAssets.Text("PercentOffText", item.percentOffObject.transform);
 			MapAssets.Button("Show", go.transform, item, "ShowOffer");
 		}).GetComponent<WeaponOfferStoreItem>();
 	}
@@ -165,19 +198,19 @@ static class StoreAssets
 	{
 		var popup = go.AddComponent<WeaponOfferPopup>();
 		popup.mount = Mount(go.transform);
-		popup.price = MapAssets.Text("Price", go.transform);
-		popup.oldPrice = MapAssets.Text("OldPrice", go.transform);
+		popup.price = GameAssets.Text("Price", go.transform);
+		popup.oldPrice = GameAssets.Text("OldPrice", go.transform);
 		popup.strike = GameAssets.Object("Strike", go.transform);
-		popup.weaponName = MapAssets.Text("Name", go.transform);
-		popup.weaponDescription = MapAssets.Text("Description", go.transform);
-		popup.weaponTier = MapAssets.Text("Tier", go.transform);
+		popup.weaponName = GameAssets.Text("Name", go.transform);
+		popup.weaponDescription = GameAssets.Text("Description", go.transform);
+		popup.weaponTier = GameAssets.Text("Tier", go.transform);
 		popup.tierIcon = MapAssets.Quad("TierIcon", go.transform);
 		popup.weaponTierBackground = MapAssets.Quad("TierBackground", go.transform);
-		popup.offerTitle = MapAssets.Text("Title", go.transform);
-		popup.offerSubText = MapAssets.Text("SubText", go.transform);
-		popup.timerText = MapAssets.Text("Timer", go.transform);
+		popup.offerTitle = GameAssets.Text("Title", go.transform);
+		popup.offerSubText = GameAssets.Text("SubText", go.transform);
+		popup.timerText = GameAssets.Text("Timer", go.transform);
 		popup.offerValueObject = GameAssets.Object("Value", go.transform);
-		popup.offerValueText = MapAssets.Text("ValueText", popup.offerValueObject.transform);
+		popup.offerValueText = GameAssets.Text("ValueText", popup.offerValueObject.transform);
 		popup.tierDefinition = Rarities();
 		MapAssets.Button("BuyButton", go.transform, popup, "TryPurchase");
 		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
@@ -187,19 +220,85 @@ static class StoreAssets
 	{
 		var popup = go.AddComponent<FreeOfferPopup>();
 		popup.mount = Mount(go.transform);
-		popup.itemName = MapAssets.Text("Name", go.transform);
-		popup.description = MapAssets.Text("Description", go.transform);
+		popup.itemName = GameAssets.Text("Name", go.transform);
+		popup.description = GameAssets.Text("Description", go.transform);
 		popup.tierDefinition = Rarities();
 		MapAssets.Button("CollectButton", go.transform, popup, "OnCollect");
 		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
+	}
+
+	static void BuildRewardCaseOfferPopup(GameObject go)
+	{
+		var popup = go.AddComponent<RewardCaseOfferPopup>();
+		popup.mount = Mount(go.transform);
+		popup.price = GameAssets.Text("Price", go.transform);
+		popup.oldPrice = GameAssets.Text("OldPrice", go.transform);
+		popup.strike = GameAssets.Object("Strike", go.transform);
+		popup.coinsCount = GameAssets.Text("Coins", go.transform);
+		popup.blueprintsCount = GameAssets.Text("Blueprints", go.transform);
+		popup.teirText = GameAssets.Text("Tier", go.transform);
+		popup.caseName = GameAssets.Text("Name", go.transform);
+		popup.tierIcons = new Renderer[] { MapAssets.Quad("TierIcon", go.transform) };
+		popup.offerTitle = GameAssets.Text("Title", go.transform);
+		popup.offerSubText = GameAssets.Text("SubText", go.transform);
+		popup.timerText = GameAssets.Text("Timer", go.transform);
+		popup.offerValueObject = GameAssets.Object("Value", go.transform);
+		popup.offerValueText = GameAssets.Text("ValueText", popup.offerValueObject.transform);
+		popup.tierDefinition = Rarities();
+		popup.oldButton = MapAssets.Button("BuyButton", go.transform, popup, "TryPurchase").gameObject;
+		popup.oldText = GameAssets.Text("BuyText", popup.oldButton.transform);
+		popup.AdButton = MapAssets.Button("AdButton", go.transform, popup, "WatchAd").gameObject;
+		popup.adText = GameAssets.Text("AdText", popup.AdButton.transform);
+		popup.BuyButton_TotalTimers = GameAssets.Object("AdsToWatch", go.transform);
+		popup.totalLeftTimers = GameAssets.Text("AdsLeft", GameAssets.Object("AdsLeftPanel", popup.BuyButton_TotalTimers.transform).transform);
+		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
+	}
+
+	static RewardCaseOfferStoreItem caseStoreItem;
+
+	static RewardCaseOffer CaseOffer(RewardCase rewardCase, int gems)
+	{
+		caseStoreItem = caseStoreItem ?? MapAssets.Prefab("RewardCaseOfferStoreItem", go =>
+		{
+			var item = go.AddComponent<RewardCaseOfferStoreItem>();
+			item.scrollingMenuElement = go.AddComponent<ScrollingMenuElement>();
+			item.mount = Mount(go.transform);
+			item.price = GameAssets.Text("Price", go.transform);
+			item.oldPrice = GameAssets.Text("OldPrice", go.transform);
+			item.caseName = GameAssets.Text("Name", go.transform);
+			item.tierIcon = MapAssets.Quad("TierIcon", go.transform);
+			item.oneTimeOfferObject = GameAssets.Object("OneTimeOffer", go.transform);
+			item.timerObject = GameAssets.Object("Timer", go.transform);
+			item.timerText = GameAssets.Text("TimerText", item.timerObject.transform);
+			item.percentOffObject = GameAssets.Object("PercentOff", go.transform);
+			item.percentOffText = GameAssets.Text("PercentOffText", item.percentOffObject.transform);
+			item.tierDefinition = go.AddComponent<RaritySettings>();
+			item.tierDefinition.graphicDefinitions = Rarities();
+			MapAssets.Button("Show", go.transform, item, "ShowOffer");
+		}).GetComponent<RewardCaseOfferStoreItem>();
+		return MapAssets.Prefab("offer_" + rewardCase.name, go =>
+		{
+			var offer = go.AddComponent<RewardCaseOffer>();
+			offer.offerType = SpecialOfferType.Instant;
+			offer.canRepeat = true;
+			offer.rewardCase = rewardCase;
+			offer.standardOffer = offer;
+			offer.storePlacementPrefab = caseStoreItem;
+			offer.inAppPurchase = go.AddComponent<InAppPurchase>();
+			offer.inAppPurchase.id = go.name;
+			offer.inAppPurchase.currencyType = CurrencyType.VirtualCurrency;
+			offer.inAppPurchase.virtualCurrencyId = StatID.CurrencyGems;
+			offer.inAppPurchase.virtualCurrencyPrice = gems;
+		}).GetComponent<RewardCaseOffer>();
 	}
 
 	// ---- store menu ----
 
 	static ScrollingMenuElement Section(string name, Transform parent)
 	{
+		// The store's scrolling menu shows the sections it lists.
 		var section = GameAssets.Add<ScrollingMenuElement>(name, parent);
-		MapAssets.Text("Heading", section.transform, "ID_STORE_" + name.ToUpper());
+		section.gameObject.SetActive(false);
 		return section;
 	}
 
@@ -209,13 +308,13 @@ static class StoreAssets
 		{
 			var item = GameAssets.Add<IAPStoreItem>(pack.id, section.transform);
 			item.storeItemId = pack.id;
-			item.description = MapAssets.Text("Description", item.transform);
-			item.price = MapAssets.Text("Price", item.transform);
+			item.description = GameAssets.Text("Description", item.transform);
+			item.price = GameAssets.Text("Price", item.transform);
 			item.button = MapAssets.Button("Buy", item.transform, item, "OnClick");
 		}
 	}
 
-	static void BuildStoreMenu(GameObject go)
+	static void BuildStoreMenu(GameObject go, RewardCase[] cases)
 	{
 		var store = go.AddComponent<StoreMenu>();
 		store.scroller = GameAssets.Add<UIDragScroll>("Scroller", go.transform);
@@ -231,7 +330,7 @@ static class StoreAssets
 		store.specialOffersPanel.offerLocationCenter = store.specialOffersPanel.transform;
 
 		store.blueprintsElement = Section("DailyItems", contents);
-		GameAssets.Add<DailyStoreTimeDisplay>("Timer", store.blueprintsElement.transform).timer = MapAssets.Text("Text", store.blueprintsElement.transform.Find("Timer"));
+		GameAssets.Add<DailyStoreTimeDisplay>("Timer", store.blueprintsElement.transform).timer = GameAssets.Text("Text", store.blueprintsElement.transform.Find("Timer"));
 		for (int i = 0; i < 3; i++)
 		{
 			var daily = MapAssets.Button("DailyBlueprint" + i, store.blueprintsElement.transform, store, "ShowDailyBlueprints");
@@ -239,6 +338,16 @@ static class StoreAssets
 		}
 
 		store.casesElement = Section("Cases", contents);
+		for (int i = 0; i < cases.Length; i++)
+		{
+			var item = GameAssets.Add<RewardCaseShopItem>(cases[i].name, store.casesElement.transform);
+			item.rewardCaseOffer = CaseOffer(cases[i], new[] { 60, 150, 300 }[i]);
+			item.nameText = GameAssets.Text("Name", item.transform);
+			item.price = GameAssets.Text("Price", item.transform);
+			item.soldOut = GameAssets.Object("SoldOut", item.transform);
+			item.mount = Mount(item.transform);
+			MapAssets.Button("Buy", item.transform, item, "OnClick");
+		}
 		store.coinsElement = Section("Coins", contents);
 		StoreItems(store.coinsElement, ShopItem.ShopItemCategory.Eagles);
 		StoreItems(store.coinsElement, ShopItem.ShopItemCategory.Coins);
@@ -255,13 +364,13 @@ static class StoreAssets
 	{
 		var option = go.AddComponent<NotEnoughCurrencyOptionButton>();
 		option.scrollingMenuElement = go.AddComponent<ScrollingMenuElement>();
-		option.title = MapAssets.Text("Title", go.transform);
+		option.title = GameAssets.Text("Title", go.transform);
 		option.iconParent = GameAssets.Object("IconParent", go.transform).transform;
 		option.callout = GameAssets.Object("Callout", go.transform);
-		option.calloutText = MapAssets.Text("CalloutText", option.callout.transform);
+		option.calloutText = GameAssets.Text("CalloutText", option.callout.transform);
 		option.itemBackgroundRenderer = MapAssets.Quad("Background", go.transform);
 		option.button = MapAssets.Button("Button", go.transform, option, "OnPressed");
-		option.buttonText = MapAssets.Text("ButtonText", option.button.transform);
+		option.buttonText = GameAssets.Text("ButtonText", option.button.transform);
 		return option;
 	}
 
@@ -271,8 +380,8 @@ static class StoreAssets
 		popup.background = MapAssets.Bubble(go);
 		var content = popup.background.content;
 		popup.textBubble = MapAssets.Bubble(content.gameObject);
-		popup.IAPTitleText = MapAssets.Text("Title", content);
-		popup.IAPInfoText = MapAssets.Text("Info", popup.textBubble.content);
+		popup.IAPTitleText = GameAssets.Text("Title", content);
+		popup.IAPInfoText = GameAssets.Text("Info", popup.textBubble.content);
 		popup.iapPanel = GameAssets.Object("IAPPanel", content);
 		popup.vcpButtonParent = popup.iapPanel.transform;
 		popup.vcpButtonPrefab = MapAssets.Prefab("NotEnoughCurrencyOptionButton", b => OptionButton(b)).GetComponent<NotEnoughCurrencyOptionButton>();
@@ -281,22 +390,12 @@ static class StoreAssets
 		popup.dismissButton = MapAssets.Button("DismissButton", go.transform, popup, "DismissPressed").gameObject;
 	}
 
-	static void BuildNotEnoughCurrencyPopup(GameObject go)
-	{
-		var popup = go.AddComponent<NotEnoughCurrencyPopup>();
-		popup.background = MapAssets.Bubble(go);
-		popup.IAPTitleText = MapAssets.Text("Title", popup.background.content);
-		popup.purchaseInfoText = MapAssets.Text("Info", popup.background.content);
-		MapAssets.Button("BuyButton", popup.background.content, popup, "InitiatePurcahse");
-		popup.dismissButton = MapAssets.Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
-	}
-
 	// ---- daily blueprints ----
 
 	static InventoryItemBar Bar(Transform parent)
 	{
 		var bar = GameAssets.Add<InventoryItemBar>("PartsBar", parent);
-		bar.upgradeBarText = MapAssets.Text("Text", bar.transform);
+		bar.upgradeBarText = GameAssets.Text("Text", bar.transform);
 		bar.fillRenderer = MapAssets.Quad("Fill", bar.transform);
 		bar.backgroundRenderer = MapAssets.Quad("Background", bar.transform);
 		bar.iconRenderer = MapAssets.Quad("Icon", bar.transform);
@@ -316,18 +415,18 @@ static class StoreAssets
 		display.weaponUIMount = Mount(display.transform);
 		display.bar = Bar(display.transform);
 		display.specialObject = GameAssets.Object("Special", display.transform);
-		display.specialTimer = MapAssets.Text("Timer", display.specialObject.transform);
+		display.specialTimer = GameAssets.Text("Timer", display.specialObject.transform);
 		display.priceTag = GameAssets.Object("PriceTag", display.transform);
-		display.priceText = MapAssets.Text("Price", display.priceTag.transform);
-		display.levelText = MapAssets.Text("Level", display.transform);
+		display.priceText = GameAssets.Text("Price", display.priceTag.transform);
+		display.levelText = GameAssets.Text("Level", display.transform);
 		display.lockedIcon = GameAssets.Object("Locked", display.transform);
-		display.lockedIconName = MapAssets.Text("LockedName", display.lockedIcon.transform);
+		display.lockedIconName = GameAssets.Text("LockedName", display.lockedIcon.transform);
 		display.tickIcon = GameAssets.Object("Tick", display.transform);
 		display.upgradeIconRenderer = MapAssets.Quad("UpgradeIcon", display.transform);
 		display.backgroundRenderers = new Renderer[] { MapAssets.Quad("Background", display.transform) };
 		display.upgradeNotAvailabeMaterial = display.upgradeAvailableMaterial = display.upgradeAffordableMaterial = display.lockedMaterial = new Material((Shader)null);
 		display.rarityDefinitions = Rarities();
-		display.weaponTier = MapAssets.Text("Tier", display.transform);
+		display.weaponTier = GameAssets.Text("Tier", display.transform);
 		display.teirIcon = MapAssets.Quad("TierIcon", display.transform);
 		return display;
 	}
@@ -338,15 +437,15 @@ static class StoreAssets
 		popup.background = MapAssets.Bubble(go);
 		var content = popup.background.content;
 		popup.weaponDisplay = WeaponDisplay(content);
-		popup.weaponTitle = MapAssets.Text("Title", content);
-		popup.partsCounter = MapAssets.Text("PartsCounter", content);
+		popup.weaponTitle = GameAssets.Text("Title", content);
+		popup.partsCounter = GameAssets.Text("PartsCounter", content);
 		popup.partsBar = Bar(content);
 		var buyOne = MapAssets.Button("BuyOneButton", content, popup, "TryBuyOne");
-		popup.buyOneText = MapAssets.Text("Text", buyOne.transform);
-		popup.buyOnePrice = MapAssets.Text("Price", buyOne.transform);
+		popup.buyOneText = GameAssets.Text("Text", buyOne.transform);
+		popup.buyOnePrice = GameAssets.Text("Price", buyOne.transform);
 		var buyAll = MapAssets.Button("BuyAllButton", content, popup, "TryBuyAll");
-		popup.buyAllText = MapAssets.Text("Text", buyAll.transform);
-		popup.buyAllPrice = MapAssets.Text("Price", buyAll.transform);
+		popup.buyAllText = GameAssets.Text("Text", buyAll.transform);
+		popup.buyAllPrice = GameAssets.Text("Price", buyAll.transform);
 		popup.dismissButton = MapAssets.Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
 	}
 }
