@@ -38,6 +38,8 @@ public class OfferTests : StoreGameTest
 		var popup = Shown<WeaponOfferPopup>();
 		// 24-hour offers take 60% off, 48-hour one-time offers 50%.
 		int percentOff = offer.offerDurationHours == 24 ? 60 : 50;
+		Assert.Equal(weapon.price * (100 - percentOff) / 100, (int)offer.inAppPurchase.virtualCurrencyPrice);
+		Assert.Equal(percentOff, Mathf.RoundToInt(offer.OfferDiscount * 100));
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, weapon.price * (100 - percentOff) / 100), popup.price.text);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, weapon.price), popup.oldPrice.text);
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_SPECIAL_OFFER_PERCENT_OFF", percentOff.ToString()), popup.offerValueText.text);

@@ -70,20 +70,29 @@ public class StoreTests : StoreGameTest
 		Assert.DoesNotContain("Energy", Sections(Shown<StoreMenu>()));
 	}
 
+	static string BadgeCount => Shown<StoreBadge>().counter.text;
+
+	static DailyBlueprintsPopup ShowDailyBlueprint(int index)
+	{
+		StoreMenu.ShowStoreFocused(StoreSection.DailyBlueprints);
+		Engine.Run(1f, 1f / 30f);
+		Tap(Shown<StoreMenu>(), "Scroller/Contents/DailyItems/DailyBlueprint" + index);
+		return Shown<DailyBlueprintsPopup>();
+	}
+
 	[Fact]
 	public void TheDailyBlueprintsCanBeBoughtOnceADay()
 	{
 		Boot(12f);
+		UIFlowController.ShowLevelMap();
+		Engine.Run(4f, 1f / 30f);
+		Assert.Equal("2", BadgeCount);
 		var weapon = DailyBlueprintItemsManager.GetDailyBlueprintItem(0);
 		Assert.NotNull(weapon);
 		int perDay = DailyBlueprintItemsManager.GetDailyBlueprintsItemBlueprintsRemaining(0);
 		int price = DailyBlueprintItemsManager.GetDailyBlueprintItemTotalPrice(0);
 		Assert.Equal(perDay * DailyBlueprintItemsManager.GetBaseBlueprintItemCost(weapon.tier), price);
-		StoreMenu.ShowStoreFocused(StoreSection.DailyBlueprints);
-		Engine.Run(1f, 1f / 30f);
-
-		Tap(Shown<StoreMenu>(), "Scroller/Contents/DailyItems/DailyBlueprint0");
-		var popup = Shown<DailyBlueprintsPopup>();
+		var popup = ShowDailyBlueprint(0);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyCoins, price), popup.buyAllPrice.text);
 		int parts = weapon.TotalItemParts;
 		Earn(StatID.CurrencyCoins, price);
@@ -91,6 +100,7 @@ public class StoreTests : StoreGameTest
 		Assert.Equal(0, Coins);
 		Assert.Equal(parts + perDay, weapon.TotalItemParts);
 		Assert.True(popup.Dismissed);
+		Assert.Equal("1", BadgeCount);
 
 		// Sold out for today: the slot opens nothing; the next day brings the day's blueprints again.
 		Tap(Shown<StoreMenu>(), "Scroller/Contents/DailyItems/DailyBlueprint0");
@@ -104,6 +114,24 @@ public class StoreTests : StoreGameTest
 		StoreMenu.ShowStore();
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(DailyBlueprintItemsManager.GetDailyBlueprintsItemBlueprintsRemaining(0) > 0);
+	}
+
+	[Fact]
+	public void WithFewerPartsLeftThanTheDailyCapBuyingOneLeavesTheRestAtTheirPrice()
+	{
+		Boot(12f);
+		var weapon = DailyBlueprintItemsManager.GetDailyBlueprintItem(0);
+		weapon.AddParts(weapon.GetUpgradePartsAvailable() - 10);
+		int each = DailyBlueprintItemsManager.GetDailyBlueprintItemPrice(0);
+		Earn(StatID.CurrencyCoins, 10 * each);
+		var popup = ShowDailyBlueprint(0);
+		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyCoins, 10 * each), popup.buyAllPrice.text);
+
+		Tap(popup, "Content/BuyOneButton");
+		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyCoins, 9 * each), popup.buyAllPrice.text);
+		Tap(popup, "Content/BuyAllButton");
+		Assert.Equal(0, Coins);
+		Assert.Equal(0, weapon.GetUpgradePartsAvailable());
 	}
 
 	[Fact]

@@ -47,7 +47,7 @@ public class DailyBlueprintItemsManager : MonoBehaviour
         int counter = 0;
         for (int i = 0; i < blueprintItems.Count && i < dailyBlueprintMax; i++)
         {
-            if (GetDailyBlueprintsLeft(i) > 0)
+            if (GetDailyBlueprintsItemBlueprintsRemaining(i) > 0)
             {
                 counter += 1;
             }
@@ -275,10 +275,7 @@ public class DailyBlueprintItemsManager : MonoBehaviour
     {
         int baseCost = GetBaseBlueprintItemCost(blueprintItems[index].tier);
 
-        int totalCost = GetDailyBlueprintsLeft(index) * baseCost;
-        int purchased = blueprintPurchases[index] * baseCost;
-
-        return totalCost - purchased;
+        return GetDailyBlueprintsItemBlueprintsRemaining(index) * baseCost;
     }
 
     public static int GetDailyBlueprintItemPrice(int index)
