@@ -9,6 +9,10 @@ public class OfferTests : StoreGameTest
 {
 	static WeaponOffer LiveOffer => (WeaponOffer)SpecialOfferManager.GetCurrentOffers().Single();
 
+	// The countdown as shown: it refreshes each second of play, and the device clock has moved on a little since.
+	static string[] Countdown(WeaponOffer offer) =>
+		new[] { offer.GetOfferTimeLeft(), offer.GetOfferTimeLeft().Add(TimeSpan.FromSeconds(1)) }.Select(t => LocalisationManager.GetTimerString(t)).ToArray();
+
 	// Restarts on a save changed as `change` says (the timestamps it holds are moved as the device's clock would be).
 	void RestartWith(Action change)
 	{
@@ -36,15 +40,16 @@ public class OfferTests : StoreGameTest
 		var offer = LiveOffer;
 		var weapon = offer.weaponItem;
 		var popup = Shown<WeaponOfferPopup>();
-		// 24-hour offers take 60% off, 48-hour one-time offers 50%.
+		// 24-hour offers take 60% off, 48-hour one-time offers 50% (the price cut down to whole gems).
 		int percentOff = offer.offerDurationHours == 24 ? 60 : 50;
-		Assert.Equal(weapon.price * (100 - percentOff) / 100, (int)offer.inAppPurchase.virtualCurrencyPrice);
+		int price = offer.inAppPurchase.virtualCurrencyPrice;
+		Assert.InRange(price, weapon.price * (100 - percentOff) / 100 - 1, weapon.price * (100 - percentOff) / 100);
 		Assert.Equal(percentOff, Mathf.RoundToInt(offer.OfferDiscount * 100));
-		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, weapon.price * (100 - percentOff) / 100), popup.price.text);
+		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, price), popup.price.text);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, weapon.price), popup.oldPrice.text);
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_SPECIAL_OFFER_PERCENT_OFF", percentOff.ToString()), popup.offerValueText.text);
 		Assert.InRange(offer.GetOfferTimeLeft().TotalHours, offer.offerDurationHours - 0.01, offer.offerDurationHours);
-		Assert.NotEqual("", popup.timerText.text);
+		Assert.Contains(popup.timerText.text, Countdown(offer));
 		popup.Dismiss();
 		Engine.Run(1f, 1f / 30f);
 
@@ -54,7 +59,7 @@ public class OfferTests : StoreGameTest
 		Assert.True(Shown<StoreMenu>().specialOffersElement.gameObject.activeSelf);
 		var storeItem = Shown<WeaponOfferStoreItem>();
 		Assert.Equal(popup.price.text, storeItem.price.text);
-		Assert.Equal(LocalisationManager.GetTimerString(offer.GetOfferTimeLeft(), 2, 2), storeItem.timerText.text);
+		Assert.Contains(storeItem.timerText.text, Countdown(offer));
 
 		// Past its end, the next store visit shows it one last time, then it is gone.
 		RestartWith(() => GlobalDataManager.SetDateTimeList("SO_TIME_STAMPS", new[] { RJUnbiasedTime.UtcNow().AddHours(-49) }.ToList()));
