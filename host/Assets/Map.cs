@@ -1,13 +1,12 @@
 // The host's world map assets (J5, J23): the persistent currency and energy managers; the LevelMapMenu with its
-// energy bar, and its 3D map (LevelMapController, one MapLevelSelector per story level along the camera spline with
-// its icon and pins), placed in the menu scene as a scene menu so each node holds that run's LevelDefinition; the
-// StartLevelPopup and LevelLockedPopup. Buttons are UIButtons whose tap Invoker calls the game's method by name.
+// energy bar, survival button and 3D map (LevelMapController, one MapLevelSelector per story level along the camera
+// spline, with its icon and pins); the StartLevelPopup and LevelLockedPopup. Buttons are UIButtons whose tap Invoker
+// calls the game's method by name.
 using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 static class MapAssets
 {
@@ -28,14 +27,22 @@ static class MapAssets
 		});
 		Persistent(c, "EnergyManager", go => go.AddComponent<EnergyManager>());
 
-		mapMenu = Menu("LevelMapMenu", BuildMapMenu);
 		youAreHere = YouAreHerePrefab();
 		infoPin = InfoPinPrefab();
 		lockedPin = LockedPinPrefab();
 		levelEffect = Prefab("LevelEffect", e => { });
 		xpToken = Prefab("XpToken", t => t.AddComponent<Coin>()).GetComponent<Coin>();
 		gemToken = Prefab("GemToken", t => t.AddComponent<Coin>()).GetComponent<Coin>();
-		c.menuScene.Add(PlaceMap);
+		mapMenu = Menu("LevelMapMenu", BuildMapMenu);
+		c.menus.Add(mapMenu);
+		// Each map node holds its level's definition; a new process of the game makes them afresh.
+		c.processStart.Add(() =>
+		{
+			foreach (var selector in mapMenu.GetComponentsInChildren<MapLevelSelector>(true))
+			{
+				selector.levelDefinition = LevelController.GetLevelDefinition(selector.name);
+			}
+		});
 		c.popups.Add(Menu("StartLevelPopup", BuildStartLevelPopup));
 		c.popups.Add(Menu("LevelLockedPopup", BuildLevelLockedPopup));
 	}
@@ -158,16 +165,8 @@ static class MapAssets
 		survival.unlocked = GameAssets.Object("Unlocked", survival.transform);
 		survival.locked = GameAssets.Object("Locked", survival.transform);
 		Button("LockedButton", survival.locked.transform, survival, "OnLockedClick");
-	}
 
-	// In the menu scene: the map menu as a scene menu of the main UIMenuManager, with its 3D map.
-	static void PlaceMap()
-	{
-		var manager = Object.FindObjectsOfType<UIMenuManager>().First(m => m.mainUIMenuManager);
-		var menu = Object.Instantiate(mapMenu, manager.menuTransform, false);
-		menu.name = mapMenu.name;
-		manager.menus = manager.menus.Concat(new[] { menu.GetComponent<UIMenu>() }).ToArray();
-		BuildMap(menu.GetComponent<UIMenu>());
+		BuildMap(go.GetComponent<UIMenu>());
 	}
 
 	static void BuildMap(UIMenu menu)
@@ -217,7 +216,6 @@ static class MapAssets
 			selectors[i].nextLevel = i + 1 < selectors.Count ? selectors[i + 1] : null;
 			selectors[i].furthestLevelInCurrentWorld = lastOfWorld ? selectors[i] : selectors[i + 1].furthestLevelInCurrentWorld;
 		}
-		Filled(map);
 	}
 
 	static Vector3 NodePosition(int index)

@@ -108,6 +108,9 @@ public class ArmouryTests : GameTest
 		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(1, pistol.ItemLevel);
 		Assert.Equal(999, Coins);
+		// The shortfall opened the coin top-up over the weapon popup.
+		UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>().DismissPressed();
+		Engine.Run(1f, 1f / 30f);
 		var badge = Object.FindObjectOfType<WeaponsUpgradeBadge>();
 		Assert.False(badge.activation.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 1, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
