@@ -93,7 +93,7 @@ static class MapAssets
 				}
 				var t = field.FieldType;
 				object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
-					: typeof(IList).IsAssignableFrom(t) || (depth < 2 && t.IsSerializable && t.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) ? Activator.CreateInstance(t) : null;
+					: typeof(IList).IsAssignableFrom(t) || (depth < 2 && t.IsDefined(typeof(SerializableAttribute), false) && t.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) ? Activator.CreateInstance(t) : null;
 				if (value != null)
 				{
 					field.SetValue(target, value);
@@ -167,6 +167,8 @@ static class MapAssets
 		Button("LockedButton", survival.locked.transform, survival, "OnLockedClick");
 
 		BuildMap(go.GetComponent<UIMenu>());
+		// Saved hidden: the map wakes when the menu manager first shows it.
+		go.SetActive(false);
 	}
 
 	static void BuildMap(UIMenu menu)
