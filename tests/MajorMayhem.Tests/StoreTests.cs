@@ -53,8 +53,13 @@ public class StoreTests : StoreGameTest
 		Assert.Equal(new[] { "DailyItems", "Cases", "Coins", "Energy" }, Sections(store).OrderBy(s => s != "DailyItems").ThenBy(s => s).ToArray());
 		var items = store.GetComponentsInChildren<IAPStoreItem>().ToDictionary(i => (string)i.storeItemId);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, 18), items["energy_10"].price.text);
-		// Real-money packs have no store price: billing answers unpaid.
+		// Real-money packs have no store price, and buying one fails: billing answers unpaid.
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_NO_PRICE"), items["gems_100"].price.text);
+		Tap(items["gems_100"]);
+		Assert.Equal("GenericPopup", Popup);
+		Assert.Equal(10, Gems);
+		Shown<GenericPopup>().Dismiss();
+		Engine.Run(1f, 1f / 30f);
 
 		VirtualCurrencyManager.SinkCurrency(StatID.CurrencyEnergy, 7, "test");
 		Earn(StatID.CurrencyGems, 10);
