@@ -73,11 +73,6 @@ static class MonetisationAssets
 			LoadoutAssets.FreshStatics(typeof(BillingManager));
 			RewardDoublerManager.onRewardDoublerEnabled = RewardDoublerManager.onRewardDoublerDisabled = null;
 			RewardDoublerManager.SuspendOneTimeRewardDoubler();
-			// The popup the purchase failure shows in; added only where the menus' own file gives none.
-			if (!c.popups.Exists(p => p.name == "GenericPopup"))
-			{
-				c.popups.Add(GameAssets.Menu("GenericPopup", GenericPopupPrefab));
-			}
 		});
 	}
 
@@ -114,28 +109,6 @@ static class MonetisationAssets
 			item.leftTimers_txt = GameAssets.Text("AdsLeftToday", item.transform);
 		}
 		return item.gameObject;
-	}
-
-	static void GenericPopupPrefab(GameObject go)
-	{
-		var popup = LoadoutAssets.Defaults(go.AddComponent<GenericPopup>());
-		var text = GameAssets.Object("Text", go.transform).transform;
-		popup.heading = GameAssets.Text("Heading", go.transform);
-		popup.info = GameAssets.Text("Info", text);
-		popup.textBubbleBackground = Bubble("TextBubble", go.transform, text);
-		popup.background = Bubble("Background", go.transform, text);
-		popup.leftButton = Button("LeftButton", go.transform, out popup.leftText);
-		popup.rightButton = Button("RightButton", go.transform, out popup.rightText);
-		popup.centerButton = Button("CenterButton", go.transform, out popup.centerText);
-		popup.dismissButton = GameAssets.Object("DismissButton", go.transform);
-		popup.loadingIcon = GameAssets.Object("LoadingIcon", go.transform);
-	}
-
-	static UIElement Button(string name, Transform parent, out TextMeshPro label)
-	{
-		var button = GameAssets.Object(name, parent, typeof(BoxCollider)).AddComponent<UIElement>();
-		label = GameAssets.Text("Label", button.transform);
-		return button;
 	}
 
 	internal static StretchyBubbleBackground Bubble(string name, Transform parent, Transform content)

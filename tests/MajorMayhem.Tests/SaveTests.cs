@@ -128,7 +128,7 @@ public class SaveTests : GameTest, IDisposable
 
 		var other = JsonUtility.FromJson<LoadSaveManager.PrivateSaveData>(CloudSaveServer.Download(LoadSaveManager.ActiveUserID));
 		other.timeStamp = DateTime.UtcNow.AddMinutes(1);
-		other.statsData.savedStats.ForEach(s => s.Value = 30);
+		other.statsData.savedStats.Where(s => s.StatID.StartsWith("TEST_")).ToList().ForEach(s => s.Value = 30);
 		other.unlockables.unlockedIds.Add("UNLOCK_LEVEL_OCEAN02");
 		other.globalData.SetValueForKey("HIGHSCORE_Beach01", GlobalDataManager.ToJson(900));
 		CloudSaveServer.Upload(LoadSaveManager.ActiveUserID, JsonUtility.ToJson(other));
