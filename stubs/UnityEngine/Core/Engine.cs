@@ -45,6 +45,7 @@ namespace UnityEngine
                 if (c.m_EnabledState && !c.m_Destroyed)
                     try { ((IEngineTick)c).EngineTick(); } catch (Exception e) { Debug.LogException(e, c); }
             CallAll(s_Late, m => m.LateUpdate);
+            Camera.RenderAll();
             RunCoroutines(PhaseEnd);
             ProcessDestroys();
             Input.EndFrame();

@@ -1,5 +1,7 @@
-// Stand-in for Unity (UnityEngine): Camera (projection maths for world/viewport/screen conversions and rays).
+// Stand-in for Unity (UnityEngine): Camera (projection maths for world/viewport/screen conversions and rays; the render
+// step's OnPreRender/OnPostRender messages, nothing is drawn).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -24,6 +26,21 @@ namespace UnityEngine
 
         static Camera s_Main;
         public static Camera current { get; internal set; }
+
+        // The render step after LateUpdate: each enabled camera, in depth order, tells its scripts before and after it renders.
+        internal static void RenderAll()
+        {
+            var cameras = new List<Camera>(Engine.LiveComponents<Camera>());
+            cameras.RemoveAll(c => !c.enabled);
+            cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+            foreach (var camera in cameras)
+            {
+                current = camera;
+                camera.SendMessage("OnPreRender", SendMessageOptions.DontRequireReceiver);
+                camera.SendMessage("OnPostRender", SendMessageOptions.DontRequireReceiver);
+            }
+            current = null;
+        }
 
         public static Camera main
         {

@@ -40,6 +40,7 @@ public class FrameCounter : MonoBehaviour
 			{
 				yield return null;
 			}
+			this.text.SetText("{0}", frameRate);
 			this.text.color = Color.green;
 			if (frameRate < 30f)
 			{
