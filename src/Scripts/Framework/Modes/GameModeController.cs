@@ -192,8 +192,8 @@ public class GameModeController : MonoBehaviour
         if(lastPrizeSet)
         {
             GlobalDataManager.SetDateTime("LAST_SURVIVAL_COMPLETION_PRIZE", lastSurvivalCompletionPrize);
-            GlobalDataManager.SetDateTime("LAST_SURVIVAL_ATTEMPT", lastSurvivalAttempt);
         }
+        GlobalDataManager.SetDateTime("LAST_SURVIVAL_ATTEMPT", lastSurvivalAttempt);
         if(pendingPositionSet)
         {
             GlobalDataManager.Set<int>("PENDING_SURVIVAL_POSITION", pendingSurvivalPrizePosition);
