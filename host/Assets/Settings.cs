@@ -177,7 +177,8 @@ static class SettingsAssets
 			battery.saverOn = GameAssets.Object("On", battery.transform);
 			battery.saverOff = GameAssets.Object("Off", battery.transform);
 
-			Label("LanguageButton", content, "ID_LANGUAGE");
+			// Its button calls MMUIHelpers.DisplayLanguagePopup.
+			Label("LanguageButton", content, "ID_LANGUAGE").gameObject.AddComponent<MMUIHelpers>();
 		});
 	}
 

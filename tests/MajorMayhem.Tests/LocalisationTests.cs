@@ -33,8 +33,10 @@ public class LocalisationTests : GameTest
 		Assert.Equal("en_US", LocalisationManager.GetCurrentLanguageCode());
 		Assert.Equal("ARMORY", title.text);
 
-		var popup = SimplePopup.GetInstance("LanguagePopup", UIMenuManager.StackOptions.Push).Show();
+		SimplePopup.GetInstance("SettingsPopup").Show().GetComponentInChildren<MMUIHelpers>().DisplayLanguagePopup();
 		Engine.Run(0.5f);
+		var popup = UIPopupMananger.GetInstance().GetCurrentMenu();
+		Assert.Equal("LanguagePopup", popup.name);
 		var buttons = popup.GetComponentsInChildren<LanguageButton>();
 		Assert.Equal(new[] { "English (UK)", "English (US)" }, Array.ConvertAll(buttons, b => b.buttonText.text));
 		Assert.True(buttons[1].selected.activeSelf);

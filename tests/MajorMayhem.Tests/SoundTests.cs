@@ -11,7 +11,7 @@ public class SoundTests : GameTest
 		Statics.Reset(typeof(SoundEffectManager), "soundInstances", "simSoundInstances", "lastInstanceIndex", "lastSimInstanceIndex");
 	}
 
-	static SoundEffectDefinition Definition(string name, StealBehaviour steal, int voiceLimit)
+	static SoundEffectDefinition Definition(string name, StealBehaviour steal, int voiceLimit, bool loop = false)
 	{
 		return GameAssets.Prefab(name, go =>
 		{
@@ -21,6 +21,7 @@ public class SoundTests : GameTest
 			definition.simaltaniousSounds = new SoundEffectDefinition[0];
 			definition.steal = steal;
 			definition.voiceLimit = voiceLimit;
+			definition.loop = loop;
 		}).GetComponent<SoundEffectDefinition>();
 	}
 
@@ -64,6 +65,30 @@ public class SoundTests : GameTest
 		Engine.Run(2.5f);
 		Assert.False(first.IsActive || second.IsActive);
 		Assert.NotNull(SoundEffectManager.Play(alarm));
+
+		var explosion = Definition("Explosion", StealBehaviour.Oldest, 2);
+		explosion.simaltaniousSounds = new[] { Definition("Debris", StealBehaviour.Oldest, 2) };
+		var layered = SoundEffectManager.Play(explosion);
+		Assert.Equal(2, layered.activeAudioSourceCount);
+		Assert.Equal("Debris01", layered.AudioSources[1].clip.name);
+		Assert.True(layered.AudioSources[1].isPlaying);
+
+		var engine = Object.Instantiate(GameAssets.Prefab("EngineSound", go =>
+		{
+			var effect = go.AddComponent<SoundEffect>();
+			effect.soundEffectDefinition = Definition("Engine", StealBehaviour.Oldest, 1, true);
+			effect.playWhen = PlayWhen.OnEnable;
+		})).GetComponent<SoundEffect>();
+		Engine.Step();
+		var loop = engine.soundEffectInstance;
+		Assert.True(loop.IsPlaying && loop.AudioSource.loop);
+		engine.BlendVolume(0.25f, 0f);
+		Engine.Step();
+		Assert.Equal(0.25f, loop.Volume);
+		Engine.Run(3f);
+		Assert.True(loop.IsPlaying);
+		engine.gameObject.SetActive(false);
+		Assert.False(loop.IsPlaying);
 	}
 
 	[Fact]
