@@ -8,15 +8,15 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 
-static class SettingsAssets
+public static class SettingsAssets
 {
 	// The languages of the build, one string table each in src/Resources/Localisation (the table's name is its code).
 	public static readonly string[] Languages = { "en_GB", "en_US" };
 
-	// The exposed parameters of the game's mixer and their values in the mixer asset.
-	public static AudioMixer Mixer()
+	// The game's mixer asset: its exposed parameters with the values it is loaded with.
+	public static AudioMixer Mixer(AudioMixer mixer = null)
 	{
-		var mixer = new AudioMixer("MajorMayhemMixer") { acceptUndeclaredParameters = false };
+		mixer = mixer ?? new AudioMixer("MajorMayhemMixer") { acceptUndeclaredParameters = false };
 		mixer.DeclareParameter("SFXVolume", 0f).DeclareParameter("LevelSFXVolume", 0f).DeclareParameter("MusicVolume", 0f)
 			.DeclareParameter("LowPassFrequency", 22000f).DeclareParameter("TimeScale", 1f).DeclareParameter("HeroTimeScale", 1f);
 		return mixer;

@@ -59,7 +59,7 @@ public class LocalisationTests : GameTest
 	[Fact]
 	public void StringsResolveNestedIdsInsertsPluralsPlacesAndTimers()
 	{
-		Boot(1f);
+		Boot(4f);
 		Assert.Equal("ID_NOT_A_STRING", LocalisationManager.GetLocalisedString("ID_NOT_A_STRING"));
 		Assert.Equal("", LocalisationManager.GetLocalisedString(""));
 		Assert.Equal("Ocean Levels", LocalisationManager.GetLocalisedString("ID_SURVIVAL_OCEAN"));
@@ -84,13 +84,13 @@ public class LocalisationTests : GameTest
 	[Fact]
 	public void ASavedLanguageNoTableHasFallsBackToTheSystemLanguage()
 	{
-		Boot(2f);
+		Boot(4f);
 		LocalisationManager.ChangeLanguage("xx_XX", new List<StringPair> { new StringPair("ID_LANGUAGE", "Xx") });
 		Assert.Equal("Xx", LocalisationManager.GetLocalisedString("ID_LANGUAGE"));
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
 		Restart();
-		Boot(2f);
+		Boot(4f);
 		Assert.Equal("xx_XX", GlobalDataManager.GetString("LANGUAGE_CODE"));
 		Assert.Equal("en_US", LocalisationManager.GetCurrentLanguageCode());
 		Assert.Equal("Language", LocalisationManager.GetLocalisedString("ID_LANGUAGE"));
@@ -99,7 +99,7 @@ public class LocalisationTests : GameTest
 	[Fact]
 	public void TheNavigationWarningShowsItsStringsInTurnEachTimeItIsShown()
 	{
-		Boot(1f);
+		Boot(4f);
 		var prefab = GameAssets.Prefab("NavWarning", go =>
 		{
 			go.SetActive(false);

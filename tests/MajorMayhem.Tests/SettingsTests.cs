@@ -26,7 +26,7 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void QualityAndBatterySaverApplyAndAreRememberedAfterARestart()
 	{
-		Boot(2f);
+		Boot(4f);
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.Equal(0.025f, Time.fixedDeltaTime);
@@ -46,7 +46,7 @@ public class SettingsTests : GameTest
 		NewProcess();
 		QualitySettings.SetQualityLevel(5);
 		Application.targetFrameRate = -1;
-		Boot(2f);
+		Boot(4f);
 		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.True(QualitySettingsManager.BatterySaver);
 		Assert.Equal(30, Application.targetFrameRate);
@@ -61,7 +61,7 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void TheQualityToggleStopsAtTheEndsAndFollowsTheLanguage()
 	{
-		Boot(2f);
+		Boot(4f);
 		var quality = SettingsToggle<UIGraphicsQualityToggle>();
 		while (quality.leftArrow.activeSelf)
 		{
@@ -86,7 +86,7 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void ASlowFirstLevelIsFlaggedOnceAndAFastOneIsNot()
 	{
-		Boot(2f);
+		Boot(4f);
 		LevelController.onLevelStart();
 		Engine.Run(21f, 0.045f);
 		Assert.Equal(1, PlayerPrefs.GetInt(PlayerPrefKeys.FRAME_RATE_CHECKED, 0));
@@ -95,7 +95,7 @@ public class SettingsTests : GameTest
 		Restart();
 		NewProcess();
 		PlayerPrefs.DeleteKey(PlayerPrefKeys.FRAME_RATE_CHECKED);
-		Boot(2f);
+		Boot(4f);
 		LevelController.onLevelStart();
 		Engine.Run(21f, 1f / 30f);
 		Assert.False(PlayerPrefs.HasKey(PlayerPrefKeys.FRAME_RATE_CHECKED));

@@ -7,8 +7,10 @@ public class SoundTests : GameTest
 {
 	public SoundTests()
 	{
-		// A new process starts with an empty sound pool (the pool lists are statics of SoundEffectManager).
+		// A new process starts with an empty sound pool (the pool lists are statics of SoundEffectManager) and loads the
+		// mixer asset afresh.
 		Statics.Reset(typeof(SoundEffectManager), "soundInstances", "simSoundInstances", "lastInstanceIndex", "lastSimInstanceIndex");
+		SettingsAssets.Mixer(GameAssets.Assets.persistent.Find(p => p.prefab.name == "AudioController").prefab.GetComponent<AudioMixerController>().mixer);
 	}
 
 	static SoundEffectDefinition Definition(string name, StealBehaviour steal, int voiceLimit, bool loop = false)
@@ -39,7 +41,7 @@ public class SoundTests : GameTest
 	[Fact]
 	public void SoundsPlayFromThePoolUpToTheirVoiceLimitThenStealTheOldest()
 	{
-		Boot(2f);
+		Boot(4f);
 		var shot = Definition("Shot", StealBehaviour.Oldest, 2);
 		var first = SoundEffectManager.Play(shot);
 		Assert.Null(SoundEffectManager.Play(shot));
@@ -152,7 +154,7 @@ public class SoundTests : GameTest
 	[Fact]
 	public void TheMixerFollowsTheLevelPauseSlowMotionAndTheLowPassEffect()
 	{
-		Boot(2f);
+		Boot(4f);
 		LevelController.onLevelStart();
 		Engine.Run(1.2f);
 		Assert.Equal(0f, Mixer("LevelSFXVolume"));

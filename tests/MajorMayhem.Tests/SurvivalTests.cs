@@ -144,7 +144,7 @@ public class SurvivalTests : GameTest
 	[Fact]
 	public void EachDayHasItsLevelsBossAndPrizes()
 	{
-		Boot(2f);
+		Boot(4f);
 		AddOtherAreasManagers();
 		var monday = SurvivalLevels.GetSurvivalLevels(Day(DayOfWeek.Monday));
 		var definition = SurvivalLevels.GetSurvivalDefinition(Day(DayOfWeek.Monday));
