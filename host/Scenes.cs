@@ -58,6 +58,7 @@ public static partial class GameAssets
 	{
 		var uiCamera = Add<Camera>("UICamera", root.transform);
 		uiCamera.tag = "UICamera";
+		uiCamera.gameObject.AddComponent<DynamicResolution>();
 		uiCamera.orthographic = true;
 		uiCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
 		uiCamera.cullingMask = LayerMask.GetMask("UI", "UIOverlay", "UIPopup");

@@ -15,7 +15,6 @@ static class BootAssets
 		Persistent(c, "GDTYodo1SDK", go => go.AddComponent<Syvovio.GDT.GDTYodo1SDK>());
 		Persistent(c, "ObjectPoolManager", go => go.AddComponent<ObjectPoolManager>());
 		Persistent(c, "LayerManager", Layers);
-		Persistent(c, "AudioController", Audio);
 
 		var background = GameAssets.Menu("MainMenuBackground");
 		c.menus.Add(background);
@@ -44,20 +43,6 @@ static class BootAssets
 		layers.explosionBlockingLayers.layerMask = shootables;
 		layers.collisionFXLayers.layerMask = LayerMask.GetMask("Water");
 		layers.enemyBulletObstructionLayers.layerMask = shootables;
-	}
-
-	// The music and ambient sources that the title (MainMenu) and UIFlowController fade; the sound area fills them in.
-	static void Audio(GameObject go)
-	{
-		var audio = go.AddComponent<AudioController>();
-		go.AddComponent<AudioVolumeControl>();
-		audio.musicSource = GameAssets.Add<MusicController>("Music", go.transform);
-		audio.musicSource.musicSource = audio.musicSource.gameObject.AddComponent<AudioSource>();
-		audio.musicSource.oneShotSoundSource = audio.musicSource.gameObject.AddComponent<AudioSource>();
-		audio.musicSource.ignoreActivatedClips = new AudioClip[0];
-		audio.ambientSource = GameAssets.Add<AmbientSoundController>("Ambient", go.transform);
-		audio.ambientSource.audioSource = audio.ambientSource.gameObject.AddComponent<AudioSource>();
-		audio.volumeControl = go.GetComponent<AudioVolumeControl>();
 	}
 
 	// The title screen: tap to start (sign-in, then the map or the armoury), settings and "more games" in the top bar,

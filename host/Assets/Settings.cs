@@ -115,7 +115,6 @@ public static class SettingsAssets
 	static void BuildMenuScene()
 	{
 		Theme("MenuAudioTheme", GameAssets.Sound("ArmouryTheme", 60f), null, 0f);
-		GameObject.Find("UICamera").AddComponent<DynamicResolution>();
 		var counter = GameAssets.Add<FrameCounter>("FrameCounter");
 		counter.text = GameAssets.Text("Text", counter.transform);
 	}

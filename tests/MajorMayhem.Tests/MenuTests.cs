@@ -97,7 +97,7 @@ public class MenuTests : GameTest
 		var pressed = "";
 		var popup = GenericPopup.GetInstance().ShowPopupAndTranslate("ID_QUESTION", "ID_NO", () => pressed = "no", "ID_YES", () => pressed = "yes");
 		Assert.True(UIPopupMananger.IsShowingPopup);
-		Assert.Equal("ID_QUESTION", popup.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_QUESTION"), popup.info.text);
 		Assert.True(popup.leftButton.gameObject.activeSelf && popup.rightButton.gameObject.activeSelf);
 		Assert.False(popup.centerButton.gameObject.activeSelf || popup.loadingIcon.activeSelf || popup.dismissButton.activeSelf);
 		Engine.Run(0.3f, 1f / 30f);
@@ -111,7 +111,7 @@ public class MenuTests : GameTest
 
 		var single = GenericPopup.GetInstance().ShowPopupAndTranslate("ID_DONE", "", null, "ID_OK", () => pressed = "ok");
 		Assert.True(single.centerButton.gameObject.activeSelf);
-		Assert.Equal("ID_OK", single.centerText.text);
+		Assert.Equal("OK", single.centerText.text);
 		single.CenterPressed();
 		Assert.Equal("ok", pressed);
 
@@ -175,7 +175,7 @@ public class MenuTests : GameTest
 		BootToTitle(Restart);
 		Touches.Key(KeyCode.Escape);
 		var popup = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
-		Assert.Equal("ID_EXIT_GAME_POPUP", popup.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_EXIT_GAME_POPUP"), popup.info.text);
 		Engine.Run(0.3f, 1f / 30f);
 		Touches.Key(KeyCode.Escape);
 		Assert.Equal(popup.GetComponent<UIMenu>(), UIPopupMananger.GetInstance().GetCurrentMenu());

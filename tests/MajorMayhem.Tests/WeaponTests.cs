@@ -181,7 +181,7 @@ public class WeaponTests : CombatTest
 		Shoot(bazooka, new Vector3(0f, 0f, 30f));
 		Assert.Equal(1, launched);
 		Assert.Equal(1, dryFires);
-		Assert.Contains("RELOAD", Object.FindObjectOfType<ActionCallout>().textMeshPro.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_ACTION_CALLOUT_RELOAD"), Object.FindObjectOfType<ActionCallout>().textMeshPro.text);
 
 		bazooka.StartReload();
 		bazooka.EndReload();
