@@ -156,12 +156,6 @@ static class LoadoutAssets
 			{
 				link.item.missionRequired = LevelController.GetLevelDefinition(link.mission);
 			}
-			// The armoury refreshes the store's daily blueprints; the manager is added only where the store's own
-			// file gives none.
-			if (!c.persistent.Exists(p => p.prefab.GetComponent<DailyBlueprintItemsManager>() != null))
-			{
-				BootAssets.Persistent(c, "DailyBlueprintItemsManager", go => go.AddComponent<DailyBlueprintItemsManager>());
-			}
 		});
 	}
 

@@ -28,11 +28,6 @@ static class StoreAssets
 		var caseManager = c.persistent.Select(p => p.prefab.GetComponent<RewardCaseManager>()).FirstOrDefault(m => m != null);
 		var cases = caseManager == null ? new RewardCase[0] : new[] { caseManager.heroicCase, caseManager.epicCase, caseManager.eliteCase };
 
-		// The BillingManager registers the virtual currencies with the save; billing's own file may already add it.
-		if (!c.persistent.Exists(p => p.prefab.GetComponent<BillingManager>() != null))
-		{
-			MapAssets.Persistent(c, "BillingManager", go => go.AddComponent<BillingManager>());
-		}
 		MapAssets.Persistent(c, "ShopItemManager", BuildShopItems);
 		MapAssets.Persistent(c, "DailyBlueprintItemsManager", go => go.AddComponent<DailyBlueprintItemsManager>());
 		MapAssets.Persistent(c, "SpecialOfferManager", go => BuildOfferManagers(go, weapons, caseManager));
