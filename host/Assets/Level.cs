@@ -1,7 +1,7 @@
 // The host's level assets (J6, J7, J28): the objects every level scene holds (the ground and the spline path, the hero,
 // the hero camera rig, the end-of-level podium, the level's music theme and its LevelSequence tree made of the game's
-// Sequenced* steps), the in-level menus (PauseMenu, ContinueMenu, TallyMenu, and the pause button on the HUDMenu) and the
-// GameModeController that runs the story mode. The UI itself outlives the levels (the menu scene spawns it). Level design
+// Sequenced* steps) and the in-level menus (PauseMenu, ContinueMenu, TallyMenu, and the pause button on the HUDMenu).
+// The UI itself outlives the levels (the menu scene spawns it); the GameModeController is the survival area's. Level design
 // is not in the code, so every level gets a plain sequence: start, run along the path, a few waves, a slow-motion beat,
 // the podium and the end of the level.
 using System.Collections.Generic;
@@ -22,7 +22,6 @@ static class LevelAssets
 
 	static void AddTo(GameAssets.Catalog c)
 	{
-		BootAssets.Persistent(c, "GameModeController", go => go.AddComponent<GameModeController>());
 		// The tally's particles are shared systems the SharedParticleManager loads from Resources "SharedParticles".
 		BootAssets.Persistent(c, "SharedParticleManager", go => go.AddComponent<SharedParticleManager>());
 		tallyParticles = GameAssets.Prefab("TallyParticles", go => go.AddComponent<ParticleSystem>());
