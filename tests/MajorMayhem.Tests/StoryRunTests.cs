@@ -60,6 +60,7 @@ public class StoryRunTests : LevelTest
 
 		Restart();
 		Boot(8f);
+		level = LevelController.GetLevelDefinition("Ocean01");
 		Assert.Equal(score, level.GetHighScore());
 		Assert.True(level.IsComplete);
 		Assert.Equal(2, LevelController.GetMedalEarnedCount());
