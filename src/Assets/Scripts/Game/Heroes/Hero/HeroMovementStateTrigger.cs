@@ -8,6 +8,7 @@ public class HeroMovementStateTrigger : HeroEnvironmentTrigger
 	public HeroAnimationStates triggerState = HeroAnimationStates.Run;
 	public HeroAnimationStates overrideReviveState = HeroAnimationStates.None;
 	public Spline followSpline;
+	public Transform attachPoint;
 
 	public override void OnTrigger(Hero hero)
 	{
@@ -26,6 +27,10 @@ public class HeroMovementStateTrigger : HeroEnvironmentTrigger
 		if (followSpline != null)
 		{
 			hero.SetFollowSpline(followSpline);
+		}
+		if (attachPoint != null)
+		{
+			hero.SetAttachPoint(attachPoint);
 		}
 		hero.TriggerAnimationState(state);
 	}
