@@ -73,7 +73,7 @@ public class StoryRunTests : LevelTest
 	{
 		Boot(0f);
 		Assert.True(RunUntil(() => ActiveScene() == "Beach01" && CurrentMenu() == "HUDSimpleMenu", 15f));
-		Assert.True(RunUntil(() => CurrentMenu() == "MainMenu", 40f));
+		Assert.True(RunUntil(() => { TutorialTests.Play(); return CurrentMenu() == "MainMenu"; }, 60f));
 		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_LEVEL"));
 		Assert.True(LevelController.GetLevelDefinition("Beach01").IsComplete);
 	}

@@ -1,0 +1,94 @@
+// The host's tutorial assets (J29): the in-level SpeechBubble prefab (text in a StretchyBubbleBackground, the
+// companion's portrait; a tap after its read time dismisses it) that the tutorials, the continue menu's revive hint and
+// SequencedSpeechBubble steps instance, and the tutorial level's steps (Beach01): the companion's briefing in
+// SequencedSpeechBubble steps, then the jump tutorial. Its section sets a checkpoint before a mine on the path; a hero
+// who runs into the mine and respawns there hears JumpTutorial's advice while the game stands still; clearing the
+// mine (the trigger beyond it) completes the section and unlocks TUTORIAL_JUMP. Once unlocked the tutorial stays silent.
+using UnityEngine;
+
+public static class TutorialAssets
+{
+	public const float MineX = 100f;
+	public static SpeechBubble Bubble;
+
+	static void AddTo(GameAssets.Catalog c)
+	{
+		Bubble = GameAssets.Prefab("SpeechBubble", BuildBubble).GetComponent<SpeechBubble>();
+		var continueMenu = c.menus.Find(m => m.name == "ContinueMenu");
+		if (continueMenu != null)
+		{
+			continueMenu.GetComponent<ContinueMenu>().bubblePrefab = Bubble;
+		}
+		c.levelScene.Add(BuildTutorials);
+	}
+
+	static void BuildBubble(GameObject go)
+	{
+		var speech = LoadoutAssets.Defaults(go.AddComponent<SpeechBubble>());
+		speech.onAnimation = GameAssets.Clip("SpeechBubbleOn", 0.3f);
+		speech.offAnimation = GameAssets.Clip("SpeechBubbleOff", 0.3f);
+		speech.animator = GameAssets.AnimatorWith(go, speech.onAnimation, speech.offAnimation);
+		speech.onSound = GameAssets.Sound("SpeechBubbleOn", 0.2f);
+		speech.offSound = GameAssets.Sound("SpeechBubbleOff", 0.2f);
+		speech.scaleNode = GameAssets.Object("Scale", go.transform).transform;
+		speech.bubble = GameAssets.Object("Bubble", speech.scaleNode).transform;
+		speech.speechText = GameAssets.Text("Text", speech.bubble);
+		speech.background = MonetisationAssets.Bubble("Background", speech.bubble, speech.speechText.transform);
+		var portrait = GameAssets.Object("Portrait", speech.bubble);
+		speech.portraitImage = GameAssets.Add<MeshRenderer>("Image", portrait.transform);
+	}
+
+	// Every level holds the companion who speaks in the bubbles (its portraits); the tutorial level holds its steps.
+	static void BuildTutorials(LevelDefinition level)
+	{
+		GameAssets.Add<Companion>("Companion").popupAvatars = new[] { Portrait("CompanionDefault"), Portrait("CompanionDistressed") };
+		if (level == null || level.levelType != LevelType.Tutorial)
+		{
+			return;
+		}
+		var briefing = WorldAssets.Section("Briefing");
+		foreach (var textId in new[] { "ID_TUTORIAL_SHOOTING_01", "ID_TUTORIAL_DANGER_01" })
+		{
+			var say = LoadoutAssets.Defaults(GameAssets.Add<SequencedSpeechBubble>("SequencedSpeechBubble - " + textId, briefing.transform));
+			say.textId = textId;
+			say.viewportPosition = new Vector3(0.5f, 0.75f, 0f);
+			say.speechBubblePrefab = Bubble;
+		}
+		BuildJumpTutorial();
+	}
+
+	static Material Portrait(string name)
+	{
+		return new Material(Shader.Find("UI")) { name = name };
+	}
+
+	static void BuildJumpTutorial()
+	{
+		var section = WorldAssets.Section("JumpTutorial");
+		var tutorial = section.gameObject.AddComponent<JumpTutorial>();
+		tutorial.bubblePrefab = Bubble;
+
+		var checkpoint = LoadoutAssets.Defaults(GameAssets.Add<HeroEnvironmentTriggerSequence>("Checkpoint", section.transform));
+		checkpoint.transform.position = new Vector3(MineX - 12f, 0f, 0f);
+		var run = checkpoint.gameObject.AddComponent<HeroMovementStateTrigger>();
+		run.followSpline = GameObject.Find("HeroPath").GetComponent<Spline>();
+
+		// The mine hurts the hero who runs into it (its DamageHero, fired by the hero's touch as the scene's event would).
+		var mine = GameAssets.Add<BoxCollider>("Mine");
+		mine.transform.position = new Vector3(MineX, 0.25f, 0f);
+		mine.size = new Vector3(0.6f, 0.5f, 3f);
+		var damage = mine.gameObject.AddComponent<DamageHero>();
+		mine.gameObject.AddComponent<HeroEnvironmentTrigger>().onTrigger += hero => damage.Damage();
+
+		// The ground plate past the mine: the hero's step onto it ends the tutorial.
+		var cleared = GameAssets.Add<BoxCollider>("MineCleared");
+		cleared.transform.position = new Vector3(MineX + 10f, 0f, 0f);
+		cleared.size = new Vector3(16f, 0.02f, 3f);
+		var past = cleared.gameObject.AddComponent<HeroEnvironmentTrigger>();
+		LoadoutAssets.Defaults(GameAssets.Add<HeroEnvironmentTriggerSequence>("PastTheMine", section.transform)).blockingTrigger = past;
+		var completed = LoadoutAssets.Defaults(GameAssets.Add<SequencedLogTutorialEvent>("TutorialCompleted", section.transform));
+		completed.tutorialId = TutorialIds.TUTORIAL_INTRO_JUMP;
+		completed.logType = TutorialLogType.Step;
+		tutorial.tutorialCompletedSequence = completed;
+	}
+}

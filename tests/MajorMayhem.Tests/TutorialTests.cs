@@ -1,0 +1,133 @@
+// J29: the tutorial level's companion briefs the hero in speech bubbles, then JumpTutorial teaches the jump to a hero
+// who ran into the mine (the game stands still while it speaks) and unlocks TUTORIAL_JUMP once he clears it.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : LevelTest
+{
+	static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
+
+	static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
+
+	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
+
+	static void Tap()
+	{
+		Touch(new Vector2(960f, 540f), TouchPhase.Began);
+		Engine.Step(Frame);
+		Touch(new Vector2(960f, 540f), TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Engine.Step(Frame);
+	}
+
+	static SpeechBubble read;
+	static float readFrom;
+
+	// A player's part in the tutorial level, one frame at a time: taps each bubble away once it has been read and swipes
+	// up just before the mine.
+	public static void Play()
+	{
+		var bubble = Bubble();
+		var hero = Hero.GetHero();
+		if (bubble != read)
+		{
+			read = bubble;
+			readFrom = Time.realtimeSinceStartup;
+		}
+		if (bubble != null && Time.realtimeSinceStartup > readFrom + 1.5f)
+		{
+			Tap();
+		}
+		else if (bubble == null && hero != null && hero.Grounded && Mathf.Abs(hero.transform.position.x - (TutorialAssets.MineX - 2f)) < 0.3f)
+		{
+			SwipeUp();
+		}
+	}
+
+	static void SwipeUp()
+	{
+		Vector2 start = new Vector2(960f, 300f);
+		Touch(start, TouchPhase.Began);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 300f), TouchPhase.Moved);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 600f), TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+	}
+
+	// Reads the bubble saying textId, then taps it away (again if a menu transition held the tap back).
+	static void Dismiss(string textId)
+	{
+		Assert.True(RunUntil(() => Says(textId), 20f));
+		var bubble = Bubble();
+		Engine.Run(1.5f, Frame);
+		Assert.True(RunUntil(() => { Tap(); return bubble.Dismissed; }, 2f));
+	}
+
+	[Fact]
+	public void TheTutorialLevelBriefsThenTeachesTheJumpAndUnlocksItsFlag()
+	{
+		Engine.SetScreen(1920, 1080, 326f);
+		Boot(0f);
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_SHOOTING_01"), 15f));
+		Assert.Equal("Beach01", ActiveScene());
+		var briefing = Bubble();
+		Tap();
+		Assert.False(briefing.Dismissed);
+		Dismiss("ID_TUTORIAL_SHOOTING_01");
+		Dismiss("ID_TUTORIAL_DANGER_01");
+
+		// The hero runs into the mine until it kills him; revived (free in the tutorial) at the checkpoint before it.
+		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 30f));
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_JUMP"));
+		Menu<ContinueMenu>("ContinueMenu").BuyRevivePressed();
+		var hero = Hero.GetHero();
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_JUMP_HAZARD_01") && Time.timeScale == 0f, 3f));
+		Assert.True(hero.transform.position.x < TutorialAssets.MineX - 5f);
+		float x = hero.transform.position.x;
+		Dismiss("ID_TUTORIAL_JUMP_HAZARD_01");
+		Dismiss("ID_TUTORIAL_JUMP_01");
+		Assert.Equal(x, hero.transform.position.x);
+		Assert.True(RunUntil(() => Time.timeScale == 1f, 1f));
+
+		// A swipe up before the mine jumps it; the ground beyond completes the tutorial.
+		Assert.True(RunUntil(() => hero.transform.position.x > TutorialAssets.MineX - 2.5f, 5f));
+		SwipeUp();
+		Assert.True(RunUntil(() => UnlockablesManager.IsUnlocked("TUTORIAL_JUMP"), 5f));
+		Assert.True(hero.IsAlive);
+	}
+
+	// Skipping the tutorials (as the debug skip does) unlocks every tutorial flag, unless tutorials are under test; a
+	// completed jump tutorial stays silent when the hero respawns at its checkpoint.
+	[Fact]
+	public void SkippedTutorialsUnlockEveryFlagAndTheJumpTutorialStaysSilent()
+	{
+		StartStoryRun("Beach01");
+		var flags = typeof(Constants.TutorialFlags).GetFields().Select(f => (string)f.GetValue(null)).ToList();
+		TutorialManager.testTutorials = true;
+		TutorialManager.SkipTutorials();
+		TutorialManager.testTutorials = false;
+		Assert.DoesNotContain(flags, UnlockablesManager.IsUnlocked);
+		TutorialManager.SkipTutorials();
+		Assert.All(flags, flag => Assert.True(UnlockablesManager.IsUnlocked(flag)));
+
+		GameModeController.StartStoryRun();
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_SHOOTING_01"), 10f));
+		Dismiss("ID_TUTORIAL_SHOOTING_01");
+		Dismiss("ID_TUTORIAL_DANGER_01");
+		var checkpoint = GameObject.Find("Checkpoint").GetComponent<LevelSequence>();
+		Assert.True(RunUntil(() => checkpoint.Ended, 5f));
+		var hero = Hero.GetHero();
+		while (hero.IsAlive)
+		{
+			hero.ArmourController.Damage();
+			Engine.Run(2f, Frame);
+		}
+		HeroMovementStateTrigger.TriggerCheckpoint();
+		Assert.False(RunUntil(() => Bubble() != null, 2f));
+		Assert.Equal(1f, Time.timeScale);
+	}
+}
