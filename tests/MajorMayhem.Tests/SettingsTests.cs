@@ -87,7 +87,6 @@ public class SettingsTests : GameTest
 	public void ASlowFirstLevelIsFlaggedOnceAndAFastOneIsNot()
 	{
 		Boot(4f);
-		LevelController.onLevelStart();
 		Engine.Run(21f, 0.045f);
 		Assert.Equal(1, PlayerPrefs.GetInt(PlayerPrefKeys.FRAME_RATE_CHECKED, 0));
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
@@ -96,7 +95,6 @@ public class SettingsTests : GameTest
 		NewProcess();
 		PlayerPrefs.DeleteKey(PlayerPrefKeys.FRAME_RATE_CHECKED);
 		Boot(4f);
-		LevelController.onLevelStart();
 		Engine.Run(21f, 1f / 30f);
 		Assert.False(PlayerPrefs.HasKey(PlayerPrefKeys.FRAME_RATE_CHECKED));
 	}

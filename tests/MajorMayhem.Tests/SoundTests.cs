@@ -5,6 +5,13 @@ using Xunit;
 
 public class SoundTests : GameTest
 {
+	// A point in front of the level's camera, where on-screen sounds play at full volume.
+	static Vector3 OnScreen()
+	{
+		var camera = HeroCamera.Instance != null ? HeroCamera.Instance.cameraNode.transform : null;
+		return camera != null ? camera.position + camera.forward * 10f : Vector3.zero;
+	}
+
 	public SoundTests()
 	{
 		// A new process starts with an empty sound pool (the pool lists are statics of SoundEffectManager) and loads the
@@ -24,6 +31,7 @@ public class SoundTests : GameTest
 			definition.steal = steal;
 			definition.voiceLimit = voiceLimit;
 			definition.loop = loop;
+			definition.attachType = AttachType.Attached;
 		}).GetComponent<SoundEffectDefinition>();
 	}
 
@@ -80,7 +88,7 @@ public class SoundTests : GameTest
 			var effect = go.AddComponent<SoundEffect>();
 			effect.soundEffectDefinition = Definition("Engine", StealBehaviour.Oldest, 1, true);
 			effect.playWhen = PlayWhen.OnEnable;
-		})).GetComponent<SoundEffect>();
+		}), OnScreen(), Quaternion.identity).GetComponent<SoundEffect>();
 		Engine.Step();
 		var loop = engine.soundEffectInstance;
 		Assert.True(loop.IsPlaying && loop.AudioSource.loop);

@@ -105,16 +105,11 @@ public class SurvivalTests : GameTest
 		Assert.True(menu.leaderboardOffline.activeSelf && !menu.leaderboardOnline.activeSelf);
 		Assert.Equal("-----", menu.leaderboardBestScore.text);
 
-		// The level scene unloads the menu scene; the UI root lives on across level loads.
-		foreach (var root in new[] { "UICamera", "UIMenuManager", "UIPopupManager" })
-		{
-			UnityEngine.Object.DontDestroyOnLoad(GameObject.Find(root));
-		}
 		menu.TryStartSurvival();
 		Engine.Run(3f);
 		Assert.Equal(GameMode.Survival, GameModeController.SelectedMode);
 		Assert.Equal(levels[0].ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		Assert.Equal("HUDSimpleMenu", CurrentMenu());
+		Assert.Equal("HUDMenu", CurrentMenu());
 
 		for (int i = 1; i < levels.Count; i++)
 		{
@@ -128,7 +123,7 @@ public class SurvivalTests : GameTest
 			Assert.Equal(i, GameModeController.GetSurvivalLevelIndex());
 			Assert.Equal(levels[i].ToString(), LevelController.CurrentLevel.name);
 			Assert.Equal(levels[i].ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Assert.Equal("HUDSimpleMenu", CurrentMenu());
+			Assert.Equal("HUDMenu", CurrentMenu());
 		}
 
 		GameModeController.CompleteLevel();
