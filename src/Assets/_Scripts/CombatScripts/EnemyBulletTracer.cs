@@ -77,6 +77,7 @@ public class EnemyBulletTracer : EnemyBullet
 
 	public override void OnProjectileLaunched( WeaponProjectileInfo projectileInfo )
 	{
+		base.OnProjectileLaunched( projectileInfo );
 		flipBookFrameTimer = 0;
 
 		Vector3 velocity = (projectileInfo.targetingInfo.GetCurrentTargetPosition() - transform.position).normalized * speed;
