@@ -35,8 +35,10 @@ static class BootAssets
 			}
 		}
 		int shootables = LayerMask.GetMask("Default");
-		layers.heroShootableLayers.layerMask = shootables;
-		layers.autoAimLayers.layerMask = shootables;
+		int danger = LayerMask.GetMask("EnemyDangerBullet");
+		layers.heroShootableLayers.layerMask = shootables | danger;
+		layers.autoAimLayers.layerMask = shootables | danger;
+		layers.autoAimAlwaysHitLayers.layerMask = danger;
 		layers.comboPropLayers.layerMask = shootables;
 		layers.heroLayers.layerMask = LayerMask.GetMask("Hero");
 		layers.explodableLayers.layerMask = shootables;

@@ -48,7 +48,7 @@ static class HeroAssets
 		var armour = go.AddComponent<HeroArmourController>();
 		var costume = go.AddComponent<HeroCostume>();
 		var shootable = go.AddComponent<Shootable>();
-		shootable.isFriendly = true;
+		shootable.isFriendly = false;
 		shootable.isTarget = false;
 		shootable.Collider = controller;
 		var avatar = go.AddComponent<HeroAvatar>();
