@@ -11,6 +11,8 @@ static class LevelAssets
 {
 	// Enemy prefabs for the waves; while there are none, each wave is a timed step.
 	public static readonly List<Enemy> Enemies = new List<Enemy>();
+	// Other areas' parts of a level's waves (the enemy area's fights, hostages and bosses), given the Waves sequence.
+	public static readonly List<System.Action<LevelDefinition, LevelSequence>> WaveParts = new List<System.Action<LevelDefinition, LevelSequence>>();
 	public const float WaveSeconds = 6f;
 	public const float PathLength = 200f;
 
@@ -173,6 +175,7 @@ static class LevelAssets
 			}
 		}
 
+		WaveParts.ForEach(part => part(level, waves));
 		var slowMotion = Step<SequencedSlowMotionEffect>("SequencedSlowMotionEffect", root.transform);
 		slowMotion.timeScale = 0.3f;
 		slowMotion.realTimeSlowMotionDuration = 1f;
