@@ -65,7 +65,7 @@ public class TimeTests : LevelTest
 	{
 		StartStoryRun("Ocean01");
 		float slowest = 1f;
-		Assert.True(RunUntil(() => { slowest = Mathf.Min(slowest, Time.timeScale); return CurrentMenu() == "TallyMenu"; }, 30f));
+		Assert.True(RunUntil(() => { slowest = Mathf.Min(slowest, Time.timeScale); return EnemiesFall() || CurrentMenu() == "TallyMenu"; }, 30f));
 		Assert.InRange(slowest, 0.29f, 0.31f);
 		Assert.Equal(1f, Time.timeScale);
 	}

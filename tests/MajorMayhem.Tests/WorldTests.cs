@@ -73,7 +73,7 @@ public class WorldTests : LevelTest
 		Vector3 rest = boulder.transform.position;
 		Assert.True(RunUntil(() => !boulder.Rigidbody.isKinematic, 5f));
 		Assert.True(boulder.rollingSound.isPlaying);
-		Assert.True(RunUntil(() => boulder.Rigidbody.isKinematic, 40f));
+		Assert.True(RunUntil(() => EnemiesFall() || boulder.Rigidbody.isKinematic, 40f));
 		Assert.False(boulder.rollingSound.isPlaying);
 		Assert.InRange(boulder.transform.position.x, WorldAssets.ChaseStopX - 3f, WorldAssets.ChaseStopX);
 		Assert.True(Hero.GetHero().transform.position.x > boulder.transform.position.x);
