@@ -164,7 +164,7 @@ public static class EnemyAssets
 			foreach (var turret in dino.turrets)
 			{
 				turret.startSelf = true;
-				turret.sequenceProgressionEvent = SequencedEnemy.ProgressionEvent.OnEnemySpawned;
+				turret.killIfAliveAtDespawn = true;
 			}
 		}, false);
 	}
@@ -326,7 +326,7 @@ public static class EnemyAssets
 	{
 		var go = GameAssets.Object("TrainBoss", stage);
 		var reactor = go.AddComponent<Health>();
-		reactor.maxHealth = 15f;
+		reactor.maxHealth = 5f;
 		reactor.objectiveDeathEvents = new[] { "KillTrainBoss" };
 		var train = go.AddComponent<TrainBoss>();
 		train.reactorHealth = reactor;
