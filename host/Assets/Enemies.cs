@@ -251,6 +251,7 @@ public static class EnemyAssets
 		step.parentObject = rig;
 		step.parentOffsetPosition = offset;
 		step.enemyParameters.detachOnDeath = true;
+		step.enemyParameters.heroTracking = EnemyTrackHeroType.Track;
 		return step;
 	}
 
@@ -403,6 +404,7 @@ public static class EnemyAssets
 		var step = GameAssets.Add<SequencedEnemy>(name, vehicle.transform);
 		step.transform.localPosition = seat;
 		step.enemyParameters.enemyPrefab = prefab;
+		step.enemyParameters.heroTracking = EnemyTrackHeroType.Track;
 		step.despawnEnemyEvent = SequencedEnemy.DespawnEnemyEvent.OnSequenceEnd;
 		return step;
 	}

@@ -88,7 +88,10 @@ public class EnemyTests : EnemyTest
 		var enemy = step.enemyInstance;
 		Assert.True(HeroCamera.Instance.cameraNode.WorldPointInViewport(enemy.transform.position));
 		int shots = EnemyBulletLauncher.EnemyBulletsLaunched;
-		Assert.True(RunUntil(() => EnemyBulletLauncher.EnemyBulletsLaunched > shots, 5f));
+		Assert.True(RunUntil(() => enemy.Animator.GetCurrentAnimatorStateInfo(0).IsName("Attack"), 5f));
+		Assert.True(RunUntil(() => EnemyBulletLauncher.EnemyBulletsLaunched > shots, 2f));
+		var toHero = hero.EnemyAimPosition - enemy.heroTrackingNode.position;
+		Assert.InRange(Vector3.Angle(-enemy.heroTrackingNode.forward, toHero), 0f, 10f);
 		Assert.True(ShootAt(enemy.shootables[0], () => !enemy.IsAlive));
 		Assert.True(RunUntil(() => step.Ended, 2f));
 		Assert.Contains("KillEnemy", events);
