@@ -95,6 +95,9 @@ public static class EnemyAssets
 		{
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyBulletTravel"));
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyDangerBullet"));
+			var field = GameAssets.Add<BoxCollider>("EnemyGround");
+			field.size = new Vector3(LevelAssets.PathLength + 60f, 1f, 12f);
+			field.transform.position = new Vector3(LevelAssets.PathLength * 0.5f, -0.55f, 9f);
 		});
 		LevelAssets.WaveParts.Add(AddWaves);
 	}

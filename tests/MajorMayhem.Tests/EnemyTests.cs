@@ -143,15 +143,15 @@ public class EnemyTests : EnemyTest
 	}
 
 	[Fact]
-	public void GrenadesReachTheHeroInCoverWhereBulletsDoNotAndAMissileShotDownHurtsNoOne()
+	public void GrenadesReachTheHeroInCoverWhereMortarShellsDoNotAndAMissileShotDownHurtsNoOne()
 	{
 		StartRunning();
 		Stop(HeroAnimationStates.CoverStand);
 		var near = new List<(string, bool)>();
 		hero.onDangerBulletInProximity += (p, hit) => near.Add((p.name, hit));
-		Spawn(Step(EnemyAssets.Henchman, 3f, 6f)).GetComponent<EnemyBulletLauncher>().dangerShotChance = 1f;
+		Spawn(Step(EnemyAssets.MortarHenchman, 3f, 6f));
 		Spawn(Step(EnemyAssets.GrenadeHenchman, 5f, 9f));
-		Assert.True(RunUntil(() => near.Any(n => n.Item1.StartsWith("EnemyGrenade")) && near.Any(n => n.Item1.StartsWith("EnemyDangerBullet")), 6f));
+		Assert.True(RunUntil(() => near.Any(n => n.Item1.StartsWith("EnemyGrenade")) && near.Any(n => n.Item1.StartsWith("EnemyMortar")), 6f));
 		Assert.All(near, n => Assert.Equal(n.Item1.StartsWith("EnemyGrenade"), n.Item2));
 		Assert.Equal(near.Count(n => n.Item2), Stat(StatID.LevelHeroDamage));
 		Object.FindObjectsOfType<Enemy>().ToList().ForEach(e => e.health.ForceKill());
@@ -191,6 +191,7 @@ public class EnemyTests : EnemyTest
 
 		Assert.True(ShootAt(enemy.shootables[0], () => !enemy.IsAlive));
 		Assert.False(enemy.Rigidbody.isKinematic);
+		Assert.True(RunUntil(() => enemy.touchedGround, 1f));
 		Assert.Equal(1, Stat(StatID.LevelHenchmanKills));
 		Assert.True(RunUntil(() => step.Ended, 1f));
 		Assert.True(RunUntil(() => !enemy.gameObject.activeSelf && !hat.gameObject.activeSelf, 3f));
@@ -301,5 +302,13 @@ public class EnemyTests : EnemyTest
 		Assert.Equal(scalar, DifficultyManager.EnemyTargetingTimeScalar);
 		var gunner = Spawn(Step(EnemyAssets.Gunner)).GetComponent<EnemyBulletLauncher>();
 		Assert.Equal(EnemyAssets.Gunner.GetComponent<EnemyBulletLauncher>().dangerWarningTime * scalar, gunner.dangerWarningTime, 4);
+
+		// The gunner's tracers fly from its muzzle past the hero.
+		Projectile tracer = null;
+		gunner.onLaunchedShot += (l, p) => tracer = tracer ?? p;
+		Assert.True(RunUntil(() => tracer != null, 4f));
+		float nearest = float.MaxValue;
+		Assert.True(RunUntil(() => { nearest = Mathf.Min(nearest, Vector3.Distance(tracer.transform.position, hero.EnemyAimPosition)); return tracer.destroyed; }, 1f));
+		Assert.InRange(nearest, 0f, 1.5f);
 	}
 }
