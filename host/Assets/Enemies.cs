@@ -1,9 +1,11 @@
 // The host's enemy assets (J9, J11): the enemy prefabs as the game's enemy prefab files would hold them (Enemy with its
 // Animator controller of EnemyAnimationState states, whose attack clips call PrepareShot through EnemyAnimator; health,
 // a ragdoll body with body and head shootables, gun, eyes, hat node and prop; EnemyAwards; an EnemyBulletLauncher with
-// its projectiles and DangerShotWarning), their hat, projectile and warning prefabs, the enemy vehicles, the hostage with
-// its pickups, and the DifficultyManager the boot spawns. Level sequences spawn them through SequencedEnemy and
-// SequencedHostage steps.
+// its projectiles and DangerShotWarning), their hat, projectile and warning prefabs, the enemy vehicles and the dinosaur
+// tank, the hostage with its pickups, and the DifficultyManager the boot spawns. In each level scene the layer matrix
+// keeps enemy projectiles off the hero's collider (danger shots reach him through their own checks) and a strip of
+// ground lies behind the path for the enemies; a mission's waves (through LevelAssets.WaveParts) get their fights,
+// hostage and boss, whose steps spawn the prefabs through SequencedEnemy, SequencedHostage and the boss steps.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -96,7 +98,7 @@ public static class EnemyAssets
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyBulletTravel"));
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyDangerBullet"));
 			var field = GameAssets.Add<BoxCollider>("EnemyGround");
-			field.size = new Vector3(LevelAssets.PathLength + 60f, 1f, 12f);
+			field.size = new Vector3(LevelAssets.PathLength + 60f, 1f, 7f);
 			field.transform.position = new Vector3(LevelAssets.PathLength * 0.5f, -0.55f, 9f);
 		});
 		LevelAssets.WaveParts.Add(AddWaves);
@@ -220,7 +222,7 @@ public static class EnemyAssets
 		hostage.spawnParameters.hostagePrefab = Hostage;
 		hostage.spawnParameters.faceHero = true;
 		hostage.parentObject = rig;
-		hostage.parentOffsetPosition = new Vector3(2f, 0f, 5f);
+		hostage.parentOffsetPosition = new Vector3(2f, 0f, 6f);
 		return wave;
 	}
 

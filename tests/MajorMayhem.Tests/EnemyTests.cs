@@ -6,12 +6,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A level run with the hero holding the combat area's pistol (whose shots land), and enemy steps placed as a level's
-// sequence holds them: on the hero camera's rig, which runs with the hero, ahead of him and deeper into the screen. The
-// briefing level's waves hold no enemies, so only the test's own shoot there.
+// A level run with the hero holding the combat area's pistol (the armoury's weapons fire projectiles that never land),
+// and enemy steps placed as a level's sequence holds them: on the hero camera's rig, which runs with the hero, ahead of
+// him and deeper into the screen. The briefing level's waves hold no enemies, so only the test's own shoot there.
 public abstract class EnemyTest : LevelTest
 {
 	protected Hero hero;
+	// The objective events the game triggers during the run.
 	protected readonly List<string> events = new List<string>();
 
 	protected void StartRunning(string level = "OceanBriefing01")
@@ -83,6 +84,7 @@ public class EnemyTests : EnemyTest
 		StartRunning("Ocean01");
 		var steps = Object.FindObjectsOfType<SequencedEnemy>().Where(s => s.transform.parent.parent.parent.name == "Waves").ToArray();
 		Assert.NotEmpty(steps);
+		Assert.NotNull(GameObject.Find("HostageWave"));
 		SequencedEnemy step = null;
 		Assert.True(RunUntil(() => (step = steps.FirstOrDefault(s => s.enemyInstance != null && s.enemyInstance.updateState == Enemy.EnemyUpdateState.Enabled)) != null, 8f));
 		var enemy = step.enemyInstance;
