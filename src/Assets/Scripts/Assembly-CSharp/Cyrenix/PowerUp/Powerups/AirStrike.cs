@@ -45,6 +45,12 @@ public class AirStrike : MonoBehaviour
         StopAllCoroutines();
     }
 
+    // The strike's rounds launch in the weapon's late update, as the hero's weapon's do.
+    private void LateUpdate()
+    {
+        weapon.WeaponLateUpdate();
+    }
+
     private IEnumerator Activate()
     {
         // Do the sound and feedback immediately.

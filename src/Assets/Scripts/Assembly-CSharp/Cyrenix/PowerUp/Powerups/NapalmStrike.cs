@@ -46,6 +46,12 @@ public class NapalmStrike : MonoBehaviour
         StopAllCoroutines();
     }
 
+    // The strike's rounds launch in the weapon's late update, as the hero's weapon's do.
+    private void LateUpdate()
+    {
+        weapon.WeaponLateUpdate();
+    }
+
     private IEnumerator Activate()
     {
         // Do the sound and feedback immediately.
