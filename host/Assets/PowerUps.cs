@@ -91,12 +91,28 @@ public static class PowerUpAssets
 			item.tierIcons = new Material[0];
 			go.AddComponent<PowerUpRechargeTimeModifier>().rechargeTimeReduction = 5;
 		}).GetComponent<PowerUpRechargeTimeModifier>();
+
+		AddToHero(HeroAssets.Prefab.GetComponent<Hero>());
+		// The continue menu's revive tutorial speaks in the armoury's speech bubble, with the hero avatar's companion.
+		c.menus.Find(m => m.name == "ContinueMenu").GetComponent<ContinueMenu>().bubblePrefab = c.menus.Find(m => m.name == "ArmouryMenu").GetComponent<ArmouryMenu>().tutorialBubblePrefab;
 	}
 
-	// RoboMayhem as the hero prefab holds it, on a child of the hero: a revive puts the invincible armour on for its time.
-	public static RoboMayhem AddRoboMayhem(Hero hero)
+	// The hero prefab's power-up parts: the grenade its hand holds (Hero.grenadePrefab), the RoboMayhem armour piece its
+	// costume puts on while invincible, and RoboMayhem on a child, which puts it on after a revive for its time.
+	static void AddToHero(Hero hero)
 	{
-		var robo = GameAssets.Add<RoboMayhem>("RoboMayhem", hero.transform);
+		hero.grenadePrefab = HandGrenade;
+		hero.GetComponent<HeroCostume>().roboMayhem = GameAssets.Prefab("ArmourRoboMayhem", go =>
+		{
+			var piece = go.AddComponent<ArmourPiece>();
+			piece.material = new Material(Shader.Find("Hero")) { name = "HeroRoboMayhem" };
+			piece.heroMesh = new Mesh { name = "HeroRoboMayhem" };
+			piece.attachPoint = piece.flyFromSpawnPoint = HeroAttachPointId.Chest;
+			piece.renderers = new Renderer[] { go.AddComponent<MeshRenderer>() };
+			piece.flyOffObjective = "";
+		}).GetComponent<ArmourPiece>();
+		var robo = GameAssets.Prefab("RoboMayhem", go => go.AddComponent<RoboMayhem>()).GetComponent<RoboMayhem>();
+		robo.transform.SetParent(hero.transform, false);
 		robo.hero = hero;
 		robo.duration = 10f;
 		robo.activationEffect = flash;
@@ -106,7 +122,8 @@ public static class PowerUpAssets
 		robo.timerBlipClip = GameAssets.Sound("TimerBlip", 0.1f);
 		robo.activatedClip = GameAssets.Sound("RoboMayhemActivated");
 		robo.expiredClip = GameAssets.Sound("RoboMayhemExpired");
-		return robo;
+		hero.defaultHeroAvatar.companion = hero.gameObject.AddComponent<Companion>();
+		hero.defaultHeroAvatar.companion.popupAvatars = new[] { new Material(Shader.Find("UI")) { name = "CompanionDefault" }, new Material(Shader.Find("UI")) { name = "CompanionDistressed" } };
 	}
 
 	static PowerUp PowerUpPrefab(string name, float rechargeTime, System.Action<GameObject> build)
