@@ -195,7 +195,7 @@ static class HeroAssets
 		}
 		baseLayer.defaultState = states[HeroAnimationStates.IdleStand];
 		Parameters(states[HeroAnimationStates.IdleStand], HeroSpeedState.Stopped, HeroGamePlayState.None);
-		Parameters(states[HeroAnimationStates.Run], HeroSpeedState.Run, HeroGamePlayState.RunNGun);
+		Parameters(states[HeroAnimationStates.Run], HeroSpeedState.Run, HeroGamePlayState.RunNGun, p => p.canActivateGrenade = true);
 		Parameters(states[HeroAnimationStates.Walk], HeroSpeedState.Walk, HeroGamePlayState.RunNGun);
 		Parameters(states[HeroAnimationStates.CoverStand], HeroSpeedState.Stopped, HeroGamePlayState.None, p => p.isCoverState = true);
 		Parameters(states[HeroAnimationStates.Jump], HeroSpeedState.Jump, HeroGamePlayState.PreviousState, p => { p.jumpState = true; p.canJump = false; p.canRoll = false; });
