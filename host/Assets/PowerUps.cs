@@ -1,8 +1,10 @@
 // The host's power-up assets (J10, J13): the PowerUp prefabs (air strike, napalm strike, Thor's hammer, grenades, hero
 // time, medipack), each a PowerUp with the component that acts on its onActivate; the strikes carry their own weapon
-// (fired from the sky at the tapped target). Also the hero's parts: the hand grenade it throws (Hero.grenadePrefab)
-// and RoboMayhem, the armour of invincibility put on after a revive; and a recharge-time upgrade
-// (PowerUpRechargeTimeModifier on its InventoryItem).
+// (fired from the sky at the tapped target), and a recharge-time upgrade (PowerUpRechargeTimeModifier on its
+// InventoryItem). Nothing in the game equips power-ups (PowerUpItem is an empty shell, the loadout has no power-up slot
+// and the HUD no button), so the level holds none; PowerUp.Initialise and Activate are the entry points. Also the parts
+// of the Hero prefab and continue menu (J10): the hero's hand grenade, RoboMayhem with its armour piece (put on after a
+// revive) and the avatar's companion, who speaks the revive tutorial in the continue menu's speech bubble.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -93,12 +95,12 @@ public static class PowerUpAssets
 		}).GetComponent<PowerUpRechargeTimeModifier>();
 
 		AddToHero(HeroAssets.Prefab.GetComponent<Hero>());
-		// The continue menu's revive tutorial speaks in the armoury's speech bubble, with the hero avatar's companion.
+		// The continue menu's revive tutorial speaks in the armoury's speech bubble.
 		c.menus.Find(m => m.name == "ContinueMenu").GetComponent<ContinueMenu>().bubblePrefab = c.menus.Find(m => m.name == "ArmouryMenu").GetComponent<ArmouryMenu>().tutorialBubblePrefab;
 	}
 
-	// The hero prefab's power-up parts: the grenade its hand holds (Hero.grenadePrefab), the RoboMayhem armour piece its
-	// costume puts on while invincible, and RoboMayhem on a child, which puts it on after a revive for its time.
+	// The hero prefab's parts: the grenade its hand holds (Hero.grenadePrefab), the RoboMayhem armour piece its costume
+	// puts on while invincible, RoboMayhem on a child, which puts it on after a revive for its time, and the companion.
 	static void AddToHero(Hero hero)
 	{
 		hero.grenadePrefab = HandGrenade;
