@@ -6,14 +6,13 @@ using Xunit;
 // A story run with the hero on the level's path, and the attacks that reach the hero.
 public abstract class HeroLevelTest : LevelTest
 {
-	protected const float Frame = 1f / 30f;
 	protected Hero hero;
 	protected HeroArmourController Armour => hero.ArmourController;
 
 	protected void StartRunning()
 	{
 		StartStoryRun("Ocean01");
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 3f, Frame));
+		Assert.True(RunUntil(InHud, 3f));
 		hero = Hero.GetHero();
 	}
 
@@ -57,7 +56,7 @@ public class ArmourTests : HeroLevelTest
 		Engine.Run(Armour.invulnerability.duration, Frame);
 		attack.Damage();
 		Assert.False(hero.IsAlive);
-		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f, Frame));
+		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f));
 	}
 
 	[Fact]

@@ -44,12 +44,12 @@ public class PowerUpTests : HeroLevelTest
 		Engine.Run(1f, Frame);
 		Assert.True(crate.IsAlive);
 		Tap(crate.transform.position);
-		Assert.True(RunUntil(() => !crate.IsAlive, 2f, Frame));
+		Assert.True(RunUntil(() => !crate.IsAlive, 2f));
 
 		strike.Activate();
 		Assert.Equal(1, activations);
 		Assert.False(strike.CanActivate);
-		Assert.True(RunUntil(() => strike.CanActivate, 40f, 0.05f));
+		Assert.True(RunUntil(() => strike.CanActivate, 40f));
 		Assert.Equal(strike.rechargeTime, Time.time - activated, 0);
 		strike.Activate();
 		Assert.Equal(2, activations);
@@ -64,7 +64,7 @@ public class PowerUpTests : HeroLevelTest
 			var crate = Crate(6f);
 			Equip(prefab).Activate();
 			Tap(crate.transform.position);
-			Assert.True(RunUntil(() => !crate.IsAlive, 2f, Frame), prefab.name);
+			Assert.True(RunUntil(() => !crate.IsAlive, 2f), prefab.name);
 		}
 	}
 
@@ -137,9 +137,9 @@ public class PowerUpTests : HeroLevelTest
 		grenades.Activate();
 		for (int i = 0; i < 3; i++)
 		{
-			Assert.True(RunUntil(() => hero.IsGrenadeActive, 1f, Frame));
+			Assert.True(RunUntil(() => hero.IsGrenadeActive, 1f));
 			Tap(crate.transform.position);
-			Assert.True(RunUntil(() => !hero.IsGrenadeActive, 1f, Frame));
+			Assert.True(RunUntil(() => !hero.IsGrenadeActive, 1f));
 		}
 		Engine.Run(1f, Frame);
 		Assert.Equal(3, thrown);

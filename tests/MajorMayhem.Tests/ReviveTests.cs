@@ -18,7 +18,7 @@ public class ReviveTests : HeroLevelTest
 		Engine.Run(1f, Frame);
 		Armour.SetArmourLevel((int)ArmourPieceId.Pants);
 		Armour.Damage();
-		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f, Frame));
+		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 3f));
 		continueMenu = Menu<ContinueMenu>("ContinueMenu");
 		hero.onRespawn += () => respawnX = hero.transform.position.x;
 	}
@@ -27,7 +27,7 @@ public class ReviveTests : HeroLevelTest
 
 	void AssertRevivedAtTheCheckpoint()
 	{
-		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 2f, Frame));
+		Assert.True(RunUntil(() => CurrentMenu() == "HUDMenu", 2f));
 		Assert.True(hero.IsAlive && Armour.FullArmour);
 		Assert.True(hero.IsInvulnerable);
 		Assert.True(Armour.Invincible && Wears(ArmourPieceId.RoboMayhem));
@@ -80,10 +80,10 @@ public class ReviveTests : HeroLevelTest
 	{
 		Die();
 		int energy = Energy;
-		Assert.True(RunUntil(() => continueMenu.counter.text == "ID_GAME_OVER", 7f, Frame));
+		Assert.True(RunUntil(() => continueMenu.counter.text == "ID_GAME_OVER", 7f));
 		continueMenu.BuyRevivePressed();
 		Assert.Equal(energy, Energy);
-		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 5f, Frame));
+		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 5f));
 		Assert.True(LevelController.FailedMission);
 	}
 
@@ -99,7 +99,7 @@ public class ReviveTests : HeroLevelTest
 		continueMenu.BuyRevivePressed();
 		Assert.Equal(energy, Energy);
 		AssertRevivedAtTheCheckpoint();
-		Assert.True(RunUntil(() => Time.timeScale == 0f, 2f, Frame));
+		Assert.True(RunUntil(() => Time.timeScale == 0f, 2f));
 		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_REVIVE"));
 		Engine.Run(1.5f, Frame);
 		Engine.SetTouches(new Touch { fingerId = 1, position = new Vector2(900f, 500f), phase = TouchPhase.Began });
@@ -107,6 +107,6 @@ public class ReviveTests : HeroLevelTest
 		Engine.SetTouches(new Touch { fingerId = 1, position = new Vector2(900f, 500f), phase = TouchPhase.Ended });
 		Engine.Step(Frame);
 		Engine.SetTouches();
-		Assert.True(RunUntil(() => UnlockablesManager.IsUnlocked("TUTORIAL_REVIVE") && Time.timeScale == 1f, 2f, Frame));
+		Assert.True(RunUntil(() => UnlockablesManager.IsUnlocked("TUTORIAL_REVIVE") && Time.timeScale == 1f, 2f));
 	}
 }
