@@ -80,7 +80,7 @@ public class ReviveTests : HeroLevelTest
 	{
 		Die();
 		int energy = Energy;
-		Assert.True(RunUntil(() => continueMenu.counter.text == "ID_GAME_OVER", 7f));
+		Assert.True(RunUntil(() => continueMenu.counter.text == LocalisationManager.GetLocalisedString("ID_GAME_OVER"), 7f));
 		continueMenu.BuyRevivePressed();
 		Assert.Equal(energy, Energy);
 		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 5f));
@@ -94,7 +94,7 @@ public class ReviveTests : HeroLevelTest
 		int energy = Energy;
 		Engine.Run(6f, Frame);
 		Assert.Equal("ContinueMenu", CurrentMenu());
-		Assert.Equal("ID_FREE_REVIVE", continueMenu.buttonText.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FREE_REVIVE"), continueMenu.buttonText.text);
 
 		continueMenu.BuyRevivePressed();
 		Assert.Equal(energy, Energy);
