@@ -13,17 +13,17 @@ static class LoadoutAssets
 {
 	// The item list is game data the code does not hold: a plain working set, two weapons of each rarity (the first is
 	// the default weapon), two kevlars and two helmets. Weapons: id, category, rarity, mission that unlocks the
-	// blueprint, damage, bullets per second, clip, price in gems when it can be bought outright (0: blueprints only).
-	static readonly (string id, WeaponCategory category, ItemRarity tier, string mission, float damage, float rate, int clip, int gems)[] weapons =
+	// blueprint, the combat weapon prefab it equips, price in gems when it can be bought outright (0: blueprints only).
+	static readonly (string id, WeaponCategory category, ItemRarity tier, string mission, WeaponId weapon, int gems)[] weapons =
 	{
-		("pistol", WeaponCategory.Pistol, ItemRarity.Standard, "Beach01", 10f, 4f, 12, 0),
-		("smg", WeaponCategory.SubMachineGun, ItemRarity.Standard, "Beach01", 6f, 12f, 40, 0),
-		("shotgun", WeaponCategory.Shotgun, ItemRarity.Heroic, "Ocean03", 30f, 1.5f, 8, 0),
-		("assault_rifle", WeaponCategory.Assault, ItemRarity.Heroic, "Ocean05", 12f, 8f, 30, 250),
-		("sniper_rifle", WeaponCategory.Sniper, ItemRarity.Epic, "Jungle01", 80f, 0.8f, 5, 0),
-		("grenade_launcher", WeaponCategory.Heavy, ItemRarity.Epic, "Jungle05", 60f, 1f, 6, 0),
-		("minigun", WeaponCategory.Heavy, ItemRarity.Elite, "AlpineRail01", 8f, 20f, 200, 800),
-		("railgun", WeaponCategory.Sniper, ItemRarity.Elite, "Moon01", 150f, 0.5f, 4, 0),
+		("pistol", WeaponCategory.Pistol, ItemRarity.Standard, "Beach01", WeaponId.Pistol, 0),
+		("smg", WeaponCategory.SubMachineGun, ItemRarity.Standard, "Beach01", WeaponId.M4, 0),
+		("shotgun", WeaponCategory.Shotgun, ItemRarity.Heroic, "Ocean03", WeaponId.Shotgun, 0),
+		("assault_rifle", WeaponCategory.Assault, ItemRarity.Heroic, "Ocean05", WeaponId.M4, 250),
+		("sniper_rifle", WeaponCategory.Sniper, ItemRarity.Epic, "Jungle01", WeaponId.Bow, 0),
+		("grenade_launcher", WeaponCategory.Heavy, ItemRarity.Epic, "Jungle05", WeaponId.GrenadeLauncher, 0),
+		("minigun", WeaponCategory.Heavy, ItemRarity.Elite, "AlpineRail01", WeaponId.M4, 800),
+		("railgun", WeaponCategory.Sniper, ItemRarity.Elite, "Moon01", WeaponId.LightningGun, 0),
 	};
 
 	static readonly List<(InventoryItem item, string mission)> missions = new List<(InventoryItem, string)>();
@@ -45,14 +45,13 @@ static class LoadoutAssets
 			}).GetComponent<RarityGraphicDefinition>();
 		}
 
-		var bullet = GameAssets.Prefab("WeaponBullet", go => go.AddComponent<Projectile>());
 		WeaponItem defaultWeapon = null;
 		foreach (var w in weapons)
 		{
 			var weapon = Item<WeaponItem>(w.id, w.tier, w.mission, item =>
 			{
 				item.weaponCategory = w.category;
-				item.weaponPrefab = WeaponPrefab(w.id, w.damage, w.rate, w.clip, bullet.GetComponent<Projectile>());
+				item.weaponPrefab = CombatAssets.Weapons[w.weapon];
 				item.damage.maxScalar = 3f;
 				item.damage.rounding = WeaponStat.Rounding.Round;
 				item.damage.headingId = "ID_WEAPON_STAT_DAMAGE";
@@ -218,24 +217,6 @@ static class LoadoutAssets
 			Model("Model", go.transform, Vector3.one * 0.4f, itemId + name);
 		});
 		return piece;
-	}
-
-	static Weapon WeaponPrefab(string id, float damage, float rate, int clip, Projectile bullet)
-	{
-		return GameAssets.Prefab(id + "Weapon", go =>
-		{
-			var weapon = Defaults(go.AddComponent<Weapon>());
-			weapon.baseDamage = damage;
-			weapon.bulletsPerSecond = rate;
-			weapon.ammoMax = clip;
-			weapon.projectile = bullet;
-			weapon.automatic = rate > 5f;
-			var model = Model("Model", go.transform, new Vector3(0.15f, 0.3f, 1f), "Weapon");
-			model.gameObject.AddComponent<ProxyMesh>().mesh = model.GetComponent<MeshFilter>().sharedMesh;
-			weapon.primaryAttachment = model.transform;
-			weapon.renderers = new Renderer[] { model };
-			weapon.muzzel = GameAssets.Object("Muzzle", model.transform).transform;
-		}).GetComponent<Weapon>();
 	}
 
 	static void Attribute(WeaponAttribute attribute, int unlockLevel, string headingId)

@@ -188,13 +188,15 @@ public static class CombatAssets
 			weapon.muzzel = GameAssets.Object("Muzzle", go.transform).transform;
 			weapon.muzzel.localPosition = new Vector3(0f, 0f, 0.5f);
 			weapon.primaryAttachment = go.transform;
+			var model = LoadoutAssets.Model("Model", go.transform, new Vector3(0.15f, 0.3f, 1f), "Weapon");
+			model.gameObject.AddComponent<ProxyMesh>().mesh = model.GetComponent<MeshFilter>().sharedMesh;
 			weapon.recoilX = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			weapon.recoilY = AnimationCurve.Linear(0f, 0f, 1f, 2f);
 			weapon.burstRecoilX = AnimationCurve.Linear(0f, 0f, 5f, 1f);
 			weapon.burstRecoilY = AnimationCurve.Linear(0f, 0f, 5f, 1f);
 			weapon.burstPattern = new List<Vector3>();
 			weapon.attachments = new Weapon.AttachTransform[0];
-			weapon.renderers = new Renderer[0];
+			weapon.renderers = new Renderer[] { model };
 			weapon.reloadAnimation = GameAssets.Clip(id + "Reload", 1f);
 			extra?.Invoke(weapon);
 		}).GetComponent<Weapon>();
