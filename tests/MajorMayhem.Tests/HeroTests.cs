@@ -77,6 +77,17 @@ public class HeroTests : LevelTest
 	}
 
 	[Fact]
+	public void TheEquippedArmouryWeaponsShotLandsOnTheTappedTarget()
+	{
+		StartRunning();
+		var health = Target(3f, 1f).GetComponent<Health>();
+		float before = health.CurrentHealth;
+		Tap(OnScreen(health.transform.position));
+		Engine.Run(0.5f, Frame);
+		Assert.True(health.CurrentHealth < before);
+	}
+
+	[Fact]
 	public void AutoAimTakesTheTargetNearATapAndATouchElsewhereFiresNoShotAtIt()
 	{
 		StartRunning();

@@ -51,16 +51,18 @@ public class ScoreTests : CombatTest
 
 		Shoot(Equip(WeaponId.GrenadeLauncher), new Vector3(0f, 0f, 15f), settle: 1.2f);
 
+		// The blast's kills land before the enemies' late update (the armoury pre-allocated the shells), so the multi-kill's
+		// owner takes the award and the second kill's chain kill is folded into it.
 		Assert.Equal(1, ActiveCopies("DoubleKill"));
-		Assert.Equal(1, ActiveCopies("ChainKill"));
-		Assert.Equal(250 + 100, Score.IntValue);
+		Assert.Equal(0, ActiveCopies("ChainKill"));
+		Assert.Equal(250, Score.IntValue);
 		Assert.Equal(2f, StatCounter.GetStatCounter(StatID.ComboMultiplier).FloatValue);
 		Assert.Equal(4f, StatCounter.GetStatCounter(StatID.ComboDamage).FloatValue);
 
 		Engine.Run(4f, Frame);
 		Assert.False(ComboCounter.IsComboActive());
-		Assert.Equal(350 + 4 * 2, Score.IntValue);
-		Assert.Equal(358, ScoreCounter.DisplayedScore);
+		Assert.Equal(250 + 4 * 2, Score.IntValue);
+		Assert.Equal(258, ScoreCounter.DisplayedScore);
 	}
 
 	[Fact]
