@@ -95,7 +95,7 @@ namespace TMPro
 
             var filter = GetComponent<MeshFilter>();
             if (filter == null) filter = gameObject.AddComponent<MeshFilter>();
-            _ = renderer;
+            if (renderer.sharedMaterial == null) renderer.sharedMaterial = font.material;
             if (m_mesh == null) m_mesh = new Mesh { name = "TextMeshPro Mesh" };
             if (filter.sharedMesh != m_mesh) filter.sharedMesh = m_mesh;
             Vector3 e = size * 0.5f;
@@ -128,6 +128,7 @@ namespace TMPro
     public class TMP_FontAsset : ScriptableObject
     {
         public string characters = "";
+        public Material material;
         [NonSerialized] System.Collections.Generic.HashSet<char> set;
         static TMP_FontAsset defaultAsset;
 
@@ -152,6 +153,7 @@ namespace TMPro
             var asset = CreateInstance<TMP_FontAsset>();
             asset.name = name;
             asset.characters = characters ?? "";
+            asset.material = new Material((Shader)null) { name = name + " Material" };
             return asset;
         }
 
