@@ -145,6 +145,8 @@ static class SurvivalAssets
 		menu.freeIcon = GameAssets.Object("FreeIcon", t);
 		menu.energyIcon = GameAssets.Object("EnergyIcon", menu.payButton.transform);
 		menu.gemIcon = GameAssets.Object("GemIcon", menu.payButton.transform);
+		// Saved hidden, as the map is: the menu's OnEnable (which selects the survival mode) waits until it is shown.
+		go.SetActive(false);
 	}
 
 	static Animator TargetAnimator(string name, Transform parent, string trigger)
