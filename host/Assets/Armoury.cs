@@ -125,6 +125,8 @@ static class LoadoutAssets
 			var drag = armoury.scrollingMenu.dragScroll = Defaults(scroll.AddComponent<UIDragScroll>());
 			drag.contents = GameAssets.Object("Contents", scroll.transform).transform;
 			drag.visiableArea = new Bounds(new Vector3(0f, -14.2f, 0f), new Vector3(60f, 28f, 2f));
+			// The reward case slots and the mayhem meter over them.
+			ProgressAssets.CaseSlots(go.transform).transform.localPosition = new Vector3(0f, -4f, 0f);
 		}));
 		c.menus.Add(GameAssets.Menu("CostumeMenu", go =>
 		{

@@ -210,6 +210,7 @@ static class LevelAssets
 		var heading = go.AddComponent<PauseMissionHeading>();
 		heading.textMeshPro = GameAssets.Text("MissionTitle", go.transform);
 		heading.subtitleText = GameAssets.Text("MissionSubtitle", go.transform);
+		ProgressAssets.PauseObjectives(go.transform);
 		MenuAssets.Blocker("Blocker", go.transform, new Vector3(0f, 0f, 1f), new Vector2(20f, 12f));
 		MenuAssets.Button("ResumeButton", go.transform, new Vector3(0f, 1f, 0f), new Vector2(4f, 1f), ui, "PopTransitionMenu");
 		MenuAssets.Button("RestartButton", go.transform, new Vector3(0f, -0.5f, 0f), new Vector2(4f, 1f), helpers, "ShowRestartMissionConfirmationDialog");

@@ -15,7 +15,7 @@ static class MapAssets
 	static YouAreHereTag youAreHere;
 	static MapInfoPin infoPin;
 	static MapLockedPin lockedPin;
-	static Coin xpToken, gemToken;
+	static Coin xpToken;
 
 	static void AddTo(GameAssets.Catalog c)
 	{
@@ -32,7 +32,6 @@ static class MapAssets
 		lockedPin = LockedPinPrefab();
 		levelEffect = Prefab("LevelEffect", e => { });
 		xpToken = Prefab("XpToken", t => t.AddComponent<Coin>()).GetComponent<Coin>();
-		gemToken = Prefab("GemToken", t => t.AddComponent<Coin>()).GetComponent<Coin>();
 		mapMenu = Menu("LevelMapMenu", BuildMapMenu);
 		c.menus.Add(mapMenu);
 		// Each map node holds its level's definition; a new process of the game makes them afresh.
@@ -195,7 +194,7 @@ static class MapAssets
 		controller.startNode.position = NodePosition(0);
 		controller.endNode = GameAssets.Object("EndNode", map.transform).transform;
 		controller.endNode.position = NodePosition(levels.Count - 1);
-		controller.mapObjectives = MapObjectives(map.transform);
+		controller.mapObjectives = ProgressAssets.MapObjectivesPanel(map.transform);
 
 		var selectors = levels.Select((level, i) =>
 		{
@@ -234,22 +233,6 @@ static class MapAssets
 		{
 			field.SetValue(icon, field.FieldType == typeof(Mesh) ? (object)new Mesh { name = field.Name } : new Texture2D(4, 4) { name = field.Name });
 		}
-	}
-
-	static MapObjectives MapObjectives(Transform parent)
-	{
-		var objectives = GameAssets.Add<MapObjectives>("MapObjectives", parent);
-		objectives.goalUiElements = new ObjectiveUIElement[0];
-		objectives.animator = GameAssets.AnimatorWith(objectives.gameObject, GameAssets.Clip("SnapOff", 0.1f), GameAssets.Clip("SnapOn", 0.1f),
-			GameAssets.Clip("SlideOn", 0.3f), GameAssets.Clip("SlideOff", 0.3f), GameAssets.Clip("ObjectivesComplete", 1f),
-			GameAssets.Clip("PrizeSlideOff", 0.5f), GameAssets.Clip("ObjectivesSlideOn", 0.5f), GameAssets.Clip("Rerolled", 0.5f));
-		objectives.objectiveCounter = GameAssets.Text("Counter", objectives.transform);
-		objectives.rerollButton = GameAssets.Object("RerollButton", objectives.transform);
-		objectives.rerollButtonText = GameAssets.Text("RerollPrice", objectives.rerollButton.transform);
-		objectives.prizeText = GameAssets.Text("Prize", objectives.transform);
-		objectives.xpToken = xpToken;
-		objectives.gemToken = gemToken;
-		return objectives;
 	}
 
 	static YouAreHereTag YouAreHerePrefab()
