@@ -185,7 +185,7 @@ public class Objective : MonoBehaviour
     public void Abort()
     {
         value = 0f;
-        state = ObjectiveState.Disabled;
+        ChangeState(ObjectiveState.Disabled);
 
         if (onAbort != null)
             onAbort(this);
