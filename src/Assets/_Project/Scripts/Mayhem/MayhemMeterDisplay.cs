@@ -127,6 +127,7 @@ public class MayhemMeterDisplay : MonoBehaviour
 			if (RewardCaseManager.HasEmptyCaseSlot())
 			{
 				MayhemMeterManager.LevelUp();
+				MayhemMeterManager.AddMayhem(remainingMayhem);
 				RewardCaseManager.CaseEarned();
 				delay = (startTime = 1f);
 				tallyTime = startTime;
