@@ -361,8 +361,8 @@ public class RewardCaseManager : MonoBehaviour
 			string text3 = "CASE_TIME_SLOT_" + i;
 			if (mergeData.globalData.keys.Contains(text) && primaryData.globalData.keys.Contains(text))
 			{
-				RewardCase caseById = GetCaseById(primaryData.globalData.values[primaryData.globalData.keys.IndexOf(text)]);
-				RewardCase caseById2 = GetCaseById(mergeData.globalData.values[mergeData.globalData.keys.IndexOf(text)]);
+				RewardCase caseById = GetCaseById(GlobalDataManager.FromJson<string>(primaryData.globalData.values[primaryData.globalData.keys.IndexOf(text)]));
+				RewardCase caseById2 = GetCaseById(GlobalDataManager.FromJson<string>(mergeData.globalData.values[mergeData.globalData.keys.IndexOf(text)]));
 				bool flag = true;
 				if (caseById == null)
 				{
