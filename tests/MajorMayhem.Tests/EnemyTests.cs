@@ -6,9 +6,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A level run with the hero holding the combat area's pistol (the armoury's weapons fire projectiles that never land),
-// and enemy steps placed as a level's sequence holds them: on the hero camera's rig, which runs with the hero, ahead of
-// him and deeper into the screen. The briefing level's waves hold no enemies, so only the test's own shoot there.
+// A level run with the hero, and enemy steps placed as a level's sequence holds them: on the hero camera's rig, which
+// runs with the hero, ahead of him and deeper into the screen. The briefing level's waves hold no enemies, so only the
+// test's own shoot there.
 public abstract class EnemyTest : LevelTest
 {
 	protected Hero hero;
@@ -20,7 +20,6 @@ public abstract class EnemyTest : LevelTest
 		StartStoryRun(level);
 		Assert.True(RunUntil(() => Hero.GetHero() != null && Hero.GetHero().GamePlayState == HeroGamePlayState.RunNGun, 3f));
 		hero = Hero.GetHero();
-		hero.ChangeWeaponFromPrefab(CombatAssets.Weapons[WeaponId.Pistol], false);
 		Objective.onObjectEvent += (id, value) => events.Add(id);
 	}
 

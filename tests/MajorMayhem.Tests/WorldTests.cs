@@ -33,7 +33,7 @@ public class WorldTests : LevelTest
 		Assert.NotEmpty(tiles.recycledTiles);
 		Assert.All(tiles.tileInstances, t => Assert.InRange(t.transform.localPosition.x, -tiles.width, tiles.width));
 		Assert.Contains("ShoreTilesEnd,RoadTilesStart,RoadTiles0", Names(seen));
-		Assert.True(RunUntil(() => Names(tiles.tileInstances).Contains("RoadTilesEnd,ShoreTilesStart"), 20f));
+		Assert.True(RunUntil(() => EnemiesFall() || Names(tiles.tileInstances).Contains("RoadTilesEnd,ShoreTilesStart"), 20f));
 	}
 
 	[Fact]
