@@ -390,35 +390,10 @@ static class LoadoutAssets
 
 	// Unity serialises empty arrays and lists, "" strings and default instances of [Serializable] classes where a
 	// prefab sets nothing; components added here start the same way.
+	// Serialized fields not set hold empty values, as a component added in Unity's inspector does (MapAssets.Fill).
 	internal static T Defaults<T>(T component) where T : Component
 	{
-		for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
-		{
-			foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				var t = f.FieldType;
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(component) != null)
-				{
-					continue;
-				}
-				if (t == typeof(string))
-				{
-					f.SetValue(component, "");
-				}
-				else if (t.IsArray)
-				{
-					f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
-				}
-				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					f.SetValue(component, Activator.CreateInstance(t));
-				}
-				else if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-				{
-					f.SetValue(component, Activator.CreateInstance(t));
-				}
-			}
-		}
+		MapAssets.Fill(component, 0);
 		return component;
 	}
 

@@ -80,7 +80,7 @@ static class MapAssets
 		return go;
 	}
 
-	static void Fill(object target, int depth)
+	internal static void Fill(object target, int depth)
 	{
 		for (var type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
 		{
