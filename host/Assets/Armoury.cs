@@ -2,9 +2,7 @@
 // the LoadoutManager, the "ArmouryMenu" and "CostumeMenu" menus, the weapon popups and the armoury's avatar, which wears
 // the equipped kevlar and helmet (HeroCostume). Named to follow BootAssets, so boot's managers spawn first.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -151,7 +149,6 @@ static class LoadoutAssets
 
 		c.processStart.Add(() =>
 		{
-			FreshStatics(typeof(LoadoutManager));
 			// The level definitions are made afresh in each process; the item prefabs point at them.
 			foreach (var link in missions)
 			{
@@ -366,27 +363,6 @@ static class LoadoutAssets
 	}
 
 	// ---- small builders, also used by Billing.cs ----
-
-	// A type's statics as a new process has them, for types whose initialisers give empty collections and defaults.
-	internal static void FreshStatics(Type type)
-	{
-		foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-		{
-			if (f.IsLiteral)
-			{
-				continue;
-			}
-			if (f.GetValue(null) is IList || f.GetValue(null) is IDictionary)
-			{
-				(f.GetValue(null) as IList)?.Clear();
-				(f.GetValue(null) as IDictionary)?.Clear();
-			}
-			else if (!f.IsInitOnly)
-			{
-				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			}
-		}
-	}
 
 	// Unity serialises empty arrays and lists, "" strings and default instances of [Serializable] classes where a
 	// prefab sets nothing; components added here start the same way.

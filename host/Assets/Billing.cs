@@ -66,14 +66,6 @@ static class MonetisationAssets
 			privacy.select = GameAssets.Object("AgreementTicked", start.transform);
 			privacy.noSelect = GameAssets.Object("AgreementNotTicked", start.transform);
 		});
-
-		c.processStart.Add(() =>
-		{
-			// A new process starts with no products registered and no one-time reward doubler.
-			LoadoutAssets.FreshStatics(typeof(BillingManager));
-			RewardDoublerManager.onRewardDoublerEnabled = RewardDoublerManager.onRewardDoublerDisabled = null;
-			RewardDoublerManager.SuspendOneTimeRewardDoubler();
-		});
 	}
 
 	// A real-money product of the store, with its shop item (shown with the real-money card).

@@ -6,16 +6,10 @@ using Xunit;
 
 public class DebugToolsTests : GameTest, IDisposable
 {
-	public DebugToolsTests()
-	{
-		FreshProcess.Start();
-	}
-
 	public new void Dispose()
 	{
 		Engine.IsDebugBuild = false;
 		Engine.IsEditor = false;
-		FreshProcess.Start();
 		base.Dispose();
 	}
 

@@ -9,7 +9,6 @@ public class RateGameTests : GameTest, IDisposable
 {
 	public RateGameTests()
 	{
-		FreshProcess.Start();
 		Engine.Platform = RuntimePlatform.IPhonePlayer;
 	}
 
@@ -17,7 +16,6 @@ public class RateGameTests : GameTest, IDisposable
 	{
 		Engine.Platform = RuntimePlatform.Android;
 		Engine.Version = "1.0.0";
-		FreshProcess.Start();
 		base.Dispose();
 	}
 
@@ -27,7 +25,6 @@ public class RateGameTests : GameTest, IDisposable
 		GlobalDataManager.SetDateTime("SESSION_TIME", DateTime.UtcNow.AddMinutes(-11));
 		LoadSaveManager.SaveToDisk();
 		Restart();
-		FreshProcess.Start();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		Assert.True(Engine.RunUntil(() => CurrentMenu() == "MainMenu", 12f, 1f / 30f));
 	}

@@ -11,11 +11,6 @@ using Xunit;
 
 public class SaveTests : GameTest, IDisposable
 {
-	public SaveTests()
-	{
-		FreshProcess.Start();
-	}
-
 	public new void Dispose()
 	{
 		Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -23,14 +18,7 @@ public class SaveTests : GameTest, IDisposable
 		{
 			SaveStatsManager.UnregisterSaveStat("TEST_" + method);
 		}
-		FreshProcess.Start();
 		base.Dispose();
-	}
-
-	void RestartProcess()
-	{
-		Restart();
-		FreshProcess.Start();
 	}
 
 	[Fact]
@@ -46,7 +34,7 @@ public class SaveTests : GameTest, IDisposable
 		Assert.Equal(Application.persistentDataPath, Path.GetDirectoryName(LoadSaveManager.GetFullFileName()));
 		Assert.Contains("UNLOCK_LEVEL_OCEAN01", JsonUtility.FromJson<LoadSaveManager.DiskSaveData>(DiskJson()).privateData.unlockables.unlockedIds);
 
-		RestartProcess();
+		Restart();
 		Assert.False(UnlockablesManager.IsUnlocked("UNLOCK_LEVEL_OCEAN01"));
 		Boot(12f);
 		Assert.Equal("MainMenu", CurrentMenu());
@@ -61,7 +49,7 @@ public class SaveTests : GameTest, IDisposable
 		Assert.Equal(0, SessionManager.SessionCount);
 		Assert.Equal(0, LevelController.GetLevelDefinition("Beach01").GetHighScore());
 		LoadSaveManager.Save();
-		RestartProcess();
+		Restart();
 		Boot(12f);
 		Assert.Equal("HUDSimpleMenu", CurrentMenu());
 		Assert.False(LevelController.GetLevelDefinition("Ocean01").IsUnlocked);
@@ -81,7 +69,7 @@ public class SaveTests : GameTest, IDisposable
 		LoadSaveManager.Save();
 		Assert.Equal(2, Directory.GetFiles(Application.persistentDataPath, "*.save").Length);
 
-		RestartProcess();
+		Restart();
 		Boot(12f);
 		Assert.Equal("alice", LoadSaveManager.ActiveUserID);
 		Assert.Equal("MainMenu", CurrentMenu());
@@ -103,7 +91,7 @@ public class SaveTests : GameTest, IDisposable
 		LoadSaveManager.Save();
 		File.WriteAllText(LoadSaveManager.GetFullFileName(), content);
 
-		RestartProcess();
+		Restart();
 		Boot(12f);
 		Assert.Equal("HUDSimpleMenu", CurrentMenu());
 		Assert.Equal("Beach01", LevelController.CurrentLevel.name);

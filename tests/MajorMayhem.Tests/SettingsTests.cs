@@ -5,17 +5,6 @@ using Xunit;
 
 public class SettingsTests : GameTest
 {
-	public SettingsTests()
-	{
-		NewProcess();
-	}
-
-	// The quality manager keeps its state in statics, which a new process starts without.
-	static void NewProcess()
-	{
-		Statics.Reset(typeof(QualitySettingsManager), "initialised", "batterySaver", "checking");
-	}
-
 	static T SettingsToggle<T>(string popup = "SettingsPopup") where T : Component
 	{
 		var toggle = SimplePopup.GetInstance(popup).Show().GetComponentInChildren<T>();
@@ -43,7 +32,6 @@ public class SettingsTests : GameTest
 		Assert.Equal(0.05f, Time.fixedDeltaTime);
 
 		Restart();
-		NewProcess();
 		QualitySettings.SetQualityLevel(5);
 		Application.targetFrameRate = -1;
 		Boot(4f);
@@ -92,7 +80,6 @@ public class SettingsTests : GameTest
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
 
 		Restart();
-		NewProcess();
 		PlayerPrefs.DeleteKey(PlayerPrefKeys.FRAME_RATE_CHECKED);
 		Boot(4f);
 		Engine.Run(21f, 1f / 30f);

@@ -14,9 +14,7 @@ public class SoundTests : GameTest
 
 	public SoundTests()
 	{
-		// A new process starts with an empty sound pool (the pool lists are statics of SoundEffectManager) and loads the
-		// mixer asset afresh.
-		Statics.Reset(typeof(SoundEffectManager), "soundInstances", "simSoundInstances", "lastInstanceIndex", "lastSimInstanceIndex");
+		// A new process loads the mixer asset afresh.
 		SettingsAssets.Mixer(GameAssets.Assets.persistent.Find(p => p.prefab.name == "AudioController").prefab.GetComponent<AudioMixerController>().mixer);
 	}
 
