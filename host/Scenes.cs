@@ -91,7 +91,9 @@ public static partial class GameAssets
 		input.frameMovedThreshold = 1;
 
 		var elements = Add<UIElementManager>("UIElementManager", root.transform);
-		elements.inputCameras = new[] { new UIElementManager.InputCameraParameters { camera = uiCamera, cameraTag = "UICamera", layers = LayerMask.GetMask("UI", "UIOverlay", "UIPopup"), raycastAllCheck = true } };
+		// The UI camera's elements, then those in the level's world (pickups), through the level camera found by its tag.
+		elements.inputCameras = new[] { new UIElementManager.InputCameraParameters { camera = uiCamera, cameraTag = "UICamera", layers = LayerMask.GetMask("UI", "UIOverlay", "UIPopup"), raycastAllCheck = true },
+			new UIElementManager.InputCameraParameters { cameraTag = "MainCamera", layers = LayerMask.GetMask("Default"), raycastAllCheck = true } };
 		elements.disabledUILayer = LayerMask.GetMask("Disabled");
 		elements.priorityLayers = new LayerMask[] { LayerMask.GetMask("UIPopup"), LayerMask.GetMask("UIOverlay"), LayerMask.GetMask("UI") };
 		elements.uiMenuManager = manager;

@@ -126,6 +126,10 @@ static class HeroAssets
 		Parameters(states[HeroAnimationStates.Run], HeroSpeedState.Run, HeroGamePlayState.RunNGun, p => p.canActivateGrenade = true);
 		Parameters(states[HeroAnimationStates.Walk], HeroSpeedState.Walk, HeroGamePlayState.RunNGun);
 		Parameters(states[HeroAnimationStates.CoverStand], HeroSpeedState.Stopped, HeroGamePlayState.None, p => p.isCoverState = true);
+		// In cover the hero stands up to shoot (CoverExit) and ducks back once he stops shooting (the "ToCover" transition).
+		Parameters(states[HeroAnimationStates.CoverExit], HeroSpeedState.Stopped, HeroGamePlayState.None);
+		states[HeroAnimationStates.CoverStand].AddTransition(states[HeroAnimationStates.CoverExit], HeroAnimationProperty.Shooting.ToString());
+		states[HeroAnimationStates.CoverExit].AddTransition(states[HeroAnimationStates.CoverStand], "!" + HeroAnimationProperty.Shooting);
 		Parameters(states[HeroAnimationStates.Jump], HeroSpeedState.Jump, HeroGamePlayState.PreviousState, p => { p.jumpState = true; p.canJump = false; p.canRoll = false; });
 		Parameters(states[HeroAnimationStates.Roll], HeroSpeedState.Roll, HeroGamePlayState.PreviousState, p => { p.isDodgeState = true; p.canShoot = false; p.canJump = false; p.canRoll = false; p.soundId = AnimationStateSound.Roll; });
 		Parameters(states[HeroAnimationStates.Land], HeroSpeedState.Run, HeroGamePlayState.PreviousState, p => p.triggerFollowOnState = true);

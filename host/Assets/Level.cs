@@ -55,6 +55,9 @@ static class LevelAssets
 
 	static void BuildLevel(LevelDefinition level)
 	{
+		// Each scene of the game holds an InitialisationController: its start runs the post-load messages again, so the
+		// input finds the level's camera for the world's UI elements (pickups).
+		GameAssets.Add<InitialisationController>("InitialisationController");
 		Lighting(GameAssets.Object("LightingSettings"));
 		var theme = Defaults(GameAssets.Add<AudioTheme>("LevelAudioTheme"));
 		theme.musicThemes = new[] { GameAssets.Sound("LevelTheme", 30f) };

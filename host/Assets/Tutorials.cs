@@ -1,7 +1,8 @@
 // The host's tutorial assets (J29): the in-level SpeechBubble prefab (text in a StretchyBubbleBackground, the
 // companion's portrait; a tap after its read time dismisses it) that the tutorials, the continue menu's revive hint and
 // SequencedSpeechBubble steps instance, and the tutorial level's steps (Beach01): the companion's briefing in
-// SequencedSpeechBubble steps, then the jump tutorial. Its section sets a checkpoint before a mine on the path; a hero
+// SequencedSpeechBubble steps, the danger shot lesson (DangerShotTutorial2, with the HUD's cover indicators), the jump
+// tutorial and the hostage lesson (HostageTutorial). The jump tutorial's section sets a checkpoint before a mine on the path; a hero
 // who runs into the mine and respawns there hears JumpTutorial's advice while the game stands still; clearing the
 // mine (the trigger beyond it) completes the section and unlocks TUTORIAL_JUMP. Once unlocked the tutorial stays silent.
 using UnityEngine;
@@ -20,6 +21,10 @@ public static class TutorialAssets
 			continueMenu.GetComponent<ContinueMenu>().bubblePrefab = Bubble;
 		}
 		c.levelScene.Add(BuildTutorials);
+		// The HUD's cover indicators that the danger shot tutorial shows (each hides itself when the HUD is made).
+		var hud = c.menus.Find(m => m.name == "HUDMenu");
+		GameAssets.Prefab("VulnerableIndicator", go => go.AddComponent<VulnerableIndicator>()).transform.SetParent(hud.transform, false);
+		GameAssets.Prefab("SafeIndicator", go => go.AddComponent<SafeIndicator>()).transform.SetParent(hud.transform, false);
 	}
 
 	static void BuildBubble(GameObject go)
@@ -47,14 +52,56 @@ public static class TutorialAssets
 			return;
 		}
 		var briefing = WorldAssets.Section("Briefing");
-		foreach (var textId in new[] { "ID_TUTORIAL_SHOOTING_01", "ID_TUTORIAL_DANGER_01" })
+		foreach (var textId in new[] { "ID_TUTORIAL_SHOOTING_01" })
 		{
 			var say = LoadoutAssets.Defaults(GameAssets.Add<SequencedSpeechBubble>("SequencedSpeechBubble - " + textId, briefing.transform));
 			say.textId = textId;
 			say.viewportPosition = new Vector3(0.5f, 0.75f, 0f);
 			say.speechBubblePrefab = Bubble;
 		}
+		var rig = GameObject.Find("HeroCamera").transform;
+		var path = GameObject.Find("HeroPath").GetComponent<Spline>();
+		BuildDangerShotTutorial(rig, path);
 		BuildJumpTutorial();
+		BuildHostageTutorial(rig, path);
+	}
+
+	// The danger shot lesson: the hero stops in cover; DangerShotTutorial2 speaks, then starts its own enemy step (outside
+	// the level's sequence) and has the enemy fire danger shots until the hero takes one in cover, then lets it be shot
+	// down; when its last bubble is read it ends its section and the hero runs on.
+	static void BuildDangerShotTutorial(Transform rig, Spline path)
+	{
+		var lesson = WorldAssets.Section("DangerShotLesson");
+		HeroTrigger("TakeCover", lesson.transform, HeroAnimationStates.CoverStand, null);
+		var section = LoadoutAssets.Defaults(GameAssets.Add<LevelSequence>("DangerShotTutorial", lesson.transform));
+		HeroTrigger("RunOn", lesson.transform, HeroAnimationStates.Run, path);
+		var enemies = LoadoutAssets.Defaults(GameAssets.Add<LevelSequence>("DangerShotEnemy"));
+		var tutorial = section.gameObject.AddComponent<DangerShotTutorial2>();
+		tutorial.bubblePrefab = Bubble;
+		tutorial.tutorialSequence = section;
+		tutorial.enemySequence = enemies;
+		tutorial.sequencedEnemy = EnemyAssets.EnemyStep(enemies.transform, EnemyAssets.Henchman, rig, new Vector3(4f, 0f, 9f));
+	}
+
+	static void HeroTrigger(string name, Transform parent, HeroAnimationStates state, Spline path)
+	{
+		var trigger = LoadoutAssets.Defaults(GameAssets.Add<HeroEnvironmentTriggerSequence>(name, parent)).gameObject.AddComponent<HeroMovementStateTrigger>();
+		trigger.triggerState = state;
+		trigger.followSpline = path;
+	}
+
+	// The hostage lesson: a mission's hostage wave whose hostage step waits for the pickup (the tutorial level keeps it
+	// until tapped); HostageTutorial speaks as its captor comes, repeats the wave if the hostage is shot, and unlocks
+	// TUTORIAL_HOSTAGE_RESCUE once the pickup is collected.
+	static void BuildHostageTutorial(Transform rig, Spline path)
+	{
+		var section = WorldAssets.Section("HostageTutorial");
+		var wave = EnemyAssets.HostageWave(section.transform, rig, path);
+		var tutorial = section.gameObject.AddComponent<HostageTutorial>();
+		tutorial.bubblePrefab = Bubble;
+		tutorial.hostageSequence = wave.GetComponentInChildren<SequencedHostage>();
+		tutorial.hostageSequence.sequenceProgressionEvent = SequencedHostage.ProgressionEvent.OnPickupExpiredOrCollectedOrHostageKilled;
+		tutorial.captorsSequence = wave.GetComponentInChildren<SequencedEnemy>();
 	}
 
 	static Material Portrait(string name)

@@ -174,7 +174,7 @@ namespace UnityEngine
             public readonly List<Transition> transitions = new List<Transition>();
 
             // A transition taken when its bool/trigger parameter is set (a trigger is consumed) and, with an exit
-            // time, once the state's normalised time reaches it.
+            // time, once the state's normalised time reaches it; "!name" is taken while the bool is not set (IfNot).
             public State AddTransition(State to, string condition = null, float exitTime = -1f, float duration = 0.1f)
             {
                 transitions.Add(new Transition { to = to, condition = condition, exitTime = exitTime, duration = duration });

@@ -213,6 +213,7 @@ namespace UnityEngine
         {
             if (t.exitTime >= 0f && Info(r, s).normalizedTime < t.exitTime) return false;
             if (t.condition == null) return t.exitTime >= 0f;
+            if (t.condition[0] == '!') return r.pars.TryGetValue(StringToHash(t.condition.Substring(1)), out var n) && !n.b;
             return r.pars.TryGetValue(StringToHash(t.condition), out var p) && p.b;
         }
 
