@@ -1,5 +1,6 @@
-// J29: the tutorial level's companion briefs the hero in speech bubbles, then JumpTutorial teaches the jump to a hero
-// who ran into the mine (the game stands still while it speaks) and unlocks TUTORIAL_JUMP once he clears it.
+// J29: the tutorial level's companion briefs the hero in speech bubbles; DangerShotTutorial2 teaches him to take a danger
+// shot in cover, JumpTutorial teaches the jump to a hero who ran into the mine (the game stands still while it speaks)
+// and HostageTutorial the rescue of a hostage; each unlocks its flag once done.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,37 @@ public class TutorialTests : LevelTest
 		{
 			SwipeUp();
 		}
+		else if (bubble == null && Target() is Vector3 target)
+		{
+			TapAt(target);
+			Engine.Run(0.2f, Frame);
+		}
+	}
+
+	// What the player taps: a pickup, else an enemy that can be hurt while no danger shot is on its way (he stays in
+	// cover for those).
+	static Vector3? Target()
+	{
+		var pickup = Object.FindObjectsOfType<Pickup>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
+		if (pickup != null)
+		{
+			return pickup.transform.position;
+		}
+		bool danger = Object.FindObjectsOfType<DangerShotWarning>().Any(w => w.gameObject.activeInHierarchy)
+			|| Object.FindObjectsOfType<EnemyBullet>().Any(b => b.dangerous && b.gameObject.activeInHierarchy);
+		var enemy = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.IsAlive && !e.health.Invincible && e.updateState == Enemy.EnemyUpdateState.Enabled);
+		return enemy == null || danger ? (Vector3?)null : enemy.shootables[1].Collider.bounds.center;
+	}
+
+	// A tap of the player's finger on a point of the world.
+	static void TapAt(Vector3 world)
+	{
+		Vector2 position = HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
+		Touch(position, TouchPhase.Began);
+		Engine.Step(Frame);
+		Touch(position, TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
 	}
 
 	static void SwipeUp()
@@ -78,7 +110,7 @@ public class TutorialTests : LevelTest
 		Tap();
 		Assert.False(briefing.Dismissed);
 		Dismiss("ID_TUTORIAL_SHOOTING_01");
-		Dismiss("ID_TUTORIAL_DANGER_01");
+		Assert.True(RunUntil(() => { Play(); return UnlockablesManager.IsUnlocked("TUTORIAL_DANGER_SHOT"); }, 30f));
 
 		// The hero runs into the mine until it kills him; revived (free in the tutorial) at the checkpoint before it.
 		Assert.True(RunUntil(() => CurrentMenu() == "ContinueMenu", 30f));
@@ -116,10 +148,8 @@ public class TutorialTests : LevelTest
 
 		GameModeController.StartStoryRun();
 		Assert.True(RunUntil(() => Says("ID_TUTORIAL_SHOOTING_01"), 10f));
-		Dismiss("ID_TUTORIAL_SHOOTING_01");
-		Dismiss("ID_TUTORIAL_DANGER_01");
 		var checkpoint = GameObject.Find("Checkpoint").GetComponent<LevelSequence>();
-		Assert.True(RunUntil(() => checkpoint.Ended, 5f));
+		Assert.True(RunUntil(() => { Play(); return checkpoint.Ended; }, 30f));
 		var hero = Hero.GetHero();
 		while (hero.IsAlive)
 		{
