@@ -63,10 +63,16 @@ public static class EnemyAssets
 			launcher.dangerShotBurstChance = 0.5f;
 			launcher.ignoreScalingDifficulty = false;
 		});
-		GrenadeHenchman = EnemyPrefab("GrenadeHenchman", 2f, Shoot("GrenadeThrow", 1f, 0.4f), (enemy, launcher) => Launcher(launcher, Grenade, Grenade));
+		// Grenades and missiles are danger shots, each warned of (the grenade and missile lessons wait on them).
+		GrenadeHenchman = EnemyPrefab("GrenadeHenchman", 2f, Shoot("GrenadeThrow", 1f, 0.4f), (enemy, launcher) =>
+		{
+			Launcher(launcher, Grenade, Grenade);
+			launcher.dangerShotChance = 1f;
+		});
 		RocketHenchman = EnemyPrefab("RocketHenchman", 2f, Shoot("RocketFire", 1f, 0.4f), (enemy, launcher) =>
 		{
 			Launcher(launcher, Missile, Missile);
+			launcher.dangerShotChance = 1f;
 			launcher.muzzle.localRotation = Quaternion.Euler(-40f, 180f, 0f);
 		});
 		MortarHenchman = EnemyPrefab("MortarHenchman", 2f, Shoot("MortarFire", 1f, 0.4f), (enemy, launcher) => Launcher(launcher, Mortar, Mortar));
@@ -97,6 +103,7 @@ public static class EnemyAssets
 		{
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyBulletTravel"));
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("EnemyDangerBullet"));
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hero"), LayerMask.NameToLayer("BulletTravel"));
 			var field = GameAssets.Add<BoxCollider>("EnemyGround");
 			field.size = new Vector3(LevelAssets.PathLength + 60f, 1f, 7f);
 			field.transform.position = new Vector3(LevelAssets.PathLength * 0.5f, -0.55f, 9f);
@@ -613,6 +620,10 @@ public static class EnemyAssets
 			missile.warningBeep = GameAssets.Sound("MissileBeep", 0.1f);
 			missile.speed = 12f;
 			go.AddComponent<MeshRenderer>();
+			// The missile's model spins about its flight (MissileTutorial sets it to real time while the game stands still).
+			var spin = GameAssets.Add<Rotate>("Model", go.transform);
+			spin.axis = Vector3.forward;
+			spin.anglePerSecond = 360f;
 		}).GetComponent<Projectile>();
 		Mortar = GameAssets.Prefab("EnemyMortar", go =>
 		{

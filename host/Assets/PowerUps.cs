@@ -57,7 +57,7 @@ public static class PowerUpAssets
 		HandGrenade = GameAssets.Prefab("HandGrenade", go =>
 		{
 			var weapon = WeaponOn(go, 1, 1f, grenadeWeapon.projectile, blast, ImpactType.Explosion, 5f, 10f);
-			weapon.triggerType = TriggerType.TriggerPressed;
+			weapon.triggerType = TriggerType.TriggerReleased;
 			weapon.weaponId = WeaponId.GrenadeLauncher;
 		}).GetComponent<Weapon>();
 		Grenade = PowerUpPrefab("Grenade", 20f, go =>

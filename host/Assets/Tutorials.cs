@@ -20,6 +20,7 @@ public static class TutorialAssets
 			continueMenu.GetComponent<ContinueMenu>().bubblePrefab = Bubble;
 		}
 		c.levelScene.Add(BuildTutorials);
+		c.levelScene.Add(BuildMissionTutorials);
 	}
 
 	static void BuildBubble(GameObject go)
@@ -90,5 +91,32 @@ public static class TutorialAssets
 		completed.tutorialId = TutorialIds.TUTORIAL_INTRO_JUMP;
 		completed.logType = TutorialLogType.Step;
 		tutorial.tutorialCompletedSequence = completed;
+	}
+
+	// The first mission's waves bring the first grenade and rocket henchmen (EnemyAssets.AddWaves), so it opens with the
+	// grenade lesson, then the missile lesson, each a section before the waves. Each section's tutorial starts its own
+	// enemy step on the hero camera's rig, kept under a plain holder (a step that were the section's child would start
+	// with it); the scene sets the step's idle clip, which the tutorial makes its attack, so the enemy shoots only when
+	// the tutorial says.
+	static void BuildMissionTutorials(LevelDefinition level)
+	{
+		if (level == null || LevelController.LevelDefinitions.Find(l => l.levelType == LevelType.Mission) != level)
+		{
+			return;
+		}
+		var grenade = WorldAssets.Section("GrenadeTutorial").gameObject.AddComponent<GrenadeTutorial>();
+		grenade.bubblePrefab = Bubble;
+		grenade.sequencedEnemy = LessonEnemy(grenade.transform, EnemyAssets.GrenadeHenchman);
+		var missile = WorldAssets.Section("MissileTutorial").gameObject.AddComponent<MissileTutorial>();
+		missile.bubblePrefab = Bubble;
+		missile.sequencedEnemy = LessonEnemy(missile.transform, EnemyAssets.RocketHenchman);
+	}
+
+	static SequencedEnemy LessonEnemy(Transform section, Enemy prefab)
+	{
+		var rig = GameObject.Find("HeroCamera").transform;
+		var step = EnemyAssets.EnemyStep(GameAssets.Object("LessonEnemy", section).transform, prefab, rig, new Vector3(5f, 0f, 9f));
+		step.enemyParameters.idleLoopAnimation = prefab.defaultParameters.idleLoopAnimation;
+		return step;
 	}
 }

@@ -131,3 +131,73 @@ public class TutorialTests : LevelTest
 		Assert.Equal(1f, Time.timeScale);
 	}
 }
+
+// J29: the first mission opens with the grenade lesson (catch the enemy's grenade, hold to aim, release to throw it
+// back) and the missile lesson (the game stands still on the advice, a tap shoots the missile down); each unlocks its
+// flag, and a lesson whose flag is unlocked ends at once.
+public class MissionTutorialTests : LevelTest
+{
+	static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
+
+	static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
+
+	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
+
+	static Vector2 OnScreen(Vector3 world) => HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
+
+	// Presses the screen there, holds for the given frames and lets go.
+	static void Press(Vector2 position, int held = 0)
+	{
+		Touch(position, TouchPhase.Began);
+		Engine.Step(Frame);
+		for (int i = 0; i < held; i++)
+		{
+			Touch(position, TouchPhase.Stationary);
+			Engine.Step(Frame);
+		}
+		Touch(position, TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Engine.Step(Frame);
+	}
+
+	// Reads the bubble saying textId, then taps it away (beside the HUD's time bomb timer, whose box sits mid-screen).
+	static void Dismiss(string textId)
+	{
+		Assert.True(RunUntil(() => Says(textId), 10f), textId);
+		var bubble = Bubble();
+		Engine.Run(1.5f, Frame);
+		Assert.True(RunUntil(() => { Press(new Vector2(1400f, 300f)); return bubble.Dismissed; }, 2f), textId);
+	}
+
+	static T Lesson<T>() where T : Component => GameObject.Find(typeof(T).Name).GetComponent<T>();
+
+	[Fact]
+	public void TheGrenadeLessonTeachesToCatchAGrenadeAndThrowItBackThenUnlocksItsFlag()
+	{
+		StartStoryRun("Ocean01");
+		var hero = Hero.GetHero();
+		Dismiss("ID_TUTORIAL_GRENADE_01");
+		Dismiss("ID_TUTORIAL_GRENADE_02");
+		Assert.True(RunUntil(() => hero.IsGrenadeActive, 4f));
+		Assert.True(Says("ID_TUTORIAL_GRENADE_03"));
+
+		// Hold on the enemy to aim, let go to throw.
+		var enemy = Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance;
+		Projectile thrown = null;
+		hero.onGrenadeReleased += g => thrown = g;
+		Vector2 aim = OnScreen(enemy.shootables[0].Collider.bounds.center);
+		Touch(aim, TouchPhase.Began);
+		Engine.Run(0.3f, Frame);
+		Assert.Null(thrown);
+		Touch(aim, TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Assert.True(RunUntil(() => thrown != null, 1f));
+		Assert.True(RunUntil(() => !enemy.IsAlive, 2f));
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_GRENADE_04"), 2f));
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+		Dismiss("ID_TUTORIAL_GRENADE_04");
+		Assert.True(RunUntil(() => Lesson<GrenadeTutorial>().GetComponent<LevelSequence>().Ended, 2f));
+	}
+}
