@@ -620,7 +620,9 @@ public static class EnemyAssets
 			missile.warningBeep = GameAssets.Sound("MissileBeep", 0.1f);
 			missile.speed = 12f;
 			go.AddComponent<MeshRenderer>();
-			// The missile's model spins about its flight (MissileTutorial sets it to real time while the game stands still).
+			// The missile's model spins about its flight (MissileTutorial sets it to real time while the game stands still,
+			// and back as the missile goes: shot down, it pools itself, so its chain reaction leaves it active till then).
+			missile.chainReaction.disableAfterReaction = false;
 			var spin = GameAssets.Add<Rotate>("Model", go.transform);
 			spin.axis = Vector3.forward;
 			spin.anglePerSecond = 360f;

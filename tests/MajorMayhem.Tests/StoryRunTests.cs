@@ -1,17 +1,26 @@
 // J6: a story run plays its level's sequence, then completes (tally, medals, coins, save) or fails (continue menu).
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // Starts a story run the way the level map's Play does, after a first boot has reached the tutorial level.
 public abstract class LevelTest : GameTest
 {
-	protected void StartStoryRun(string level)
+	// The first mission opens with the grenade and missile lessons: all but the given ones are passed already.
+	protected void StartStoryRun(string level, params string[] lessons)
 	{
 		Engine.SetScreen(1920, 1080, 326f);
 		Boot(0f);
 		Assert.True(RunUntil(() => CurrentMenu() == "HUDSimpleMenu" && UnityEngine.Object.FindObjectOfType<SplashScreenController>() == null, 15f));
 		LevelController.SetSelectedLevelByName(level);
+		foreach (var flag in new[] { "TUTORIAL_GRENADE", "TUTORIAL_MISSILE" }.Except(lessons))
+		{
+			if (LevelController.CurrentLevel.levelType == LevelType.Mission)
+			{
+				TutorialManager.MarkTutorialComplete(flag);
+			}
+		}
 		GameModeController.StartStoryRun();
 		Assert.True(RunUntil(() => ActiveScene() == level && !LoadingController.IsLoading && CurrentMenu() != null, 5f));
 	}

@@ -175,7 +175,7 @@ public class MissionTutorialTests : LevelTest
 	[Fact]
 	public void TheGrenadeLessonTeachesToCatchAGrenadeAndThrowItBackThenUnlocksItsFlag()
 	{
-		StartStoryRun("Ocean01");
+		StartStoryRun("Ocean01", "TUTORIAL_GRENADE");
 		var hero = Hero.GetHero();
 		Dismiss("ID_TUTORIAL_GRENADE_01");
 		Dismiss("ID_TUTORIAL_GRENADE_02");
@@ -199,5 +199,61 @@ public class MissionTutorialTests : LevelTest
 		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
 		Dismiss("ID_TUTORIAL_GRENADE_04");
 		Assert.True(RunUntil(() => Lesson<GrenadeTutorial>().GetComponent<LevelSequence>().Ended, 2f));
+	}
+
+	[Fact]
+	public void TheMissileLessonStopsTheGameOnItsAdviceThenATapShootsTheMissileDownAndUnlocksItsFlag()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_MISSILE");
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+		Dismiss("ID_TUTORIAL_MISSILE_01");
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_02"), 3f));
+		Assert.Equal(0f, Time.timeScale);
+		var missile = Object.FindObjectsOfType<EnemyDangerHomingMissile>().Single(m => !m.destroyed);
+		Vector3 at = missile.transform.position;
+		Engine.Run(1f, Frame);
+		Assert.Equal(at, missile.transform.position);
+		Assert.True(missile.GetComponentInChildren<Rotate>().realTime);
+		Dismiss("ID_TUTORIAL_MISSILE_02");
+
+		bool intercepted = false;
+		missile.onIntercepted += m => intercepted = true;
+		Engine.Step(Frame);
+		for (int i = 0; i < 10 && !missile.destroyed; i++)
+		{
+			Press(OnScreen(missile.transform.position));
+		}
+		Assert.True(intercepted);
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_03"), 1f));
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_MISSILE"));
+		Assert.Equal(1f, Time.timeScale);
+		Dismiss("ID_TUTORIAL_MISSILE_03");
+		Assert.True(RunUntil(() => Lesson<MissileTutorial>().GetComponent<LevelSequence>().Ended, 2f));
+	}
+
+	// A passed lesson's section ends at once, its enemy never comes and no bubble shows; a hero the missile hits hears
+	// why, and the enemy fires again until he shoots one down.
+	[Fact]
+	public void APassedLessonEndsAtOnceAndAHitHeroHearsWhyAndFacesAnotherMissile()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_MISSILE");
+		var grenade = Lesson<GrenadeTutorial>();
+		var missile = Lesson<MissileTutorial>().GetComponent<LevelSequence>();
+		Assert.True(RunUntil(() => grenade.GetComponent<LevelSequence>().Ended, 5f));
+		Assert.Null(Bubble());
+		Assert.Null(grenade.sequencedEnemy.enemyInstance);
+		Assert.True(missile.Running);
+
+		Dismiss("ID_TUTORIAL_MISSILE_01");
+		Dismiss("ID_TUTORIAL_MISSILE_02");
+		var hero = Hero.GetHero();
+		int launched = 0;
+		Lesson<MissileTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => launched++;
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_HIT_01"), 2f));
+		Assert.False(hero.ArmourController.FullArmour);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_MISSILE"));
+		Dismiss("ID_TUTORIAL_MISSILE_HIT_01");
+		Assert.True(RunUntil(() => launched == 1, 4f));
+		Assert.False(missile.Ended);
 	}
 }

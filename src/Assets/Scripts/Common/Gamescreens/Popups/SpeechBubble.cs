@@ -187,7 +187,7 @@ public class SpeechBubble : MonoBehaviour
 		if (pauseGame && paused)
 			{
 			paused = false;
-			TimeController.PauseStatic(false);
+			TimeController.UnpauseStatic(true);
 			}
 		}
 
@@ -202,7 +202,7 @@ public class SpeechBubble : MonoBehaviour
 		if (pauseGame && paused)
 			{
 			paused = false;
-			TimeController.PauseStatic(false);
+			TimeController.UnpauseStatic(true);
 			}
 			 
 		Dismissed = true;
