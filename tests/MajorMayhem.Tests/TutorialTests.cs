@@ -256,4 +256,31 @@ public class MissionTutorialTests : LevelTest
 		Assert.True(RunUntil(() => launched == 1, 4f));
 		Assert.False(missile.Ended);
 	}
+
+	// A hero who jumps as the grenade comes neither catches it nor is hit (the jump takes him off its aim); a while later
+	// the enemy throws again.
+	[Fact]
+	public void AGrenadeJumpedOverIsThrownAgain()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_GRENADE");
+		var hero = Hero.GetHero();
+		Dismiss("ID_TUTORIAL_GRENADE_01");
+		Dismiss("ID_TUTORIAL_GRENADE_02");
+		int launched = 0;
+		Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => launched++;
+		Assert.True(RunUntil(() => launched == 1, 3f));
+		Engine.Run(0.5f, Frame);
+		Vector2 start = new Vector2(1400f, 300f);
+		Touch(start, TouchPhase.Began);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 300f), TouchPhase.Moved);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 600f), TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Assert.True(RunUntil(() => launched == 2, 6f));
+		Assert.False(hero.IsGrenadeActive);
+		Assert.True(hero.ArmourController.FullArmour);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+	}
 }
