@@ -5,6 +5,7 @@
 // tutorial and the hostage lesson (HostageTutorial). The jump tutorial's section sets a checkpoint before a mine on the path; a hero
 // who runs into the mine and respawns there hears JumpTutorial's advice while the game stands still; clearing the
 // mine (the trigger beyond it) completes the section and unlocks TUTORIAL_JUMP. Once unlocked the tutorial stays silent.
+// The first mission opens with the grenade and missile lessons (GrenadeTutorial, MissileTutorial).
 using UnityEngine;
 
 public static class TutorialAssets
@@ -25,6 +26,7 @@ public static class TutorialAssets
 		var hud = c.menus.Find(m => m.name == "HUDMenu");
 		GameAssets.Prefab("VulnerableIndicator", go => go.AddComponent<VulnerableIndicator>()).transform.SetParent(hud.transform, false);
 		GameAssets.Prefab("SafeIndicator", go => go.AddComponent<SafeIndicator>()).transform.SetParent(hud.transform, false);
+		c.levelScene.Add(BuildMissionTutorials);
 	}
 
 	static void BuildBubble(GameObject go)
@@ -137,5 +139,32 @@ public static class TutorialAssets
 		completed.tutorialId = TutorialIds.TUTORIAL_INTRO_JUMP;
 		completed.logType = TutorialLogType.Step;
 		tutorial.tutorialCompletedSequence = completed;
+	}
+
+	// The first mission's waves bring the first grenade and rocket henchmen (EnemyAssets.AddWaves), so it opens with the
+	// grenade lesson, then the missile lesson, each a section before the waves. Each section's tutorial starts its own
+	// enemy step on the hero camera's rig, kept under a plain holder (a step that were the section's child would start
+	// with it); the scene sets the step's idle clip, which the tutorial makes its attack, so the enemy shoots only when
+	// the tutorial says.
+	static void BuildMissionTutorials(LevelDefinition level)
+	{
+		if (level == null || LevelController.LevelDefinitions.Find(l => l.levelType == LevelType.Mission) != level)
+		{
+			return;
+		}
+		var grenade = WorldAssets.Section("GrenadeTutorial").gameObject.AddComponent<GrenadeTutorial>();
+		grenade.bubblePrefab = Bubble;
+		grenade.sequencedEnemy = LessonEnemy(grenade.transform, EnemyAssets.GrenadeHenchman);
+		var missile = WorldAssets.Section("MissileTutorial").gameObject.AddComponent<MissileTutorial>();
+		missile.bubblePrefab = Bubble;
+		missile.sequencedEnemy = LessonEnemy(missile.transform, EnemyAssets.RocketHenchman);
+	}
+
+	static SequencedEnemy LessonEnemy(Transform section, Enemy prefab)
+	{
+		var rig = GameObject.Find("HeroCamera").transform;
+		var step = EnemyAssets.EnemyStep(GameAssets.Object("LessonEnemy", section).transform, prefab, rig, new Vector3(5f, 0f, 9f));
+		step.enemyParameters.idleLoopAnimation = prefab.defaultParameters.idleLoopAnimation;
+		return step;
 	}
 }

@@ -161,3 +161,156 @@ public class TutorialTests : LevelTest
 		Assert.Equal(1f, Time.timeScale);
 	}
 }
+
+// J29: the first mission opens with the grenade lesson (catch the enemy's grenade, hold to aim, release to throw it
+// back) and the missile lesson (the game stands still on the advice, a tap shoots the missile down); each unlocks its
+// flag, and a lesson whose flag is unlocked ends at once.
+public class MissionTutorialTests : LevelTest
+{
+	static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
+
+	static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
+
+	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
+
+	static Vector2 OnScreen(Vector3 world) => HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
+
+	// Presses the screen there, holds for the given frames and lets go.
+	static void Press(Vector2 position, int held = 0)
+	{
+		Touch(position, TouchPhase.Began);
+		Engine.Step(Frame);
+		for (int i = 0; i < held; i++)
+		{
+			Touch(position, TouchPhase.Stationary);
+			Engine.Step(Frame);
+		}
+		Touch(position, TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Engine.Step(Frame);
+	}
+
+	// Reads the bubble saying textId, then taps it away (beside the HUD's time bomb timer, whose box sits mid-screen).
+	static void Dismiss(string textId)
+	{
+		Assert.True(RunUntil(() => Says(textId), 10f), textId);
+		var bubble = Bubble();
+		Engine.Run(1.5f, Frame);
+		Assert.True(RunUntil(() => { Press(new Vector2(1400f, 300f)); return bubble.Dismissed; }, 2f), textId);
+	}
+
+	static T Lesson<T>() where T : Component => GameObject.Find(typeof(T).Name).GetComponent<T>();
+
+	[Fact]
+	public void TheGrenadeLessonTeachesToCatchAGrenadeAndThrowItBackThenUnlocksItsFlag()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_GRENADE");
+		var hero = Hero.GetHero();
+		Dismiss("ID_TUTORIAL_GRENADE_01");
+		Dismiss("ID_TUTORIAL_GRENADE_02");
+		Assert.True(RunUntil(() => hero.IsGrenadeActive, 4f));
+		Assert.True(Says("ID_TUTORIAL_GRENADE_03"));
+
+		// Hold on the enemy to aim, let go to throw.
+		var enemy = Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance;
+		Projectile thrown = null;
+		hero.onGrenadeReleased += g => thrown = g;
+		Vector2 aim = OnScreen(enemy.shootables[0].Collider.bounds.center);
+		Touch(aim, TouchPhase.Began);
+		Engine.Run(0.3f, Frame);
+		Assert.Null(thrown);
+		Touch(aim, TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Assert.True(RunUntil(() => thrown != null, 1f));
+		Assert.True(RunUntil(() => !enemy.IsAlive, 2f));
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_GRENADE_04"), 2f));
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+		Dismiss("ID_TUTORIAL_GRENADE_04");
+		Assert.True(RunUntil(() => Lesson<GrenadeTutorial>().GetComponent<LevelSequence>().Ended, 2f));
+	}
+
+	[Fact]
+	public void TheMissileLessonStopsTheGameOnItsAdviceThenATapShootsTheMissileDownAndUnlocksItsFlag()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_MISSILE");
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+		Dismiss("ID_TUTORIAL_MISSILE_01");
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_02"), 3f));
+		Assert.Equal(0f, Time.timeScale);
+		var missile = Object.FindObjectsOfType<EnemyDangerHomingMissile>().Single(m => !m.destroyed);
+		Vector3 at = missile.transform.position;
+		Engine.Run(1f, Frame);
+		Assert.Equal(at, missile.transform.position);
+		Assert.True(missile.GetComponentInChildren<Rotate>().realTime);
+		Dismiss("ID_TUTORIAL_MISSILE_02");
+
+		bool intercepted = false;
+		missile.onIntercepted += m => intercepted = true;
+		Engine.Step(Frame);
+		for (int i = 0; i < 10 && !missile.destroyed; i++)
+		{
+			Press(OnScreen(missile.transform.position));
+		}
+		Assert.True(intercepted);
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_03"), 1f));
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_MISSILE"));
+		Assert.Equal(1f, Time.timeScale);
+		Dismiss("ID_TUTORIAL_MISSILE_03");
+		Assert.True(RunUntil(() => Lesson<MissileTutorial>().GetComponent<LevelSequence>().Ended, 2f));
+	}
+
+	// A passed lesson's section ends at once, its enemy never comes and no bubble shows; a hero the missile hits hears
+	// why, and the enemy fires again until he shoots one down.
+	[Fact]
+	public void APassedLessonEndsAtOnceAndAHitHeroHearsWhyAndFacesAnotherMissile()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_MISSILE");
+		var grenade = Lesson<GrenadeTutorial>();
+		var missile = Lesson<MissileTutorial>().GetComponent<LevelSequence>();
+		Assert.True(RunUntil(() => grenade.GetComponent<LevelSequence>().Ended, 5f));
+		Assert.Null(Bubble());
+		Assert.Null(grenade.sequencedEnemy.enemyInstance);
+		Assert.True(missile.Running);
+
+		Dismiss("ID_TUTORIAL_MISSILE_01");
+		Dismiss("ID_TUTORIAL_MISSILE_02");
+		var hero = Hero.GetHero();
+		int launched = 0;
+		Lesson<MissileTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => launched++;
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_HIT_01"), 2f));
+		Assert.False(hero.ArmourController.FullArmour);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_MISSILE"));
+		Dismiss("ID_TUTORIAL_MISSILE_HIT_01");
+		Assert.True(RunUntil(() => launched == 1, 4f));
+		Assert.False(missile.Ended);
+	}
+
+	// A hero who jumps as the grenade comes neither catches it nor is hit (the jump takes him off its aim); a while later
+	// the enemy throws again.
+	[Fact]
+	public void AGrenadeJumpedOverIsThrownAgain()
+	{
+		StartStoryRun("Ocean01", "TUTORIAL_GRENADE");
+		var hero = Hero.GetHero();
+		Dismiss("ID_TUTORIAL_GRENADE_01");
+		Dismiss("ID_TUTORIAL_GRENADE_02");
+		int launched = 0;
+		Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => launched++;
+		Assert.True(RunUntil(() => launched == 1, 3f));
+		Engine.Run(0.5f, Frame);
+		Vector2 start = new Vector2(1400f, 300f);
+		Touch(start, TouchPhase.Began);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 300f), TouchPhase.Moved);
+		Engine.Step(Frame);
+		Touch(start + new Vector2(0f, 600f), TouchPhase.Ended);
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Assert.True(RunUntil(() => launched == 2, 6f));
+		Assert.False(hero.IsGrenadeActive);
+		Assert.True(hero.ArmourController.FullArmour);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+	}
+}
