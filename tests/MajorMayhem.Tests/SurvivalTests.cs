@@ -1,74 +1,35 @@
-// J24: survival mode through the SurvivalMenu, GameModeController and SurvivalLevels spawned at boot.
-// Reward cases (J17) and the HUD's score counter (J14) come from other areas; a test adds them when the build has none.
+// J24: survival mode through the SurvivalMenu, GameModeController and SurvivalLevels spawned at boot: the day's levels
+// played in one run, the score, the best score and the prizes.
 using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SurvivalTests : GameTest
+public class SurvivalTests : EnemyTest
 {
-	public SurvivalTests()
-	{
-		NewProcess();
-	}
-
-	// The save data and the run and prize state that GameModeController and SurvivalLevels keep in statics, as a new
-	// process starts.
-	static void NewProcess()
-	{
-		LoadSaveManager.HasLoaded = false;
-		GlobalDataManager.ClearAllGlobalData();
-		Statics.Reset(typeof(GameModeController), "lastPrizeSet", "lastSurvivalCompletionPrize", "lastSurvivalAttempt", "CompletionPrizeWon",
-			"CurrentBestSurvivalScore", "CurrentBestLeaderboardVersion", "leaderboardVersion", "leaderboardVersionSet", "pendingPositionSet",
-			"offlineSurvivalScore", "offlineSurvivalScoreVersion", "offlineSurvivalScoreSet", "survivalLevels", "survivalLevelIndex");
-		Statics.Reset(typeof(SurvivalLevels), "pendingPrize", "pendingConsolation", "debugDayShift");
-	}
-
-	static void AddOtherAreasManagers()
-	{
-		if (UnityEngine.Object.FindObjectOfType<RewardCaseManager>() == null)
-		{
-			UnityEngine.Object.DontDestroyOnLoad(UnityEngine.Object.Instantiate(GameAssets.Prefab("RewardCaseManager", go =>
-			{
-				var manager = go.AddComponent<RewardCaseManager>();
-				RewardCase Case(string id, ItemRarity rarity)
-				{
-					var rewardCase = GameAssets.Add<RewardCase>(id, go.transform);
-					rewardCase.caseId = id;
-					rewardCase.rewards = rewardCase.gameObject.AddComponent<RewardContainer>();
-					rewardCase.rewards.atLeastOneOfTeir = rarity;
-					return rewardCase;
-				}
-				manager.trainingCase = Case("CASE_TRAINING", ItemRarity.Standard);
-				manager.commonCase = Case("CASE_STANDARD", ItemRarity.Standard);
-				manager.heroicCase = Case("CASE_HEROIC", ItemRarity.Heroic);
-				manager.epicCase = Case("CASE_EPIC", ItemRarity.Epic);
-				manager.eliteCase = Case("CASE_ELITE", ItemRarity.Elite);
-			})));
-		}
-		if (UnityEngine.Object.FindObjectOfType<ScoreCounter>() == null)
-		{
-			UnityEngine.Object.DontDestroyOnLoad(UnityEngine.Object.Instantiate(GameAssets.Prefab("ScoreCounter", go =>
-			{
-				var counter = go.AddComponent<ScoreCounter>();
-				counter.scoreCounter = GameAssets.Text("Score", go.transform);
-				counter.scorePulse = new AnimationCurve();
-				counter.bonusPulse = new AnimationCurve();
-				counter.AudioSources = new[] { go.AddComponent<AudioSource>() };
-			})));
-		}
-	}
-
 	// A saved game past the tutorial, started afresh at the main menu.
 	void BootToMainMenu()
 	{
+		Engine.SetScreen(1920, 1080, 326f);
 		Boot(12f);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
 		Restart();
-		NewProcess();
 		Boot(12f);
-		AddOtherAreasManagers();
+	}
+
+	// The player plays the run: the hero shoots each enemy of the waves as it comes into view, until the check holds.
+	static bool Play(Func<bool> done, float seconds)
+	{
+		return RunUntil(() =>
+		{
+			var enemy = InHud() ? UnityEngine.Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.IsAlive && e.updateState == Enemy.EnemyUpdateState.Enabled) : null;
+			if (enemy != null && HeroCamera.Instance.cameraNode.WorldPointInViewport(enemy.shootables[0].Collider.bounds.center))
+			{
+				Tap(enemy.shootables[0].Collider.bounds.center);
+			}
+			return done();
+		}, seconds);
 	}
 
 	static SurvivalMenu ShowSurvivalMenu()
@@ -91,7 +52,7 @@ public class SurvivalTests : GameTest
 	}
 
 	[Fact]
-	public void TheDaysLevelsChainInOneRunWithTheProgressPanelBetweenThem()
+	public void APlayedRunChainsTheDaysLevelsKeepsItsScoreAndGivesTheCompletionPrize()
 	{
 		BootToMainMenu();
 		var today = SurvivalLevels.GetSurvivalDefinition(RJUnbiasedTime.UtcNow());
@@ -106,41 +67,71 @@ public class SurvivalTests : GameTest
 		Assert.Equal("-----", menu.leaderboardBestScore.text);
 
 		menu.TryStartSurvival();
-		Engine.Run(3f);
+		Assert.True(RunUntil(() => ActiveScene() == levels[0].ToString() && InHud(), 5f));
 		Assert.Equal(GameMode.Survival, GameModeController.SelectedMode);
-		Assert.Equal(levels[0].ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		Assert.Equal("HUDMenu", CurrentMenu());
-
+		var hudScore = Menu<Transform>("HUDMenu").GetComponentInChildren<ScoreCounter>();
+		int score = 0;
 		for (int i = 1; i < levels.Count; i++)
 		{
-			GameModeController.CompleteLevel();
-			Engine.Run(0.5f);
-			Assert.Equal("SurvivalLoadingMenu", CurrentMenu());
-			var nodes = GameObject.Find("SurvivalLoadingMenu").GetComponentsInChildren<SurvivalLevelNode>();
-			Assert.Equal(levels.Count, nodes.Length);
+			// The hero's hits score on the HUD; the level's end (SequencedEndLevel) brings the progress panel, then the next level.
+			Assert.True(Play(() => Stat(StatID.ModeRunScore) > score, 20f));
+			Engine.Step(Frame);
+			Assert.Equal("<mspace=3.3>" + ScoreCounter.DisplayedScore + "</mspace>", hudScore.scoreCounter.text);
+			Assert.True(Play(() => CurrentMenu() == "SurvivalLoadingMenu", 40f));
+			score = Stat(StatID.ModeRunScore);
+			SurvivalLevelNode[] nodes = null;
+			Assert.True(RunUntil(() => (nodes = Menu<Transform>("SurvivalLoadingMenu").GetComponentsInChildren<SurvivalLevelNode>()).Length == levels.Count, 1f));
 			Assert.Equal("lv" + levels.Count, nodes.Last().levelCounter.text);
-			Engine.Run(5f);
+			Assert.True(RunUntil(() => InHud(), 5f));
 			Assert.Equal(i, GameModeController.GetSurvivalLevelIndex());
 			Assert.Equal(levels[i].ToString(), LevelController.CurrentLevel.name);
-			Assert.Equal(levels[i].ToString(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Assert.Equal("HUDMenu", CurrentMenu());
+			Assert.Equal(levels[i].ToString(), ActiveScene());
 		}
 
-		GameModeController.CompleteLevel();
-		Engine.Run(1f);
-		Assert.Equal("SurvivalProgressTally", CurrentMenu());
+		Assert.True(Play(() => CurrentMenu() == "SurvivalProgressTally", 40f));
 		Assert.True(GameModeController.HasMadeSurvivalAttempt());
-		var tally = UIMenuManager.GetInstance().GetMenu("SurvivalProgressTally").GetComponent<SurvivalProgressTally>();
+		var tally = Menu<SurvivalProgressTally>("SurvivalProgressTally");
+		Assert.True(RunUntil(() => tally.survivalProgressPanel.completeTitle.activeSelf, 5f));
 		Assert.Equal(levels.Count, tally.GetComponentsInChildren<SurvivalLevelNode>().Length);
-		Engine.Run(4f);
-		Assert.True(tally.survivalProgressPanel.completeTitle.activeSelf);
+		var tallyScreen = Menu<TallyScreen>("TallyMenu");
+		Assert.True(RunUntil(() => { Touches.Tap(tallyScreen.noThanksButton.transform.position); return CurrentMenu() == "SurvivalMenu"; }, 15f));
+		Assert.True(Stat(StatID.ModeRunScore) > score);
+		Assert.Equal(Stat(StatID.ModeRunScore), GameModeController.CurrentBestSurvivalScore);
+		Assert.False(GlobalDataManager.ContainsKey("OFFLINE_SURVIVAL_SCORE"));
+
+		// The day's completion prize, once: collecting it opens its case, whose coins and blueprints the player gets.
+		Assert.True(RunUntil(() => Popup() == "LeaderboardPrizePopup", 2f));
+		var prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
+		Assert.Equal(SurvivalLevels.GetSurvivalCompletionPrize(RJUnbiasedTime.UtcNow()).GetLocalisedName(), prize.prizeText.text);
+		Assert.True(GameModeController.IsCompletionPrizeAwarded() && !GameModeController.CompletionPrizeWon);
+		Assert.True(menu.prizeTomorrow.activeSelf && !menu.prizeToday.activeSelf);
+		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins), parts = LoadoutManager.items.Sum(item => item.TotalItemParts);
+		prize.OnCollect();
+		Assert.NotNull(OpenCrate());
+		Assert.True(VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins) > coins);
+		Assert.True(LoadoutManager.items.Sum(item => item.TotalItemParts) > parts);
+		Assert.False(SurvivalLevels.HasPendingPrize());
+	}
+
+	// The player taps through the crate's reveal until the summary shows.
+	static CrateRewardSummaryPopup OpenCrate()
+	{
+		Engine.RunUntil(() =>
+		{
+			var crate = UnityEngine.Object.FindObjectOfType<CrateRewardPopup>();
+			if (crate != null)
+			{
+				crate.transform.Find("Skip").GetComponent<UIButton>().onTappedEvent.Fire();
+			}
+			return UnityEngine.Object.FindObjectOfType<CrateRewardSummaryPopup>() != null;
+		}, 10f, Frame);
+		return UnityEngine.Object.FindObjectOfType<CrateRewardSummaryPopup>();
 	}
 
 	[Fact]
 	public void EachDayHasItsLevelsBossAndPrizes()
 	{
 		Boot(4f);
-		AddOtherAreasManagers();
 		var monday = SurvivalLevels.GetSurvivalLevels(Day(DayOfWeek.Monday));
 		var definition = SurvivalLevels.GetSurvivalDefinition(Day(DayOfWeek.Monday));
 		Assert.Equal("ID_SURVIVAL_OCEAN", definition.nameId);
@@ -184,9 +175,7 @@ public class SurvivalTests : GameTest
 		Assert.True(GameModeController.HasMadeSurvivalAttempt());
 		LoadSaveManager.Save();
 		Restart();
-		NewProcess();
 		Boot(12f);
-		AddOtherAreasManagers();
 
 		var menu = ShowSurvivalMenu();
 		Assert.True(GameModeController.HasMadeSurvivalAttempt());
@@ -221,7 +210,6 @@ public class SurvivalTests : GameTest
 		Assert.Equal(900, GameModeController.CurrentBestSurvivalScore);
 		LoadSaveManager.Save();
 		Restart();
-		NewProcess();
 		Boot(12f);
 		Assert.Equal(900, GlobalDataManager.Get<int>("OFFLINE_SURVIVAL_SCORE", 0));
 		Assert.Equal(SurvivalLevels.GetRound(), GlobalDataManager.Get<int>("OFFLINE_SURVIVAL_SCORE_VERSION", 0));
@@ -229,36 +217,26 @@ public class SurvivalTests : GameTest
 	}
 
 	[Fact]
-	public void TheMenuGivesTheCompletionPrizeOnceAndTheLeaderboardPrizeOrConsolation()
+	public void TheLeaderboardPrizeOrConsolationIsGivenByPositionAndTheLeaderboardIsOffline()
 	{
 		BootToMainMenu();
-		GameModeController.CompletionPrizeWon = true;
 		var menu = ShowSurvivalMenu();
-		Assert.False(GameModeController.CompletionPrizeWon);
-		Assert.Equal("LeaderboardPrizePopup", Popup());
-		var prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
-		Assert.Equal(SurvivalLevels.GetSurvivalCompletionPrize(RJUnbiasedTime.UtcNow()).GetLocalisedName(), prize.prizeText.text);
-		Assert.True(GameModeController.IsCompletionPrizeAwarded());
-		Assert.True(menu.prizeTomorrow.activeSelf && !menu.prizeToday.activeSelf);
-		prize.Dismiss();
-		Engine.Run(1f);
 		Assert.Null(Popup());
-
-		int round = 7;
+		int round = 7, coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 		SurvivalLevels.AwardLeaderboardPrize(1, round);
 		Engine.Run(1f);
-		prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
+		var prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
 		Assert.Equal("Epic Case", prize.prizeText.text);
 		Assert.Equal("<color=white>You came</color> <size=+1.5>2<sup>nd</sup></size>", prize.positionText.text);
 		prize.Dismiss();
 		Engine.Run(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<CrateRewardPopup>());
 
 		SurvivalLevels.AwardLeaderboardPrize(300, round);
 		Engine.Run(1f);
 		Assert.Equal("LeaderboardConsolationPopup", Popup());
 		var consolation = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardConsolationPopup>();
 		Assert.Contains("301<sup>st</sup>", consolation.positionText.text);
-		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 		consolation.OnCollect();
 		Assert.Equal(coins + 100, VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins));
 		Engine.Run(1f);
