@@ -166,12 +166,21 @@ public class SurvivalTests : EnemyTest
 	}
 
 	[Fact]
-	public void TheFirstRunOfTheDayIsFreeTheNextCostsEnergyAndTheAttemptIsSaved()
+	public void TheHeroDiesWithoutARevivalTheAttemptIsSavedAndTheNextRunCostsEnergy()
 	{
 		BootToMainMenu();
-		GameModeController.SelectedMode = GameMode.Survival;
-		GameModeController.CompleteLevel();
-		Engine.Run(0.5f);
+		ShowSurvivalMenu().TryStartSurvival();
+		Assert.True(RunUntil(() => InHud(), 5f));
+		for (int hit = 0; hit < 3; hit++)
+		{
+			Hero.GetHero().ArmourController.Damage();
+		}
+		// Survival has no revival: no continue menu, the run fails and flashes to the armoury for its tally. (The tally's
+		// failed state hides the weapon of the armoury's podium hero, whom the host's armoury scene does not hold.)
+		bool continueMenu = false;
+		Assert.True(RunUntil(() => { continueMenu |= CurrentMenu() == "ContinueMenu"; return ActiveScene() == "ArmouryScene"; }, 5f));
+		Assert.False(continueMenu);
+		Assert.True(LevelController.FailedMission);
 		Assert.True(GameModeController.HasMadeSurvivalAttempt());
 		LoadSaveManager.Save();
 		Restart();
