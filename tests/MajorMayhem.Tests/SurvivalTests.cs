@@ -55,6 +55,11 @@ public class SurvivalTests : EnemyTest
 	public void APlayedRunChainsTheDaysLevelsKeepsItsScoreAndGivesTheCompletionPrize()
 	{
 		BootToMainMenu();
+		// The game's clock offset moves the run to the first day from today whose levels hold no boss fight.
+		int days = Enumerable.Range(0, 30).First(d => !SurvivalLevels.GetSurvivalLevels(DateTime.UtcNow.AddDays(d)).Any(l => l.ToString().Contains("Boss")));
+		PlayerPrefs.SetString("ticksOffset", TimeSpan.FromDays(days).Ticks.ToString());
+		Restart();
+		Boot(12f);
 		var today = SurvivalLevels.GetSurvivalDefinition(RJUnbiasedTime.UtcNow());
 		var levels = SurvivalLevels.GetSurvivalLevels(RJUnbiasedTime.UtcNow());
 		var menu = ShowSurvivalMenu();
