@@ -192,23 +192,3 @@ public class SoundTests : GameTest
 		Assert.Equal(22000f, Mixer("LowPassFrequency"));
 	}
 }
-
-// What a new process starts with: the named static fields of a game type emptied (lists) or set to their default.
-static class Statics
-{
-	public static void Reset(System.Type type, params string[] fields)
-	{
-		foreach (var name in fields)
-		{
-			var field = type.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-			if (field.GetValue(null) is System.Collections.IList list)
-			{
-				list.Clear();
-			}
-			else
-			{
-				field.SetValue(null, field.FieldType.IsValueType ? System.Activator.CreateInstance(field.FieldType) : null);
-			}
-		}
-	}
-}
