@@ -43,9 +43,13 @@ static class LevelAssets
 	}
 
 	// The project's collision matrix: the UI's colliders (which sit at the world origin, where levels start) only take
-	// raycasts, so the hero and the level's bodies pass through them.
+	// raycasts, so the hero and the level's bodies pass through them; objects the pools hold (on Disabled) touch nothing.
 	static void IgnoreUICollisions()
 	{
+		for (int layer = 0; layer < 32; layer++)
+		{
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Disabled"), layer);
+		}
 		foreach (var ui in new[] { "UI", "UIOverlay", "UIPopup" })
 		{
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer(ui), LayerMask.NameToLayer("Hero"));

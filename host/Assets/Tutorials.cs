@@ -68,7 +68,8 @@ public static class TutorialAssets
 
 	// The danger shot lesson: the hero stops in cover; DangerShotTutorial2 speaks, then starts its own enemy step (outside
 	// the level's sequence) and has the enemy fire danger shots until the hero takes one in cover, then lets it be shot
-	// down; when its last bubble is read it ends its section and the hero runs on.
+	// down (its step spawns it invincible, as the lesson needs); when its last bubble is read it ends its section and the
+	// hero runs on.
 	static void BuildDangerShotTutorial(Transform rig, Spline path)
 	{
 		var lesson = WorldAssets.Section("DangerShotLesson");
@@ -81,6 +82,7 @@ public static class TutorialAssets
 		tutorial.tutorialSequence = section;
 		tutorial.enemySequence = enemies;
 		tutorial.sequencedEnemy = EnemyAssets.EnemyStep(enemies.transform, EnemyAssets.Henchman, rig, new Vector3(4f, 0f, 9f));
+		tutorial.sequencedEnemy.enemyParameters.invincible = true;
 	}
 
 	static void HeroTrigger(string name, Transform parent, HeroAnimationStates state, Spline path)

@@ -62,7 +62,7 @@ public class TutorialTests : LevelTest
 			return pickup.transform.position;
 		}
 		bool danger = Object.FindObjectsOfType<DangerShotWarning>().Any(w => w.gameObject.activeInHierarchy)
-			|| Object.FindObjectsOfType<EnemyBullet>().Any(b => b.dangerous && b.gameObject.activeInHierarchy);
+			|| Object.FindObjectsOfType<EnemyBullet>().Any(b => b.dangerous && b.enabled);
 		var enemy = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.IsAlive && !e.health.Invincible && e.updateState == Enemy.EnemyUpdateState.Enabled);
 		return enemy == null || danger ? (Vector3?)null : enemy.shootables[1].Collider.bounds.center;
 	}
@@ -159,5 +159,43 @@ public class TutorialTests : LevelTest
 		HeroMovementStateTrigger.TriggerCheckpoint();
 		Assert.False(RunUntil(() => Bubble() != null, 2f));
 		Assert.Equal(1f, Time.timeScale);
+	}
+
+	static Vector3 Head(Enemy enemy) => enemy.shootables[1].Collider.bounds.center;
+
+	static Enemy Live() => Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.IsAlive && e.updateState == Enemy.EnemyUpdateState.Enabled);
+
+	// The enemy of the danger shot lesson cannot be hurt until its lesson is taught: the hero who shoots on as its warned
+	// shot comes is hit and told so, and the enemy stays shielded; ducked in cover he lets the next shot pass, and then the
+	// enemy can be shot down, which completes the lesson.
+	[Fact]
+	public void TheDangerShotLessonShieldsItsEnemyUntilTheHeroTakesAShotInCover()
+	{
+		Engine.SetScreen(1920, 1080, 326f);
+		Boot(0f);
+		Dismiss("ID_TUTORIAL_SHOOTING_01");
+		var hero = Hero.GetHero();
+		Dismiss("ID_TUTORIAL_DANGER_01");
+		Assert.True(hero.InCover);
+		Enemy enemy = null;
+		Assert.True(RunUntil(() => (enemy = Live()) != null, 3f));
+		Assert.True(RunUntil(() => { TapAt(Head(enemy)); return Says("ID_TUTORIAL_DANGER_03"); }, 5f));
+		Assert.Equal(1f, enemy.health.CurrentHealthPercentage);
+		Assert.Equal(0f, Time.timeScale);
+		Dismiss("ID_TUTORIAL_DANGER_03");
+		Assert.True(Time.timeScale > 0f && Time.timeScale < 1f);
+
+		int armour = hero.ArmourController.ArmourLevel;
+		Assert.True(RunUntil(() => { TapAt(Head(enemy)); return Says("ID_TUTORIAL_HEALTH_01"); }, 5f));
+		Assert.Equal(armour - 1, hero.ArmourController.ArmourLevel);
+		Assert.True(enemy.health.Invincible);
+		Assert.True(RunUntil(() => !enemy.health.Invincible, 3f));
+		Assert.True(hero.InCover);
+		Assert.Equal(armour - 1, hero.ArmourController.ArmourLevel);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_DANGER_SHOT"));
+		Assert.True(RunUntil(() => { TapAt(Head(enemy)); return !enemy.IsAlive; }, 3f));
+		Dismiss("ID_TUTORIAL_DANGER_04");
+		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_DANGER_SHOT"));
+		Assert.True(RunUntil(() => hero.GamePlayState == HeroGamePlayState.RunNGun && !SafeIndicator.instance.activeSelf, 2f));
 	}
 }
