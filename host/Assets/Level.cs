@@ -43,12 +43,13 @@ static class LevelAssets
 	}
 
 	// The project's collision matrix: the UI's colliders (which sit at the world origin, where levels start) only take
-	// raycasts, so the hero and the level's bodies pass through them; objects the pools hold (on Disabled) touch nothing.
+	// raycasts, so the hero and the level's bodies pass through them; objects the pools hold (on Disabled) stop
+	// neither the hero nor enemy bullets.
 	static void IgnoreUICollisions()
 	{
-		for (int layer = 0; layer < 32; layer++)
+		foreach (var layer in new[] { "Hero", "EnemyBulletTravel", "EnemyDangerBullet" })
 		{
-			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Disabled"), layer);
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Disabled"), LayerMask.NameToLayer(layer));
 		}
 		foreach (var ui in new[] { "UI", "UIOverlay", "UIPopup" })
 		{
