@@ -43,9 +43,14 @@ static class LevelAssets
 	}
 
 	// The project's collision matrix: the UI's colliders (which sit at the world origin, where levels start) only take
-	// raycasts, so the hero and the level's bodies pass through them.
+	// raycasts, so the hero and the level's bodies pass through them; objects the pools hold (on Disabled) stop
+	// neither the hero nor enemy bullets.
 	static void IgnoreUICollisions()
 	{
+		foreach (var layer in new[] { "Hero", "EnemyBulletTravel", "EnemyDangerBullet" })
+		{
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Disabled"), LayerMask.NameToLayer(layer));
+		}
 		foreach (var ui in new[] { "UI", "UIOverlay", "UIPopup" })
 		{
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer(ui), LayerMask.NameToLayer("Hero"));
