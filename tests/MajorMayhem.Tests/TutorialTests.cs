@@ -13,11 +13,12 @@ public class TutorialTests : LevelTest
 
 	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
 
+	// A tap on the sky at the top of the screen: it dismisses a bubble, and the hero's shot at it hits nothing.
 	static void Tap()
 	{
-		Touch(new Vector2(960f, 540f), TouchPhase.Began);
+		Touch(new Vector2(960f, 1000f), TouchPhase.Began);
 		Engine.Step(Frame);
-		Touch(new Vector2(960f, 540f), TouchPhase.Ended);
+		Touch(new Vector2(960f, 1000f), TouchPhase.Ended);
 		Engine.Step(Frame);
 		Engine.SetTouches();
 		Engine.Step(Frame);
@@ -197,6 +198,40 @@ public class TutorialTests : LevelTest
 		Dismiss("ID_TUTORIAL_DANGER_04");
 		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_DANGER_SHOT"));
 		Assert.True(RunUntil(() => hero.GamePlayState == HeroGamePlayState.RunNGun && !SafeIndicator.instance.activeSelf, 2f));
+	}
+
+	// The hostage lesson (reached by playing the earlier ones): a shot hostage stops the game for the companion's reproach
+	// and the wave comes again; a captor shot down frees the hostage, whose pickup, tapped, completes the lesson.
+	[Fact]
+	public void TheHostageLessonRepeatsItsWaveAfterTheHostageIsShotAndUnlocksItsFlagWhenThePickupIsCollected()
+	{
+		Engine.SetScreen(1920, 1080, 326f);
+		Boot(0f);
+		Assert.True(RunUntil(() => { Play(); return UnlockablesManager.IsUnlocked("TUTORIAL_JUMP"); }, 60f));
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_HOSTAGE_HOW_TO_RESCUE"), 10f));
+		var hostage = Object.FindObjectsOfType<Hostage>().Single(h => h.IsAlive);
+		var captor = Live();
+		Dismiss("ID_TUTORIAL_HOSTAGE_HOW_TO_RESCUE");
+		Assert.True(RunUntil(() => { TapAt(hostage.shootables[0].Collider.bounds.center); return Says("ID_TUTORIAL_HOSTAGE_DEAD"); }, 3f));
+		Assert.Equal(0f, Time.timeScale);
+		Dismiss("ID_TUTORIAL_HOSTAGE_DEAD");
+		// The dead hostage's body is cleared (its step hears of it) before the player downs the captor and the wave repeats.
+		Assert.True(RunUntil(() => !hostage.gameObject.activeSelf, 3f));
+		Assert.True(RunUntil(() => { TapAt(Head(captor)); return !captor.IsAlive; }, 3f));
+
+		Assert.True(RunUntil(() => Says("ID_TUTORIAL_HOSTAGE_HOW_TO_RESCUE"), 10f));
+		hostage = Object.FindObjectsOfType<Hostage>().Single(h => h.IsAlive);
+		captor = Live();
+		Dismiss("ID_TUTORIAL_HOSTAGE_HOW_TO_RESCUE");
+		Assert.True(RunUntil(() => { TapAt(Head(captor)); return Says("ID_TUTORIAL_PICKUP"); }, 3f));
+		Assert.True(hostage.IsRescued);
+		Dismiss("ID_TUTORIAL_PICKUP");
+		Pickup pickup = null;
+		Assert.True(RunUntil(() => (pickup = Object.FindObjectsOfType<Pickup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null, 2f));
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_HOSTAGE_RESCUE"));
+		TapAt(pickup.transform.position);
+		Assert.True(RunUntil(() => UnlockablesManager.IsUnlocked("TUTORIAL_HOSTAGE_RESCUE"), 1f));
+		Assert.True(RunUntil(() => Hero.GetHero().GamePlayState == HeroGamePlayState.RunNGun, 2f));
 	}
 }
 
