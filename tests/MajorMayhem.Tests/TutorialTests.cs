@@ -361,16 +361,18 @@ public class MissionTutorialTests : LevelTest
 	}
 
 	// A hero who jumps as the grenade comes neither catches it nor is hit (the jump takes him off its aim); a while later
-	// the enemy throws again.
+	// the enemy throws again. One who shoots the grenade down is told it can be thrown back, then to stop shooting to
+	// catch it, and the enemy throws again.
 	[Fact]
-	public void AGrenadeJumpedOverIsThrownAgain()
+	public void AGrenadeJumpedOverOrShotDownIsThrownAgain()
 	{
 		StartStoryRun("Ocean01", "TUTORIAL_GRENADE");
 		var hero = Hero.GetHero();
 		Dismiss("ID_TUTORIAL_GRENADE_01");
 		Dismiss("ID_TUTORIAL_GRENADE_02");
 		int launched = 0;
-		Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => launched++;
+		Projectile grenade = null;
+		Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => { launched++; grenade = p; };
 		Assert.True(RunUntil(() => launched == 1, 3f));
 		Engine.Run(0.5f, Frame);
 		Vector2 start = new Vector2(1400f, 300f);
@@ -384,6 +386,18 @@ public class MissionTutorialTests : LevelTest
 		Assert.True(RunUntil(() => launched == 2, 6f));
 		Assert.False(hero.IsGrenadeActive);
 		Assert.True(hero.ArmourController.FullArmour);
+		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
+
+		bool intercepted = false;
+		grenade.onIntercepted += g => intercepted = true;
+		for (int i = 0; i < 10 && !intercepted; i++)
+		{
+			Press(OnScreen(grenade.transform.position));
+		}
+		Assert.True(intercepted);
+		Dismiss("ID_TUTORIAL_GRENADE_SHOT");
+		Dismiss("ID_TUTORIAL_GRENADE_06");
+		Assert.True(RunUntil(() => launched == 3, 3f));
 		Assert.False(UnlockablesManager.IsUnlocked("TUTORIAL_GRENADE"));
 	}
 }
