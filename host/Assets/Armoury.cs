@@ -74,7 +74,9 @@ static class LoadoutAssets
 		var avatar = GameAssets.Prefab("CommandoAvatar", go =>
 		{
 			var heroAvatar = go.AddComponent<HeroAvatar>();
-			heroAvatar.avatar = Model("Body", go.transform, new Vector3(0.5f, 1.8f, 0.3f), "CommandoBody").gameObject;
+			heroAvatar.avatar = GameAssets.Object("Body", go.transform);
+			HeroAssets.Rig(heroAvatar.avatar, Mat("CommandoBody"));
+			heroAvatar.animationController = HeroAssets.AnimatorController;
 		}).GetComponent<HeroAvatar>();
 		var defaultKevlar = Kevlar("kevlar_default", ItemRarity.Standard, null);
 		Kevlar("kevlar_commando", ItemRarity.Heroic, avatar);
@@ -138,9 +140,8 @@ static class LoadoutAssets
 
 		c.menuScene.Add(() =>
 		{
-			// The armoury's avatar on the podium wears the equipped kevlar and helmet; its companion talks.
-			var podium = GameAssets.Add<HeroCostume>("ArmouryAvatar");
-			podium.gameObject.AddComponent<Companion>().popupAvatars = new[] { Mat("CompanionDefault"), Mat("CompanionDistressed") };
+			// The armoury's avatar is the hero on the podium (LevelAssets): it wears the equipped kevlar and helmet, and its
+			// companion talks.
 			// The armoury button's badge counts the weapon upgrades the player can afford.
 			var badge = Defaults(GameAssets.Add<WeaponsUpgradeBadge>("ArmouryButtonBadge"));
 			badge.counter = GameAssets.Text("Counter", badge.transform);

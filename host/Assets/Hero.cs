@@ -55,31 +55,16 @@ static class HeroAssets
 
 		var rig = GameAssets.Object("Avatar", go.transform);
 		rig.layer = go.layer;
-		var animator = rig.AddComponent<Animator>();
-		animator.runtimeAnimatorController = AnimatorController;
+		var bones = Rig(rig, pieces[ArmourPieceId.Naked].material);
+		var animator = rig.GetComponent<Animator>();
 		rig.AddComponent<HeroAnimator>();
-		var body = rig.AddComponent<SkinnedMeshRenderer>();
-		body.sharedMaterial = pieces[ArmourPieceId.Naked].material;
 		var rendererExtra = rig.AddComponent<RendererExtra>();
-		var bones = new Dictionary<HeroAttachPointId, Transform>();
-		Transform parent = rig.transform;
-		foreach (var id in new[] { HeroAttachPointId.Root, HeroAttachPointId.Hip, HeroAttachPointId.Spine, HeroAttachPointId.Chest, HeroAttachPointId.Neck, HeroAttachPointId.Head })
-		{
-			parent = bones[id] = GameAssets.Object(id.ToString(), id == HeroAttachPointId.Head ? bones[HeroAttachPointId.Neck] : parent).transform;
-		}
-		bones[HeroAttachPointId.Hip].localPosition = new Vector3(0f, 1f, 0f);
-		bones[HeroAttachPointId.Chest].localPosition = new Vector3(0f, 0.4f, 0f);
-		bones[HeroAttachPointId.Head].localPosition = new Vector3(0f, 0.3f, 0f);
-		bones[HeroAttachPointId.LeftHand] = GameAssets.Object("LeftHand", bones[HeroAttachPointId.Chest]).transform;
-		bones[HeroAttachPointId.RightHand] = GameAssets.Object("RightHand", bones[HeroAttachPointId.Chest]).transform;
-		bones[HeroAttachPointId.LeftHand].localPosition = new Vector3(-0.3f, 0f, 0.3f);
-		bones[HeroAttachPointId.RightHand].localPosition = new Vector3(0.3f, 0f, 0.3f);
 
 		hero.defaultHeroAvatar = avatar;
 		hero.Animator = animator;
 		hero.ArmourController = armour;
-		hero.leftHand = GameAssets.Object("WaponAttatchLeft", bones[HeroAttachPointId.LeftHand]).transform;
-		hero.rightHand = GameAssets.Object("WeaponAttatchRight", bones[HeroAttachPointId.RightHand]).transform;
+		hero.leftHand = bones[HeroAttachPointId.LeftHand].GetChild(0);
+		hero.rightHand = bones[HeroAttachPointId.RightHand].GetChild(0);
 		hero.aimOrigin = bones[HeroAttachPointId.Chest];
 		hero.rootNode = bones[HeroAttachPointId.Hip];
 		hero.rendererExtra = rendererExtra;
@@ -96,7 +81,9 @@ static class HeroAssets
 		costume.pants = pieces[ArmourPieceId.Pants];
 		costume.kevlar = pieces[ArmourPieceId.Kevlar];
 		costume.helmet = pieces[ArmourPieceId.Helmet];
-		avatar.avatar = rig;
+		// The default avatar is the hero's model, a prefab of its own as the rig's model file is: an avatar that a costume
+		// puts on replaces the hero's rig, and going back instantiates the model again.
+		avatar.avatar = GameAssets.Prefab("HeroModel", model => Rig(model, pieces[ArmourPieceId.Naked].material));
 		avatar.animationController = animator.runtimeAnimatorController;
 
 		var audio = go.AddComponent<HeroAudioController>();
@@ -104,6 +91,30 @@ static class HeroAssets
 		audio.defaultAudio = go.AddComponent<HeroAudio>();
 		audio.defaultEnvironementAudio = go.AddComponent<HeroAudio>();
 		hero.HeroAudio = audio;
+	}
+
+	// The hero's rig: the Animator with the hero's controller, the body and the attach point bones with the weapon hands.
+	// An avatar the hero changes to is such a rig too: Hero.SetHeroAvatar finds its bones and hands by name.
+	public static Dictionary<HeroAttachPointId, Transform> Rig(GameObject rig, Material material)
+	{
+		rig.AddComponent<Animator>().runtimeAnimatorController = AnimatorController;
+		rig.AddComponent<SkinnedMeshRenderer>().sharedMaterial = material;
+		var bones = new Dictionary<HeroAttachPointId, Transform>();
+		Transform parent = rig.transform;
+		foreach (var id in new[] { HeroAttachPointId.Root, HeroAttachPointId.Hip, HeroAttachPointId.Spine, HeroAttachPointId.Chest, HeroAttachPointId.Neck, HeroAttachPointId.Head })
+		{
+			parent = bones[id] = GameAssets.Object(id.ToString(), id == HeroAttachPointId.Head ? bones[HeroAttachPointId.Neck] : parent).transform;
+		}
+		bones[HeroAttachPointId.Hip].localPosition = new Vector3(0f, 1f, 0f);
+		bones[HeroAttachPointId.Chest].localPosition = new Vector3(0f, 0.4f, 0f);
+		bones[HeroAttachPointId.Head].localPosition = new Vector3(0f, 0.3f, 0f);
+		bones[HeroAttachPointId.LeftHand] = GameAssets.Object("LeftHand", bones[HeroAttachPointId.Chest]).transform;
+		bones[HeroAttachPointId.RightHand] = GameAssets.Object("RightHand", bones[HeroAttachPointId.Chest]).transform;
+		bones[HeroAttachPointId.LeftHand].localPosition = new Vector3(-0.3f, 0f, 0.3f);
+		bones[HeroAttachPointId.RightHand].localPosition = new Vector3(0.3f, 0f, 0.3f);
+		GameAssets.Object("WaponAttatchLeft", bones[HeroAttachPointId.LeftHand]);
+		GameAssets.Object("WeaponAttatchRight", bones[HeroAttachPointId.RightHand]);
+		return bones;
 	}
 
 	// The hero's Animator controller: one state per HeroAnimationStates name on the base layer, the weapon layer's aim

@@ -39,6 +39,7 @@ static class LevelAssets
 		c.menus.Add(GameAssets.Menu("ContinueMenu", BuildContinueMenu));
 		c.menus.Add(GameAssets.Menu("TallyMenu", BuildTallyMenu));
 		c.levelScene.Add(BuildLevel);
+		c.menuScene.Add(BuildArmoury);
 		c.processStart.Add(IgnoreUICollisions);
 	}
 
@@ -84,6 +85,19 @@ static class LevelAssets
 		BuildSequence(level, path, podium);
 	}
 
+	// The armoury scene's background: the hero on the podium, seen through the hero camera rig. The podium stands off the
+	// levels' path: the first run loads the tutorial level over this scene.
+	static void BuildArmoury()
+	{
+		var podium = BuildPodium();
+		podium.transform.position = new Vector3(0f, 0f, -100f);
+		podium.SetActive(true);
+		var hero = Object.Instantiate(HeroAssets.Prefab, podium.transform.position, Quaternion.LookRotation(Vector3.right));
+		hero.name = "ArmouryAvatar";
+		// Named apart from a level's rig, which the level's builders find by name.
+		BuildCameraRig(hero.GetComponent<Hero>()).name = "ArmouryCamera";
+	}
+
 	static void Lighting(GameObject go)
 	{
 		var lighting = Defaults(go.AddComponent<LightingSettings>());
@@ -93,7 +107,7 @@ static class LevelAssets
 
 	// HeroCamera follows the hero; under it the pivot and pan it blends, the focus-moment and shake offsets, the cover
 	// displacement and the zoom, which carries the rendering camera. The aim camera stays on the pan, unshaken.
-	static void BuildCameraRig(Hero hero)
+	static HeroCamera BuildCameraRig(Hero hero)
 	{
 		var heroCamera = GameAssets.Add<HeroCamera>("HeroCamera");
 		heroCamera.transform.position = hero.transform.position;
@@ -118,6 +132,7 @@ static class LevelAssets
 		heroCamera.screenFlashVignette = GameAssets.Add<ScreenFlashVignette>("ScreenFlashVignette", heroCamera.cameraNode.transform);
 		heroCamera.screenFlashVignette.Renderer = heroCamera.screenFlashVignette.gameObject.AddComponent<MeshRenderer>();
 		heroCamera.screenFlashVignette.animationCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.3f, 0f));
+		return heroCamera;
 	}
 
 	// The end-of-level podium, hidden until the level's sequence shows it: the hero stands on it for the tally.

@@ -54,6 +54,7 @@ public class ArmouryTests : GameTest
 			Popup().EquipWeapon();
 			Engine.Run(1f, 1f / 30f);
 			Assert.Equal(weapon, LoadoutManager.EquippedWeapon.ItemId);
+			Assert.Equal(weapon, Hero.GetHero().CurrentWeaponPrefab.name);
 		}
 
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");

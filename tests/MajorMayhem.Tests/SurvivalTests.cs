@@ -176,15 +176,24 @@ public class SurvivalTests : EnemyTest
 		BootToMainMenu();
 		ShowSurvivalMenu().TryStartSurvival();
 		Assert.True(RunUntil(() => InHud(), 5f));
+		Assert.True(Play(() => Stat(StatID.ModeRunScore) > 0, 20f));
 		for (int hit = 0; hit < 3; hit++)
 		{
 			Hero.GetHero().ArmourController.Damage();
 		}
-		// Survival has no revival: no continue menu, the run fails and flashes to the armoury for its tally. (The tally's
-		// failed state hides the weapon of the armoury's podium hero, whom the host's armoury scene does not hold.)
+		// Survival has no revival: no continue menu, the run fails and flashes to the armoury, whose podium hero stands
+		// (weapon hidden) through the failed progress tally, then the tally, which keeps the run's score as the best.
 		bool continueMenu = false;
-		Assert.True(RunUntil(() => { continueMenu |= CurrentMenu() == "ContinueMenu"; return ActiveScene() == "ArmouryScene"; }, 5f));
+		Assert.True(RunUntil(() => { continueMenu |= CurrentMenu() == "ContinueMenu"; return CurrentMenu() == "SurvivalProgressTally"; }, 5f));
 		Assert.False(continueMenu);
+		Assert.Equal("ArmouryScene", ActiveScene());
+		Assert.True(Hero.GetHero().WeaponHidden);
+		var panel = Menu<SurvivalProgressTally>("SurvivalProgressTally").survivalProgressPanel;
+		Assert.True(RunUntil(() => panel.failedTitle.activeSelf, 5f));
+		Assert.False(panel.completeTitle.activeSelf);
+		var tallyScreen = Menu<TallyScreen>("TallyMenu");
+		Assert.True(RunUntil(() => { Touches.Tap(tallyScreen.noThanksButton.transform.position); return CurrentMenu() == "SurvivalMenu"; }, 15f));
+		Assert.Equal(Stat(StatID.ModeRunScore), GameModeController.CurrentBestSurvivalScore);
 		Assert.True(LevelController.FailedMission);
 		Assert.True(GameModeController.HasMadeSurvivalAttempt());
 		LoadSaveManager.Save();
