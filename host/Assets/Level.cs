@@ -92,10 +92,16 @@ static class LevelAssets
 		var podium = BuildPodium();
 		podium.transform.position = new Vector3(0f, 0f, -100f);
 		podium.SetActive(true);
+		// The podium's floor, which the hero stands on.
+		var floor = GameAssets.Add<BoxCollider>("Floor", podium.transform);
+		floor.size = new Vector3(4f, 1f, 4f);
+		floor.transform.localPosition = new Vector3(0f, -0.55f, 0f);
 		var hero = Object.Instantiate(HeroAssets.Prefab, podium.transform.position, Quaternion.LookRotation(Vector3.right));
 		hero.name = "ArmouryAvatar";
-		// Named apart from a level's rig, which the level's builders find by name.
-		BuildCameraRig(hero.GetComponent<Hero>()).name = "ArmouryCamera";
+		// Named and tagged apart from a level's rig, which the level's builders find by name and the input by its unique tag.
+		var rig = BuildCameraRig(hero.GetComponent<Hero>());
+		rig.name = "ArmouryCamera";
+		rig.cameraNode.tag = "Untagged";
 	}
 
 	static void Lighting(GameObject go)

@@ -38,7 +38,7 @@ public abstract class CombatTest : GameTest
 
 	static void AddCamera()
 	{
-		if (HeroCamera.Instance == null)
+		if (Camera.main == null)
 		{
 			var rig = new GameObject("HeroCamera");
 			rig.SetActive(false);
