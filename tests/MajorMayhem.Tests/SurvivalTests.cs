@@ -7,15 +7,21 @@ using Xunit;
 
 public class SurvivalTests : EnemyTest
 {
-	// A saved game past the tutorial, started afresh at the main menu.
+	// A saved game past the tutorial, started afresh at the main menu. The game's clock offset sets it on a fixed day whose
+	// levels hold no boss fight, and the engine's random numbers are seeded, so the day's levels and their fights go the
+	// same way whenever the tests run.
 	void BootToMainMenu()
 	{
 		Engine.SetScreen(1920, 1080, 326f);
 		Boot(12f);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
+		var day = new DateTime(2026, 12, 10, 12, 0, 0, DateTimeKind.Utc);
+		day = day.AddDays(Enumerable.Range(0, 30).First(d => !SurvivalLevels.GetSurvivalLevels(day.AddDays(d)).Any(l => l.ToString().Contains("Boss"))));
+		PlayerPrefs.SetString("ticksOffset", (day - DateTime.UtcNow).Ticks.ToString());
 		LoadSaveManager.Save();
 		Restart();
 		Boot(12f);
+		UnityEngine.Random.InitState(1);
 	}
 
 	// The player plays the run: the hero shoots each enemy of the waves as it comes into view, until the check holds.
@@ -55,11 +61,6 @@ public class SurvivalTests : EnemyTest
 	public void APlayedRunChainsTheDaysLevelsKeepsItsScoreAndGivesTheCompletionPrize()
 	{
 		BootToMainMenu();
-		// The game's clock offset moves the run to the first day from today whose levels hold no boss fight.
-		int days = Enumerable.Range(0, 30).First(d => !SurvivalLevels.GetSurvivalLevels(DateTime.UtcNow.AddDays(d)).Any(l => l.ToString().Contains("Boss")));
-		PlayerPrefs.SetString("ticksOffset", TimeSpan.FromDays(days).Ticks.ToString());
-		Restart();
-		Boot(12f);
 		var today = SurvivalLevels.GetSurvivalDefinition(RJUnbiasedTime.UtcNow());
 		var levels = SurvivalLevels.GetSurvivalLevels(RJUnbiasedTime.UtcNow());
 		var menu = ShowSurvivalMenu();
