@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 	{
 		Engine.Reset();
 		ResetGameStatics();
+		// The engine's random numbers start the same way in every run of a test.
+		UnityEngine.Random.InitState(1);
 		Engine.DataPath = dataPath;
 		Engine.ReloadPlayerPrefs();
 		GameAssets.RegisterScenes();
