@@ -249,7 +249,7 @@ public static class EnemyAssets
 		return fight.transform;
 	}
 
-	static void HeroTrigger(string name, Transform parent, HeroAnimationStates state, Spline path)
+	internal static void HeroTrigger(string name, Transform parent, HeroAnimationStates state, Spline path)
 	{
 		var trigger = GameAssets.Add<HeroEnvironmentTriggerSequence>(name, parent).gameObject.AddComponent<HeroMovementStateTrigger>();
 		trigger.triggerState = state;

@@ -30,11 +30,6 @@ static class SurvivalAssets
 		return sound;
 	}
 
-	static Material Material(string name)
-	{
-		return new Material(Shader.Find("MajorMayhem/Unlit")) { name = name };
-	}
-
 	static Material fontMaterial;
 
 	// A text as TextMeshPro holds it: its renderer draws with the font's material.
@@ -64,7 +59,7 @@ static class SurvivalAssets
 	static WeaponUIMount Mount(Transform parent)
 	{
 		var mount = GameAssets.Add<WeaponUIMount>("Mount", parent);
-		mount.outlineMaterial = Material("Outline");
+		mount.outlineMaterial = LoadoutAssets.Mat("Outline");
 		mount.iconBounds = new Bounds(Vector3.zero, Vector3.one);
 		var pivot = GameAssets.Object("Pivot", mount.transform).transform;
 		mount.mount = GameAssets.Object("Icon", pivot).transform;
@@ -109,7 +104,7 @@ static class SurvivalAssets
 		var menu = go.AddComponent<SurvivalMenu>();
 		var t = go.transform;
 		menu.previewImage = GameAssets.Add<MeshRenderer>("PreviewImage", t);
-		menu.previewImage.sharedMaterial = Material("SurvivalPreview");
+		menu.previewImage.sharedMaterial = LoadoutAssets.Mat("SurvivalPreview");
 		menu.levelsName = Text("LevelsName", t);
 		menu.levelsCount = Text("LevelsCount", t);
 		menu.timer = Text("Timer", t);
@@ -164,9 +159,9 @@ static class SurvivalAssets
 			var node = go.AddComponent<SurvivalLevelNode>();
 			node.levelCounter = Text("Counter", go.transform);
 			node.background = GameAssets.Add<MeshRenderer>("Background", go.transform);
-			node.background.sharedMaterial = Material("NodeBackground");
+			node.background.sharedMaterial = LoadoutAssets.Mat("NodeBackground");
 			node.connector = GameAssets.Add<MeshRenderer>("Connector", GameAssets.Object("ConnectorPivot", go.transform).transform);
-			node.connector.sharedMaterial = Material("NodeConnector");
+			node.connector.sharedMaterial = LoadoutAssets.Mat("NodeConnector");
 			node.completeAnimation = GameAssets.Clip("Complete", clipLength);
 			node.selectedAnimation = GameAssets.Clip("Selected", clipLength);
 			node.failedAnimation = GameAssets.Clip("Failed", clipLength);

@@ -48,19 +48,16 @@ public static class TutorialAssets
 	// Every level holds the companion who speaks in the bubbles (its portraits); the tutorial level holds its steps.
 	static void BuildTutorials(LevelDefinition level)
 	{
-		GameAssets.Add<Companion>("Companion").popupAvatars = new[] { Portrait("CompanionDefault"), Portrait("CompanionDistressed") };
+		GameAssets.Add<Companion>("Companion").popupAvatars = new[] { LoadoutAssets.Mat("CompanionDefault"), LoadoutAssets.Mat("CompanionDistressed") };
 		if (level == null || level.levelType != LevelType.Tutorial)
 		{
 			return;
 		}
 		var briefing = WorldAssets.Section("Briefing");
-		foreach (var textId in new[] { "ID_TUTORIAL_SHOOTING_01" })
-		{
-			var say = LoadoutAssets.Defaults(GameAssets.Add<SequencedSpeechBubble>("SequencedSpeechBubble - " + textId, briefing.transform));
-			say.textId = textId;
-			say.viewportPosition = new Vector3(0.5f, 0.75f, 0f);
-			say.speechBubblePrefab = Bubble;
-		}
+		var say = LoadoutAssets.Defaults(GameAssets.Add<SequencedSpeechBubble>("SequencedSpeechBubble - ID_TUTORIAL_SHOOTING_01", briefing.transform));
+		say.textId = "ID_TUTORIAL_SHOOTING_01";
+		say.viewportPosition = new Vector3(0.5f, 0.75f, 0f);
+		say.speechBubblePrefab = Bubble;
 		var rig = GameObject.Find("HeroCamera").transform;
 		var path = GameObject.Find("HeroPath").GetComponent<Spline>();
 		BuildDangerShotTutorial(rig, path);
@@ -75,9 +72,9 @@ public static class TutorialAssets
 	static void BuildDangerShotTutorial(Transform rig, Spline path)
 	{
 		var lesson = WorldAssets.Section("DangerShotLesson");
-		HeroTrigger("TakeCover", lesson.transform, HeroAnimationStates.CoverStand, null);
+		EnemyAssets.HeroTrigger("TakeCover", lesson.transform, HeroAnimationStates.CoverStand, null);
 		var section = LoadoutAssets.Defaults(GameAssets.Add<LevelSequence>("DangerShotTutorial", lesson.transform));
-		HeroTrigger("RunOn", lesson.transform, HeroAnimationStates.Run, path);
+		EnemyAssets.HeroTrigger("RunOn", lesson.transform, HeroAnimationStates.Run, path);
 		var enemies = LoadoutAssets.Defaults(GameAssets.Add<LevelSequence>("DangerShotEnemy"));
 		var tutorial = section.gameObject.AddComponent<DangerShotTutorial2>();
 		tutorial.bubblePrefab = Bubble;
@@ -85,13 +82,6 @@ public static class TutorialAssets
 		tutorial.enemySequence = enemies;
 		tutorial.sequencedEnemy = EnemyAssets.EnemyStep(enemies.transform, EnemyAssets.Henchman, rig, new Vector3(4f, 0f, 9f));
 		tutorial.sequencedEnemy.enemyParameters.invincible = true;
-	}
-
-	static void HeroTrigger(string name, Transform parent, HeroAnimationStates state, Spline path)
-	{
-		var trigger = LoadoutAssets.Defaults(GameAssets.Add<HeroEnvironmentTriggerSequence>(name, parent)).gameObject.AddComponent<HeroMovementStateTrigger>();
-		trigger.triggerState = state;
-		trigger.followSpline = path;
 	}
 
 	// The hostage lesson: a mission's hostage wave whose hostage step waits for the pickup (the tutorial level keeps it
@@ -106,11 +96,6 @@ public static class TutorialAssets
 		tutorial.hostageSequence = wave.GetComponentInChildren<SequencedHostage>();
 		tutorial.hostageSequence.sequenceProgressionEvent = SequencedHostage.ProgressionEvent.OnPickupExpiredOrCollectedOrHostageKilled;
 		tutorial.captorsSequence = wave.GetComponentInChildren<SequencedEnemy>();
-	}
-
-	static Material Portrait(string name)
-	{
-		return new Material(Shader.Find("UI")) { name = name };
 	}
 
 	static void BuildJumpTutorial()

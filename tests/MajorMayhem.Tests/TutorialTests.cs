@@ -4,14 +4,15 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TutorialTests;
 
 public class TutorialTests : LevelTest
 {
-	static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
+	internal static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
 
-	static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
+	internal static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
 
-	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
+	internal static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
 
 	// A tap on the sky at the top of the screen: it dismisses a bubble, and the hero's shot at it hits nothing.
 	static void Tap()
@@ -69,7 +70,7 @@ public class TutorialTests : LevelTest
 	}
 
 	// A tap of the player's finger on a point of the world.
-	static void TapAt(Vector3 world)
+	internal static void TapAt(Vector3 world)
 	{
 		Vector2 position = HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
 		Touch(position, TouchPhase.Began);
@@ -79,9 +80,9 @@ public class TutorialTests : LevelTest
 		Engine.SetTouches();
 	}
 
-	static void SwipeUp()
+	internal static void SwipeUp(float x = 960f)
 	{
-		Vector2 start = new Vector2(960f, 300f);
+		Vector2 start = new Vector2(x, 300f);
 		Touch(start, TouchPhase.Began);
 		Engine.Step(Frame);
 		Touch(start + new Vector2(0f, 300f), TouchPhase.Moved);
@@ -92,7 +93,7 @@ public class TutorialTests : LevelTest
 	}
 
 	// Reads the bubble saying textId, then taps it away (again if a menu transition held the tap back).
-	static void Dismiss(string textId)
+	internal static void Dismiss(string textId)
 	{
 		Assert.True(RunUntil(() => Says(textId), 20f));
 		var bubble = Bubble();
@@ -240,38 +241,7 @@ public class TutorialTests : LevelTest
 // flag, and a lesson whose flag is unlocked ends at once.
 public class MissionTutorialTests : LevelTest
 {
-	static SpeechBubble Bubble() => Object.FindObjectsOfType<SpeechBubble>().FirstOrDefault(b => !b.Dismissed);
-
-	static bool Says(string textId) => Bubble() != null && Bubble().speechText.text == LocalisationManager.GetLocalisedString(textId);
-
-	static void Touch(Vector2 position, TouchPhase phase) => Engine.SetTouches(new Touch { fingerId = 1, position = position, phase = phase, tapCount = 1 });
-
 	static Vector2 OnScreen(Vector3 world) => HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
-
-	// Presses the screen there, holds for the given frames and lets go.
-	static void Press(Vector2 position, int held = 0)
-	{
-		Touch(position, TouchPhase.Began);
-		Engine.Step(Frame);
-		for (int i = 0; i < held; i++)
-		{
-			Touch(position, TouchPhase.Stationary);
-			Engine.Step(Frame);
-		}
-		Touch(position, TouchPhase.Ended);
-		Engine.Step(Frame);
-		Engine.SetTouches();
-		Engine.Step(Frame);
-	}
-
-	// Reads the bubble saying textId, then taps it away (beside the HUD's time bomb timer, whose box sits mid-screen).
-	static void Dismiss(string textId)
-	{
-		Assert.True(RunUntil(() => Says(textId), 10f), textId);
-		var bubble = Bubble();
-		Engine.Run(1.5f, Frame);
-		Assert.True(RunUntil(() => { Press(new Vector2(1400f, 300f)); return bubble.Dismissed; }, 2f), textId);
-	}
 
 	static T Lesson<T>() where T : Component => GameObject.Find(typeof(T).Name).GetComponent<T>();
 
@@ -324,7 +294,7 @@ public class MissionTutorialTests : LevelTest
 		Engine.Step(Frame);
 		for (int i = 0; i < 10 && !missile.destroyed; i++)
 		{
-			Press(OnScreen(missile.transform.position));
+			TapAt(missile.transform.position);
 		}
 		Assert.True(intercepted);
 		Assert.True(RunUntil(() => Says("ID_TUTORIAL_MISSILE_03"), 1f));
@@ -375,14 +345,7 @@ public class MissionTutorialTests : LevelTest
 		Lesson<GrenadeTutorial>().sequencedEnemy.enemyInstance.GetComponent<EnemyBulletLauncher>().onLaunchedDangerShot += (l, p) => { launched++; grenade = p; };
 		Assert.True(RunUntil(() => launched == 1, 3f));
 		Engine.Run(0.5f, Frame);
-		Vector2 start = new Vector2(1400f, 300f);
-		Touch(start, TouchPhase.Began);
-		Engine.Step(Frame);
-		Touch(start + new Vector2(0f, 300f), TouchPhase.Moved);
-		Engine.Step(Frame);
-		Touch(start + new Vector2(0f, 600f), TouchPhase.Ended);
-		Engine.Step(Frame);
-		Engine.SetTouches();
+		SwipeUp(1400f);
 		Assert.True(RunUntil(() => launched == 2, 6f));
 		Assert.False(hero.IsGrenadeActive);
 		Assert.True(hero.ArmourController.FullArmour);
@@ -392,7 +355,7 @@ public class MissionTutorialTests : LevelTest
 		grenade.onIntercepted += g => intercepted = true;
 		for (int i = 0; i < 10 && !intercepted; i++)
 		{
-			Press(OnScreen(grenade.transform.position));
+			TapAt(grenade.transform.position);
 		}
 		Assert.True(intercepted);
 		Dismiss("ID_TUTORIAL_GRENADE_SHOT");
