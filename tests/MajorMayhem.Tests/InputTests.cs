@@ -1,5 +1,6 @@
 // J3: touches fed to InputManager reach UIElementManager, which raycasts them through the UI camera to the UI widgets.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,15 @@ public static class Touches
 	{
 		Touch(Screen(world), TouchPhase.Began);
 		Touch(Screen(world), TouchPhase.Ended);
+	}
+
+	// A finger on a widget: a tap where the input camera that takes the widget's layer sees the centre of its collider.
+	public static void Press(Component widget)
+	{
+		var camera = UIElementManager.GetInstance().inputCameras.First(c => c.camera != null && c.camera.isActiveAndEnabled && (c.layers.value & 1 << widget.gameObject.layer) != 0).camera;
+		Vector2 screen = camera.WorldToScreenPoint(widget.GetComponent<Collider>().bounds.center);
+		Touch(screen, TouchPhase.Began);
+		Touch(screen, TouchPhase.Ended);
 	}
 
 	public static void Drag(Vector3 from, Vector3 to, int moves = 6)
@@ -85,13 +95,13 @@ public class InputTests : GameTest
 		MenuTests.BootToTitle(Restart);
 		var start = UIMenuManager.GetInstance().GetMenu("MainMenu").transform.Find("StartButton");
 
-		Touches.Tap(start.position);
+		Touches.Press(start);
 		Engine.Run(0.5f, 1f / 30f);
 		Assert.Contains(log, m => m.StartsWith("GDTYodo1SDK: login refused: Agreement"));
 		Assert.Equal("MainMenu", CurrentMenu());
 
 		Syvovio.GDT.GDTYodo1SDK.Instance.CheckAgreement = true;
-		Touches.Tap(start.position);
+		Touches.Press(start);
 		Engine.Run(2f, 1f / 30f);
 		Assert.NotEqual("MainMenu", CurrentMenu());
 	}
