@@ -1,6 +1,7 @@
 // The host's scene builders for scene 0 (splash, with the persistent managers that InitialisationController spawns)
 // and scene 1 (the menus: the main UIMenuManager with its menus and the popup manager with its popups, and the input).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class GameAssets
@@ -66,8 +67,12 @@ public static partial class GameAssets
 		var manager = Add<UIMenuManager>("UIMenuManager", root.transform);
 		manager.mainUIMenuManager = true;
 		manager.hideAllOnStart = true;
-		manager.menusPrefabs = Assets.menus.ToArray();
-		manager.menus = new UIMenu[0];
+		// The map menu sits in the UI prefab (not instanced from its own), so the input holds the map camera: saved hidden, the
+		// map has no camera that a tag could find at the scene's post-load.
+		var map = Assets.menus.Find(m => m.name == "LevelMapMenu");
+		map.transform.SetParent(manager.transform, false);
+		manager.menusPrefabs = Assets.menus.Where(m => m != map).ToArray();
+		manager.menus = new[] { map.GetComponent<UIMenu>() };
 		manager.menuTransform = manager.transform;
 		manager.AudioSource = manager.gameObject.AddComponent<AudioSource>();
 		manager.mainUICamera = uiCamera;
@@ -91,9 +96,11 @@ public static partial class GameAssets
 		input.frameMovedThreshold = 1;
 
 		var elements = Add<UIElementManager>("UIElementManager", root.transform);
-		// The UI camera's elements, then those in the level's world (pickups), through the level camera found by its tag.
+		// The UI camera's elements, then those in the level's world (pickups), through the level camera found by its tag, and
+		// the map's nodes through the map camera.
 		elements.inputCameras = new[] { new UIElementManager.InputCameraParameters { camera = uiCamera, cameraTag = "UICamera", layers = LayerMask.GetMask("UI", "UIOverlay", "UIPopup"), raycastAllCheck = true },
-			new UIElementManager.InputCameraParameters { cameraTag = "MainCamera", layers = LayerMask.GetMask("Default"), raycastAllCheck = true } };
+			new UIElementManager.InputCameraParameters { cameraTag = "MainCamera", layers = LayerMask.GetMask("Default"), raycastAllCheck = true },
+			new UIElementManager.InputCameraParameters { camera = map.GetComponentInChildren<LevelMapController>(true).mapCamera, cameraTag = "MapCamera", layers = LayerMask.GetMask("Map"), raycastAllCheck = true } };
 		elements.disabledUILayer = LayerMask.GetMask("Disabled");
 		elements.priorityLayers = new LayerMask[] { LayerMask.GetMask("UIPopup"), LayerMask.GetMask("UIOverlay"), LayerMask.GetMask("UI") };
 		elements.uiMenuManager = manager;

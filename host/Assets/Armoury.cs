@@ -119,11 +119,9 @@ static class LoadoutAssets
 			armoury.weaponCarouselElementPrefab = element;
 			armoury.itemCounter = GameAssets.Text("ItemCounter", go.transform);
 			armoury.tutorialBubblePrefab = bubble;
-			var scroll = GameAssets.Object("WeaponList", go.transform);
-			armoury.scrollingMenu = Defaults(scroll.AddComponent<ScrollingMenu>());
-			var drag = armoury.scrollingMenu.dragScroll = Defaults(scroll.AddComponent<UIDragScroll>());
-			drag.contents = GameAssets.Object("Contents", scroll.transform).transform;
-			drag.visiableArea = new Bounds(new Vector3(0f, -14.2f, 0f), new Vector3(60f, 28f, 2f));
+			// The weapon cards in a list that a finger drags, down the left of the screen.
+			armoury.scrollingMenu = Defaults(MenuAssets.ScrollingList("WeaponList", go.transform, new Vector3(-6.5f, 0.5f, 0f), new Vector2(3.6f, 7.5f)));
+			Defaults(armoury.scrollingMenu.dragScroll);
 			// The reward case slots and the mayhem meter over them.
 			ProgressAssets.CaseSlots(go.transform).transform.localPosition = new Vector3(0f, -4f, 0f);
 		}));
@@ -135,8 +133,8 @@ static class LoadoutAssets
 			costume.buyButton = GameAssets.Object("BuyButton", go.transform);
 			costume.buyPrice = GameAssets.Text("Price", costume.buyButton.transform);
 		}));
-		c.popups.Add(GameAssets.Menu("WeaponItemPopup", go => WeaponPopup(go, rarities)));
-		c.popups.Add(GameAssets.Menu("WeaponUpgradePopup", go => UpgradeDisplay(go)));
+		c.popups.Add(MenuAssets.Popup("WeaponItemPopup", go => WeaponPopup(go, rarities)));
+		c.popups.Add(MenuAssets.Popup("WeaponUpgradePopup", go => UpgradeDisplay(go)));
 
 		c.menuScene.Add(() =>
 		{
@@ -234,6 +232,8 @@ static class LoadoutAssets
 		card.menuElement = menuElement;
 		card.purchaseOffer = purchaseOffer;
 		card.backgroundRenderers = new Renderer[] { Model("Background", go.transform, new Vector3(3f, 1.5f, 0.1f), "CardBackground") };
+		// A drag that starts on the card goes to the list.
+		MenuAssets.Button("Tap", go.transform, Vector3.zero, new Vector2(3f, 1.5f), card, "OnClick").ignoreInputOnMove = true;
 		menuElement.focusedActive = new[] { GameAssets.Object("FocusFrame", go.transform) };
 		card.weaponUIMount = Mount("Icon", go.transform);
 		card.bar = Bar("BlueprintBar", go.transform);
@@ -253,6 +253,11 @@ static class LoadoutAssets
 		card.rarityDefinitions = rarities;
 		card.weaponTier = GameAssets.Text("Tier", go.transform);
 		card.teirIcon = Model("TierIcon", go.transform, Vector3.one * 0.3f, "TierIcon");
+		// Text at the size the list spaces its cards by.
+		foreach (var text in go.GetComponentsInChildren<TextMeshPro>(true))
+		{
+			text.fontSize = 3f;
+		}
 	}
 
 	// The weapon's popup: stats, blueprint bar, assemble/upgrade and equip buttons (their Invokers call the methods).

@@ -27,7 +27,7 @@ static class MonetisationAssets
 			Product("RewardDoubler", 199, go.transform, shopCard).AddComponent<RewardDoublerPurchase>();
 		});
 
-		c.popups.Add(GameAssets.Menu("RewardDoublerUpsellPopup", go =>
+		c.popups.Add(MenuAssets.Popup("RewardDoublerUpsellPopup", go =>
 		{
 			var popup = go.AddComponent<RewardDoublerUpsellPopup>();
 			popup.background = Bubble("Background", go.transform, GameAssets.Text("Offer", go.transform).transform);

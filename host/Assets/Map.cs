@@ -1,7 +1,7 @@
 // The host's world map assets (J5, J23): the persistent currency and energy managers; the LevelMapMenu with its
 // energy bar, survival button and 3D map (LevelMapController, one MapLevelSelector per story level along the camera
-// spline, with its icon and pins); the StartLevelPopup and LevelLockedPopup. Buttons are UIButtons whose tap Invoker
-// calls the game's method by name.
+// spline, with its icon and pins); the StartLevelPopup and LevelLockedPopup. Buttons are MenuAssets buttons; each map
+// node's button is on the "Map" layer, which the UI's input takes through the map camera.
 using System;
 using System.Collections;
 using System.Linq;
@@ -32,7 +32,7 @@ static class MapAssets
 		lockedPin = LockedPinPrefab();
 		levelEffect = Prefab("LevelEffect", e => { });
 		xpToken = Prefab("XpToken", t => t.AddComponent<Coin>()).GetComponent<Coin>();
-		mapMenu = Menu("LevelMapMenu", BuildMapMenu);
+		mapMenu = GameAssets.Menu("LevelMapMenu", go => Filled(Built(go, BuildMapMenu)));
 		c.menus.Add(mapMenu);
 		// Each map node holds its level's definition; a new process of the game makes them afresh.
 		c.processStart.Add(() =>
@@ -42,8 +42,8 @@ static class MapAssets
 				selector.levelDefinition = LevelController.GetLevelDefinition(selector.name);
 			}
 		});
-		c.popups.Add(Menu("StartLevelPopup", BuildStartLevelPopup));
-		c.popups.Add(Menu("LevelLockedPopup", BuildLevelLockedPopup));
+		c.popups.Add(Popup("StartLevelPopup", BuildStartLevelPopup));
+		c.popups.Add(Popup("LevelLockedPopup", BuildLevelLockedPopup));
 	}
 
 	// ---- helpers shared with the store's assets ----
@@ -64,9 +64,10 @@ static class MapAssets
 		return GameAssets.Prefab(name, go => Filled(Built(go, build)));
 	}
 
-	public static GameObject Menu(string name, Action<GameObject> build)
+	// A popup as MenuAssets.Popup builds it (UIPopup layer, input blocker), its fields filled.
+	public static GameObject Popup(string name, Action<GameObject> build)
 	{
-		return GameAssets.Menu(name, go => Filled(Built(go, build)));
+		return MenuAssets.Popup(name, go => Filled(Built(go, build)));
 	}
 
 	public static void Persistent(GameAssets.Catalog c, string name, Action<GameObject> build)
@@ -77,6 +78,11 @@ static class MapAssets
 	static GameObject Built(GameObject go, Action<GameObject> build)
 	{
 		build(go);
+		// Text at the size the UI is laid out for: the game fits its bubbles to their text and spaces its lists by it.
+		foreach (var text in go.GetComponentsInChildren<TMPro.TextMeshPro>(true))
+		{
+			text.fontSize = 3f;
+		}
 		return go;
 	}
 
@@ -114,18 +120,6 @@ static class MapAssets
 		return renderer;
 	}
 
-	// A UIButton whose tap calls `method` on `target`, as a button's Invoker set in the inspector does.
-	public static UIButton Button(string name, Transform parent, Component target, string method)
-	{
-		var go = GameAssets.Object(name, parent, typeof(BoxCollider), typeof(UIElement));
-		var button = go.AddComponent<UIButton>();
-		button.onTappedEvent.listeners = new[]
-		{
-			new Invoker.Listener { listener = target.gameObject, subListenerTypeName = target.GetType().Name, methodName = method, methodNameSimple = method }
-		};
-		return button;
-	}
-
 	// The stretchy speech-bubble background the popups fit around their content.
 	public static StretchyBubbleBackground Bubble(GameObject popup)
 	{
@@ -147,6 +141,7 @@ static class MapAssets
 		go.AddComponent<LevelMapMenu>().levelMedalCounter = GameAssets.Text("MedalCounter", go.transform);
 
 		var energy = GameAssets.Object("EnergyBar", go.transform);
+		energy.transform.localPosition = new Vector3(-6f, 4.2f, 0f);
 		energy.AddComponent<EnergyModeToggle>().requiredMode = EnergyMode.StandardEnergy;
 		var counter = GameAssets.Add<EnergyCounterDisplay>("EnergyCounter", energy.transform);
 		counter.displayStat = StatID.CurrencyEnergy;
@@ -154,7 +149,7 @@ static class MapAssets
 		var timer = GameAssets.Add<EnergyTimerDisplay>("EnergyTimer", energy.transform);
 		timer.timerText = GameAssets.Text("Timer", timer.transform);
 		Quad("TimerBackground", timer.transform);
-		Button("EnergyHelp", timer.transform, timer, "OnPressed");
+		MenuAssets.Button("EnergyHelp", timer.transform, Vector3.zero, new Vector2(3f, 1f), timer, "OnPressed");
 
 		var survival = GameAssets.Add<LockedContentUI>("SurvivalButton", go.transform);
 		survival.unlockId = "UNLOCK_SURVIVAL_MODE";
@@ -163,7 +158,8 @@ static class MapAssets
 		survival.lockedPopupMessageId = "ID_SURVIVAL_MODE_LOCKED_INFO";
 		survival.unlocked = GameAssets.Object("Unlocked", survival.transform);
 		survival.locked = GameAssets.Object("Locked", survival.transform);
-		Button("LockedButton", survival.locked.transform, survival, "OnLockedClick");
+		survival.transform.localPosition = new Vector3(6.5f, -3.8f, 0f);
+		MenuAssets.Button("LockedButton", survival.locked.transform, Vector3.zero, new Vector2(3f, 1.2f), survival, "OnLockedClick");
 
 		BuildMap(go.GetComponent<UIMenu>());
 		// Saved hidden: the map wakes when the menu manager first shows it.
@@ -195,6 +191,7 @@ static class MapAssets
 		controller.endNode = GameAssets.Object("EndNode", map.transform).transform;
 		controller.endNode.position = NodePosition(levels.Count - 1);
 		controller.mapObjectives = ProgressAssets.MapObjectivesPanel(map.transform);
+		controller.mapObjectives.transform.localPosition = new Vector3(5.5f, 0.5f, 0f);
 
 		var selectors = levels.Select((level, i) =>
 		{
@@ -208,7 +205,7 @@ static class MapAssets
 			selector.unlockEffect = levelEffect;
 			selector.youAreHereTagSide = i % 2 == 0 ? YouAreHereTagSide.Right : YouAreHereTagSide.Left;
 			Icon(selector.gameObject);
-			Button("Tap", selector.transform, selector, "OnSelected");
+			MenuAssets.Button("Tap", selector.transform, Vector3.zero, new Vector2(1.5f, 1.5f), selector, "OnSelected").gameObject.layer = LayerMask.NameToLayer("Map");
 			return selector;
 		}).ToList();
 		for (int i = selectors.Count - 1; i >= 0; i--)
@@ -291,9 +288,9 @@ static class MapAssets
 		popup.medal2 = Quad("Medal2", content);
 		popup.medal3 = Quad("Medal3", content);
 		popup.greyShader = Shader.Find("Grey");
-		var play = Button("PlayButton", content, popup, "TryPlay");
+		var play = MenuAssets.Button("PlayButton", content, new Vector3(0f, -2f, 0f), new Vector2(4f, 1.2f), popup, "TryPlay");
 		popup.playButtonText = GameAssets.Text("PlayText", play.transform);
-		popup.dismissButton = Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
+		popup.dismissButton = MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
 	}
 
 	static void BuildLevelLockedPopup(GameObject go)
@@ -304,8 +301,8 @@ static class MapAssets
 		popup.popupTitle = GameAssets.Text("Title", content);
 		popup.medalsRequired = GameAssets.Text("MedalsRequired", content);
 		popup.worldName = GameAssets.Text("WorldName", content);
-		var buy = Button("UnlockNowButton", content, popup, "BuyNow");
+		var buy = MenuAssets.Button("UnlockNowButton", content, new Vector3(0f, -2f, 0f), new Vector2(4f, 1.2f), popup, "BuyNow");
 		popup.unlockNowPrice = GameAssets.Text("Price", buy.transform);
-		popup.dismissButton = Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
+		popup.dismissButton = MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
 	}
 }

@@ -10,7 +10,7 @@ static class SaveAssets
 	static void AddTo(GameAssets.Catalog c)
 	{
 		BootAssets.Persistent(c, "RateGame", go => go.AddComponent<RateGamePopup>());
-		c.popups.Add(GameAssets.Menu("RateGamePopup", RatePopup));
+		c.popups.Add(MenuAssets.Popup("RateGamePopup", RatePopup));
 
 		BootAssets.Persistent(c, "DebugMajorMayhem", go =>
 		{
@@ -35,20 +35,17 @@ static class SaveAssets
 		popup.background.gameObject.AddComponent<MeshFilter>();
 		popup.background.gameObject.AddComponent<MeshRenderer>();
 		popup.background.content = GameAssets.Object("Content", go.transform).transform;
-		Button(popup.background.content, "RateButton", helpers, "RateGame");
-		Button(popup.background.content, "NeverButton", helpers, "SetNeverRate");
-		Button(popup.background.content, "LaterButton", helpers, "DelayRate");
-		popup.dismissButton = Button(go.transform, "DismissButton", popup, "Dismiss").gameObject;
+		Button("RateButton", popup.background.content, new Vector3(-3f, -1.5f, 0f), new Vector2(2.5f, 1f), helpers, "RateGame");
+		Button("NeverButton", popup.background.content, new Vector3(0f, -1.5f, 0f), new Vector2(2.5f, 1f), helpers, "SetNeverRate");
+		Button("LaterButton", popup.background.content, new Vector3(3f, -1.5f, 0f), new Vector2(2.5f, 1f), helpers, "DelayRate");
+		popup.dismissButton = Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
 	}
 
-	// A popup button: its tap calls the method on the target; the soak test may press it.
-	public static UIButton Button(Transform parent, string name, Component target, string method)
+	// A popup button that the soak test may press.
+	static UIButton Button(string name, Transform parent, Vector3 position, Vector2 size, Component target, string method)
 	{
-		var go = GameAssets.Object(name, parent, typeof(BoxCollider), typeof(UIElement));
-		var button = go.AddComponent<UIButton>();
-		button.Renderers = new Renderer[0];
-		button.onTappedEvent.listeners = new[] { new Invoker.Listener { listener = target.gameObject, subListener = target, subListenerTypeName = target.GetType().Name, methodName = method, methodNameSimple = method } };
-		go.AddComponent<DebugSoakTestButton>().cameraTag = "";
+		var button = MenuAssets.Button(name, parent, position, size, target, method);
+		button.gameObject.AddComponent<DebugSoakTestButton>().cameraTag = "";
 		return button;
 	}
 }

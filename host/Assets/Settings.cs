@@ -30,7 +30,7 @@ public static class SettingsAssets
 		c.levelScene.Add(BuildLevel);
 		c.popups.Add(SettingsPopup("SettingsPopup"));
 		c.popups.Add(SettingsPopup("SettingsPopupInGame"));
-		c.popups.Add(Popup("LanguagePopup", BuildLanguagePopup));
+		c.popups.Add(MenuAssets.SimplePopup("LanguagePopup", BuildLanguagePopup));
 	}
 
 	static TextAsset Table(string name)
@@ -132,21 +132,6 @@ public static class SettingsAssets
 		GameAssets.Add<LightingController>("LightingController");
 	}
 
-	// A popup as UIPopupMananger shows it: a UIMenu with a SimplePopup around a bubble background and a dismiss button.
-	public static GameObject Popup(string name, System.Action<GameObject, Transform> build)
-	{
-		return GameAssets.Menu(name, go =>
-		{
-			var popup = go.AddComponent<SimplePopup>();
-			popup.background = GameAssets.Add<StretchyBubbleBackground>("Background", go.transform);
-			GameAssets.Object("Bubble", popup.background.transform, typeof(MeshFilter), typeof(MeshRenderer));
-			popup.background.content = GameAssets.Object("Content", go.transform).transform;
-			popup.dismissButton = GameAssets.Object("DismissButton", go.transform);
-			popup.heading = GameAssets.Text("Heading", go.transform);
-			build(go, popup.background.content);
-		});
-	}
-
 	static TextMeshPro Label(string name, Transform parent, string stringId)
 	{
 		var text = GameAssets.Text(name, parent);
@@ -156,7 +141,7 @@ public static class SettingsAssets
 
 	static GameObject SettingsPopup(string name)
 	{
-		return Popup(name, (go, content) =>
+		return MenuAssets.SimplePopup(name, (go, content) =>
 		{
 			go.GetComponent<SimplePopup>().heading.gameObject.AddComponent<LocalisedTextMeshPro>().stringID = "ID_SETTINGS";
 

@@ -1,7 +1,7 @@
 // The host's store assets (J19, J21): the persistent BillingManager (it registers the virtual currencies for saving),
 // the ShopItemManager holding the currency packs (ShopItem + InAppPurchase + VirtualCurrencyPurchase), the daily
-// blueprints and special offer managers; the StoreMenu popup with its sections, the top-up popups, the daily
-// blueprints popup and the offer popups. The offered weapons are the armoury's items (Resources "ArmouryItems").
+// blueprints and special offer managers; the StoreMenu popup with its sections in a scrolling list, the top-up popups,
+// the daily blueprints popup and the offer popups. The offered weapons are the armoury's items (Resources "ArmouryItems").
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -32,12 +32,12 @@ static class StoreAssets
 		MapAssets.Persistent(c, "DailyBlueprintItemsManager", go => go.AddComponent<DailyBlueprintItemsManager>());
 		MapAssets.Persistent(c, "SpecialOfferManager", go => BuildOfferManagers(go, weapons, caseManager));
 
-		c.popups.Add(MapAssets.Menu("StoreMenu", go => BuildStoreMenu(go, cases)));
-		c.popups.Add(MapAssets.Menu("NotEnoughCurrencyOptionsPopup", BuildOptionsPopup));
-		c.popups.Add(MapAssets.Menu("DailyBlueprintsPopup", BuildDailyBlueprintsPopup));
-		c.popups.Add(MapAssets.Menu("WeaponOfferPopup", BuildWeaponOfferPopup));
-		c.popups.Add(MapAssets.Menu("FreeOfferPopup", BuildFreeOfferPopup));
-		c.popups.Add(MapAssets.Menu("RewardCaseOfferPopup", BuildRewardCaseOfferPopup));
+		c.popups.Add(MapAssets.Popup("StoreMenu", go => BuildStoreMenu(go, cases)));
+		c.popups.Add(MapAssets.Popup("NotEnoughCurrencyOptionsPopup", BuildOptionsPopup));
+		c.popups.Add(MapAssets.Popup("DailyBlueprintsPopup", BuildDailyBlueprintsPopup));
+		c.popups.Add(MapAssets.Popup("WeaponOfferPopup", BuildWeaponOfferPopup));
+		c.popups.Add(MapAssets.Popup("FreeOfferPopup", BuildFreeOfferPopup));
+		c.popups.Add(MapAssets.Popup("RewardCaseOfferPopup", BuildRewardCaseOfferPopup));
 		c.menuScene.Add(() =>
 		{
 			// The store button's badge counts the daily blueprints still to buy, then the live offers.
@@ -185,7 +185,9 @@ static class StoreAssets
 			item.timerText = GameAssets.Text("TimerText", item.timerObject.transform);
 			item.percentOffObject = GameAssets.Object("PercentOff", go.transform);
 			item.percentOffText = GameAssets.Text("PercentOffText", item.percentOffObject.transform);
-			MapAssets.Button("Show", go.transform, item, "ShowOffer");
+			ListButton("Show", go.transform, Vector3.zero, item, "ShowOffer");
+			// Placed in the store's list, on the store popup's layer.
+			go.SetLayerRecursively(LayerMask.NameToLayer("UIPopup"));
 		}).GetComponent<WeaponOfferStoreItem>();
 	}
 
@@ -207,8 +209,8 @@ static class StoreAssets
 		popup.offerValueObject = GameAssets.Object("Value", go.transform);
 		popup.offerValueText = GameAssets.Text("ValueText", popup.offerValueObject.transform);
 		popup.tierDefinition = Rarities();
-		MapAssets.Button("BuyButton", go.transform, popup, "TryPurchase");
-		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
+		MenuAssets.Button("BuyButton", go.transform, new Vector3(0f, -2.5f, 0f), new Vector2(4f, 1.2f), popup, "TryPurchase");
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4.5f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 
 	static void BuildFreeOfferPopup(GameObject go)
@@ -218,8 +220,8 @@ static class StoreAssets
 		popup.itemName = GameAssets.Text("Name", go.transform);
 		popup.description = GameAssets.Text("Description", go.transform);
 		popup.tierDefinition = Rarities();
-		MapAssets.Button("CollectButton", go.transform, popup, "OnCollect");
-		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
+		MenuAssets.Button("CollectButton", go.transform, new Vector3(0f, -2.5f, 0f), new Vector2(4f, 1.2f), popup, "OnCollect");
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4.5f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 
 	static void BuildRewardCaseOfferPopup(GameObject go)
@@ -240,13 +242,13 @@ static class StoreAssets
 		popup.offerValueObject = GameAssets.Object("Value", go.transform);
 		popup.offerValueText = GameAssets.Text("ValueText", popup.offerValueObject.transform);
 		popup.tierDefinition = Rarities();
-		popup.oldButton = MapAssets.Button("BuyButton", go.transform, popup, "TryPurchase").gameObject;
+		popup.oldButton = MenuAssets.Button("BuyButton", go.transform, new Vector3(-2.2f, -2.5f, 0f), new Vector2(4f, 1.2f), popup, "TryPurchase").gameObject;
 		popup.oldText = GameAssets.Text("BuyText", popup.oldButton.transform);
-		popup.AdButton = MapAssets.Button("AdButton", go.transform, popup, "WatchAd").gameObject;
+		popup.AdButton = MenuAssets.Button("AdButton", go.transform, new Vector3(2.2f, -2.5f, 0f), new Vector2(4f, 1.2f), popup, "WatchAd").gameObject;
 		popup.adText = GameAssets.Text("AdText", popup.AdButton.transform);
 		popup.BuyButton_TotalTimers = GameAssets.Object("AdsToWatch", go.transform);
 		popup.totalLeftTimers = GameAssets.Text("AdsLeft", GameAssets.Object("AdsLeftPanel", popup.BuyButton_TotalTimers.transform).transform);
-		MapAssets.Button("DismissButton", go.transform, popup, "Dismiss");
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4.5f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 
 	static RewardCaseOfferStoreItem caseStoreItem;
@@ -269,7 +271,9 @@ static class StoreAssets
 			item.percentOffText = GameAssets.Text("PercentOffText", item.percentOffObject.transform);
 			item.tierDefinition = go.AddComponent<RaritySettings>();
 			item.tierDefinition.graphicDefinitions = Rarities();
-			MapAssets.Button("Show", go.transform, item, "ShowOffer");
+			ListButton("Show", go.transform, Vector3.zero, item, "ShowOffer");
+			// Placed in the store's list, on the store popup's layer.
+			go.SetLayerRecursively(LayerMask.NameToLayer("UIPopup"));
 		}).GetComponent<RewardCaseOfferStoreItem>();
 		return MapAssets.Prefab("offer_" + rewardCase.name, go =>
 		{
@@ -291,33 +295,42 @@ static class StoreAssets
 
 	static ScrollingMenuElement Section(string name, Transform parent)
 	{
-		// The store's scrolling menu shows the sections it lists.
+		// The store's scrolling menu shows the sections it lists, a little apart.
 		var section = GameAssets.Add<ScrollingMenuElement>(name, parent);
+		section.padding = new Vector3(0f, 0.5f, 0f);
 		section.gameObject.SetActive(false);
 		return section;
 	}
 
-	static void StoreItems(ScrollingMenuElement section, ShopItem.ShopItemCategory category)
+	// The place of a section's i-th item: three to a row.
+	static Vector3 Cell(int i) => new Vector3((i % 3 - 1) * 4f, -(i / 3) * 2.5f, 0f);
+
+	// A button of an entry of a scrolling list: a drag that starts on it scrolls the list.
+	static UIButton ListButton(string name, Transform parent, Vector3 position, Component target, string method)
+	{
+		var button = MenuAssets.Button(name, parent, position, new Vector2(3.5f, 2f), target, method);
+		button.ignoreInputOnMove = true;
+		return button;
+	}
+
+	static void StoreItems(ScrollingMenuElement section, ShopItem.ShopItemCategory category, int first = 0)
 	{
 		foreach (var pack in packs.Where(p => p.category == category))
 		{
 			var item = GameAssets.Add<IAPStoreItem>(pack.id, section.transform);
+			item.transform.localPosition = Cell(first++);
 			item.storeItemId = pack.id;
 			item.description = GameAssets.Text("Description", item.transform);
 			item.price = GameAssets.Text("Price", item.transform);
-			item.button = MapAssets.Button("Buy", item.transform, item, "OnClick");
+			item.button = ListButton("Buy", item.transform, Vector3.zero, item, "OnClick");
 		}
 	}
 
 	static void BuildStoreMenu(GameObject go, RewardCase[] cases)
 	{
 		var store = go.AddComponent<StoreMenu>();
-		store.scroller = GameAssets.Add<UIDragScroll>("Scroller", go.transform);
-		store.scroller.contents = GameAssets.Object("Contents", store.scroller.transform).transform;
-		store.scroller.visiableArea = new Bounds(Vector3.zero, new Vector3(10f, 12f, 1f));
-		store.scrollingMenu = store.scroller.gameObject.AddComponent<ScrollingMenu>();
-		store.scrollingMenu.dragScroll = store.scroller;
-		store.scrollingMenu.scrollBarLimits = new MinMaxValue(0f, 1f);
+		store.scrollingMenu = MenuAssets.ScrollingList("Scroller", go.transform, new Vector3(0f, -0.5f, 0f), new Vector2(14f, 8f));
+		store.scroller = store.scrollingMenu.dragScroll;
 		var contents = store.scroller.contents;
 
 		store.specialOffersElement = Section("SpecialOffers", contents);
@@ -328,7 +341,7 @@ static class StoreAssets
 		GameAssets.Add<DailyStoreTimeDisplay>("Timer", store.blueprintsElement.transform).timer = GameAssets.Text("Text", store.blueprintsElement.transform.Find("Timer"));
 		for (int i = 0; i < 3; i++)
 		{
-			var daily = MapAssets.Button("DailyBlueprint" + i, store.blueprintsElement.transform, store, "ShowDailyBlueprints");
+			var daily = ListButton("DailyBlueprint" + i, store.blueprintsElement.transform, Cell(i), store, "ShowDailyBlueprints");
 			daily.onTappedEvent.listeners[0].parameters = new[] { new Invoker.Parameter { intParameter = i } };
 		}
 
@@ -336,21 +349,23 @@ static class StoreAssets
 		for (int i = 0; i < cases.Length; i++)
 		{
 			var item = GameAssets.Add<RewardCaseShopItem>(cases[i].name, store.casesElement.transform);
+			item.transform.localPosition = Cell(i);
 			item.rewardCaseOffer = CaseOffer(cases[i], new[] { 60, 150, 300 }[i]);
 			item.nameText = GameAssets.Text("Name", item.transform);
 			item.price = GameAssets.Text("Price", item.transform);
 			item.soldOut = GameAssets.Object("SoldOut", item.transform);
 			item.mount = Mount(item.transform);
-			MapAssets.Button("Buy", item.transform, item, "OnClick");
+			ListButton("Buy", item.transform, Vector3.zero, item, "OnClick");
 		}
 		store.coinsElement = Section("Coins", contents);
 		StoreItems(store.coinsElement, ShopItem.ShopItemCategory.Eagles);
-		StoreItems(store.coinsElement, ShopItem.ShopItemCategory.Coins);
+		StoreItems(store.coinsElement, ShopItem.ShopItemCategory.Coins, 3);
 		store.energyElement = Section("Energy", contents);
 		StoreItems(store.energyElement, ShopItem.ShopItemCategory.Revives);
 		store.restoreAccountButton = Section("RestoreAccount", contents);
 
-		MapAssets.Button("DismissButton", go.transform, store, "Dismiss");
+		// In front of the list, whose entries may scroll under it.
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(7.8f, 4.3f, -0.5f), new Vector2(1.2f, 1.2f), store, "Dismiss");
 	}
 
 	// ---- top-up popups ----
@@ -364,7 +379,9 @@ static class StoreAssets
 		option.callout = GameAssets.Object("Callout", go.transform);
 		option.calloutText = GameAssets.Text("CalloutText", option.callout.transform);
 		option.itemBackgroundRenderer = MapAssets.Quad("Background", go.transform);
-		option.button = MapAssets.Button("Button", go.transform, option, "OnPressed");
+		// The popup sets its options side by side, as far apart as they are wide.
+		option.scrollingMenuElement.padding = new Vector3(0.5f, 0f, 0f);
+		option.button = MenuAssets.Button("Button", go.transform, Vector3.zero, new Vector2(3f, 2f), option, "OnPressed");
 		option.buttonText = GameAssets.Text("ButtonText", option.button.transform);
 		return option;
 	}
@@ -376,13 +393,17 @@ static class StoreAssets
 		var content = popup.background.content;
 		popup.textBubble = MapAssets.Bubble(content.gameObject);
 		popup.IAPTitleText = GameAssets.Text("Title", content);
+		popup.IAPTitleText.transform.localPosition = new Vector3(0f, 2.5f, 0f);
+		popup.textBubble.content.localPosition = new Vector3(0f, 2f, 0f);
 		popup.IAPInfoText = GameAssets.Text("Info", popup.textBubble.content);
 		popup.iapPanel = GameAssets.Object("IAPPanel", content);
+		popup.iapPanel.transform.localPosition = new Vector3(0f, -0.5f, 0f);
 		popup.vcpButtonParent = popup.iapPanel.transform;
 		popup.vcpButtonPrefab = MapAssets.Prefab("NotEnoughCurrencyOptionButton", b => OptionButton(b)).GetComponent<NotEnoughCurrencyOptionButton>();
 		popup.adButton = OptionButton(GameAssets.Object("AdButton", content));
+		popup.adButton.transform.localPosition = new Vector3(0f, -3f, 0f);
 		popup.adwatchoption_gem = GameAssets.Object("AdWatchGems", content);
-		popup.dismissButton = MapAssets.Button("DismissButton", go.transform, popup, "DismissPressed").gameObject;
+		popup.dismissButton = MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "DismissPressed").gameObject;
 	}
 
 	// ---- daily blueprints ----
@@ -432,15 +453,16 @@ static class StoreAssets
 		popup.background = MapAssets.Bubble(go);
 		var content = popup.background.content;
 		popup.weaponDisplay = WeaponDisplay(content);
+		popup.weaponDisplay.transform.localPosition = new Vector3(0f, 0.5f, 0f);
 		popup.weaponTitle = GameAssets.Text("Title", content);
 		popup.partsCounter = GameAssets.Text("PartsCounter", content);
 		popup.partsBar = Bar(content);
-		var buyOne = MapAssets.Button("BuyOneButton", content, popup, "TryBuyOne");
+		var buyOne = MenuAssets.Button("BuyOneButton", content, new Vector3(-2.2f, -2.2f, 0f), new Vector2(4f, 1.2f), popup, "TryBuyOne");
 		popup.buyOneText = GameAssets.Text("Text", buyOne.transform);
 		popup.buyOnePrice = GameAssets.Text("Price", buyOne.transform);
-		var buyAll = MapAssets.Button("BuyAllButton", content, popup, "TryBuyAll");
+		var buyAll = MenuAssets.Button("BuyAllButton", content, new Vector3(2.2f, -2.2f, 0f), new Vector2(4f, 1.2f), popup, "TryBuyAll");
 		popup.buyAllText = GameAssets.Text("Text", buyAll.transform);
 		popup.buyAllPrice = GameAssets.Text("Price", buyAll.transform);
-		popup.dismissButton = MapAssets.Button("DismissButton", go.transform, popup, "Dismiss").gameObject;
+		popup.dismissButton = MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss").gameObject;
 	}
 }

@@ -17,9 +17,9 @@ static class SurvivalAssets
 		c.menus.Add(GameAssets.Menu("SurvivalMenu", BuildSurvivalMenu));
 		c.menus.Add(GameAssets.Menu("SurvivalLoadingMenu", go => ProgressPanel(go.transform)));
 		c.menus.Add(GameAssets.Menu("SurvivalProgressTally", go => go.AddComponent<SurvivalProgressTally>().survivalProgressPanel = ProgressPanel(go.transform)));
-		c.popups.Add(GameAssets.Menu("LeaderboardPopup", BuildLeaderboardPopup));
-		c.popups.Add(GameAssets.Menu("LeaderboardPrizePopup", BuildPrizePopup));
-		c.popups.Add(GameAssets.Menu("LeaderboardConsolationPopup", BuildConsolationPopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardPopup", BuildLeaderboardPopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardPrizePopup", BuildPrizePopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardConsolationPopup", BuildConsolationPopup));
 	}
 
 	static SoundEffectDefinition Sound(string name, Transform parent)

@@ -8,12 +8,13 @@ namespace UnityEngine
     {
         int m_Mask;
 
-        // Unity's built-in layers plus the game's own (from LayerManager, HeroCamera, MapObjectives ...), index 8 and up.
+        // Unity's built-in layers plus the game's own (from LayerManager, HeroCamera, MapObjectives ..., Map for the map's
+        // nodes), index 8 and up.
         internal static readonly string[] names = new string[32]
         {
             "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
             "Hero", "Disabled", "UIOverlay", "UIPopup", "EnemyDangerBullet", "BulletTravel", "EnemyBulletTravel", "PodiumBackground",
-            null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null
+            "Map", null, null, null, null, null, null, null, null, null, null, null, null, null, null, null
         };
 
         public int value { get => m_Mask; set => m_Mask = value; }
