@@ -38,7 +38,7 @@ public class ArmouryTests : GameTest
 		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "smg");
 		smg.AddParts(1);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 2000, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		Card("smg").OnClick();
+		Touches.Press(Card("smg").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		Popup().TryUpgradeWeapon();
@@ -49,13 +49,20 @@ public class ArmouryTests : GameTest
 		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
 		foreach (var weapon in new[] { "pistol", "smg" })
 		{
-			Card(weapon).OnClick();
+			Touches.Press(Card(weapon).transform.Find("Tap"));
 			Engine.Run(1f, 1f / 30f);
 			Popup().EquipWeapon();
 			Engine.Run(1f, 1f / 30f);
 			Assert.Equal(weapon, LoadoutManager.EquippedWeapon.ItemId);
 			Assert.Equal(weapon, Hero.GetHero().CurrentWeaponPrefab.name);
 		}
+
+		// A finger drags the list up to the cards below.
+		var list = Object.FindObjectOfType<ArmouryMenu>().scrollingMenu.dragScroll.contents;
+		float top = list.localPosition.y;
+		Touches.Drag(Card("shotgun").transform.position, Card("shotgun").transform.position + Vector3.up * 3f);
+		Engine.Run(1f, 1f / 30f);
+		Assert.True(list.localPosition.y > top);
 
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
 		beret.Own();
@@ -81,12 +88,12 @@ public class ArmouryTests : GameTest
 		Boot(12f);
 		OpenArmoury();
 
-		Card("smg").OnClick();
+		Touches.Press(Card("smg").transform.Find("Tap"));
 		var message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("smg").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
 		Engine.Run(1f, 1f / 30f);
-		Card("shotgun").OnClick();
+		Touches.Press(Card("shotgun").transform.Find("Tap"));
 		message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("shotgun").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
@@ -94,14 +101,14 @@ public class ArmouryTests : GameTest
 
 		// The default pistol (level 1) needs 2 parts and, being standard, 500 coins a part to reach level 2.
 		var pistol = LoadoutManager.EquippedWeapon;
-		Card("pistol").OnClick();
+		Touches.Press(Card("pistol").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.False(Popup().buyUpgrade.activeSelf);
 		Assert.True(Popup().lockedUpgrade.activeSelf);
 		pistol.AddParts(2);
 		Popup().Dismiss();
 		Engine.Run(1f, 1f / 30f);
-		Card("pistol").OnClick();
+		Touches.Press(Card("pistol").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
@@ -110,7 +117,7 @@ public class ArmouryTests : GameTest
 		Assert.Equal(1, pistol.ItemLevel);
 		Assert.Equal(999, Coins);
 		// The shortfall opened the coin top-up over the weapon popup.
-		UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>().DismissPressed();
+		Touches.Press(UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>().dismissButton.transform);
 		Engine.Run(1f, 1f / 30f);
 		var badge = Object.FindObjectOfType<WeaponsUpgradeBadge>();
 		Assert.False(badge.activation.activeSelf);

@@ -28,6 +28,7 @@ public static class Touches
 	{
 		var camera = UIElementManager.GetInstance().inputCameras.First(c => c.camera != null && c.camera.isActiveAndEnabled && (c.layers.value & 1 << widget.gameObject.layer) != 0).camera;
 		Vector2 screen = camera.WorldToScreenPoint(widget.GetComponent<Collider>().bounds.center);
+		Assert.True(screen.x >= 0f && screen.x <= UnityEngine.Screen.width && screen.y >= 0f && screen.y <= UnityEngine.Screen.height, widget.name + " is off the screen at " + screen);
 		Touch(screen, TouchPhase.Began);
 		Touch(screen, TouchPhase.Ended);
 	}

@@ -12,10 +12,10 @@ public abstract class StoreGameTest : GameTest
 	protected static int Coins => VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 	protected static int Energy => VirtualCurrencyManager.GetTotal(StatID.CurrencyEnergy);
 
-	// A tap on a button runs its Invoker, as the touch input does.
+	// A finger on a button: a touch where its input camera sees it.
 	protected static void Tap(Component root, string path = null)
 	{
-		(path == null ? root.transform : root.transform.Find(path)).GetComponentInChildren<UIButton>().onTappedEvent.Fire();
+		Touches.Press((path == null ? root.transform : root.transform.Find(path)).GetComponentInChildren<UIButton>());
 		Engine.Run(1f, 1f / 30f);
 	}
 
@@ -101,8 +101,7 @@ public class MapTests : StoreGameTest
 		Tap(popup, "Content/UnlockNowButton");
 		Assert.Equal("NotEnoughCurrencyOptionsPopup", Popup);
 		Assert.False(Level("Jungle01").IsUnlocked);
-		Shown<NotEnoughCurrencyOptionsPopup>().DismissPressed();
-		Engine.Run(1f, 1f / 30f);
+		Tap(Shown<NotEnoughCurrencyOptionsPopup>().dismissButton.transform);
 
 		Earn(StatID.CurrencyGems, 200);
 		Tap(Selector("Jungle01"));

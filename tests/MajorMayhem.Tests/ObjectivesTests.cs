@@ -198,10 +198,10 @@ public abstract class ProgressTest : GameTest
 		Boot(4f);
 	}
 
-	// A tap on a button runs its Invoker, as the touch input does.
+	// A finger on a button: a touch where its input camera sees it.
 	protected static void Tap(Component button)
 	{
-		button.GetComponent<UIButton>().onTappedEvent.Fire();
+		Touches.Press(button);
 		Engine.Run(0.5f, 1f / 30f);
 	}
 
@@ -227,7 +227,7 @@ public abstract class ProgressTest : GameTest
 			var crate = Object.FindObjectOfType<CrateRewardPopup>();
 			if (crate != null)
 			{
-				crate.transform.Find("Skip").GetComponent<UIButton>().onTappedEvent.Fire();
+				Touches.Press(crate.transform.Find("Skip"));
 			}
 			return Object.FindObjectOfType<CrateRewardSummaryPopup>() != null;
 		}, seconds, 1f / 30f);

@@ -50,8 +50,7 @@ public class OfferTests : StoreGameTest
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_SPECIAL_OFFER_PERCENT_OFF", percentOff.ToString()), popup.offerValueText.text);
 		Assert.InRange(offer.GetOfferTimeLeft().TotalHours, offer.offerDurationHours - 0.01, offer.offerDurationHours);
 		Assert.Contains(popup.timerText.text, Countdown(offer));
-		popup.Dismiss();
-		Engine.Run(1f, 1f / 30f);
+		Tap(popup, "DismissButton");
 
 		// The live offer has its place in the store, with its countdown.
 		StoreMenu.ShowStore();
@@ -60,6 +59,8 @@ public class OfferTests : StoreGameTest
 		var storeItem = Shown<WeaponOfferStoreItem>();
 		Assert.Equal(popup.price.text, storeItem.price.text);
 		Assert.Contains(storeItem.timerText.text, Countdown(offer));
+		Tap(storeItem, "Show");
+		Assert.Equal("WeaponOfferPopup", Popup);
 
 		// Past its end, the next store visit shows it one last time, then it is gone.
 		RestartWith(() => GlobalDataManager.SetDateTimeList("SO_TIME_STAMPS", new[] { RJUnbiasedTime.UtcNow().AddHours(-49) }.ToList()));
@@ -68,8 +69,7 @@ public class OfferTests : StoreGameTest
 		Engine.Run(1f, 1f / 30f);
 		popup = Shown<WeaponOfferPopup>();
 		Assert.Equal(LocalisationManager.GetLocalisedString(offer.canRepeat ? "ID_EXPIRING_OFFER_SUB_TEXT" : "ID_LAST_CHANCE_OFFER_SUB_TEXT"), popup.offerSubText.text);
-		popup.Dismiss();
-		Engine.Run(1f, 1f / 30f);
+		Tap(popup, "DismissButton");
 		Assert.Empty(SpecialOfferManager.GetCurrentOffers());
 	}
 
@@ -90,8 +90,7 @@ public class OfferTests : StoreGameTest
 		DynamicOfferManager.OnLevelEnd(true);
 		Engine.Run(1f, 1f / 30f);
 		Assert.Equal("FreeOfferPopup", Popup);
-		Shown<FreeOfferPopup>().Dismiss();
-		Engine.Run(1f, 1f / 30f);
+		Tap(Shown<FreeOfferPopup>(), "DismissButton");
 		DynamicOfferManager.OnLevelEnd(true);
 		Engine.Run(1f, 1f / 30f);
 		Assert.Equal("WeaponOfferPopup", Popup);
@@ -110,8 +109,7 @@ public class OfferTests : StoreGameTest
 		Tap(Shown<WeaponOfferPopup>(), "BuyButton");
 		Assert.Equal("NotEnoughCurrencyOptionsPopup", Popup);
 		Assert.False(offer.weaponItem.IsOwned());
-		Shown<NotEnoughCurrencyOptionsPopup>().DismissPressed();
-		Engine.Run(1f, 1f / 30f);
+		Tap(Shown<NotEnoughCurrencyOptionsPopup>().dismissButton.transform);
 
 		Earn(StatID.CurrencyGems, price);
 		Tap(Shown<WeaponOfferPopup>(), "BuyButton");
@@ -130,8 +128,10 @@ public class OfferTests : StoreGameTest
 		{
 			DynamicOfferManager.OnLevelEnd(true);
 			Engine.Run(1f, 1f / 30f);
-			Shown<WeaponOfferPopup>()?.Dismiss();
-			Engine.Run(1f, 1f / 30f);
+			if (Shown<WeaponOfferPopup>() != null)
+			{
+				Tap(Shown<WeaponOfferPopup>(), "DismissButton");
+			}
 		}
 		var live = SpecialOfferManager.GetCurrentOffers().Cast<WeaponOffer>().ToList();
 		Assert.Equal(2, live.Count);

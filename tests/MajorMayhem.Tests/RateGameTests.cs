@@ -47,7 +47,7 @@ public class RateGameTests : GameTest, IDisposable
 	static void Press(string button)
 	{
 		var popup = UIPopupMananger.GetInstance().GetCurrentMenu();
-		popup.GetComponentsInChildren<UIButton>(true).First(b => b.name == button).OnInputTapped(new UIElementInputData());
+		Touches.Press(popup.GetComponentsInChildren<UIButton>(true).First(b => b.name == button));
 		Engine.Run(1f, 1f / 30f);
 	}
 

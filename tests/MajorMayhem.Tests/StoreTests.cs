@@ -23,6 +23,7 @@ public class StoreTests : StoreGameTest
 		Assert.Equal(new[] { 6, 250, 10 }, new[] { Gems, Coins, Energy });
 
 		VirtualCurrencyManager.TryPurchaseWithVirtualCurrency(StatID.CurrencyCoins, 400, "test_item", "", (ok, error) => paid = ok);
+		Engine.Run(1f, 1f / 30f);
 		Assert.False(paid);
 		Assert.Equal(250, Coins);
 		Assert.Equal("NotEnoughCurrencyOptionsPopup", Popup);
@@ -30,15 +31,15 @@ public class StoreTests : StoreGameTest
 		Assert.Equal(3, options.Length);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, 20), options[0].buttonText.text);
 
-		// The 1000-coin pack costs 20 gems; with 6 the gem top-up follows, with 26 the coins are bought.
+		// The 1000-coin pack costs 20 gems; with 6 the gem top-up (no gem packs for gems) follows, and closing it goes back
+		// to the coin top-up; with 26 the coins are bought.
 		Tap(options[0]);
 		Assert.Equal(250, Coins);
-		var gemTopUp = Shown<NotEnoughCurrencyOptionsPopup>();
-		Assert.NotEqual(options[0].GetComponentInParent<NotEnoughCurrencyOptionsPopup>(), gemTopUp);
-		gemTopUp.DismissPressed();
-		Engine.Run(1f, 1f / 30f);
+		var gemTopUp = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>();
+		Assert.Empty(gemTopUp.GetComponentsInChildren<NotEnoughCurrencyOptionButton>());
+		Tap(gemTopUp.dismissButton.transform);
 		Earn(StatID.CurrencyGems, 20);
-		Tap(options[0]);
+		Tap(Shown<NotEnoughCurrencyOptionsPopup>().GetComponentsInChildren<NotEnoughCurrencyOptionButton>()[0]);
 		Assert.Equal(new[] { 6, 1250 }, new[] { Gems, Coins });
 	}
 
@@ -52,6 +53,15 @@ public class StoreTests : StoreGameTest
 		Assert.Equal("StoreMenu", Popup);
 		Assert.Equal(new[] { "DailyItems", "Cases", "Coins", "Energy" }, Sections(store).OrderBy(s => s != "DailyItems").ThenBy(s => s).ToArray());
 		var items = store.GetComponentsInChildren<IAPStoreItem>().ToDictionary(i => (string)i.storeItemId);
+		// A finger drags the list up from a pack; it comes to rest there.
+		var contents = store.scroller.contents;
+		float top = contents.localPosition.y;
+		Touches.Drag(items["gems_100"].transform.position, items["gems_100"].transform.position + Vector3.up * 3f);
+		Engine.Run(1f, 1f / 30f);
+		float rest = contents.localPosition.y;
+		Assert.True(rest > top);
+		Engine.Run(0.5f, 1f / 30f);
+		Assert.Equal(rest, contents.localPosition.y);
 		Assert.Equal(VirtualCurrencyManager.GetCurrencyIconValue(StatID.CurrencyGems, 18), items["energy_10"].price.text);
 		// Real-money packs have no store price, and buying one fails: billing answers unpaid.
 		Assert.Equal(LocalisationManager.GetLocalisedString("ID_NO_PRICE"), items["gems_100"].price.text);
@@ -67,8 +77,7 @@ public class StoreTests : StoreGameTest
 		Assert.Equal(new[] { 8, 10 }, new[] { Energy, Gems });
 
 		// Without energy the store has no energy section.
-		store.Dismiss();
-		Engine.Run(1f, 1f / 30f);
+		Tap(store, "DismissButton");
 		EnergyManager.EnergyMode = EnergyMode.NoEnergy;
 		StoreMenu.ShowStore();
 		Engine.Run(1f, 1f / 30f);

@@ -127,7 +127,7 @@ public class SurvivalTests : EnemyTest
 			var crate = UnityEngine.Object.FindObjectOfType<CrateRewardPopup>();
 			if (crate != null)
 			{
-				crate.transform.Find("Skip").GetComponent<UIButton>().onTappedEvent.Fire();
+				Touches.Press(crate.transform.Find("Skip"));
 			}
 			return UnityEngine.Object.FindObjectOfType<CrateRewardSummaryPopup>() != null;
 		}, 10f, Frame);
