@@ -91,7 +91,7 @@ static class MonetisationAssets
 		item.leftType = leftType;
 		item.rewardEffect = rewardCoin;
 		item.icon = GameAssets.Object("Icon", item.transform);
-		item.adsAvailable = GameAssets.Object("WatchAdButton", item.transform);
+		item.adsAvailable = MenuAssets.Button("WatchAdButton", item.transform, new Vector3(-4.5f, 4f, 0f), new Vector2(2.5f, 1f), item, "OnPressed").gameObject;
 		item.noAdsAvailable = GameAssets.Object("NoAds", item.transform);
 		item.rewardText = GameAssets.Text("Reward", item.adsAvailable.transform);
 		item.timerText = GameAssets.Text("Timer", item.noAdsAvailable.transform);

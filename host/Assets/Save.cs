@@ -1,8 +1,8 @@
 // The host's assets for the rate prompt and the debug tools (J33, J34); the save itself (J4) needs only the
 // LoadSaveManager of Boot.cs. RateGamePopup lives on a persistent object from the boot (it reads its PlayerPrefs and
 // counts sessions); "RateGamePopup" is its popup, whose Rate, Never and Later buttons call MMUIHelpers. The debug
-// tools sit in the boot (DebugMajorMayhem, DebugSoakTest, DebugTimeControl) and the menu scene (the others, which
-// remove themselves unless Debug.isDebugBuild).
+// tools sit in the boot (DebugMajorMayhem, DebugSoakTest, DebugTimeControl), the menu scene (SkipTutorial) and the pause
+// menu (the coin, soak and skip-level buttons); all but the boot's remove themselves unless Debug.isDebugBuild.
 using UnityEngine;
 
 static class SaveAssets
@@ -18,13 +18,25 @@ static class SaveAssets
 			go.AddComponent<DebugSoakTest>();
 			go.AddComponent<DebugTimeControl>();
 		});
-		c.menuScene.Add(() =>
-		{
-			GameAssets.Add<DebugBoostCoins>("DebugBoostCoins");
-			GameAssets.Add<DebugEnableSoakMode>("DebugEnableSoakMode");
-			GameAssets.Add<SkipLevel>("SkipLevel");
-			GameAssets.Add<SkipTutorial>("SkipTutorial");
-		});
+		c.menuScene.Add(() => GameAssets.Add<SkipTutorial>("SkipTutorial"));
+		// The debug tools' buttons sit on the pause menu, which outlives the menu scene into the levels and is the menu that
+		// SkipLevel.Skip leaves.
+		GameAssets.Prefab("DebugTools", DebugTools).transform.SetParent(c.menus.Find(m => m.name == "PauseMenu").transform, false);
+	}
+
+	static void DebugTools(GameObject go)
+	{
+		var size = new Vector2(3f, 0.8f);
+		var coins = GameAssets.Add<DebugBoostCoins>("DebugBoostCoins", go.transform);
+		MenuAssets.Button("BoostCoins", coins.transform, new Vector3(-6.5f, 3f, 0f), size, coins, "BoostCoins");
+		MenuAssets.Button("BoostEagles", coins.transform, new Vector3(-6.5f, 2f, 0f), size, coins, "BoostEagles");
+		MenuAssets.Button("BoostRevives", coins.transform, new Vector3(-6.5f, 1f, 0f), size, coins, "BoostRevives");
+		var soak = GameAssets.Add<DebugEnableSoakMode>("DebugEnableSoakMode", go.transform);
+		MenuAssets.Button("StartGameplaySoak", soak.transform, new Vector3(-6.5f, 0f, 0f), size, soak, "StartGameplaySoak");
+		MenuAssets.Button("StopSoak", soak.transform, new Vector3(-6.5f, -1f, 0f), size, soak, "StopSoak");
+		MenuAssets.Button("DoubleTime", soak.transform, new Vector3(-6.5f, -2f, 0f), size, soak, "DoubleTime");
+		var skip = GameAssets.Add<SkipLevel>("SkipLevel", go.transform);
+		MenuAssets.Button("Skip", skip.transform, new Vector3(-6.5f, -3f, 0f), size, skip, "Skip");
 	}
 
 	static void RatePopup(GameObject go)

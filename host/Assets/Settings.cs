@@ -2,7 +2,8 @@
 // Spawned at boot: the LocalisationManager with the string tables of src/Resources/Localisation, and the
 // AudioController prefab (music, ambience, volume control, the sound effect pool, the mixer and its controllers, the
 // default music theme). The menu scene and each level scene hold an AudioTheme; each level scene holds its lighting.
-// Popups: "SettingsPopup", "SettingsPopupInGame" (music, graphics quality, battery saver, language) and "LanguagePopup".
+// Popups (MenuAssets' SimplePopups): "SettingsPopup", "SettingsPopupInGame" (buttons for music, graphics quality, battery
+// saver, and the language, account and support popups), "LanguagePopup" (a button per language) and a plain "AccountPopup".
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -30,7 +31,8 @@ public static class SettingsAssets
 		c.levelScene.Add(BuildLevel);
 		c.popups.Add(SettingsPopup("SettingsPopup"));
 		c.popups.Add(SettingsPopup("SettingsPopupInGame"));
-		c.popups.Add(Popup("LanguagePopup", BuildLanguagePopup));
+		c.popups.Add(MenuAssets.SimplePopup("LanguagePopup", BuildLanguagePopup));
+		c.popups.Add(MenuAssets.SimplePopup("AccountPopup", (go, content) => { }));
 	}
 
 	static TextAsset Table(string name)
@@ -132,21 +134,6 @@ public static class SettingsAssets
 		GameAssets.Add<LightingController>("LightingController");
 	}
 
-	// A popup as UIPopupMananger shows it: a UIMenu with a SimplePopup around a bubble background and a dismiss button.
-	public static GameObject Popup(string name, System.Action<GameObject, Transform> build)
-	{
-		return GameAssets.Menu(name, go =>
-		{
-			var popup = go.AddComponent<SimplePopup>();
-			popup.background = GameAssets.Add<StretchyBubbleBackground>("Background", go.transform);
-			GameAssets.Object("Bubble", popup.background.transform, typeof(MeshFilter), typeof(MeshRenderer));
-			popup.background.content = GameAssets.Object("Content", go.transform).transform;
-			popup.dismissButton = GameAssets.Object("DismissButton", go.transform);
-			popup.heading = GameAssets.Text("Heading", go.transform);
-			build(go, popup.background.content);
-		});
-	}
-
 	static TextMeshPro Label(string name, Transform parent, string stringId)
 	{
 		var text = GameAssets.Text(name, parent);
@@ -154,30 +141,36 @@ public static class SettingsAssets
 		return text;
 	}
 
+	// The settings popup: music, graphics quality (its arrows), battery saver, and the language, account and support popups.
 	static GameObject SettingsPopup(string name)
 	{
-		return Popup(name, (go, content) =>
+		return MenuAssets.SimplePopup(name, (go, content) =>
 		{
 			go.GetComponent<SimplePopup>().heading.gameObject.AddComponent<LocalisedTextMeshPro>().stringID = "ID_SETTINGS";
 
-			var music = GameAssets.Add<UIMusicMuteToggle>("MusicToggle", content);
+			var music = MenuAssets.Element("MusicToggle", content, new Vector3(-3f, 1f, 0f), new Vector2(2.5f, 1f)).gameObject.AddComponent<UIMusicMuteToggle>();
+			MenuAssets.Tap(music.gameObject, music, "ToggleMusicMute");
 			Label("Heading", music.transform, "ID_MUSIC_VOLUME_HEADING");
 			music.unmuteState = GameAssets.Object("Unmuted", music.transform);
 			music.muteState = GameAssets.Object("Muted", music.transform);
 
 			var quality = GameAssets.Add<UIGraphicsQualityToggle>("GraphicsToggle", content);
+			quality.transform.localPosition = new Vector3(0.5f, 1f, 0f);
 			Label("Heading", quality.transform, "ID_GRAPHICS");
-			quality.leftArrow = GameAssets.Object("LowerQuality", quality.transform);
-			quality.rightArrow = GameAssets.Object("RaiseQuality", quality.transform);
+			quality.leftArrow = MenuAssets.Button("LowerQuality", quality.transform, new Vector3(-1f, 0f, 0f), new Vector2(1f, 1f), quality, "LowerQuality").gameObject;
+			quality.rightArrow = MenuAssets.Button("RaiseQuality", quality.transform, new Vector3(1f, 0f, 0f), new Vector2(1f, 1f), quality, "RaiseQuality").gameObject;
 			quality.qualityName = GameAssets.Text("QualityName", quality.transform);
 
-			var battery = GameAssets.Add<UIBatterySaverToggle>("BatterySaverToggle", content);
+			var battery = MenuAssets.Element("BatterySaverToggle", content, new Vector3(3.5f, 1f, 0f), new Vector2(2.5f, 1f)).gameObject.AddComponent<UIBatterySaverToggle>();
+			MenuAssets.Tap(battery.gameObject, battery, "ToggleBatterySaver");
 			Label("Heading", battery.transform, "ID_BATTERY_SAVER");
 			battery.saverOn = GameAssets.Object("On", battery.transform);
 			battery.saverOff = GameAssets.Object("Off", battery.transform);
 
-			// Its button calls MMUIHelpers.DisplayLanguagePopup.
-			Label("LanguageButton", content, "ID_LANGUAGE").gameObject.AddComponent<MMUIHelpers>();
+			var helpers = go.AddComponent<MMUIHelpers>();
+			Label("Text", MenuAssets.Button("LanguageButton", content, new Vector3(-3f, -1f, 0f), new Vector2(2.5f, 1f), helpers, "DisplayLanguagePopup").transform, "ID_LANGUAGE");
+			MenuAssets.Button("AccountButton", content, new Vector3(0f, -1f, 0f), new Vector2(2.5f, 1f), helpers, "DisplayAccountSettingsMenu");
+			MenuAssets.Button("SupportButton", content, new Vector3(3f, -1f, 0f), new Vector2(2.5f, 1f), helpers, "DisplaySupportSettingsMenu");
 		});
 	}
 
@@ -185,9 +178,11 @@ public static class SettingsAssets
 	{
 		go.AddComponent<LanguagePopup>();
 		go.GetComponent<SimplePopup>().heading.gameObject.AddComponent<LocalisedTextMeshPro>().stringID = "ID_LANGUAGE";
-		foreach (var code in Languages)
+		for (int i = 0; i < Languages.Length; i++)
 		{
-			var button = GameAssets.Add<LanguageButton>(code, content);
+			string code = Languages[i];
+			var button = MenuAssets.Element(code, content, new Vector3(3f * i - 1.5f, 0.5f, 0f), new Vector2(2.5f, 1f)).gameObject.AddComponent<LanguageButton>();
+			MenuAssets.Tap(button.gameObject, button, "SetLanguage");
 			button.language = Table(code);
 			button.selected = GameAssets.Object("Selected", button.transform);
 			button.notSelected = GameAssets.Object("NotSelected", button.transform);

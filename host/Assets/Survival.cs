@@ -1,6 +1,7 @@
 // The host's survival assets (J24): the GameModeController and SurvivalLevels spawned at boot (SurvivalLevels holds the
-// day's preview images and the completion and leaderboard prize offers), the "SurvivalMenu", "SurvivalLoadingMenu"
-// (the progress panel between levels) and "SurvivalProgressTally" menus, and the leaderboard popups.
+// day's preview images and the completion and leaderboard prize offers), the "SurvivalMenu" (its play and leaderboard
+// buttons), "SurvivalLoadingMenu" (the progress panel between levels) and "SurvivalProgressTally" menus, and the
+// leaderboard popups with their collect and dismiss buttons.
 using TMPro;
 using UnityEngine;
 
@@ -17,9 +18,9 @@ static class SurvivalAssets
 		c.menus.Add(GameAssets.Menu("SurvivalMenu", BuildSurvivalMenu));
 		c.menus.Add(GameAssets.Menu("SurvivalLoadingMenu", go => ProgressPanel(go.transform)));
 		c.menus.Add(GameAssets.Menu("SurvivalProgressTally", go => go.AddComponent<SurvivalProgressTally>().survivalProgressPanel = ProgressPanel(go.transform)));
-		c.popups.Add(GameAssets.Menu("LeaderboardPopup", BuildLeaderboardPopup));
-		c.popups.Add(GameAssets.Menu("LeaderboardPrizePopup", BuildPrizePopup));
-		c.popups.Add(GameAssets.Menu("LeaderboardConsolationPopup", BuildConsolationPopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardPopup", BuildLeaderboardPopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardPrizePopup", BuildPrizePopup));
+		c.popups.Add(MenuAssets.Popup("LeaderboardConsolationPopup", BuildConsolationPopup));
 	}
 
 	static SoundEffectDefinition Sound(string name, Transform parent)
@@ -136,8 +137,11 @@ static class SurvivalAssets
 		menu.leaderboardTargetScore2 = Text("Score", menu.leaderboardTargetAnimator2.transform);
 		menu.leaderboardTargetScore3 = Text("Score", menu.leaderboardTargetAnimator3.transform);
 
-		menu.payButton = GameAssets.Object("PayButton", t);
-		menu.freeIcon = GameAssets.Object("FreeIcon", t);
+		// The play button shows the run's price or that it is free.
+		var play = MenuAssets.Button("PlayButton", t, new Vector3(0f, -3.5f, 0f), new Vector2(4f, 1.5f), menu, "TryStartSurvival");
+		menu.payButton = GameAssets.Object("PayButton", play.transform);
+		menu.freeIcon = GameAssets.Object("FreeIcon", play.transform);
+		MenuAssets.Button("LeaderboardButton", t, new Vector3(5f, -3.5f, 0f), new Vector2(3f, 1.5f), menu, "ShowLeaderboard");
 		menu.energyIcon = GameAssets.Object("EnergyIcon", menu.payButton.transform);
 		menu.gemIcon = GameAssets.Object("GemIcon", menu.payButton.transform);
 		// Saved hidden, as the map is: the menu's OnEnable (which selects the survival mode) waits until it is shown.
@@ -192,6 +196,7 @@ static class SurvivalAssets
 	{
 		var popup = go.AddComponent<LeaderboardPopup>();
 		popup.menuContent = GameAssets.Object("Content", go.transform).transform;
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 
 	static void BuildPrizePopup(GameObject go)
@@ -202,6 +207,8 @@ static class SurvivalAssets
 		popup.modeRound = Text("ModeRound", go.transform);
 		popup.positionText = Text("Position", go.transform);
 		popup.popOnSound = Sound("PopOn", go.transform);
+		MenuAssets.Button("CollectButton", go.transform, new Vector3(0f, -2.5f, 0f), new Vector2(3f, 1f), popup, "OnCollect");
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 
 	static void BuildConsolationPopup(GameObject go)
@@ -213,5 +220,7 @@ static class SurvivalAssets
 		popup.coinSpawn = GameAssets.Object("CoinSpawn", go.transform).transform;
 		popup.coinPrefab = GameAssets.Prefab("Coin", coin => coin.AddComponent<Coin>()).GetComponent<Coin>();
 		popup.popOnSound = Sound("PopOn", go.transform);
+		MenuAssets.Button("CollectButton", go.transform, new Vector3(0f, -2.5f, 0f), new Vector2(3f, 1f), popup, "OnCollect");
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(4f, 3f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 	}
 }

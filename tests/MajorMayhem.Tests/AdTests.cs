@@ -39,8 +39,8 @@ public class AdTests : GameTest
 		int gems = Gems;
 		int videosToWatch = AdManager.GetInstance().WatchADTimers;
 
-		gemsAd.OnPressed();
-		gemsAd.OnPressed();
+		Touches.Press(gemsAd.adsAvailable.transform);
+		Touches.Press(gemsAd.adsAvailable.transform);
 		Assert.True(Yodo1U3dAds.Playing);
 		Engine.Run(Yodo1U3dAds.VideoSeconds + 1f, 1f / 30f);
 		Assert.Equal(gems + 20, Gems);

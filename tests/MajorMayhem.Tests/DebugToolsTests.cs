@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class DebugToolsTests : GameTest, IDisposable
+public class DebugToolsTests : LevelTest, IDisposable
 {
 	public new void Dispose()
 	{
@@ -20,42 +20,51 @@ public class DebugToolsTests : GameTest, IDisposable
 		Boot(12f);
 		Assert.Equal("HUDSimpleMenu", CurrentMenu());
 
-		int coins = StatCounter.GetStatCounter(StatID.CurrencyCoins).IntValue;
-		UnityEngine.Object.FindObjectOfType<DebugBoostCoins>().BoostCoins();
-		Assert.Equal(coins + 990, StatCounter.GetStatCounter(StatID.CurrencyCoins).IntValue);
-
 		// The tutorial's skip button runs SkipStatic, then UIFlowController.ShowMainMenu (which needs J26's music).
-		var skipTutorial = UnityEngine.Object.FindObjectOfType<SkipTutorial>();
 		SkipTutorial.SkipStatic();
 		Assert.True(UnlockablesManager.IsUnlocked("TUTORIAL_LEVEL"));
 		Assert.True(LevelController.GetLevelDefinition("OceanBriefing01").HasBeenCompleted);
 		Assert.Equal("Ocean01", LevelController.CurrentLevel.name);
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Ocean01", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-		Engine.Step();
-		Assert.False(skipTutorial.gameObject.activeSelf);
 
-		UnityEngine.Object.FindObjectOfType<SkipLevel>().UnlockAllLevels();
+		// The debug buttons are on the pause menu, into the level the tutorial skipped to.
+		GameModeController.StartStoryRun();
+		Assert.True(RunUntil(InHud, 8f));
+		Touches.Tap(GameObject.Find("PauseButton").transform.position);
+		Assert.True(RunUntil(() => CurrentMenu() == "PauseMenu" && !UIMenuManager.GetInstance().Transitioning, 1f));
+		var tools = Menu<Transform>("PauseMenu").Find("DebugTools");
+		void Press(string tool, string button) => Touches.Press(tools.Find(tool + "/" + button));
+		tools.GetComponentInChildren<SkipLevel>().UnlockAllLevels();
 		Assert.True(LevelController.GetLevelDefinition("MoonBoss01").IsUnlocked);
 
-		// The soak test taps through the game's input (J3's InputManager, added here if the menu scene has none).
-		if (InputManager.GetInstance() == null)
-		{
-			GameAssets.Add<InputManager>("InputManager");
-		}
-		var soak = UnityEngine.Object.FindObjectOfType<DebugEnableSoakMode>();
-		soak.StartGameplaySoak();
+		int coins = Stat(StatID.CurrencyCoins), gems = Stat(StatID.CurrencyGems), energy = Stat(StatID.CurrencyEnergy);
+		Press("DebugBoostCoins", "BoostCoins");
+		Press("DebugBoostCoins", "BoostEagles");
+		Press("DebugBoostCoins", "BoostRevives");
+		Assert.Equal((coins + 990, gems + 90, energy + 10), (Stat(StatID.CurrencyCoins), Stat(StatID.CurrencyGems), Stat(StatID.CurrencyEnergy)));
+
+		// The soak test taps through the game's input, once the player's finger has been off the screen for five seconds.
+		Press("DebugEnableSoakMode", "StartGameplaySoak");
 		Assert.True(DebugSoakTest.IsEnabled);
 		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-		Assert.True(Engine.RunUntil(() => InputManager.inputData.Exists(t => t.type == InputData.InputDataType.SoakModeTouch), 5f, 1f / 30f));
-		soak.StopSoak();
+		Assert.True(Engine.RunUntil(() => InputManager.inputData.Exists(t => t.type == InputData.InputDataType.SoakModeTouch), 8f, Frame));
+		Assert.Equal("PauseMenu", CurrentMenu());
+		Press("DebugEnableSoakMode", "StopSoak");
 		Assert.False(DebugSoakTest.IsEnabled);
 
-		soak.DoubleTime();
+		Press("DebugEnableSoakMode", "DoubleTime");
 		Assert.Equal(2f, TimeController.DebugTimeControl);
 		Engine.IsEditor = true;
 		Engine.SetKey(KeyCode.KeypadMinus, true);
 		Engine.Step();
+		Engine.SetKey(KeyCode.KeypadMinus, false);
+		Engine.IsEditor = false;
 		Assert.Equal(1.9f, TimeController.DebugTimeControl, 3);
+
+		// Skip completes the mission and pops the menu on top: with no end podium set (DebugMajorMayhem.endPodiumPrefab) the
+		// completion has already put the tally up, which goes, and the run ends in the armoury.
+		Press("SkipLevel", "Skip");
+		Assert.True(LevelController.CurrentLevel.HasBeenCompleted);
+		Assert.True(RunUntil(() => CurrentMenu() == "ArmouryMenu", 10f));
 	}
 
 	[Fact]
@@ -63,9 +72,9 @@ public class DebugToolsTests : GameTest, IDisposable
 	{
 		Boot(12f);
 		Assert.False(DebugMajorMayhem.IsDebugBuild);
-		Assert.Null(UnityEngine.Object.FindObjectOfType<DebugBoostCoins>());
-		Assert.Null(UnityEngine.Object.FindObjectOfType<DebugEnableSoakMode>());
-		Assert.Null(UnityEngine.Object.FindObjectOfType<SkipLevel>());
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<DebugBoostCoins>(true));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<DebugEnableSoakMode>(true));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<SkipLevel>(true));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<SkipTutorial>());
 		Assert.False(UnityEngine.Object.FindObjectOfType<DebugSoakTest>().enabled);
 

@@ -33,7 +33,9 @@ public class LocalisationTests : GameTest
 		Assert.Equal("en_US", LocalisationManager.GetCurrentLanguageCode());
 		Assert.Equal("ARMORY", title.text);
 
-		SimplePopup.GetInstance("SettingsPopup").Show().GetComponentInChildren<MMUIHelpers>().DisplayLanguagePopup();
+		var settings = SimplePopup.GetInstance("SettingsPopup").Show();
+		Engine.Run(0.5f);
+		Touches.Press(settings.transform.Find("Content/LanguageButton"));
 		Engine.Run(0.5f);
 		var popup = UIPopupMananger.GetInstance().GetCurrentMenu();
 		Assert.Equal("LanguagePopup", popup.name);
@@ -41,9 +43,12 @@ public class LocalisationTests : GameTest
 		Assert.Equal(new[] { "English (UK)", "English (US)" }, Array.ConvertAll(buttons, b => b.buttonText.text));
 		Assert.True(buttons[1].selected.activeSelf);
 
-		buttons[0].SetLanguage();
+		Touches.Press(buttons[0]);
 		Assert.Equal("ARMOURY", title.text);
 		Assert.True(buttons[0].selected.activeSelf && buttons[1].notSelected.activeSelf);
+		Touches.Press(popup.transform.Find("Content/CloseButton"));
+		Engine.Run(0.5f);
+		Assert.Equal("SettingsPopup", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 		Assert.Equal("ARMORY", hidden.text);
 		hidden.gameObject.SetActive(true);
 		Assert.Equal("ARMOURY", hidden.text);

@@ -120,7 +120,8 @@ public class MenuTests : GameTest
 		Assert.False(loading.centerButton.gameObject.activeSelf || loading.dismissButton.activeSelf);
 	}
 
-	// MMUIHelpers opens the support popup (a SimplePopup), whose buttons open the game's pages; its close button closes it.
+	// The title's settings popup opens the account and support popups (SimplePopups); the support popup's buttons open the
+	// game's pages; a popup's close button closes it.
 	[Fact]
 	public void TheSupportPopupOpensTheGamesPagesAndIsDismissed()
 	{
@@ -129,11 +130,23 @@ public class MenuTests : GameTest
 		try
 		{
 			BootToTitle(Restart);
-			Menus.GetMenu("MainMenu").GetComponent<MMUIHelpers>().DisplaySupportSettingsMenu();
-			var popup = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<SimplePopup>();
+			SimplePopup Open(string button)
+			{
+				Touches.Press(Menus.GetMenu("MainMenu").transform.Find("TopBar/SettingsButton"));
+				Engine.Run(0.3f, 1f / 30f);
+				Touches.Press(UIPopupMananger.GetInstance().GetCurrentMenu().transform.Find("Content/" + button));
+				Engine.Run(0.3f, 1f / 30f);
+				return UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<SimplePopup>();
+			}
+			var account = Open("AccountButton");
+			Assert.Equal("AccountPopup", account.name);
+			Touches.Press(account.transform.Find("Content/CloseButton"));
+			Engine.Run(0.3f, 1f / 30f);
+			Assert.False(UIPopupMananger.IsShowingPopup);
+
+			var popup = Open("SupportButton");
 			Assert.Equal("SupportPopup", popup.name);
 			Assert.False(popup.dismissButton.activeSelf);
-			Engine.Run(0.3f, 1f / 30f);
 			Touches.Tap(popup.transform.Find("Content/FAQButton").position);
 			Assert.Contains("Application.OpenURL: https://www.gamestudio.example/majormayhem2faq", log);
 

@@ -15,21 +15,24 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void QualityAndBatterySaverApplyAndAreRememberedAfterARestart()
 	{
-		Boot(4f);
+		Boot(12f);
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.Equal(0.025f, Time.fixedDeltaTime);
 
 		var quality = SettingsToggle<UIGraphicsQualityToggle>();
-		quality.LowerQuality();
+		Touches.Press(quality.leftArrow.transform);
 		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.Equal("High", quality.qualityName.text);
 		var battery = quality.transform.parent.GetComponentInChildren<UIBatterySaverToggle>();
 		Assert.True(battery.saverOff.activeSelf);
-		battery.ToggleBatterySaver();
+		Touches.Press(battery);
 		Assert.True(battery.saverOn.activeSelf && !battery.saverOff.activeSelf);
 		Assert.Equal(30, Application.targetFrameRate);
 		Assert.Equal(0.05f, Time.fixedDeltaTime);
+		Touches.Press(battery.transform.parent.Find("CloseButton"));
+		Engine.Run(0.5f);
+		Assert.False(UIPopupMananger.IsShowingPopup);
 
 		Restart();
 		QualitySettings.SetQualityLevel(5);
@@ -49,7 +52,7 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void TheQualityToggleStopsAtTheEndsAndFollowsTheLanguage()
 	{
-		Boot(4f);
+		Boot(12f);
 		var quality = SettingsToggle<UIGraphicsQualityToggle>();
 		while (quality.leftArrow.activeSelf)
 		{
@@ -65,7 +68,7 @@ public class SettingsTests : GameTest
 
 		while (quality.rightArrow.activeSelf)
 		{
-			quality.RaiseQuality();
+			Touches.Press(quality.rightArrow.transform);
 		}
 		Assert.Equal(QualitySettings.names.Length - 1, QualitySettings.GetQualityLevel());
 		Assert.Equal(QualitySettings.names.Length - 1, PlayerPrefs.GetInt(PlayerPrefKeys.QUALITY_LEVEL));

@@ -134,7 +134,7 @@ public class SoundTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(toggle.unmuteState.activeSelf);
 
-		toggle.ToggleMusicMute();
+		Touches.Press(toggle);
 		AudioVolumeControl.GetInstance().MuteSFX(true);
 		Engine.Run(2f);
 		Assert.True(toggle.muteState.activeSelf && !toggle.unmuteState.activeSelf);

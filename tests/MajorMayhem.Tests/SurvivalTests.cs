@@ -72,7 +72,7 @@ public class SurvivalTests : EnemyTest
 		Assert.True(menu.leaderboardOffline.activeSelf && !menu.leaderboardOnline.activeSelf);
 		Assert.Equal("-----", menu.leaderboardBestScore.text);
 
-		menu.TryStartSurvival();
+		Touches.Press(menu.transform.Find("PlayButton"));
 		Assert.True(RunUntil(() => ActiveScene() == levels[0].ToString() && InHud(), 5f));
 		Assert.Equal(GameMode.Survival, GameModeController.SelectedMode);
 		var hudScore = Menu<Transform>("HUDMenu").GetComponentInChildren<ScoreCounter>();
@@ -106,13 +106,13 @@ public class SurvivalTests : EnemyTest
 		Assert.False(GlobalDataManager.ContainsKey("OFFLINE_SURVIVAL_SCORE"));
 
 		// The day's completion prize, once: collecting it opens its case, whose coins and blueprints the player gets.
-		Assert.True(RunUntil(() => Popup() == "LeaderboardPrizePopup", 2f));
+		Assert.True(RunUntil(() => Popup() == "LeaderboardPrizePopup" && !UIPopupMananger.GetInstance().Transitioning, 2f));
 		var prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
 		Assert.Equal(SurvivalLevels.GetSurvivalCompletionPrize(RJUnbiasedTime.UtcNow()).GetLocalisedName(), prize.prizeText.text);
 		Assert.True(GameModeController.IsCompletionPrizeAwarded() && !GameModeController.CompletionPrizeWon);
 		Assert.True(menu.prizeTomorrow.activeSelf && !menu.prizeToday.activeSelf);
 		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins), parts = LoadoutManager.items.Sum(item => item.TotalItemParts);
-		prize.OnCollect();
+		Touches.Press(prize.transform.Find("CollectButton"));
 		Assert.NotNull(OpenCrate());
 		Assert.True(VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins) > coins);
 		Assert.True(LoadoutManager.items.Sum(item => item.TotalItemParts) > parts);
@@ -252,7 +252,7 @@ public class SurvivalTests : EnemyTest
 		var prize = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardPrizePopup>();
 		Assert.Equal("Epic Case", prize.prizeText.text);
 		Assert.Equal("<color=white>You came</color> <size=+1.5>2<sup>nd</sup></size>", prize.positionText.text);
-		prize.Dismiss();
+		Touches.Press(prize.transform.Find("DismissButton"));
 		Engine.Run(1f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<CrateRewardPopup>());
 
@@ -261,15 +261,19 @@ public class SurvivalTests : EnemyTest
 		Assert.Equal("LeaderboardConsolationPopup", Popup());
 		var consolation = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<LeaderboardConsolationPopup>();
 		Assert.Contains("301<sup>st</sup>", consolation.positionText.text);
-		consolation.OnCollect();
+		Touches.Press(consolation.transform.Find("CollectButton"));
 		Assert.Equal(coins + 100, VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins));
 		Engine.Run(1f);
 		Assert.Null(Popup());
 		Assert.False(SurvivalLevels.HasPendingPrize());
 
-		menu.ShowLeaderboard();
+		Touches.Press(menu.transform.Find("LeaderboardButton"));
 		Engine.Run(1f);
 		Assert.Equal("LeaderboardPopup", Popup());
-		Assert.Equal(0, GameObject.Find("LeaderboardPopup").GetComponent<LeaderboardPopup>().menuContent.childCount);
+		var leaderboard = GameObject.Find("LeaderboardPopup").transform;
+		Assert.Equal(0, leaderboard.GetComponent<LeaderboardPopup>().menuContent.childCount);
+		Touches.Press(leaderboard.Find("DismissButton"));
+		Engine.Run(1f);
+		Assert.Null(Popup());
 	}
 }
