@@ -1,7 +1,7 @@
 // The host's billing, ad and publisher-SDK assets (J20, J22, J32): the BillingManager with the real-money products
 // (GameChanger and RewardDoubler, each with its shop card), the AdManager, the free-currency ad buttons of the armoury,
-// the reward doubler's upsell popup, and the start panel with the agreement tick box (PrivacyHelpers) and the start
-// button (MMUIHelpers.StartGame). Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.
+// the reward doubler's upsell popup, and the title's start panel with the agreement tick box and links (PrivacyHelpers).
+// Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -59,13 +59,20 @@ static class MonetisationAssets
 			{
 				GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
 			}
-
-			// The start panel: the agreement tick box and the start button.
-			var start = GameAssets.Add<MMUIHelpers>("StartPanel");
-			var privacy = start.gameObject.AddComponent<PrivacyHelpers>();
-			privacy.select = GameAssets.Object("AgreementTicked", start.transform);
-			privacy.noSelect = GameAssets.Object("AgreementNotTicked", start.transform);
 		});
+	}
+
+	// The title's start panel, under its start button: the agreement tick box (showing its ticked or unticked mark) and
+	// the user agreement and privacy policy links.
+	internal static void StartPanel(Transform title)
+	{
+		var start = GameAssets.Add<MMUIHelpers>("StartPanel", title);
+		var privacy = start.gameObject.AddComponent<PrivacyHelpers>();
+		var tickBox = MenuAssets.Button("AgreementTickBox", start.transform, new Vector3(-5f, -4.5f, 0f), new Vector2(0.8f, 0.8f), privacy, "Toggle");
+		privacy.select = GameAssets.Object("AgreementTicked", tickBox.transform);
+		privacy.noSelect = GameAssets.Object("AgreementNotTicked", tickBox.transform);
+		MenuAssets.Button("UserAgreementButton", start.transform, new Vector3(-2f, -4.5f, 0f), new Vector2(4f, 0.8f), privacy, "User_Btn");
+		MenuAssets.Button("PrivacyPolicyButton", start.transform, new Vector3(2.5f, -4.5f, 0f), new Vector2(4f, 0.8f), privacy, "Privicy_Btn");
 	}
 
 	// A real-money product of the store, with its shop item (shown with the real-money card).

@@ -47,8 +47,8 @@ static class BootAssets
 		layers.enemyBulletObstructionLayers.layerMask = shootables;
 	}
 
-	// The title screen: tap to start (sign-in, then the map or the armoury), settings and "more games" in the top bar,
-	// and the back button (Escape) asking to leave the game.
+	// The title screen: tap to start (sign-in, then the map or the armoury) once the start panel's agreement is ticked,
+	// settings and "more games" in the top bar, and the back button (Escape) asking to leave the game.
 	static void MainMenu(GameObject go, UIMenu background)
 	{
 		go.GetComponent<UIMenu>().menuBackground = background;
@@ -58,6 +58,7 @@ static class BootAssets
 		menu.startGameIndicator = GameAssets.Object("StartGameIndicator", go.transform);
 		var helpers = go.AddComponent<MMUIHelpers>();
 		MenuAssets.Button("StartButton", go.transform, new Vector3(0f, -3f, 0f), new Vector2(8f, 2f), helpers, "StartGame");
+		MonetisationAssets.StartPanel(go.transform);
 
 		var topBar = GameAssets.Object("TopBar", go.transform);
 		topBar.AddComponent<HideWhenPopupsActive>().exceptions = new List<UIMenu> { MenuAssets.PopupBackgroundNoPause.GetComponent<UIMenu>() };

@@ -80,7 +80,7 @@ public class InputTests : GameTest
 	}
 
 	// The title's Start button signs in through the publisher SDK: refused until the agreement is ticked, then the
-	// game leaves the title for the map or the armoury.
+	// game leaves the title for the map or the armoury. The agreement's links open the user agreement and privacy pages.
 	[Fact]
 	public void ATapOnTheTitlesStartButtonFiresItsEvent()
 	{
@@ -93,14 +93,21 @@ public class InputTests : GameTest
 	void StartFromTheTitle(List<string> log)
 	{
 		MenuTests.BootToTitle(Restart);
-		var start = UIMenuManager.GetInstance().GetMenu("MainMenu").transform.Find("StartButton");
+		var title = UIMenuManager.GetInstance().GetMenu("MainMenu").transform;
+		var start = title.Find("StartButton");
 
 		Touches.Press(start);
 		Engine.Run(0.5f, 1f / 30f);
 		Assert.Contains(log, m => m.StartsWith("GDTYodo1SDK: login refused: Agreement"));
 		Assert.Equal("MainMenu", CurrentMenu());
 
-		Syvovio.GDT.GDTYodo1SDK.Instance.CheckAgreement = true;
+		Touches.Press(title.Find("StartPanel/UserAgreementButton"));
+		Touches.Press(title.Find("StartPanel/PrivacyPolicyButton"));
+		var pages = log.FindAll(m => m.StartsWith("[Yodo1] openWebPage https://"));
+		Assert.Equal(2, pages.Count);
+		Assert.Contains("privacy", pages[1]);
+
+		Touches.Press(title.Find("StartPanel/AgreementTickBox"));
 		Touches.Press(start);
 		Engine.Run(2f, 1f / 30f);
 		Assert.NotEqual("MainMenu", CurrentMenu());

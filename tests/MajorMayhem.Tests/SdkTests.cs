@@ -35,7 +35,8 @@ public class SdkTests : GameTest
 		Assert.Equal("MainMenu", CurrentMenu());
 		Assert.False(ZenteBex.VeldeDex.Account.AllowInGame);
 
-		privacy.Toggle();
+		Touches.Press(privacy.transform.Find("AgreementTickBox"));
+		Assert.True(privacy.select.activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("CHECK_AGREEMENT"));
 		PressStart();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
@@ -47,7 +48,7 @@ public class SdkTests : GameTest
 	public void UsedUpPlaytimeOrClosedOfflineSignInRefusesAndRunningOutWhilePlayingQuits()
 	{
 		BootToMainMenu();
-		Object.FindObjectOfType<PrivacyHelpers>().Toggle();
+		Touches.Press(Object.FindObjectOfType<PrivacyHelpers>().transform.Find("AgreementTickBox"));
 
 		PlayerPrefs.SetInt(Yodo1U3dImpubicProtect.PlayedKey, Yodo1U3dImpubicProtect.GuestAllowanceSeconds);
 		PressStart();
