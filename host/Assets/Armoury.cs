@@ -126,16 +126,27 @@ static class LoadoutAssets
 			drag.visiableArea = new Bounds(new Vector3(0f, -14.2f, 0f), new Vector3(60f, 28f, 2f));
 			// The reward case slots and the mayhem meter over them.
 			ProgressAssets.CaseSlots(go.transform).transform.localPosition = new Vector3(0f, -4f, 0f);
+			// Back to the title, the store and the settings in the top bar; the costume menu and play (the map) below.
+			var helpers = go.AddComponent<MMUIHelpers>();
+			MenuAssets.Button("BackButton", go.transform, new Vector3(-7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "MainMenu");
+			MenuAssets.Button("StoreButton", go.transform, new Vector3(5.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplayShopMenu");
+			MenuAssets.Button("SettingsButton", go.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplaySettingsMenu");
+			MenuAssets.Button("CostumeButton", go.transform, new Vector3(-7f, -4f, 0f), new Vector2(3f, 1.5f), armoury, "ShowCostumeMenu");
+			MenuAssets.Button("PlayButton", go.transform, new Vector3(7f, -4f, 0f), new Vector2(3f, 1.5f), armoury, "TryStartMission");
 		}));
 		c.menus.Add(GameAssets.Menu("CostumeMenu", go =>
 		{
 			var costume = go.AddComponent<CostumeMenu>();
 			costume.helmetName = GameAssets.Text("HelmetName", go.transform);
 			costume.kevlarName = GameAssets.Text("KevlarName", go.transform);
-			costume.buyButton = GameAssets.Object("BuyButton", go.transform);
+			// The next helmet and kevlar to try on, the buy button of the one on trial, and back to the armoury.
+			MenuAssets.Button("NextHelmetButton", go.transform, new Vector3(6f, 2f, 0f), new Vector2(3f, 1.2f), costume, "NextHelmet");
+			MenuAssets.Button("NextKevlarButton", go.transform, new Vector3(6f, 0f, 0f), new Vector2(3f, 1.2f), costume, "NextKevlar");
+			costume.buyButton = MenuAssets.Button("BuyButton", go.transform, new Vector3(6f, -3f, 0f), new Vector2(3f, 1.2f), costume, "BuyItemOnTrial").gameObject;
 			costume.buyPrice = GameAssets.Text("Price", costume.buyButton.transform);
+			MenuAssets.Button("BackButton", go.transform, new Vector3(-7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), go.AddComponent<UIHelper>(), "PopTransitionMenu");
 		}));
-		c.popups.Add(GameAssets.Menu("WeaponItemPopup", go => WeaponPopup(go, rarities)));
+		c.popups.Add(MenuAssets.Popup("WeaponItemPopup", go => WeaponPopup(go, rarities)));
 		c.popups.Add(GameAssets.Menu("WeaponUpgradePopup", go => UpgradeDisplay(go)));
 
 		c.menuScene.Add(() =>
@@ -255,7 +266,7 @@ static class LoadoutAssets
 		card.teirIcon = Model("TierIcon", go.transform, Vector3.one * 0.3f, "TierIcon");
 	}
 
-	// The weapon's popup: stats, blueprint bar, assemble/upgrade and equip buttons (their Invokers call the methods).
+	// The weapon's popup: stats, blueprint bar, assemble/upgrade and equip buttons.
 	static void WeaponPopup(GameObject go, RarityGraphicDefinition[] rarities)
 	{
 		var popup = Defaults(go.AddComponent<WeaponItemPopup>());
@@ -277,9 +288,9 @@ static class LoadoutAssets
 		popup.weaponLevel = GameAssets.Text("Level", right);
 		popup.weaponLevelCount = GameAssets.Text("LevelCount", right);
 		popup.weaponLevelTotal = GameAssets.Text("LevelTotal", right);
-		popup.equip = GameAssets.Object("EquipButton", right);
+		popup.equip = MenuAssets.Button("EquipButton", right, new Vector3(2f, -3f, 0f), new Vector2(3f, 1f), popup, "EquipWeapon").gameObject;
 		popup.equipDisabled = GameAssets.Object("EquipButtonDisabled", right);
-		popup.buyUpgrade = GameAssets.Object("UpgradeButton", right);
+		popup.buyUpgrade = MenuAssets.Button("UpgradeButton", right, new Vector3(5.5f, -3f, 0f), new Vector2(3f, 1f), popup, "TryUpgradeWeapon").gameObject;
 		popup.upgradePrice = GameAssets.Text("Price", popup.buyUpgrade.transform);
 		popup.upgradeButtonText = GameAssets.Text("Text", popup.buyUpgrade.transform);
 		popup.lockedUpgrade = GameAssets.Object("UpgradeButtonLocked", right);

@@ -1,5 +1,6 @@
 // J18: the armoury lists the items; a card assembles or upgrades a weapon with coins and blueprint parts, or refuses when
-// short; the weapon popup equips; the equipped weapon, kevlar and helmet are saved and worn by the armoury's avatar.
+// short; the weapon popup equips; the equipped weapon, kevlar and helmet are saved and worn by the armoury's avatar; the
+// armoury's buttons open the costume menu, the settings and the store.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,13 @@ public class ArmouryTests : GameTest
 
 	static int Coins => VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 
+	// A finger on a button of the current menu.
+	static void Press(string button)
+	{
+		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find(button));
+		Engine.Run(1f, 1f / 30f);
+	}
+
 	[Fact]
 	public void ACardAssemblesAWeaponFromPartsAndCoinsAndTheEquippedLoadoutIsSavedAndWorn()
 	{
@@ -41,7 +49,7 @@ public class ArmouryTests : GameTest
 		Card("smg").OnClick();
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
-		Popup().TryUpgradeWeapon();
+		Touches.Press(Popup().buyUpgrade.transform);
 		Engine.Run(4f, 1f / 30f);
 		Assert.Null(Popup());
 		Assert.Equal(1, smg.ItemLevel);
@@ -51,7 +59,7 @@ public class ArmouryTests : GameTest
 		{
 			Card(weapon).OnClick();
 			Engine.Run(1f, 1f / 30f);
-			Popup().EquipWeapon();
+			Touches.Press(Popup().equip.transform);
 			Engine.Run(1f, 1f / 30f);
 			Assert.Equal(weapon, LoadoutManager.EquippedWeapon.ItemId);
 			Assert.Equal(weapon, Hero.GetHero().CurrentWeaponPrefab.name);
@@ -59,8 +67,8 @@ public class ArmouryTests : GameTest
 
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
 		beret.Own();
-		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
-		Object.FindObjectOfType<CostumeMenu>().NextHelmet();
+		Press("CostumeButton");
+		Press("NextHelmetButton");
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
@@ -73,6 +81,9 @@ public class ArmouryTests : GameTest
 		Assert.Equal("helmet_beret", LoadoutManager.EquippedHelmet.ItemId);
 		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
+
+		Press("SettingsButton");
+		Assert.Equal("SettingsPopup", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 	}
 
 	[Fact]
@@ -105,7 +116,7 @@ public class ArmouryTests : GameTest
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		Popup().TryUpgradeWeapon();
+		Touches.Press(Popup().buyUpgrade.transform);
 		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(1, pistol.ItemLevel);
 		Assert.Equal(999, Coins);
@@ -117,7 +128,7 @@ public class ArmouryTests : GameTest
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 1, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Assert.True(badge.activation.activeSelf);
 		Assert.Equal("1", badge.counter.text);
-		Popup().TryUpgradeWeapon();
+		Touches.Press(Popup().buyUpgrade.transform);
 		Engine.Run(3f, 1f / 30f);
 		Assert.Equal(2, pistol.ItemLevel);
 		Assert.Equal(0, Coins);
@@ -129,22 +140,22 @@ public class ArmouryTests : GameTest
 	{
 		Boot(12f);
 		OpenArmoury();
-		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
+		Press("CostumeButton");
 		var menu = Object.FindObjectOfType<CostumeMenu>();
 		var avatar = Object.FindObjectOfType<HeroCostume>();
 		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "kevlar_commando");
 
-		menu.NextKevlar();
+		Press("NextKevlarButton");
 		Assert.Same(commando.kevlar, avatar.kevlar);
 		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.True(menu.buyButton.activeSelf);
 		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		Assert.True(gems < commando.price);
-		menu.BuyItemOnTrial();
+		Press("BuyButton");
 		Assert.False(commando.IsOwned());
 
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		menu.BuyItemOnTrial();
+		Press("BuyButton");
 		Assert.True(commando.IsOwned());
 		Assert.Equal("kevlar_commando", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Equal(0, VirtualCurrencyManager.GetTotal(StatID.CurrencyGems));
@@ -152,11 +163,14 @@ public class ArmouryTests : GameTest
 
 		// Trying one on and leaving puts the worn one back.
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
-		menu.NextHelmet();
+		Press("NextHelmetButton");
 		Assert.Same(beret.helmet, avatar.helmet);
-		UIMenuManager.GetInstance().PopTransitionMenu();
-		Engine.Run(1f, 1f / 30f);
+		Press("BackButton");
+		Assert.Equal("ArmouryMenu", CurrentMenu());
 		Assert.Same(LoadoutManager.EquippedHelmet.helmet, avatar.helmet);
 		Assert.NotSame(beret.helmet, avatar.helmet);
+
+		Press("StoreButton");
+		Assert.Equal("StoreMenu", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 	}
 }

@@ -72,8 +72,9 @@ public class SdkTests : GameTest
 			Yodo1U3dUtils.OnlineParams.Remove("OFFLINE_ENTER_GAME_SWITCH");
 		}
 
-		UIFlowController.ShowMainMenu();
+		Touches.Press(UIMenuManager.GetInstance().GetMenu("ArmouryMenu").transform.Find("BackButton"));
 		Engine.Run(3f, 1f / 30f);
+		Assert.Equal("MainMenu", CurrentMenu());
 		PlayerPrefs.SetInt(Yodo1U3dImpubicProtect.PlayedKey, Yodo1U3dImpubicProtect.GuestAllowanceSeconds - 5);
 		PressStart();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
