@@ -145,6 +145,11 @@ static class MapAssets
 	static void BuildMapMenu(GameObject go)
 	{
 		go.AddComponent<LevelMapMenu>().levelMedalCounter = GameAssets.Text("MedalCounter", go.transform);
+		// Back to the armoury and the medals help in the top left, the store in the top right.
+		var helpers = go.AddComponent<MMUIHelpers>();
+		MenuAssets.Button("BackButton", go.transform, new Vector3(-7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "Armoury", new Invoker.Parameter { boolParameter = false });
+		MenuAssets.Button("MedalsHelpButton", go.transform, new Vector3(-5.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplayMedalHelpTip");
+		MenuAssets.Button("StoreButton", go.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplayShopMenu");
 
 		var energy = GameAssets.Object("EnergyBar", go.transform);
 		energy.AddComponent<EnergyModeToggle>().requiredMode = EnergyMode.StandardEnergy;
@@ -164,6 +169,7 @@ static class MapAssets
 		survival.unlocked = GameAssets.Object("Unlocked", survival.transform);
 		survival.locked = GameAssets.Object("Locked", survival.transform);
 		Button("LockedButton", survival.locked.transform, survival, "OnLockedClick");
+		MenuAssets.Button("SurvivalModeButton", survival.unlocked.transform, new Vector3(7f, -4f, 0f), new Vector2(3f, 1.5f), helpers, "SurvivalMenu");
 
 		BuildMap(go.GetComponent<UIMenu>());
 		// Saved hidden: the map wakes when the menu manager first shows it.

@@ -41,6 +41,13 @@ public class MapTests : StoreGameTest
 	static LevelDefinition Level(string name) => LevelController.GetLevelDefinition(name);
 	static MapLevelSelector Selector(string name) => Object.FindObjectsOfType<MapLevelSelector>().First(s => s.name == name);
 
+	// A finger on a button of the current menu.
+	static void Press(string button)
+	{
+		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find(button));
+		Engine.Run(1f, 1f / 30f);
+	}
+
 	// Every level before `name` unlocked and complete.
 	static void CompleteUpTo(string name)
 	{
@@ -66,6 +73,11 @@ public class MapTests : StoreGameTest
 		Level("Ocean01").SetHighScore(45000);
 		ShowMap("Ocean01");
 		Assert.Equal("LevelMapMenu", CurrentMenu());
+		Press("MedalsHelpButton");
+		Assert.Equal(LocalisationManager.GetLocalisedString("[ID_HELP_EARN_MEDALS]"), Shown<GenericPopup>().info.text);
+		Touches.Press(Shown<GenericPopup>().dismissButton.transform);
+		Engine.Run(1f, 1f / 30f);
+		Assert.Null(Popup);
 
 		Tap(Selector("Ocean01"));
 		Assert.Equal("StartLevelPopup", Popup);
@@ -109,6 +121,9 @@ public class MapTests : StoreGameTest
 		Tap(Shown<LevelLockedPopup>(), "Content/UnlockNowButton");
 		Assert.True(Level("Jungle01").IsUnlocked);
 		Assert.Equal(70, Gems);
+
+		Press("StoreButton");
+		Assert.Equal("StoreMenu", Popup);
 	}
 
 	[Fact]
@@ -132,6 +147,14 @@ public class MapTests : StoreGameTest
 		Tap(Selector("Jungle01"));
 		Assert.Null(Popup);
 		Assert.True(Level("Jungle01").IsUnlocked);
+
+		// Back in the armoury and on to the map again, the map shows survival mode open (6 medals or more).
+		Press("BackButton");
+		Assert.Equal("ArmouryMenu", CurrentMenu());
+		Press("PlayButton");
+		Assert.Equal("LevelMapMenu", CurrentMenu());
+		Press("SurvivalButton/Unlocked/SurvivalModeButton");
+		Assert.Equal("SurvivalMenu", CurrentMenu());
 	}
 
 	[Fact]
