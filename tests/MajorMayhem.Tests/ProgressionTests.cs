@@ -1,4 +1,4 @@
-// J16: XP rank and mayhem meter.
+// J16: XP rank (the map's rating badge opens its popup, where the rank goes up) and mayhem meter.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,7 +15,9 @@ public class ProgressionTests : ProgressTest
 		Assert.Equal("CASE_COMMON", (string)prize.caseId);
 
 		HeroRatingManager.AddPendingRating(HeroRatingManager.Target / HeroRatingManager.GetXPMultiplier() + 100);
-		HeroRatingManager.ShowHeroRatingPopup();
+		ShowMap();
+		Touches.Press(Object.FindObjectOfType<MapObjectives>().transform.Find("HeroRatingBadge"));
+		Assert.Equal("HeroRatingPopup", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 		Engine.RunUntil(() => HeroRatingManager.Rank == 1, 10f, 1f / 30f);
 		Assert.Equal(0, HeroRatingManager.Progress);
 		Assert.Equal(6000, HeroRatingManager.Target);
@@ -24,6 +26,13 @@ public class ProgressionTests : ProgressTest
 		Assert.NotNull(summary);
 		Assert.InRange(VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins) - coins, (int)prize.rewards.coins.Min, (int)prize.rewards.coins.Max);
 		Assert.Equal(parts + prize.rewards.numRewardItems, LoadoutManager.items.Sum(i => i.TotalItemParts));
+		// The summary's Continue, once its reveal is over, goes back to the rating popup, which then closes.
+		Engine.Run(5f, 1f / 30f);
+		Touches.Press(summary.transform.Find("Continue"));
+		Engine.Run(1f, 1f / 30f);
+		Touches.Press(Object.FindObjectOfType<HeroRatingPopup>().simplePopup.dismissButton.transform);
+		Engine.Run(1f, 1f / 30f);
+		Assert.False(UIPopupMananger.IsShowingPopup);
 
 		RestartAndBoot();
 		Assert.Equal(1, HeroRatingManager.Rank);

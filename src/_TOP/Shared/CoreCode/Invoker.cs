@@ -322,7 +322,7 @@ public class Invoker
 				Debug.Log("Invoker "+invokerName+": Invoking "+methodName+" on "+listener.name+"'s Component "+subListener.GetType().Name+" with "+debugNoParams+debugParameterString+".");
 			}
 
-			subListener.GetType().InvokeMember(methodNameSimple, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, subListener, invokeParameters);
+			subListener.GetType().InvokeMember(methodNameSimple, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static, null, subListener, invokeParameters);
 		}
 
 		public void Fire(string invokerName, bool debugEvent)
@@ -354,7 +354,7 @@ public class Invoker
 
 			try
 			{
-				subListener.GetType().InvokeMember(methodNameSimple, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, subListener, internalInvokeParameters);
+				subListener.GetType().InvokeMember(methodNameSimple, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static, null, subListener, internalInvokeParameters);
 			}
 			catch (System.Exception e)
 			{
