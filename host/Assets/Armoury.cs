@@ -1,6 +1,7 @@
 // The host's armoury assets (J18): the armoury items as the game loads them (prefabs under Resources "ArmouryItems"),
-// the LoadoutManager, the "ArmouryMenu" and "CostumeMenu" menus, the weapon popups and the armoury's avatar, which wears
-// the equipped kevlar and helmet (HeroCostume). Named to follow BootAssets, so boot's managers spawn first.
+// the LoadoutManager, the "ArmouryMenu" and "CostumeMenu" menus with their buttons, the weapon popups and the armoury's
+// avatar, which wears the equipped kevlar and helmet (HeroCostume). Named to follow BootAssets, so boot's managers
+// spawn first.
 using System;
 using System.Collections.Generic;
 using TMPro;

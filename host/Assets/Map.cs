@@ -1,7 +1,7 @@
 // The host's world map assets (J5, J23): the persistent currency and energy managers; the LevelMapMenu with its
-// energy bar, survival button and 3D map (LevelMapController, one MapLevelSelector per story level along the camera
-// spline, with its icon and pins); the StartLevelPopup and LevelLockedPopup. Buttons are UIButtons whose tap Invoker
-// calls the game's method by name.
+// back, medals help and store buttons, energy bar, survival button and 3D map (LevelMapController, one
+// MapLevelSelector per story level along the camera spline, with its icon and pins); the StartLevelPopup and
+// LevelLockedPopup. Buttons are UIButtons whose tap Invoker calls the game's method by name.
 using System;
 using System.Collections;
 using System.Linq;
