@@ -134,6 +134,7 @@ static class LoadoutAssets
 			MenuAssets.Button("SettingsButton", go.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplaySettingsMenu");
 			MenuAssets.Button("CostumeButton", go.transform, new Vector3(-7f, -4f, 0f), new Vector2(3f, 1.5f), armoury, "ShowCostumeMenu");
 			MenuAssets.Button("PlayButton", go.transform, new Vector3(7f, -4f, 0f), new Vector2(3f, 1.5f), armoury, "TryStartMission");
+			MonetisationAssets.FreeCurrencyAdButton(go.transform);
 		}));
 		c.menus.Add(GameAssets.Menu("CostumeMenu", go =>
 		{
@@ -294,7 +295,8 @@ static class LoadoutAssets
 		popup.buyUpgrade = MenuAssets.Button("UpgradeButton", right, new Vector3(5.5f, -3f, 0f), new Vector2(3f, 1f), popup, "TryUpgradeWeapon").gameObject;
 		popup.upgradePrice = GameAssets.Text("Price", popup.buyUpgrade.transform);
 		popup.upgradeButtonText = GameAssets.Text("Text", popup.buyUpgrade.transform);
-		popup.lockedUpgrade = GameAssets.Object("UpgradeButtonLocked", right);
+		popup.lockedUpgrade = MenuAssets.Button("UpgradeButtonLocked", right, new Vector3(5.5f, -3f, 0f), new Vector2(3f, 1f), popup, "UpgradeWeaponHelpTip").gameObject;
+		MenuAssets.Button("DismissButton", go.transform, new Vector3(8f, 4f, 0f), new Vector2(1f, 1f), popup, "Dismiss");
 		popup.lockedPrice = GameAssets.Text("Price", popup.lockedUpgrade.transform);
 		popup.upgradeButtonText2 = GameAssets.Text("Text", popup.lockedUpgrade.transform);
 		popup.partsBar = Bar("BlueprintBar", right);

@@ -41,25 +41,25 @@ static class MonetisationAssets
 			display.notActive = GameAssets.Object("NotActive", go.transform);
 			display.active = GameAssets.Object("Active", go.transform);
 		}));
+	}
 
+	// The armoury's "free currency" button: the energy, gem or coin ad offer, whichever is due.
+	internal static void FreeCurrencyAdButton(Transform armoury)
+	{
 		var rewardCoin = GameAssets.Prefab("RewardCoin", go =>
 		{
 			go.AddComponent<Coin>();
 			LoadoutAssets.Model("Model", go.transform, Vector3.one * 0.2f, "Coin");
 		}).GetComponent<Coin>();
-		c.menuScene.Add(() =>
+		var ads = GameAssets.Add<ShopCurrencyAdButton>("FreeCurrencyAdButton", armoury);
+		ads.energyAdButton = AdItem("EnergyAd", ads.transform, StatID.CurrencyEnergy, LeftTimeType.Energy, rewardCoin);
+		ads.gemsAdButton = AdItem("GemsAd", ads.transform, StatID.CurrencyGems, LeftTimeType.Gems, rewardCoin);
+		ads.coinsAdButton = AdItem("CoinsAd", ads.transform, StatID.CurrencyCoins, LeftTimeType.Coins, rewardCoin);
+		var targets = new[] { CoinTweenTarget.TweenTarget.ArmouryEnergy, CoinTweenTarget.TweenTarget.ArmouryGems, CoinTweenTarget.TweenTarget.ArmouryCoins };
+		foreach (var target in targets)
 		{
-			// The armoury's "free currency" button: the energy, gem or coin ad offer, whichever is due.
-			var ads = GameAssets.Add<ShopCurrencyAdButton>("FreeCurrencyAdButton");
-			ads.energyAdButton = AdItem("EnergyAd", ads.transform, StatID.CurrencyEnergy, LeftTimeType.Energy, rewardCoin);
-			ads.gemsAdButton = AdItem("GemsAd", ads.transform, StatID.CurrencyGems, LeftTimeType.Gems, rewardCoin);
-			ads.coinsAdButton = AdItem("CoinsAd", ads.transform, StatID.CurrencyCoins, LeftTimeType.Coins, rewardCoin);
-			var targets = new[] { CoinTweenTarget.TweenTarget.ArmouryEnergy, CoinTweenTarget.TweenTarget.ArmouryGems, CoinTweenTarget.TweenTarget.ArmouryCoins };
-			foreach (var target in targets)
-			{
-				GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
-			}
-		});
+			GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
+		}
 	}
 
 	// The title's start panel, under its start button: the agreement tick box (showing its ticked or unticked mark) and

@@ -109,8 +109,10 @@ public class ArmouryTests : GameTest
 		Engine.Run(1f, 1f / 30f);
 		Assert.False(Popup().buyUpgrade.activeSelf);
 		Assert.True(Popup().lockedUpgrade.activeSelf);
+		Touches.Press(Popup().lockedUpgrade.transform);
+		Assert.NotNull(GameObject.Find("BlueprintsHelpTip(Clone)"));
 		pistol.AddParts(2);
-		Popup().Dismiss();
+		Touches.Press(Popup().transform.Find("DismissButton"));
 		Engine.Run(1f, 1f / 30f);
 		Card("pistol").OnClick();
 		Engine.Run(1f, 1f / 30f);
