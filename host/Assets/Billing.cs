@@ -1,7 +1,7 @@
 // The host's billing, ad and publisher-SDK assets (J20, J22, J32): the BillingManager with the real-money products
 // (GameChanger and RewardDoubler, each with its shop card), the AdManager, the free-currency ad buttons of the armoury,
-// the reward doubler's upsell popup, and the start panel with the agreement tick box (PrivacyHelpers) and the start
-// button (MMUIHelpers.StartGame). Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.
+// the reward doubler's upsell popup, and the title's start panel with the agreement tick box and links (PrivacyHelpers).
+// Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -41,31 +41,38 @@ static class MonetisationAssets
 			display.notActive = GameAssets.Object("NotActive", go.transform);
 			display.active = GameAssets.Object("Active", go.transform);
 		}));
+	}
 
+	// The armoury's "free currency" button: the energy, gem or coin ad offer, whichever is due.
+	internal static void FreeCurrencyAdButton(Transform armoury)
+	{
 		var rewardCoin = GameAssets.Prefab("RewardCoin", go =>
 		{
 			go.AddComponent<Coin>();
 			LoadoutAssets.Model("Model", go.transform, Vector3.one * 0.2f, "Coin");
 		}).GetComponent<Coin>();
-		c.menuScene.Add(() =>
+		var ads = GameAssets.Add<ShopCurrencyAdButton>("FreeCurrencyAdButton", armoury);
+		ads.energyAdButton = AdItem("EnergyAd", ads.transform, StatID.CurrencyEnergy, LeftTimeType.Energy, rewardCoin);
+		ads.gemsAdButton = AdItem("GemsAd", ads.transform, StatID.CurrencyGems, LeftTimeType.Gems, rewardCoin);
+		ads.coinsAdButton = AdItem("CoinsAd", ads.transform, StatID.CurrencyCoins, LeftTimeType.Coins, rewardCoin);
+		var targets = new[] { CoinTweenTarget.TweenTarget.ArmouryEnergy, CoinTweenTarget.TweenTarget.ArmouryGems, CoinTweenTarget.TweenTarget.ArmouryCoins };
+		foreach (var target in targets)
 		{
-			// The armoury's "free currency" button: the energy, gem or coin ad offer, whichever is due.
-			var ads = GameAssets.Add<ShopCurrencyAdButton>("FreeCurrencyAdButton");
-			ads.energyAdButton = AdItem("EnergyAd", ads.transform, StatID.CurrencyEnergy, LeftTimeType.Energy, rewardCoin);
-			ads.gemsAdButton = AdItem("GemsAd", ads.transform, StatID.CurrencyGems, LeftTimeType.Gems, rewardCoin);
-			ads.coinsAdButton = AdItem("CoinsAd", ads.transform, StatID.CurrencyCoins, LeftTimeType.Coins, rewardCoin);
-			var targets = new[] { CoinTweenTarget.TweenTarget.ArmouryEnergy, CoinTweenTarget.TweenTarget.ArmouryGems, CoinTweenTarget.TweenTarget.ArmouryCoins };
-			foreach (var target in targets)
-			{
-				GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
-			}
+			GameAssets.Add<CoinTweenTarget>(target + "Counter", ads.transform).target = target;
+		}
+	}
 
-			// The start panel: the agreement tick box and the start button.
-			var start = GameAssets.Add<MMUIHelpers>("StartPanel");
-			var privacy = start.gameObject.AddComponent<PrivacyHelpers>();
-			privacy.select = GameAssets.Object("AgreementTicked", start.transform);
-			privacy.noSelect = GameAssets.Object("AgreementNotTicked", start.transform);
-		});
+	// The title's start panel, under its start button: the agreement tick box (showing its ticked or unticked mark) and
+	// the user agreement and privacy policy links.
+	internal static void StartPanel(Transform title)
+	{
+		var start = GameAssets.Add<MMUIHelpers>("StartPanel", title);
+		var privacy = start.gameObject.AddComponent<PrivacyHelpers>();
+		var tickBox = MenuAssets.Button("AgreementTickBox", start.transform, new Vector3(-5f, -4.5f, 0f), new Vector2(0.8f, 0.8f), privacy, "Toggle");
+		privacy.select = GameAssets.Object("AgreementTicked", tickBox.transform);
+		privacy.noSelect = GameAssets.Object("AgreementNotTicked", tickBox.transform);
+		MenuAssets.Button("UserAgreementButton", start.transform, new Vector3(-2f, -4.5f, 0f), new Vector2(4f, 0.8f), privacy, "User_Btn");
+		MenuAssets.Button("PrivacyPolicyButton", start.transform, new Vector3(2.5f, -4.5f, 0f), new Vector2(4f, 0.8f), privacy, "Privicy_Btn");
 	}
 
 	// A real-money product of the store, with its shop item (shown with the real-money card).
@@ -91,7 +98,7 @@ static class MonetisationAssets
 		item.leftType = leftType;
 		item.rewardEffect = rewardCoin;
 		item.icon = GameAssets.Object("Icon", item.transform);
-		item.adsAvailable = GameAssets.Object("WatchAdButton", item.transform);
+		item.adsAvailable = MenuAssets.Button("WatchAdButton", item.transform, new Vector3(-4.5f, 4f, 0f), new Vector2(2.5f, 1f), item, "OnPressed").gameObject;
 		item.noAdsAvailable = GameAssets.Object("NoAds", item.transform);
 		item.rewardText = GameAssets.Text("Reward", item.adsAvailable.transform);
 		item.timerText = GameAssets.Text("Timer", item.noAdsAvailable.transform);

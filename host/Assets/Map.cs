@@ -1,7 +1,8 @@
 // The host's world map assets (J5, J23): the persistent currency and energy managers; the LevelMapMenu with its
-// energy bar, survival button and 3D map (LevelMapController, one MapLevelSelector per story level along the camera
-// spline, with its icon and pins); the StartLevelPopup and LevelLockedPopup. Buttons are MenuAssets buttons; each map
-// node's button is on the "Map" layer, which the UI's input takes through the map camera.
+// back, medals help and store buttons, energy bar, survival button and 3D map (LevelMapController, one
+// MapLevelSelector per story level along the camera spline, with its icon and pins); the StartLevelPopup and
+// LevelLockedPopup. Buttons are MenuAssets buttons; each map node's button is on the "Map" layer, which the UI's input
+// takes through the map camera.
 using System;
 using System.Collections;
 using System.Linq;
@@ -139,9 +140,14 @@ static class MapAssets
 	static void BuildMapMenu(GameObject go)
 	{
 		go.AddComponent<LevelMapMenu>().levelMedalCounter = GameAssets.Text("MedalCounter", go.transform);
+		// Back to the armoury and the medals help in the top left, the store in the top right.
+		var helpers = go.AddComponent<MMUIHelpers>();
+		MenuAssets.Button("BackButton", go.transform, new Vector3(-7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "Armoury", new Invoker.Parameter { boolParameter = false });
+		MenuAssets.Button("MedalsHelpButton", go.transform, new Vector3(-5.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplayMedalHelpTip");
+		MenuAssets.Button("StoreButton", go.transform, new Vector3(7.5f, 4f, 0f), new Vector2(1.5f, 1.5f), helpers, "DisplayShopMenu");
 
 		var energy = GameAssets.Object("EnergyBar", go.transform);
-		energy.transform.localPosition = new Vector3(-6f, 4.2f, 0f);
+		energy.transform.localPosition = new Vector3(-2.5f, 4.2f, 0f);
 		energy.AddComponent<EnergyModeToggle>().requiredMode = EnergyMode.StandardEnergy;
 		var counter = GameAssets.Add<EnergyCounterDisplay>("EnergyCounter", energy.transform);
 		counter.displayStat = StatID.CurrencyEnergy;
@@ -158,8 +164,8 @@ static class MapAssets
 		survival.lockedPopupMessageId = "ID_SURVIVAL_MODE_LOCKED_INFO";
 		survival.unlocked = GameAssets.Object("Unlocked", survival.transform);
 		survival.locked = GameAssets.Object("Locked", survival.transform);
-		survival.transform.localPosition = new Vector3(6.5f, -3.8f, 0f);
-		MenuAssets.Button("LockedButton", survival.locked.transform, Vector3.zero, new Vector2(3f, 1.2f), survival, "OnLockedClick");
+		MenuAssets.Button("LockedButton", survival.locked.transform, new Vector3(7f, -4f, 0f), new Vector2(3f, 1.5f), survival, "OnLockedClick");
+		MenuAssets.Button("SurvivalModeButton", survival.unlocked.transform, new Vector3(7f, -4f, 0f), new Vector2(3f, 1.5f), helpers, "SurvivalMenu");
 
 		BuildMap(go.GetComponent<UIMenu>());
 		// Saved hidden: the map wakes when the menu manager first shows it.
