@@ -269,7 +269,7 @@ static class LoadoutAssets
 		// Text at the size the list spaces its cards by.
 		foreach (var text in go.GetComponentsInChildren<TextMeshPro>(true))
 		{
-			text.fontSize = 3f;
+			text.fontSize = 2.5f;
 		}
 	}
 

@@ -82,7 +82,7 @@ static class MapAssets
 		// Text at the size the UI is laid out for: the game fits its bubbles to their text and spaces its lists by it.
 		foreach (var text in go.GetComponentsInChildren<TMPro.TextMeshPro>(true))
 		{
-			text.fontSize = 3f;
+			text.fontSize = 2.5f;
 		}
 		return go;
 	}

@@ -162,6 +162,9 @@ public class ArmouryTests : GameTest
 		Assert.True(gems < commando.price);
 		Press("BuyButton");
 		Assert.False(commando.IsOwned());
+		// The gem top-up it opened is closed first.
+		Touches.Press(UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>().dismissButton.transform);
+		Engine.Run(1f, 1f / 30f);
 
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Press("BuyButton");
