@@ -12,7 +12,7 @@ public class ProgressionTests : ProgressTest
 		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 		int parts = LoadoutManager.items.Sum(i => i.TotalItemParts);
 		var prize = HeroRatingManager.GetNextPrizePrefab();
-		Assert.Equal("CASE_COMMON", (string)prize.caseId);
+		Assert.Equal("CASE_STANDARD", (string)prize.caseId);
 
 		HeroRatingManager.AddPendingRating(HeroRatingManager.Target / HeroRatingManager.GetXPMultiplier() + 100);
 		HeroRatingManager.ShowHeroRatingPopup();

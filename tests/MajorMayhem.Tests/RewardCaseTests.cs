@@ -87,7 +87,7 @@ public class RewardCaseTests : ProgressTest
 		Tap(Slot(1).transform.Find("Tap"));
 		Assert.NotNull(OpenCrate(10f));
 		Assert.Null(RewardCaseManager.GetCaseBySlot(1));
-		Assert.Equal("CASE_COMMON", (string)RewardCaseManager.CaseEarned().caseId);
+		Assert.Equal("CASE_STANDARD", (string)RewardCaseManager.CaseEarned().caseId);
 		Assert.Equal(1, RewardCaseManager.GetCaseSlot(RewardCaseManager.GetCaseBySlot(1)));
 	}
 
