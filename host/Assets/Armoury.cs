@@ -14,14 +14,14 @@ static class LoadoutAssets
 	// blueprint, the combat weapon prefab it equips, price in gems when it can be bought outright (0: blueprints only).
 	static readonly (string id, WeaponCategory category, ItemRarity tier, string mission, WeaponId weapon, int gems)[] weapons =
 	{
-		("pistol", WeaponCategory.Pistol, ItemRarity.Standard, "Beach01", WeaponId.Pistol, 0),
-		("smg", WeaponCategory.SubMachineGun, ItemRarity.Standard, "Beach01", WeaponId.M4, 0),
-		("shotgun", WeaponCategory.Shotgun, ItemRarity.Heroic, "Ocean03", WeaponId.Shotgun, 0),
-		("assault_rifle", WeaponCategory.Assault, ItemRarity.Heroic, "Ocean05", WeaponId.M4, 250),
-		("sniper_rifle", WeaponCategory.Sniper, ItemRarity.Epic, "Jungle01", WeaponId.Bow, 0),
-		("grenade_launcher", WeaponCategory.Heavy, ItemRarity.Epic, "Jungle05", WeaponId.GrenadeLauncher, 0),
-		("minigun", WeaponCategory.Heavy, ItemRarity.Elite, "AlpineRail01", WeaponId.M4, 800),
-		("railgun", WeaponCategory.Sniper, ItemRarity.Elite, "Moon01", WeaponId.LightningGun, 0),
+		("USP", WeaponCategory.Pistol, ItemRarity.Standard, "Beach01", WeaponId.Pistol, 0),
+		("MP5", WeaponCategory.SubMachineGun, ItemRarity.Standard, "Beach01", WeaponId.M4, 0),
+		("SHOTGUN", WeaponCategory.Shotgun, ItemRarity.Heroic, "Ocean03", WeaponId.Shotgun, 0),
+		("M4", WeaponCategory.Assault, ItemRarity.Heroic, "Ocean05", WeaponId.M4, 250),
+		("SNIPER_RIFLE", WeaponCategory.Sniper, ItemRarity.Epic, "Jungle01", WeaponId.Bow, 0),
+		("GRENADE_LAUNCHER", WeaponCategory.Heavy, ItemRarity.Epic, "Jungle05", WeaponId.GrenadeLauncher, 0),
+		("MINIGUN", WeaponCategory.Heavy, ItemRarity.Elite, "AlpineRail01", WeaponId.M4, 800),
+		("LIGHTNING_RIFLE", WeaponCategory.Sniper, ItemRarity.Elite, "Moon01", WeaponId.LightningGun, 0),
 	};
 
 	static readonly List<(InventoryItem item, string mission)> missions = new List<(InventoryItem, string)>();
@@ -78,10 +78,10 @@ static class LoadoutAssets
 			HeroAssets.Rig(heroAvatar.avatar, Mat("CommandoBody"));
 			heroAvatar.animationController = HeroAssets.AnimatorController;
 		}).GetComponent<HeroAvatar>();
-		var defaultKevlar = Kevlar("kevlar_default", ItemRarity.Standard, null);
-		Kevlar("kevlar_commando", ItemRarity.Heroic, avatar);
-		var defaultHelmet = Helmet("helmet_default", ItemRarity.Standard);
-		Helmet("helmet_beret", ItemRarity.Heroic);
+		var defaultKevlar = Kevlar("JUNGLE_KEVLAR", ItemRarity.Standard, null);
+		Kevlar("DESERT_KEVLAR", ItemRarity.Heroic, avatar);
+		var defaultHelmet = Helmet("JUNGLE_HELMET", ItemRarity.Standard);
+		Helmet("DESERT_HELMET", ItemRarity.Heroic);
 		defaultKevlar.unlockedByDefault = defaultHelmet.unlockedByDefault = true;
 
 		BootAssets.Persistent(c, "LoadoutManager", go =>

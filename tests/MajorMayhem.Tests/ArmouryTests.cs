@@ -32,13 +32,13 @@ public class ArmouryTests : GameTest
 		OpenArmoury();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
 		Assert.Equal(8, Object.FindObjectsOfType<InventoryItemCarouselElement>().Length);
-		Assert.Equal("pistol", LoadoutManager.EquippedWeapon.ItemId);
-		Assert.True(Card("pistol").menuElement.InFocus);
+		Assert.Equal("USP", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.True(Card("USP").menuElement.InFocus);
 
-		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "smg");
+		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "MP5");
 		smg.AddParts(1);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 2000, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		Card("smg").OnClick();
+		Card("MP5").OnClick();
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		Popup().TryUpgradeWeapon();
@@ -46,8 +46,8 @@ public class ArmouryTests : GameTest
 		Assert.Null(Popup());
 		Assert.Equal(1, smg.ItemLevel);
 		Assert.Equal(1500, Coins);
-		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
-		foreach (var weapon in new[] { "pistol", "smg" })
+		Assert.Equal("MP5", LoadoutManager.EquippedWeapon.ItemId);
+		foreach (var weapon in new[] { "USP", "MP5" })
 		{
 			Card(weapon).OnClick();
 			Engine.Run(1f, 1f / 30f);
@@ -57,7 +57,7 @@ public class ArmouryTests : GameTest
 			Assert.Equal(weapon, Hero.GetHero().CurrentWeaponPrefab.name);
 		}
 
-		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		beret.Own();
 		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
 		Object.FindObjectOfType<CostumeMenu>().NextHelmet();
@@ -68,10 +68,10 @@ public class ArmouryTests : GameTest
 		Restart();
 		Boot(12f);
 		OpenArmoury();
-		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.Equal("MP5", LoadoutManager.EquippedWeapon.ItemId);
 		Assert.Equal(1, smg.ItemLevel);
-		Assert.Equal("helmet_beret", LoadoutManager.EquippedHelmet.ItemId);
-		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("DESERT_HELMET", LoadoutManager.EquippedHelmet.ItemId);
+		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 	}
 
@@ -81,27 +81,27 @@ public class ArmouryTests : GameTest
 		Boot(12f);
 		OpenArmoury();
 
-		Card("smg").OnClick();
+		Card("MP5").OnClick();
 		var message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
-		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("smg").WeaponItem.GetLocalisedName()), message.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("MP5").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
 		Engine.Run(1f, 1f / 30f);
-		Card("shotgun").OnClick();
+		Card("SHOTGUN").OnClick();
 		message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
-		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("shotgun").WeaponItem.GetLocalisedName()), message.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("SHOTGUN").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
 		Engine.Run(1f, 1f / 30f);
 
 		// The default pistol (level 1) needs 2 parts and, being standard, 500 coins a part to reach level 2.
 		var pistol = LoadoutManager.EquippedWeapon;
-		Card("pistol").OnClick();
+		Card("USP").OnClick();
 		Engine.Run(1f, 1f / 30f);
 		Assert.False(Popup().buyUpgrade.activeSelf);
 		Assert.True(Popup().lockedUpgrade.activeSelf);
 		pistol.AddParts(2);
 		Popup().Dismiss();
 		Engine.Run(1f, 1f / 30f);
-		Card("pistol").OnClick();
+		Card("USP").OnClick();
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
@@ -132,11 +132,11 @@ public class ArmouryTests : GameTest
 		Object.FindObjectOfType<ArmouryMenu>().ShowCostumeMenu();
 		var menu = Object.FindObjectOfType<CostumeMenu>();
 		var avatar = Object.FindObjectOfType<HeroCostume>();
-		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "kevlar_commando");
+		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "DESERT_KEVLAR");
 
 		menu.NextKevlar();
 		Assert.Same(commando.kevlar, avatar.kevlar);
-		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.True(menu.buyButton.activeSelf);
 		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		Assert.True(gems < commando.price);
@@ -146,12 +146,12 @@ public class ArmouryTests : GameTest
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		menu.BuyItemOnTrial();
 		Assert.True(commando.IsOwned());
-		Assert.Equal("kevlar_commando", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("DESERT_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Equal(0, VirtualCurrencyManager.GetTotal(StatID.CurrencyGems));
 		Assert.False(menu.buyButton.activeSelf);
 
 		// Trying one on and leaving puts the worn one back.
-		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		menu.NextHelmet();
 		Assert.Same(beret.helmet, avatar.helmet);
 		UIMenuManager.GetInstance().PopTransitionMenu();
