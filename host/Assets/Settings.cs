@@ -31,6 +31,8 @@ public static class SettingsAssets
 		c.popups.Add(SettingsPopup("SettingsPopup"));
 		c.popups.Add(SettingsPopup("SettingsPopupInGame"));
 		c.popups.Add(Popup("LanguagePopup", BuildLanguagePopup));
+		// The project's quality levels, the three the game's strings name (ID_QUALITY_LEVEL_0..2).
+		c.processStart.Add(() => Engine.SetQualityNames("Low", "Medium", "High"));
 	}
 
 	static TextAsset Table(string name)

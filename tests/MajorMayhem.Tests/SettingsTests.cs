@@ -16,14 +16,15 @@ public class SettingsTests : GameTest
 	public void QualityAndBatterySaverApplyAndAreRememberedAfterARestart()
 	{
 		Boot(4f);
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.Equal(0.025f, Time.fixedDeltaTime);
 
 		var quality = SettingsToggle<UIGraphicsQualityToggle>();
-		quality.LowerQuality();
-		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.Equal("High", quality.qualityName.text);
+		quality.LowerQuality();
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Assert.Equal("Medium", quality.qualityName.text);
 		var battery = quality.transform.parent.GetComponentInChildren<UIBatterySaverToggle>();
 		Assert.True(battery.saverOff.activeSelf);
 		battery.ToggleBatterySaver();
@@ -35,15 +36,16 @@ public class SettingsTests : GameTest
 		QualitySettings.SetQualityLevel(5);
 		Application.targetFrameRate = -1;
 		Boot(4f);
-		Assert.Equal(2, QualitySettings.GetQualityLevel());
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
 		Assert.True(QualitySettingsManager.BatterySaver);
 		Assert.Equal(30, Application.targetFrameRate);
 		Assert.Equal(0.05f, Time.fixedDeltaTime);
 		Assert.True(SettingsToggle<UIBatterySaverToggle>("SettingsPopupInGame").saverOn.activeSelf);
 
+		// Below High the physics keeps the battery saver's slower step.
 		QualitySettingsManager.ToggleBatterySaver();
 		Assert.Equal(60, Application.targetFrameRate);
-		Assert.Equal(0.025f, Time.fixedDeltaTime);
+		Assert.Equal(0.05f, Time.fixedDeltaTime);
 	}
 
 	[Fact]
@@ -71,19 +73,15 @@ public class SettingsTests : GameTest
 		Assert.Equal(QualitySettings.names.Length - 1, PlayerPrefs.GetInt(PlayerPrefKeys.QUALITY_LEVEL));
 	}
 
+	// The game's frame-rate check acts from quality level 3 up; the project's three levels end at High (2), so a slow
+	// first level is neither flagged nor lowered.
 	[Fact]
-	public void ASlowFirstLevelIsFlaggedOnceAndAFastOneIsNot()
+	public void ASlowFirstLevelAtTheTopQualityIsNotFlagged()
 	{
 		Boot(4f);
 		Engine.Run(21f, 0.045f);
-		Assert.Equal(1, PlayerPrefs.GetInt(PlayerPrefKeys.FRAME_RATE_CHECKED, 0));
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
-
-		Restart();
-		PlayerPrefs.DeleteKey(PlayerPrefKeys.FRAME_RATE_CHECKED);
-		Boot(4f);
-		Engine.Run(21f, 1f / 30f);
 		Assert.False(PlayerPrefs.HasKey(PlayerPrefKeys.FRAME_RATE_CHECKED));
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
 	}
 
 	class RenderProbe : MonoBehaviour

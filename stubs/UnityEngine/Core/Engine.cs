@@ -117,6 +117,11 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
         public static void SetAxis(string axisName, float value) => Input.s_Axes[axisName] = value;
         public static void SetScreen(int width, int height, float dpi) { Screen.s_Width = width; Screen.s_Height = height; Screen.s_Dpi = dpi; }
+        public static void SetQualityNames(params string[] names)
+        {
+            QualitySettings.s_Names = names;
+            QualitySettings.SetQualityLevel(QualitySettings.GetQualityLevel());
+        }
 
         public static void Pause(bool paused)
         {

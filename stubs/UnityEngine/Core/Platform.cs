@@ -115,7 +115,9 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int s_Level = 2;
-        public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        // The project's quality levels (ProjectSettings/QualitySettings.asset): Unity's six defaults unless the host sets them.
+        internal static string[] s_Names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        public static string[] names => (string[])s_Names.Clone();
         public static int GetQualityLevel() => s_Level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_Level = Mathf.Clamp(index, 0, names.Length - 1);
         public static float resolutionScalingFixedDPIFactor { get; set; } = 1f;
