@@ -21,6 +21,12 @@ public static class CombatAssets
 			effect.soundEffects = new SoundEffectDefinition[0];
 			effect.particleEffects = new ParticleSpawnParameters[0];
 			effect.spawnObject = Pooled("ExplosionFlash", 1f);
+			// A blast shakes the hero camera (by its distance and whether it is in view); the effect holds the shake.
+			effect.cameraShake = go.AddComponent<CameraShakeEffect>();
+			effect.cameraShake.amplitude = 1f;
+			effect.cameraShake.frequency = 10f;
+			effect.cameraShake.duration = 0.5f;
+			effect.cameraShake.shakeOnStart = false;
 		});
 		AddWeapons();
 		AddCallouts(c);

@@ -142,16 +142,20 @@ public class HeroTests : LevelTest
 		Assert.True(Vector3.Distance(heroCamera.transform.position, to) < 1f);
 		Assert.True(heroCamera.cameraNode.transform.position.z < to.z - 5f);
 
+		// A grenade fired at a target ahead: its blast (the Explosion effect) shakes the camera.
 		var shake = heroCamera.cameraShake.transform;
 		Assert.Equal(Vector3.zero, shake.localPosition);
-		HeroCamera.ShakeOneshot(1f, 10f, 0.5f);
+		hero.ChangeWeaponFromPrefab(CombatAssets.Weapons[WeaponId.GrenadeLauncher], false);
+		Engine.Run(0.5f, Frame);
+		var target = Target(8f, 1f);
+		Assert.NotNull(Tap(OnScreen(target.transform.position)));
 		var offsets = new List<float>();
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < 45; i++)
 		{
 			Engine.Step(Frame);
 			offsets.Add(shake.localPosition.magnitude);
 		}
-		Assert.Contains(offsets, o => o > 0.1f);
+		Assert.Contains(offsets, o => o > 0.02f);
 		Engine.Run(0.5f, Frame);
 		Assert.Equal(Vector3.zero, shake.localPosition);
 
