@@ -49,6 +49,9 @@ public static class CombatAssets
 			coins.quantity = 3;
 			coins.coinPrefab = Coin;
 			coins.health = health;
+			var onDamaged = go.AddComponent<CoinsOnDamaged>();
+			onDamaged.coinPrefab = Coin;
+			onDamaged.health = health;
 		});
 
 		c.menuScene.Add(() =>
@@ -63,6 +66,17 @@ public static class CombatAssets
 			callout.calloutActiveMenus = new List<UIMenu>();
 		});
 		c.menus.Add(GameAssets.Menu("HUDMenu", AddHudParts));
+	}
+
+	// A fight's shootable crate, placed by the camera rig as the fight's enemies are: shown when the fight starts, hidden
+	// once its wave runs on. Shot, it drops coins for each health point lost and more when destroyed.
+	public static void WaveCrate(Transform fight, Transform rig, Vector3 offset)
+	{
+		var crate = Object.Instantiate(Crate, rig);
+		crate.transform.localPosition = offset;
+		crate.SetActive(false);
+		GameAssets.Add<SequencedShowObject>("SequencedShowObject - Crate", fight).hideObject = crate;
+		GameAssets.Add<SequencedHideObject>("SequencedHideObject - Crate", fight.parent).hideObject = crate;
 	}
 
 	// The score counter, combo counter, coin counter (the coins' tween target) and time-bomb timer of the level HUD.

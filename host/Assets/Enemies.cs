@@ -202,6 +202,7 @@ public static class EnemyAssets
 			{
 				EnemyStep(fight, prefabs[(2 * i + j + level.difficulty) % prefabs.Length], rig, new Vector3(3f + 2f * j, 0f, 6f + 3f * j)).enemyParameters.hasHat = j == 1;
 			}
+			CombatAssets.WaveCrate(fight, rig, new Vector3(6f, 0.5f, 3f));
 		}
 		HostageWave(waves.transform, rig, path);
 		if (level.isBossMission)

@@ -9,24 +9,29 @@ public class PickupTests : CombatTest
 
 	static int CoinsInFlight => Object.FindObjectsOfType<Coin>().Length;
 
+	// A mission's fight shows its crate; the hero's shots at it drop a coin for each health point lost and three when it
+	// breaks, and the coins fly to the counter.
 	[Fact]
-	public void CoinsFromAKillFlyToTheCounterAndAddToTheRunsCoins()
+	public void CoinsFromAShotCrateFlyToTheCounterAndAddToTheRunsCoins()
 	{
-		BootToLevel();
-		UIMenuManager.GetInstance().TransitionToMenu("HUDMenu", UIMenuManager.TransitionType.Forward, UIMenuManager.StackOptions.Clear);
-		var pistol = Equip(WeaponId.Pistol);
-		var crate = Crate(new Vector3(0f, 0f, 15f));
+		StartStoryRun("Ocean01");
+		GameObject crate = null;
+		Assert.True(RunUntil(() => (crate = GameObject.Find("Crate(Clone)")) != null || EnemiesFall(), 30f));
+		var health = crate.GetComponent<Health>();
 		int coins = RunCoins.IntValue;
 
-		Shoot(pistol, crate.transform.position);
-		Shoot(pistol, crate.transform.position);
-		Shoot(pistol, crate.transform.position, settle: 0.4f);
-		Assert.Equal(3, CoinsInFlight);
+		Touches.Press(crate.GetComponent<Collider>());
+		Assert.True(RunUntil(() => CoinsInFlight == 1, 1f));
 		Assert.Equal(coins, RunCoins.IntValue);
-
-		Engine.Run(1f, Frame);
-		Assert.Equal(0, CoinsInFlight);
-		Assert.Equal(coins + 3, RunCoins.IntValue);
+		for (int shot = 0; shot < 5 && health.IsAlive; shot++)
+		{
+			Engine.Run(0.3f, Frame);
+			Touches.Press(crate.GetComponent<Collider>());
+			Engine.Run(0.3f, Frame);
+		}
+		Assert.False(health.IsAlive);
+		Assert.True(RunUntil(() => CoinsInFlight == 0, 2f));
+		Assert.Equal(coins + 2 + 3, RunCoins.IntValue);
 	}
 
 	[Fact]
@@ -35,12 +40,7 @@ public class PickupTests : CombatTest
 		BootToLevel();
 		var pistol = Equip(WeaponId.Pistol);
 		var crate = Crate(new Vector3(0f, 0f, 15f));
-		crate.SetActive(false);
-		var onDamaged = crate.AddComponent<CoinsOnDamaged>();
-		onDamaged.coinsPerHealthPoint = 2;
-		onDamaged.coinPrefab = CombatAssets.Coin;
-		onDamaged.health = crate.GetComponent<Health>();
-		crate.SetActive(true);
+		crate.GetComponent<CoinsOnDamaged>().coinsPerHealthPoint = 2;
 		int coins = RunCoins.IntValue;
 
 		for (int i = 0; i < 3; i++) Shoot(pistol, crate.transform.position);

@@ -15,10 +15,8 @@ public class WeaponOwner : MonoBehaviour
 	}
 }
 
-public abstract class CombatTest : GameTest
+public abstract class CombatTest : LevelTest
 {
-	protected const float Frame = 1f / 30f;
-
 	// Boots the game into the tutorial level as the host does on a first run (a new game), with the level camera the
 	// hero camera holds.
 	protected static void BootToLevel()
