@@ -18,8 +18,9 @@ public static class MotorcycleAssets
 		HeroStates((AnimatorControllerStandIn)HeroAssets.AnimatorController);
 	}
 
-	// Mount (seated on the bike, kinematic) runs into the ride; the dismount trigger leads to the dismount; the fall
-	// after the throw lands when grounded and runs on.
+	// Mount (seated on the bike, kinematic) runs into the ride; a swipe up on the ride (the Jump trigger) jumps the bike
+	// with the hero seated (a jump state, back to the ride), while the other states keep the jump on foot; the dismount
+	// trigger leads to the dismount; the fall after the throw lands when grounded and runs on.
 	static void HeroStates(AnimatorControllerStandIn controller)
 	{
 		var layer = controller.layers[0];
@@ -30,18 +31,21 @@ public static class MotorcycleAssets
 		var fall = State(HeroAnimationStates.Fall);
 		mount.clip.length = dismount.clip.length = 1f;
 		ride.clip.isLooping = fall.clip.isLooping = true;
-		foreach (var state in new[] { mount, ride, dismount })
+		var bikeJump = layer.AddState("MotorcycleJump", 0.6f);
+		foreach (var state in new[] { mount, ride, dismount, bikeJump })
 		{
 			state.AddBehaviour<HeroMovementStateParameters>(p =>
 			{
-				p.triggerState = (HeroAnimationStates)System.Enum.Parse(typeof(HeroAnimationStates), state.name);
+				p.triggerState = state == bikeJump ? HeroAnimationStates.MotorcycleRide : (HeroAnimationStates)System.Enum.Parse(typeof(HeroAnimationStates), state.name);
+				p.jumpState = state == bikeJump;
 				p.movementSpeed = HeroSpeedState.Stopped;
 				p.gameplayState = HeroGamePlayState.Vehicle;
 				p.heroActionState = HeroActionState.None;
 				p.attach = p.isKinematic = p.isRidingVehicleState = true;
 				p.attachedPositionBlendTime = 0.3f;
-				p.canJump = p.canRoll = false;
-				p.canShoot = state == ride;
+				p.canRoll = false;
+				p.canJump = state == ride;
+				p.canShoot = state == ride || state == bikeJump;
 				p.weaponAimState = WeaponAimState.MotorcycleSecondaryArm;
 				p.objectiveTrigger = "";
 			});
@@ -58,6 +62,18 @@ public static class MotorcycleAssets
 		});
 		mount.AddTransition(ride, exitTime: 1f);
 		ride.AddTransition(dismount, HeroAnimationProperty.MotorcycleDismount.ToString());
+		string jump = HeroAnimationProperty.Jump.ToString();
+		var onFoot = layer.anyState.Find(t => t.condition == jump);
+		layer.anyState.Remove(onFoot);
+		foreach (var state in layer.states)
+		{
+			if (state != onFoot.to && state != mount && state != ride && state != dismount && state != bikeJump)
+			{
+				state.transitions.Insert(0, new AnimatorControllerStandIn.Transition { to = onFoot.to, condition = jump, duration = onFoot.duration });
+			}
+		}
+		ride.AddTransition(bikeJump, jump);
+		bikeJump.AddTransition(ride, exitTime: 1f);
 		fall.AddTransition(State(HeroAnimationStates.Land), HeroAnimationProperty.Grounded.ToString());
 	}
 

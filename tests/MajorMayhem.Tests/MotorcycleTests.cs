@@ -1,5 +1,6 @@
 // J30: in a Jungle level the hero mounts the motorcycle at its trigger, rides it with its mounted gun while the world
-// scrolls past, and is thrown off at the dismount trigger while the bike crashes into the water.
+// scrolls past (a swipe up jumps the bike), and is thrown off at the dismount trigger while the bike crashes into the
+// water.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,25 @@ public class MotorcycleTests : LevelTest
 		Engine.Step(Frame);
 		Engine.SetTouches();
 		Assert.True(RunUntil(() => shots > 0, 0.5f));
+
+		// A swipe up jumps the bike with the hero seated: the engine's note goes airborne, the jump sound plays.
+		Engine.Run(0.5f, Frame);
+		var suspension = bike.vehicalSpringPhysics.transform;
+		float ground = suspension.position.y, top = ground;
+		Vector2 swipe = new Vector2(960f, 300f);
+		Engine.SetTouches(new Touch { fingerId = 1, position = swipe, phase = TouchPhase.Began, tapCount = 1 });
+		Engine.Step(Frame);
+		Engine.SetTouches(new Touch { fingerId = 1, position = swipe + new Vector2(0f, 120f), phase = TouchPhase.Ended, deltaPosition = new Vector2(0f, 120f), tapCount = 1 });
+		Engine.Step(Frame);
+		Engine.SetTouches();
+		Engine.Step(Frame);
+		Assert.False(bike.engineAudio.Grounded);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip == bike.jumpSound && a.isPlaying);
+		Assert.False(RunUntil(() => { top = Mathf.Max(top, suspension.position.y); return false; }, 1f));
+		Assert.True(top > ground + 0.3f);
+		Assert.True(bike.engineAudio.Grounded);
+		Assert.Equal(HeroGamePlayState.Vehicle, hero.GamePlayState);
+		Assert.True((hero.transform.position - bike.heroMovementTrigger.attachPoint.position).magnitude < 0.1f);
 
 		Assert.True(RunUntil(() => hero.GamePlayState == HeroGamePlayState.RunNGun, MotorcycleAssets.RideSeconds + 5f));
 		Assert.NotSame(bike.mountedWeapon, hero.Weapon);
