@@ -1,5 +1,6 @@
 // The host's scene builders for scene 0 (splash, with the persistent managers that InitialisationController spawns)
-// and scene 1 (the menus: the main UIMenuManager with its menus and the popup manager with its popups, and the input).
+// and scene 1 (the menus: the main UIMenuManager with its menus and the popup manager with its popups, the input and
+// the UIFlowController).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -97,6 +98,24 @@ public static partial class GameAssets
 		elements.disabledUILayer = LayerMask.GetMask("Disabled");
 		elements.priorityLayers = new LayerMask[] { LayerMask.GetMask("UIPopup"), LayerMask.GetMask("UIOverlay"), LayerMask.GetMask("UI") };
 		elements.uiMenuManager = manager;
+
+		// The flow controller's instant transition (a menu shown without its transition) flashes over the menus.
+		var flow = Add<UIFlowController>("UIFlowController", root.transform);
+		flow.instantTransitionEffect = Prefab("InstantTransitionEffect", go =>
+		{
+			var effect = go.AddComponent<EffectDefinition>();
+			effect.soundEffects = new SoundEffectDefinition[0];
+			effect.particleEffects = new ParticleSpawnParameters[0];
+			effect.spawnObject = Prefab("InstantTransitionFlash", flash =>
+			{
+				flash.layer = LayerMask.NameToLayer("UIOverlay");
+				flash.AddComponent<MeshRenderer>();
+				var recycler = flash.AddComponent<RecycleObject>();
+				recycler.onEmitterLifetime = recycler.onSoundEnd = false;
+				recycler.onTimeout = true;
+				recycler.timeout = 0.3f;
+			});
+		}).GetComponent<EffectDefinition>();
 	}
 
 	// A UIMenu prefab named after its menu, with on/off transitions of the given length for each transition type.
