@@ -30,7 +30,7 @@ public abstract class LevelTest : GameTest
 
 	protected static string ActiveScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-	// Frames at 30 fps, the rate a phone keeps (slower frames make the game offer lower quality settings).
+	// Frames at 30 fps, the rate a phone keeps.
 	protected const float Frame = 1f / 30f;
 
 	protected static bool RunUntil(Func<bool> done, float seconds) => Engine.RunUntil(done, seconds, Frame);
