@@ -35,7 +35,8 @@ public class SdkTests : GameTest
 		Assert.Equal("MainMenu", CurrentMenu());
 		Assert.False(ZenteBex.VeldeDex.Account.AllowInGame);
 
-		privacy.Toggle();
+		Touches.Press(privacy.transform.Find("AgreementTickBox"));
+		Assert.True(privacy.select.activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("CHECK_AGREEMENT"));
 		PressStart();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
@@ -47,7 +48,7 @@ public class SdkTests : GameTest
 	public void UsedUpPlaytimeOrClosedOfflineSignInRefusesAndRunningOutWhilePlayingQuits()
 	{
 		BootToMainMenu();
-		Object.FindObjectOfType<PrivacyHelpers>().Toggle();
+		Touches.Press(Object.FindObjectOfType<PrivacyHelpers>().transform.Find("AgreementTickBox"));
 
 		PlayerPrefs.SetInt(Yodo1U3dImpubicProtect.PlayedKey, Yodo1U3dImpubicProtect.GuestAllowanceSeconds);
 		PressStart();
@@ -71,8 +72,9 @@ public class SdkTests : GameTest
 			Yodo1U3dUtils.OnlineParams.Remove("OFFLINE_ENTER_GAME_SWITCH");
 		}
 
-		UIFlowController.ShowMainMenu();
+		Touches.Press(UIMenuManager.GetInstance().GetMenu("ArmouryMenu").transform.Find("BackButton"));
 		Engine.Run(3f, 1f / 30f);
+		Assert.Equal("MainMenu", CurrentMenu());
 		PlayerPrefs.SetInt(Yodo1U3dImpubicProtect.PlayedKey, Yodo1U3dImpubicProtect.GuestAllowanceSeconds - 5);
 		PressStart();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
