@@ -39,7 +39,7 @@ static class LoadoutAssets
 				var rarity = go.AddComponent<RarityGraphicDefinition>();
 				rarity.iconMaterial = Mat("RarityIcon" + tier);
 				rarity.textGradient = new VertexGradient(Color.white);
-				rarity.stringID = "ID_RARITY_" + tier;
+				rarity.stringID = "ID_" + tier;
 				rarity.pluralID = "PLURAL_RARITY_" + tier;
 			}).GetComponent<RarityGraphicDefinition>();
 		}

@@ -50,7 +50,7 @@ static class SurvivalAssets
 		{
 			var definition = GameAssets.Add<RarityGraphicDefinition>(rarities[i].ToString(), settings.transform);
 			definition.textGradient = new VertexGradient(Color.Lerp(Color.white, Color.magenta, i * 0.25f));
-			definition.stringID = "ID_RARITY_" + rarities[i].ToString().ToUpper();
+			definition.stringID = "ID_" + rarities[i].ToString().ToUpper();
 			settings.graphicDefinitions[i] = definition;
 		}
 		settings.greyScale = new VertexGradient(Color.grey);
