@@ -33,6 +33,8 @@ public static class SettingsAssets
 		c.popups.Add(SettingsPopup("SettingsPopupInGame"));
 		c.popups.Add(MenuAssets.SimplePopup("LanguagePopup", BuildLanguagePopup));
 		c.popups.Add(MenuAssets.SimplePopup("AccountPopup", (go, content) => { }));
+		// The project's quality levels, the three the game's strings name (ID_QUALITY_LEVEL_0..2).
+		c.processStart.Add(() => Engine.SetQualityNames("Low", "Medium", "High"));
 	}
 
 	static TextAsset Table(string name)

@@ -40,13 +40,13 @@ public class ArmouryTests : GameTest
 		OpenArmoury();
 		Assert.Equal("ArmouryMenu", CurrentMenu());
 		Assert.Equal(8, Object.FindObjectsOfType<InventoryItemCarouselElement>().Length);
-		Assert.Equal("pistol", LoadoutManager.EquippedWeapon.ItemId);
-		Assert.True(Card("pistol").menuElement.InFocus);
+		Assert.Equal("USP", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.True(Card("USP").menuElement.InFocus);
 
-		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "smg");
+		var smg = LoadoutManager.weaponItems.Single(w => w.ItemId == "MP5");
 		smg.AddParts(1);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 2000, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		Touches.Press(Card("smg").transform.Find("Tap"));
+		Touches.Press(Card("MP5").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		Touches.Press(Popup().buyUpgrade.transform);
@@ -54,8 +54,8 @@ public class ArmouryTests : GameTest
 		Assert.Null(Popup());
 		Assert.Equal(1, smg.ItemLevel);
 		Assert.Equal(1500, Coins);
-		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
-		foreach (var weapon in new[] { "pistol", "smg" })
+		Assert.Equal("MP5", LoadoutManager.EquippedWeapon.ItemId);
+		foreach (var weapon in new[] { "USP", "MP5" })
 		{
 			Touches.Press(Card(weapon).transform.Find("Tap"));
 			Engine.Run(1f, 1f / 30f);
@@ -68,11 +68,11 @@ public class ArmouryTests : GameTest
 		// A finger drags the list up to the cards below.
 		var list = Object.FindObjectOfType<ArmouryMenu>().scrollingMenu.dragScroll.contents;
 		float top = list.localPosition.y;
-		Touches.Drag(Card("shotgun").transform.position, Card("shotgun").transform.position + Vector3.up * 3f);
+		Touches.Drag(Card("SHOTGUN").transform.position, Card("SHOTGUN").transform.position + Vector3.up * 3f);
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(list.localPosition.y > top);
 
-		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		beret.Own();
 		Press("CostumeButton");
 		Press("NextHelmetButton");
@@ -83,10 +83,10 @@ public class ArmouryTests : GameTest
 		Restart();
 		Boot(12f);
 		OpenArmoury();
-		Assert.Equal("smg", LoadoutManager.EquippedWeapon.ItemId);
+		Assert.Equal("MP5", LoadoutManager.EquippedWeapon.ItemId);
 		Assert.Equal(1, smg.ItemLevel);
-		Assert.Equal("helmet_beret", LoadoutManager.EquippedHelmet.ItemId);
-		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("DESERT_HELMET", LoadoutManager.EquippedHelmet.ItemId);
+		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 
 		Press("SettingsButton");
@@ -99,20 +99,20 @@ public class ArmouryTests : GameTest
 		Boot(12f);
 		OpenArmoury();
 
-		Touches.Press(Card("smg").transform.Find("Tap"));
+		Touches.Press(Card("MP5").transform.Find("Tap"));
 		var message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
-		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("smg").WeaponItem.GetLocalisedName()), message.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_FIND_WEAPON_BLUEPRINT", Card("MP5").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
 		Engine.Run(1f, 1f / 30f);
-		Touches.Press(Card("shotgun").transform.Find("Tap"));
+		Touches.Press(Card("SHOTGUN").transform.Find("Tap"));
 		message = UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<GenericPopup>();
-		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("shotgun").WeaponItem.GetLocalisedName()), message.info.text);
+		Assert.Equal(LocalisationManager.GetLocalisedString("ID_UNLOCK_WEAPON_BLUEPRINT", LevelController.GetLevelDefinition("Ocean03").GetLocalisedWorldName(), Card("SHOTGUN").WeaponItem.GetLocalisedName()), message.info.text);
 		message.Dismiss();
 		Engine.Run(1f, 1f / 30f);
 
 		// The default pistol (level 1) needs 2 parts and, being standard, 500 coins a part to reach level 2.
 		var pistol = LoadoutManager.EquippedWeapon;
-		Touches.Press(Card("pistol").transform.Find("Tap"));
+		Touches.Press(Card("USP").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.False(Popup().buyUpgrade.activeSelf);
 		Assert.True(Popup().lockedUpgrade.activeSelf);
@@ -121,7 +121,7 @@ public class ArmouryTests : GameTest
 		pistol.AddParts(2);
 		Touches.Press(Popup().transform.Find("DismissButton"));
 		Engine.Run(1f, 1f / 30f);
-		Touches.Press(Card("pistol").transform.Find("Tap"));
+		Touches.Press(Card("USP").transform.Find("Tap"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.True(Popup().buyUpgrade.activeSelf);
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyCoins, 999, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
@@ -152,11 +152,11 @@ public class ArmouryTests : GameTest
 		Press("CostumeButton");
 		var menu = Object.FindObjectOfType<CostumeMenu>();
 		var avatar = Object.FindObjectOfType<HeroCostume>();
-		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "kevlar_commando");
+		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "DESERT_KEVLAR");
 
 		Press("NextKevlarButton");
 		Assert.Same(commando.kevlar, avatar.kevlar);
-		Assert.Equal("kevlar_default", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.True(menu.buyButton.activeSelf);
 		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		Assert.True(gems < commando.price);
@@ -169,12 +169,12 @@ public class ArmouryTests : GameTest
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
 		Press("BuyButton");
 		Assert.True(commando.IsOwned());
-		Assert.Equal("kevlar_commando", LoadoutManager.EquippedKevlar.ItemId);
+		Assert.Equal("DESERT_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Equal(0, VirtualCurrencyManager.GetTotal(StatID.CurrencyGems));
 		Assert.False(menu.buyButton.activeSelf);
 
 		// Trying one on and leaving puts the worn one back.
-		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "helmet_beret");
+		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		Press("NextHelmetButton");
 		Assert.Same(beret.helmet, avatar.helmet);
 		Press("BackButton");

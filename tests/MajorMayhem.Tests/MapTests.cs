@@ -150,7 +150,10 @@ public class MapTests : StoreGameTest
 		// Back in the armoury and on to the map again, the map shows survival mode open (6 medals or more).
 		Press("BackButton");
 		Assert.Equal("ArmouryMenu", CurrentMenu());
-		Press("PlayButton");
+		// Play shows the map at once, flashing the flow controller's instant transition.
+		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find("PlayButton"));
+		Assert.NotNull(GameObject.Find("InstantTransitionFlash(Clone)"));
+		Engine.Run(1f, 1f / 30f);
 		Assert.Equal("LevelMapMenu", CurrentMenu());
 		Press("SurvivalButton/Unlocked/SurvivalModeButton");
 		Assert.Equal("SurvivalMenu", CurrentMenu());
