@@ -60,6 +60,34 @@ public class HostageTests : EnemyTest
 		Assert.False(wave.Ended);
 	}
 
+	// The hostage lesson has the fight of a shot hostage come again (HostageTutorial): a player quick to down the captors
+	// frees the new hostage as the shot one's body is cleared (2 s after its death), and the rescue still drops its pickup.
+	[Fact]
+	public void ARepeatedFightsHostageFreedAsTheShotOnesBodyIsClearedDropsItsPickup()
+	{
+		StartRunning();
+		var wave = HostageWave();
+		var shot = Held();
+		var fight = wave.GetComponentInChildren<SequencedHostage>().ParentSequence;
+		fight.repeat = true;
+		float killedAt = 0f;
+		shot.onKilled += () => killedAt = Time.time;
+		Assert.True(ShootAt(shot.shootables[0], () => !shot.IsAlive));
+		var guard = Guard(wave);
+		Assert.True(ShootAt(guard.shootables[1], () => !guard.IsAlive));
+		fight.repeat = false;
+		Assert.True(RunUntil(() => Held() != null && Guard(wave) is Enemy next && next != guard && next.updateState == Enemy.EnemyUpdateState.Enabled, 1f));
+		var hostage = Held();
+		guard = Guard(wave);
+		// The new captor falls 1.5 s after the hostage died: the rescue's pickup is due after the body is cleared.
+		Engine.Run(killedAt + 1.5f - Time.time, Frame);
+		Assert.True(ShootAt(guard.shootables[1], () => !guard.IsAlive));
+		Assert.True(RunUntil(() => hostage.IsRescued, 1f));
+		Assert.True(shot.gameObject.activeSelf);
+		Assert.True(RunUntil(() => !shot.gameObject.activeSelf, 1f));
+		Assert.True(RunUntil(() => Object.FindObjectsOfType<CoinsPickup>().Any(p => p.gameObject.activeInHierarchy), 1f));
+	}
+
 	// The game mode's armour drop: a hero missing armour gets an armour pickup from a rescued hostage, up to the mode's
 	// limit per level; after that, and with full armour, hostages drop their bonus pickup.
 	[Fact]

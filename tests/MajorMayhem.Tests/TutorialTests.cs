@@ -216,7 +216,7 @@ public class TutorialTests : LevelTest
 		Assert.True(RunUntil(() => { TapAt(hostage.shootables[0].Collider.bounds.center); return Says("ID_TUTORIAL_HOSTAGE_DEAD"); }, 3f));
 		Assert.Equal(0f, Time.timeScale);
 		Dismiss("ID_TUTORIAL_HOSTAGE_DEAD");
-		// The dead hostage's body is cleared (its step hears of it) before the player downs the captor and the wave repeats.
+		// The dead hostage's body is cleared before the player downs the captor and the wave repeats.
 		Assert.True(RunUntil(() => !hostage.gameObject.activeSelf, 3f));
 		Assert.True(RunUntil(() => { TapAt(Head(captor)); return !captor.IsAlive; }, 3f));
 

@@ -211,6 +211,7 @@ public class SequencedHostage : LevelSequence
 
         instance.onKilled -=OnKilled;
         instance.onRescued -=OnRescued;
+        instance.onDestroyed -=OnInstanceDestroyed;
         instance.transform.parent = null;
 
         Progress( ProgressionEvent.OnKilled );
