@@ -85,6 +85,8 @@ public static class EnemyAssets
 			jetpack.Rigidbody = enemy.Rigidbody;
 			jetpack.explosionEffect = CombatAssets.Explosion;
 			jetpack.jetpackLoop = CombatAssets.SoundDefinition(enemy.gameObject, "JetpackLoop");
+			// A loop sound: it plays again in the frame it last played (the pool enables each enemy it pre-allocates twice in one frame).
+			jetpack.jetpackLoop.loop = true;
 			jetpack.deathLaunch = CombatAssets.SoundDefinition(enemy.gameObject, "JetpackLaunch");
 		});
 		RandomHenchman = EnemyPrefab("RandomHenchman", 2f, shoot, (enemy, launcher) =>
