@@ -720,9 +720,11 @@ public static class EnemyAssets
 		hostage.Animator.runtimeAnimatorController = controller;
 		hostage.hostageRenderer = model.AddComponent<MeshRenderer>();
 		hostage.rescuedRenderer = GameAssets.Add<MeshRenderer>("Rocket", model.transform);
-		hostage.launchSmoke = GameAssets.Add<SharedParticleEmitter>("LaunchSmoke", model.transform);
-		hostage.rocketTrail = GameAssets.Add<SharedParticleEmitter>("RocketTrail", model.transform);
+		hostage.launchSmoke = LoadoutAssets.Defaults(GameAssets.Add<SharedParticleEmitter>("LaunchSmoke", model.transform));
+		hostage.rocketTrail = LoadoutAssets.Defaults(GameAssets.Add<SharedParticleEmitter>("RocketTrail", model.transform));
 		hostage.launchSmoke.emitOnStart = hostage.launchSmoke.emitOnEnable = hostage.rocketTrail.emitOnStart = hostage.rocketTrail.emitOnEnable = false;
+		hostage.launchSmoke.particleSystemPrefab = ProgressAssets.SharedParticles("LaunchSmoke");
+		hostage.rocketTrail.particleSystemPrefab = ProgressAssets.SharedParticles("RocketTrail");
 		hostage.heroTrackingNode = GameAssets.Object("Facing", model.transform).transform;
 
 		var body = GameAssets.Object("Body", GameAssets.Object("RagdollParent", go.transform).transform);
