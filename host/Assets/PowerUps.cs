@@ -59,6 +59,11 @@ public static class PowerUpAssets
 			var weapon = WeaponOn(go, 1, 1f, grenadeWeapon.projectile, blast, ImpactType.Explosion, 5f, 10f);
 			weapon.triggerType = TriggerType.TriggerReleased;
 			weapon.weaponId = WeaponId.GrenadeLauncher;
+			// The grenade the hand holds (Hero.ActivateGrenade parents it to the hand), with the point it leaves from; the
+			// hand's throw carries it, it is not turned to the target as a gun is (the throw destroys it in that late update).
+			weapon.primaryAttachment = GameAssets.Object("Grenade", go.transform).transform;
+			weapon.muzzel.SetParent(weapon.primaryAttachment, false);
+			weapon.lookAtTarget = false;
 		}).GetComponent<Weapon>();
 		Grenade = PowerUpPrefab("Grenade", 20f, go =>
 		{
