@@ -21,6 +21,8 @@ public static class TutorialAssets
 		{
 			continueMenu.GetComponent<ContinueMenu>().bubblePrefab = Bubble;
 		}
+		// The hero prefab's bubble, for the automatic weapon hint (Hero.AutomaticWeaponTutorial).
+		HeroAssets.Prefab.GetComponent<Hero>().tutorialPopup = Bubble;
 		c.levelScene.Add(BuildTutorials);
 		// The HUD's cover indicators that the danger shot tutorial shows (each hides itself when the HUD is made).
 		var hud = c.menus.Find(m => m.name == "HUDMenu");
