@@ -97,6 +97,8 @@ public static partial class GameAssets
 		elements.disabledUILayer = LayerMask.GetMask("Disabled");
 		elements.priorityLayers = new LayerMask[] { LayerMask.GetMask("UIPopup"), LayerMask.GetMask("UIOverlay"), LayerMask.GetMask("UI") };
 		elements.uiMenuManager = manager;
+
+		CombatAssets.ActionCallout(root.transform);
 	}
 
 	// A UIMenu prefab named after its menu, with on/off transitions of the given length for each transition type.

@@ -1,6 +1,6 @@
 // The host's combat assets (J8, J12, J14): the hero's weapon prefabs (Weapon with its projectile and warhead), the
 // pooled effects, a shootable crate prop, coins and pickups, the callout prefabs of CalloutManager, the managers the
-// boot spawns (LayerManager, CalloutManager), the action callout of the menu scene and the score, combo and coin parts
+// boot spawns (LayerManager, CalloutManager), the action callout of the persistent UI and the score, combo and coin parts
 // of the in-level HUD ("HUDMenu"). Other areas take their prefabs from the public fields: the armoury's WeaponItems
 // take Weapons[id] as weaponPrefab, hostages drop CoinsPickup / ArmourPickup, enemies and props use Coin and Explosion.
 using System.Collections.Generic;
@@ -45,18 +45,21 @@ public static class CombatAssets
 			coins.health = health;
 		});
 
-		c.menuScene.Add(() =>
-		{
-			var callout = GameAssets.Add<ActionCallout>("ActionCallout");
-			callout.textMeshPro = GameAssets.Text("Text", callout.transform);
-			callout.subtitleText = GameAssets.Text("Subtitle", callout.transform);
-			callout.backgroundRenderer = GameAssets.Add<MeshRenderer>("Background", callout.transform);
-			callout.onAnimation = GameAssets.Clip("ActionCalloutOn", 0.25f);
-			callout.offAnimation = GameAssets.Clip("ActionCalloutOff", 0.25f);
-			callout.animator = GameAssets.AnimatorWith(callout.gameObject, callout.onAnimation, callout.offAnimation);
-			callout.calloutActiveMenus = new List<UIMenu>();
-		});
 		c.menus.Add(GameAssets.Menu("HUDMenu", AddHudParts));
+	}
+
+	// The action callout (level titles, RELOAD): part of the persistent UI, after its menu manager, so it lives on into
+	// the levels whose events it hears.
+	public static void ActionCallout(Transform ui)
+	{
+		var callout = GameAssets.Add<ActionCallout>("ActionCallout", ui);
+		callout.textMeshPro = GameAssets.Text("Text", callout.transform);
+		callout.subtitleText = GameAssets.Text("Subtitle", callout.transform);
+		callout.backgroundRenderer = GameAssets.Add<MeshRenderer>("Background", callout.transform);
+		callout.onAnimation = GameAssets.Clip("ActionCalloutOn", 0.25f);
+		callout.offAnimation = GameAssets.Clip("ActionCalloutOff", 0.25f);
+		callout.animator = GameAssets.AnimatorWith(callout.gameObject, callout.onAnimation, callout.offAnimation);
+		callout.calloutActiveMenus = new List<UIMenu>();
 	}
 
 	// The score counter, combo counter, coin counter (the coins' tween target) and time-bomb timer of the level HUD.
