@@ -62,6 +62,8 @@ public class StoryRunTests : LevelTest
 		LevelDefinition level = LevelController.CurrentLevel;
 		Assert.True(RunUntil(InHud, 3f));
 		Assert.Equal(HeroGamePlayState.RunNGun, Hero.GetHero().GamePlayState);
+		// The run's first combo multiplies from 1, as every later one does.
+		Assert.Equal(1f, StatCounter.GetStatCounter(StatID.ComboMultiplier).FloatValue);
 		int coins = VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins), gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		ScoreCounter.AddScore(30000);
 		StatCounter.GetStatCounter(StatID.ModeRunCoins).IntValue = 120;

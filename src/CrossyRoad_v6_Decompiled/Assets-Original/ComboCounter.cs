@@ -78,7 +78,7 @@ public class ComboCounter : MonoBehaviour
 		comboDuration = StatCounter.GetStatCounter(StatID.ComboDuration);
 		instance.Animator.Play(comboTallyHash, 0, 1f);
 		ResetCombo();
-		LevelController.onLevelRestart += OnResartLevel;
+		LevelController.onLevelReset += OnResartLevel;
 		duration = comboTimeoutPulse.Duration();
 	}
 
