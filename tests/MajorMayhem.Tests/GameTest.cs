@@ -1,6 +1,7 @@
 // Shared set-up for the tests: each test starts from a fresh engine stand-in with its own empty data folder, and
 // the game's scenes registered as the host registers them. The engine is global, so tests run one at a time.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,6 +15,8 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "majormayhem-tests", Guid.NewGuid().ToString("N"));
+	// The exceptions the player loop logged (and went on from, as Unity does) while a level was played; any fails the test.
+	readonly List<string> levelExceptions = new List<string>();
 
 	protected GameTest()
 	{
@@ -24,6 +27,15 @@ public abstract class GameTest : IDisposable
 		Engine.DataPath = dataPath;
 		Engine.ReloadPlayerPrefs();
 		GameAssets.RegisterScenes();
+		Application.logMessageReceived += OnLog;
+	}
+
+	void OnLog(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex > (int)Scene.ArmouryScene)
+		{
+			levelExceptions.Add(message + "\n" + stackTrace);
+		}
 	}
 
 	// Starts the game the way the host does, from scene 0, and runs it for the given time.
@@ -75,7 +87,9 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
+		Application.logMessageReceived -= OnLog;
 		Engine.Reset();
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+		Assert.True(levelExceptions.Count == 0, string.Join("\n", levelExceptions));
 	}
 }

@@ -19,9 +19,12 @@ public class HeroTests : LevelTest
 	Shootable Target(float ahead, float height = 1.5f)
 	{
 		var go = new GameObject("Target", typeof(BoxCollider));
+		go.SetActive(false);
 		go.transform.position = hero.transform.position + new Vector3(ahead, height, 0f);
 		go.AddComponent<Health>().maxHealth = 1000f;
-		return go.AddComponent<Shootable>();
+		var shootable = go.AddComponent<Shootable>();
+		go.SetActive(true);
+		return shootable;
 	}
 
 	static Vector2 OnScreen(Vector3 world) => HeroCamera.Instance.cameraNode.WorldToScreenPoint(world);
