@@ -123,6 +123,8 @@ public static partial class GameAssets
 				recycler.timeout = 0.3f;
 			});
 		}).GetComponent<EffectDefinition>();
+
+		CombatAssets.ActionCallout(root.transform);
 	}
 
 	// A UIMenu prefab named after its menu, with on/off transitions of the given length for each transition type.

@@ -85,6 +85,8 @@ public static class EnemyAssets
 			jetpack.Rigidbody = enemy.Rigidbody;
 			jetpack.explosionEffect = CombatAssets.Explosion;
 			jetpack.jetpackLoop = CombatAssets.SoundDefinition(enemy.gameObject, "JetpackLoop");
+			// A loop sound: it plays again in the frame it last played (the pool enables each enemy it pre-allocates twice in one frame).
+			jetpack.jetpackLoop.loop = true;
 			jetpack.deathLaunch = CombatAssets.SoundDefinition(enemy.gameObject, "JetpackLaunch");
 		});
 		RandomHenchman = EnemyPrefab("RandomHenchman", 2f, shoot, (enemy, launcher) =>
@@ -719,9 +721,11 @@ public static class EnemyAssets
 		hostage.Animator.runtimeAnimatorController = controller;
 		hostage.hostageRenderer = model.AddComponent<MeshRenderer>();
 		hostage.rescuedRenderer = GameAssets.Add<MeshRenderer>("Rocket", model.transform);
-		hostage.launchSmoke = GameAssets.Add<SharedParticleEmitter>("LaunchSmoke", model.transform);
-		hostage.rocketTrail = GameAssets.Add<SharedParticleEmitter>("RocketTrail", model.transform);
+		hostage.launchSmoke = LoadoutAssets.Defaults(GameAssets.Add<SharedParticleEmitter>("LaunchSmoke", model.transform));
+		hostage.rocketTrail = LoadoutAssets.Defaults(GameAssets.Add<SharedParticleEmitter>("RocketTrail", model.transform));
 		hostage.launchSmoke.emitOnStart = hostage.launchSmoke.emitOnEnable = hostage.rocketTrail.emitOnStart = hostage.rocketTrail.emitOnEnable = false;
+		hostage.launchSmoke.particleSystemPrefab = ProgressAssets.SharedParticles("LaunchSmoke");
+		hostage.rocketTrail.particleSystemPrefab = ProgressAssets.SharedParticles("RocketTrail");
 		hostage.heroTrackingNode = GameAssets.Object("Facing", model.transform).transform;
 
 		var body = GameAssets.Object("Body", GameAssets.Object("RagdollParent", go.transform).transform);
