@@ -1,6 +1,7 @@
 // J7: touches fed through the engine drive the hero: taps aim (with auto-aim) and fire, an empty clip reloads, swipes
 // jump and roll; the hero follows the level's path and the hero camera follows and shakes.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -158,9 +159,8 @@ public class HeroTests : LevelTest
 			Engine.Step(Frame);
 			offsets.Add(shake.localPosition.magnitude);
 		}
-		Assert.Contains(offsets, o => o > 0.02f);
-		Engine.Run(0.5f, Frame);
-		Assert.Equal(Vector3.zero, shake.localPosition);
+		// The shake comes to rest (the enemies' blasts of the first fight may shake it again afterwards).
+		Assert.Contains(offsets.SkipWhile(o => o <= 0.02f), o => o < 0.001f);
 
 		var focus = heroCamera.GetComponentInChildren<CameraFocusMoment>().transform;
 		var subject = new GameObject("Subject").transform;

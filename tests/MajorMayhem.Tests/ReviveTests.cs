@@ -49,8 +49,9 @@ public class ReviveTests : HeroLevelTest
 		var robo = hero.GetComponentInChildren<RoboMayhem>();
 		Engine.Run(robo.duration - 1f, Frame);
 		Assert.True(Armour.Invincible);
-		Engine.Run(1.5f, Frame);
-		Assert.False(Armour.Invincible || Wears(ArmourPieceId.RoboMayhem));
+		// Checked as it ends: the first fight's enemies may hit the hero from then on.
+		Assert.True(RunUntil(() => !Armour.Invincible, 1.5f));
+		Assert.False(Wears(ArmourPieceId.RoboMayhem));
 		Assert.True(Armour.FullArmour);
 	}
 
