@@ -109,9 +109,9 @@ public static class CombatAssets
 		coins.target = CoinTweenTarget.TweenTarget.HudCoins;
 		coins.transform.localPosition = new Vector3(-4f, 3f, 20f);
 
-		// The time-bomb timer in the top left corner, clear of the play area the hero's taps aim at.
+		// The time-bomb timer at the top right, beside the pause button, clear of the play area the hero's taps aim at.
 		var timer = GameAssets.Add<TimeBombTimer>("TimeBombTimer", hud.transform);
-		timer.transform.localPosition = new Vector3(-7f, 4f, 0f);
+		timer.transform.localPosition = new Vector3(5.5f, 4f, 0f);
 		timer.gameObject.layer = LayerMask.NameToLayer("UI");
 		timer.uiElement = timer.gameObject.AddComponent<UIElement>();
 		timer.uiElement.transitions = new UIElement.UIElementTransition[0];
