@@ -69,11 +69,14 @@ public static partial class GameAssets
 		manager.mainUIMenuManager = true;
 		manager.hideAllOnStart = true;
 		// The map menu sits in the UI prefab (not instanced from its own), so the input holds the map camera: saved hidden, the
-		// map has no camera that a tag could find at the scene's post-load.
+		// map has no camera that a tag could find at the scene's post-load. So do the level HUDs, the menus the action callout
+		// stays on.
 		var map = Assets.menus.Find(m => m.name == "LevelMapMenu");
-		map.transform.SetParent(manager.transform, false);
-		manager.menusPrefabs = Assets.menus.Where(m => m != map).ToArray();
-		manager.menus = new[] { map.GetComponent<UIMenu>() };
+		var huds = Assets.menus.Where(m => m.name == "HUDSimpleMenu" || m.name == "HUDMenu").Select(m => m.GetComponent<UIMenu>()).ToList();
+		var held = huds.Select(m => m.gameObject).Prepend(map).ToList();
+		held.ForEach(m => m.transform.SetParent(manager.transform, false));
+		manager.menusPrefabs = Assets.menus.Except(held).ToArray();
+		manager.menus = held.Select(m => m.GetComponent<UIMenu>()).ToArray();
 		manager.menuTransform = manager.transform;
 		manager.AudioSource = manager.gameObject.AddComponent<AudioSource>();
 		manager.mainUICamera = uiCamera;
@@ -124,7 +127,7 @@ public static partial class GameAssets
 			});
 		}).GetComponent<EffectDefinition>();
 
-		CombatAssets.ActionCallout(root.transform);
+		CombatAssets.ActionCallout(root.transform, huds);
 	}
 
 	// A UIMenu prefab named after its menu, with on/off transitions of the given length for each transition type.

@@ -69,8 +69,8 @@ public static class CombatAssets
 	}
 
 	// The action callout (level titles, RELOAD): part of the persistent UI, after its menu manager, so it lives on into
-	// the levels whose events it hears.
-	public static void ActionCallout(Transform ui)
+	// the levels whose events it hears. It stays up while the level HUDs change, and goes when another menu comes up.
+	public static void ActionCallout(Transform ui, List<UIMenu> huds)
 	{
 		var callout = GameAssets.Add<ActionCallout>("ActionCallout", ui);
 		callout.textMeshPro = GameAssets.Text("Text", callout.transform);
@@ -79,7 +79,7 @@ public static class CombatAssets
 		callout.onAnimation = GameAssets.Clip("ActionCalloutOn", 0.25f);
 		callout.offAnimation = GameAssets.Clip("ActionCalloutOff", 0.25f);
 		callout.animator = GameAssets.AnimatorWith(callout.gameObject, callout.onAnimation, callout.offAnimation);
-		callout.calloutActiveMenus = new List<UIMenu>();
+		callout.calloutActiveMenus = huds;
 	}
 
 	// The score counter, combo counter, coin counter (the coins' tween target) and time-bomb timer of the level HUD.

@@ -115,4 +115,30 @@ public class ScoreTests : CombatTest
 		Assert.False(ComboCounter.IsComboActive());
 		Assert.Equal(4, Score.IntValue);
 	}
+
+	[Fact]
+	public void TheLevelsTitleCalloutStaysItsReadTimeThroughTheHudsChangeAndGoesWithThePauseMenu()
+	{
+		StartStoryRun("Ocean01");
+		var callout = Object.FindObjectOfType<ActionCallout>();
+		bool Up() => callout.gameObject.layer == LayerManager.uiLayer;
+		Assert.True(RunUntil(Up, 1f));
+		Assert.Equal(LevelController.CurrentLevel.GetLocalisedLevelName(), callout.textMeshPro.text);
+		float shown = Time.realtimeSinceStartup;
+		Assert.True(RunUntil(() => !Up(), 6f));
+		// Its on-animation, read time and the title's extra two seconds, then its off-animation.
+		Assert.InRange(Time.realtimeSinceStartup - shown, 3.4f, 3.7f);
+
+		// A callout that waits to be dismissed stays while the HUD changes, and goes when the pause menu comes up.
+		Assert.True(RunUntil(InHud, 3f));
+		ActionCallout.DisplayText(ActionCalloutText.Action, false);
+		foreach (var hud in new[] { "HUDSimpleMenu", "HUDMenu" })
+		{
+			UIMenuManager.GetInstance().TransitionToMenu(hud, UIMenuManager.TransitionType.Forward, UIMenuManager.StackOptions.Clear);
+			Engine.Run(1f, Frame);
+			Assert.True(Up());
+		}
+		Touches.Press(GameObject.Find("PauseButton").transform);
+		Assert.True(RunUntil(() => !Up(), 1f));
+	}
 }

@@ -50,7 +50,7 @@ public class ActionCallout : MonoBehaviour
 		UIMenuManager.GetInstance().onUIMenuChanged += OnMenuChanged;
 	}
 
-	void OnMenuChanged(UIMenu oldMenu, UIMenu newMenu)
+	void OnMenuChanged(UIMenu newMenu, UIMenu oldMenu)
 	{
 		if (!calloutActiveMenus.Contains(newMenu))
 		{
