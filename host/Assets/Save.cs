@@ -2,7 +2,7 @@
 // LoadSaveManager of Boot.cs. RateGamePopup lives on a persistent object from the boot (it reads its PlayerPrefs and
 // counts sessions); "RateGamePopup" is its popup, whose Rate, Never and Later buttons call MMUIHelpers. The debug
 // tools sit in the boot (DebugMajorMayhem, DebugSoakTest, DebugTimeControl), the menu scene (SkipTutorial) and the pause
-// menu (the coin, soak and skip-level buttons); all but the boot's remove themselves unless Debug.isDebugBuild.
+// menu (the coin, soak, skip-level and other tools' buttons); all but the boot's remove themselves unless Debug.isDebugBuild.
 using UnityEngine;
 
 static class SaveAssets
@@ -18,7 +18,13 @@ static class SaveAssets
 			go.AddComponent<DebugSoakTest>();
 			go.AddComponent<DebugTimeControl>();
 		});
-		c.menuScene.Add(() => GameAssets.Add<SkipTutorial>("SkipTutorial"));
+		// The tutorial's skip button lives on the menu scene through the tutorial level (which has no pause menu), at the right
+		// edge where no menu's widget sits.
+		c.menuScene.Add(() =>
+		{
+			var skip = GameAssets.Add<SkipTutorial>("SkipTutorial");
+			MenuAssets.Button("SkipButton", skip.transform, new Vector3(8.2f, -2f, 0f), new Vector2(1.2f, 0.8f), skip, "Skip");
+		});
 		// The debug tools' buttons sit on the pause menu, which outlives the menu scene into the levels and is the menu that
 		// SkipLevel.Skip leaves.
 		GameAssets.Prefab("DebugTools", DebugTools).transform.SetParent(c.menus.Find(m => m.name == "PauseMenu").transform, false);
@@ -37,6 +43,14 @@ static class SaveAssets
 		MenuAssets.Button("DoubleTime", soak.transform, new Vector3(-6.5f, -2f, 0f), size, soak, "DoubleTime");
 		var skip = GameAssets.Add<SkipLevel>("SkipLevel", go.transform);
 		MenuAssets.Button("Skip", skip.transform, new Vector3(-6.5f, -3f, 0f), size, skip, "Skip");
+		// The tools' other handlers, in two columns on the right.
+		var tools = new (Component tool, string method)[] { (skip, "CompleteObjective"), (skip, "ResetGame"), (skip, "ToggleCinematicMode"),
+			(skip, "StartNewUserFlow"), (skip, "UnlockAllLevels"), (skip, "EarnCase"), (skip, "TestInterstital"), (skip, "TestInterstitalWithValueCheck"),
+			(skip, "EnableDefaultAdProvider"), (skip, "DisableDefaultAdProvider"), (skip, "TestRewardedVideo"), (skip, "TestNotificiation"), (soak, "StartLoadingSoak") };
+		for (int i = 0; i < tools.Length; i++)
+		{
+			MenuAssets.Button(tools[i].method, tools[i].tool.transform, new Vector3(i < 7 ? 3.5f : 6.5f, 2.5f - i % 7, 0f), new Vector2(2.8f, 0.8f), tools[i].tool, tools[i].method);
+		}
 	}
 
 	static void RatePopup(GameObject go)

@@ -17,8 +17,8 @@ public class SkipLevel : MonoBehaviour
 
     public void Skip()
     {
-        DebugMajorMayhem.SkipLevel();
         UIMenuManager.GetInstance().PopTransitionMenu();
+        DebugMajorMayhem.SkipLevel();
     }
 
     public void ResetGame()
