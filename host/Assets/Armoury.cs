@@ -266,11 +266,7 @@ static class LoadoutAssets
 		card.rarityDefinitions = rarities;
 		card.weaponTier = GameAssets.Text("Tier", go.transform);
 		card.teirIcon = Model("TierIcon", go.transform, Vector3.one * 0.3f, "TierIcon");
-		// Text at the size the list spaces its cards by.
-		foreach (var text in go.GetComponentsInChildren<TextMeshPro>(true))
-		{
-			text.fontSize = 2.5f;
-		}
+		MenuAssets.LayoutTextSize(go);
 	}
 
 	// The weapon's popup: stats, blueprint bar, assemble/upgrade and equip buttons.

@@ -79,11 +79,7 @@ static class MapAssets
 	static GameObject Built(GameObject go, Action<GameObject> build)
 	{
 		build(go);
-		// Text at the size the UI is laid out for: the game fits its bubbles to their text and spaces its lists by it.
-		foreach (var text in go.GetComponentsInChildren<TMPro.TextMeshPro>(true))
-		{
-			text.fontSize = 2.5f;
-		}
+		MenuAssets.LayoutTextSize(go);
 		return go;
 	}
 

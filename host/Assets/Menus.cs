@@ -48,12 +48,18 @@ public static class MenuAssets
 			Blocker("Blocker", go.transform, new Vector3(0f, 0f, PopupDepth), new Vector2(40f, 40f));
 			build(go);
 			go.SetLayerRecursively(LayerMask.NameToLayer("UIPopup"));
-			// Text at the size the popup is laid out for: the game fits its bubble (and so places its dismiss button) by it.
-			foreach (var text in go.GetComponentsInChildren<TMPro.TextMeshPro>(true))
-			{
-				text.fontSize = 2.5f;
-			}
+			LayoutTextSize(go);
 		});
+	}
+
+	// Text at the size the UI is laid out for: the game fits its bubbles to their text (and so places their dismiss
+	// buttons) and spaces its lists by it.
+	public static void LayoutTextSize(GameObject go)
+	{
+		foreach (var text in go.GetComponentsInChildren<TMPro.TextMeshPro>(true))
+		{
+			text.fontSize = 2.5f;
+		}
 	}
 
 	static GameObject genericPopup, popupBackground;

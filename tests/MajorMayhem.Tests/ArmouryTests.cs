@@ -26,13 +26,6 @@ public class ArmouryTests : GameTest
 
 	static int Coins => VirtualCurrencyManager.GetTotal(StatID.CurrencyCoins);
 
-	// A finger on a button of the current menu.
-	static void Press(string button)
-	{
-		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find(button));
-		Engine.Run(1f, 1f / 30f);
-	}
-
 	[Fact]
 	public void ACardAssemblesAWeaponFromPartsAndCoinsAndTheEquippedLoadoutIsSavedAndWorn()
 	{
@@ -74,8 +67,8 @@ public class ArmouryTests : GameTest
 
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		beret.Own();
-		Press("CostumeButton");
-		Press("NextHelmetButton");
+		PressInMenu("CostumeButton");
+		PressInMenu("NextHelmetButton");
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
@@ -89,7 +82,7 @@ public class ArmouryTests : GameTest
 		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
 
-		Press("SettingsButton");
+		PressInMenu("SettingsButton");
 		Assert.Equal("SettingsPopup", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 	}
 
@@ -149,25 +142,25 @@ public class ArmouryTests : GameTest
 	{
 		Boot(12f);
 		OpenArmoury();
-		Press("CostumeButton");
+		PressInMenu("CostumeButton");
 		var menu = Object.FindObjectOfType<CostumeMenu>();
 		var avatar = Object.FindObjectOfType<HeroCostume>();
 		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "DESERT_KEVLAR");
 
-		Press("NextKevlarButton");
+		PressInMenu("NextKevlarButton");
 		Assert.Same(commando.kevlar, avatar.kevlar);
 		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.True(menu.buyButton.activeSelf);
 		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
 		Assert.True(gems < commando.price);
-		Press("BuyButton");
+		PressInMenu("BuyButton");
 		Assert.False(commando.IsOwned());
 		// The gem top-up it opened is closed first.
 		Touches.Press(UIPopupMananger.GetInstance().GetCurrentMenu().GetComponent<NotEnoughCurrencyOptionsPopup>().dismissButton.transform);
 		Engine.Run(1f, 1f / 30f);
 
 		VirtualCurrencyManager.SourceCurrency(StatID.CurrencyGems, commando.price - gems, VirtualCurrencyManager.VirutalCurrencySourceType.Reward);
-		Press("BuyButton");
+		PressInMenu("BuyButton");
 		Assert.True(commando.IsOwned());
 		Assert.Equal("DESERT_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.Equal(0, VirtualCurrencyManager.GetTotal(StatID.CurrencyGems));
@@ -175,14 +168,14 @@ public class ArmouryTests : GameTest
 
 		// Trying one on and leaving puts the worn one back.
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
-		Press("NextHelmetButton");
+		PressInMenu("NextHelmetButton");
 		Assert.Same(beret.helmet, avatar.helmet);
-		Press("BackButton");
+		PressInMenu("BackButton");
 		Assert.Equal("ArmouryMenu", CurrentMenu());
 		Assert.Same(LoadoutManager.EquippedHelmet.helmet, avatar.helmet);
 		Assert.NotSame(beret.helmet, avatar.helmet);
 
-		Press("StoreButton");
+		PressInMenu("StoreButton");
 		Assert.Equal("StoreMenu", UIPopupMananger.GetInstance().GetCurrentMenu().name);
 	}
 }

@@ -79,6 +79,13 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	// A finger on a button of the current menu.
+	protected static void PressInMenu(string button)
+	{
+		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find(button));
+		Engine.Run(1f, 1f / 30f);
+	}
+
 	protected static string CurrentMenu()
 	{
 		var menu = UIMenuManager.GetInstance() != null ? UIMenuManager.GetInstance().GetCurrentMenu() : null;

@@ -41,13 +41,6 @@ public class MapTests : StoreGameTest
 	static LevelDefinition Level(string name) => LevelController.GetLevelDefinition(name);
 	static MapLevelSelector Selector(string name) => Object.FindObjectsOfType<MapLevelSelector>().First(s => s.name == name);
 
-	// A finger on a button of the current menu.
-	static void Press(string button)
-	{
-		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find(button));
-		Engine.Run(1f, 1f / 30f);
-	}
-
 	// Every level before `name` unlocked and complete.
 	static void CompleteUpTo(string name)
 	{
@@ -73,7 +66,7 @@ public class MapTests : StoreGameTest
 		Level("Ocean01").SetHighScore(45000);
 		ShowMap("Ocean01");
 		Assert.Equal("LevelMapMenu", CurrentMenu());
-		Press("MedalsHelpButton");
+		PressInMenu("MedalsHelpButton");
 		Assert.Equal(LocalisationManager.GetLocalisedString("[ID_HELP_EARN_MEDALS]"), Shown<GenericPopup>().info.text);
 		Touches.Press(Shown<GenericPopup>().dismissButton.transform);
 		Engine.Run(1f, 1f / 30f);
@@ -121,7 +114,7 @@ public class MapTests : StoreGameTest
 		Assert.True(Level("Jungle01").IsUnlocked);
 		Assert.Equal(70, Gems);
 
-		Press("StoreButton");
+		PressInMenu("StoreButton");
 		Assert.Equal("StoreMenu", Popup);
 	}
 
@@ -148,14 +141,14 @@ public class MapTests : StoreGameTest
 		Assert.True(Level("Jungle01").IsUnlocked);
 
 		// Back in the armoury and on to the map again, the map shows survival mode open (6 medals or more).
-		Press("BackButton");
+		PressInMenu("BackButton");
 		Assert.Equal("ArmouryMenu", CurrentMenu());
 		// Play shows the map at once, flashing the flow controller's instant transition.
 		Touches.Press(UIMenuManager.GetInstance().GetCurrentMenu().transform.Find("PlayButton"));
 		Assert.NotNull(GameObject.Find("InstantTransitionFlash(Clone)"));
 		Engine.Run(1f, 1f / 30f);
 		Assert.Equal("LevelMapMenu", CurrentMenu());
-		Press("SurvivalButton/Unlocked/SurvivalModeButton");
+		PressInMenu("SurvivalButton/Unlocked/SurvivalModeButton");
 		Assert.Equal("SurvivalMenu", CurrentMenu());
 	}
 
