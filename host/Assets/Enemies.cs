@@ -553,6 +553,10 @@ public static class EnemyAssets
 		{
 			launcher.warhead = blast;
 		}
+		else
+		{
+			launcher.warhead = null;
+		}
 	}
 
 	// A prop the enemy wears (cap, goggles ...) that flies off once its health drops to the given fraction.
