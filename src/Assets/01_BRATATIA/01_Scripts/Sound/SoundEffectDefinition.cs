@@ -134,7 +134,9 @@ public class SoundEffectDefinition : MonoBehaviour
 
 			if (simaltaniousSounds != null && depth < MaxDepth) {
 				for (int i = 0; i < simaltaniousSounds.Length; i++) {
-					max = Mathf.Max(max, simaltaniousSounds[i].GetMaxLength());
+					if (simaltaniousSounds[i] != null) {
+						max = Mathf.Max(max, simaltaniousSounds[i].GetMaxLength(depth + 1));
+					}
 				}
 			}
 		}
