@@ -88,9 +88,9 @@ public class AttachedEffect : MonoBehaviour
           if ((Object) liveEffects[index].attachedTo == (Object) attachParent)
           {
             liveEffects[index].attachedTo = (Transform) null;
+            liveEffects[index].attached = false;
             liveEffects[index].recycler.Recycle();
             liveEffects.RemoveAt(index);
-            attached = false;
           }
         }
       }
