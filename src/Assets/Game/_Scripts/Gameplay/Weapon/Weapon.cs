@@ -323,7 +323,8 @@ public class Weapon : MonoBehaviour
 
     public void Awake()
     {
-        ObjectPoolManager.PreAllocatePool(projectile.gameObject, Mathf.Min(20, ammoMax), true);
+        if (projectile != null)
+            ObjectPoolManager.PreAllocatePool(projectile.gameObject, Mathf.Min(20, ammoMax), true);
         ObjectPoolManager.PreAllocatePool(fireEffect, 5, true);
         if (bulletsPerSecond == 0)
             bulletsPerSecond = 1;
