@@ -79,6 +79,7 @@ public class EvironmentTileController : MonoBehaviour
         for (int i = 0; i < tileInstances.Count; i++)
             RecycleTile(tileInstances[i]);
         tileInstances.Clear();
+        currentTileSet = null;
         ChangeTileSet(tileSet);
 
         if (cam == null) cam = Camera.main;
