@@ -56,7 +56,7 @@ public class AirStrike : MonoBehaviour
         // Do the sound and feedback immediately.
         SoundEffectManager.Play(activatedClip);
 
-        while(InputManager.inputData.Count == 0 || (!InputManager.inputData[0].processed && InputManager.inputData[0].phase != TouchPhase.Began))
+        while(InputManager.inputData.Count == 0 || InputManager.inputData[0].processed || InputManager.inputData[0].phase != TouchPhase.Began)
         {
             yield return null;
         }
