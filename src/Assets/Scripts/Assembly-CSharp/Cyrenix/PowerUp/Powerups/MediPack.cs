@@ -39,6 +39,11 @@ public class MediPack : MonoBehaviour
 
     private void OnArmourChanged()
     {
+        if (hero == null)
+        {
+            return;
+        }
+
         powerUp.BlockActivate = hero.ArmourController.FullArmour;
     }
 
