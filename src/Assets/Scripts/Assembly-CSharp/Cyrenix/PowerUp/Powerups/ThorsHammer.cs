@@ -53,7 +53,7 @@ public class ThorsHammer : MonoBehaviour
         // Do the sound and feedback immediately.
         SoundEffectManager.PlayUISound(activatedClip);
 
-        while (InputManager.inputData.Count == 0 || (!InputManager.inputData[0].processed && InputManager.inputData[0].phase != TouchPhase.Began))
+        while (InputManager.inputData.Count == 0 || InputManager.inputData[0].processed || InputManager.inputData[0].phase != TouchPhase.Began)
         {
             yield return null;
         }
