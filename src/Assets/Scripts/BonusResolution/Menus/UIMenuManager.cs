@@ -160,14 +160,14 @@ public class UIMenuManager : MonoBehaviour {
     }
 
     public void OnPostLoad() {
+        Initialise();
+        
         if (postLoadMenuSet) {
             TransitionToMenu(postLoadMenu, defaultTransitionType, StackOptions.Clear, TransitionOptions.TransitionBoth);
         }
         
         postLoadMenu = null;
         postLoadMenuSet = false;
-        
-        Initialise();
     }
     
     public void SetPostLoadMenu(UIMenu newPostLoadMenu) {
@@ -365,7 +365,7 @@ public class UIMenuManager : MonoBehaviour {
         if (handlingBackground) {
             if (transitionOut) {
                 transitionTime = Mathf.Max(transitionTime, menuBackground.Transition(transitionType, UIMenu.UIMenuTransition.Direction.Off));
-            } else {
+            } else if (menuBackground != null) {
                 menuBackground.Deactivate();
             }
                     
@@ -600,7 +600,7 @@ public class UIMenuManager : MonoBehaviour {
 
     public UIMenu GetMenuPrefab(string name) {
         for (int i = 0; i < menusPrefabs.Length; i++) {
-            if (name == menusPrefabs[i].name) {
+            if (menusPrefabs[i] != null && name == menusPrefabs[i].name) {
                 return menusPrefabs[i].GetComponent<UIMenu>();
             }
         }
