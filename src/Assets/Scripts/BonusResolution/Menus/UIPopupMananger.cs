@@ -16,7 +16,8 @@ public class UIPopupMananger : MonoBehaviour {
 
 	public static bool IsCurrentPopup(string popupName)
 	{
-		return popupMananger.GetCurrentMenu().name == popupName;
+		UIMenu currentMenu = popupMananger.GetCurrentMenu();
+		return currentMenu != null && currentMenu.name == popupName;
 	}
 
 	public static UIMenuManager GetInstance() {
