@@ -515,7 +515,7 @@ public class ObjectPoolManager : MonoBehaviour
 					Debug.LogWarning(GetType().Name + "InternalCreate(): Creating non pooled object. prefab: " + prefab.name);
 				}
 				
-				return InstantiatePooled(prefab, position, rotation);
+				return (GameObject)GameObject.Instantiate(prefab, position, rotation);
 			}
 		}
 		else
