@@ -40,8 +40,8 @@ public class CameraSpaceAnchor : MonoBehaviour
 		forceUpdate = true;
 	}
 
-    static private int lastCheckFrame = 0;
-    static bool cachedCheck = false;
+    private int lastCheckFrame = 0;
+    private bool cachedCheck = false;
 
 	private bool RequiresUpdate(Vector3 useAnchorPoint)
 	{
