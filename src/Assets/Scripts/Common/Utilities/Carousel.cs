@@ -176,6 +176,7 @@ public class Carousel : MonoBehaviour
 		}
 		elements.Clear ();
 		SelectItem(null);
+		lastActivatedElement = null;
 	}
 
 	public void Initialise(List<CarouselElement> newElements, bool activateInactive = false)
