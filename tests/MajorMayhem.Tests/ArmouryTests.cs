@@ -69,7 +69,7 @@ public class ArmouryTests : GameTest
 		beret.Own();
 		PressInMenu("CostumeButton");
 		PressInMenu("NextHelmetButton");
-		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
+		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().ArmourPieces[(int)ArmourPieceId.Helmet]);
 		TutorialManager.MarkTutorialComplete("TUTORIAL_LEVEL");
 		LoadSaveManager.Save();
 
@@ -80,7 +80,7 @@ public class ArmouryTests : GameTest
 		Assert.Equal(1, smg.ItemLevel);
 		Assert.Equal("DESERT_HELMET", LoadoutManager.EquippedHelmet.ItemId);
 		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
-		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().helmet);
+		Assert.Same(beret.helmet, Object.FindObjectOfType<HeroCostume>().ArmourPieces[(int)ArmourPieceId.Helmet]);
 
 		PressInMenu("SettingsButton");
 		Assert.Equal("SettingsPopup", UIPopupMananger.GetInstance().GetCurrentMenu().name);
@@ -148,7 +148,7 @@ public class ArmouryTests : GameTest
 		var commando = LoadoutManager.kevlarItems.Single(k => k.ItemId == "DESERT_KEVLAR");
 
 		PressInMenu("NextKevlarButton");
-		Assert.Same(commando.kevlar, avatar.kevlar);
+		Assert.Same(commando.kevlar, avatar.ArmourPieces[(int)ArmourPieceId.Kevlar]);
 		Assert.Equal("JUNGLE_KEVLAR", LoadoutManager.EquippedKevlar.ItemId);
 		Assert.True(menu.buyButton.activeSelf);
 		int gems = VirtualCurrencyManager.GetTotal(StatID.CurrencyGems);
@@ -169,11 +169,11 @@ public class ArmouryTests : GameTest
 		// Trying one on and leaving puts the worn one back.
 		var beret = LoadoutManager.helmetItems.Single(h => h.ItemId == "DESERT_HELMET");
 		PressInMenu("NextHelmetButton");
-		Assert.Same(beret.helmet, avatar.helmet);
+		Assert.Same(beret.helmet, avatar.ArmourPieces[(int)ArmourPieceId.Helmet]);
 		PressInMenu("BackButton");
 		Assert.Equal("ArmouryMenu", CurrentMenu());
-		Assert.Same(LoadoutManager.EquippedHelmet.helmet, avatar.helmet);
-		Assert.NotSame(beret.helmet, avatar.helmet);
+		Assert.Same(LoadoutManager.EquippedHelmet.helmet, avatar.ArmourPieces[(int)ArmourPieceId.Helmet]);
+		Assert.NotSame(beret.helmet, avatar.ArmourPieces[(int)ArmourPieceId.Helmet]);
 
 		PressInMenu("StoreButton");
 		Assert.Equal("StoreMenu", UIPopupMananger.GetInstance().GetCurrentMenu().name);

@@ -51,24 +51,24 @@ public class HeroCostume : MonoBehaviour
 		KevlarItem equippedKevlar = LoadoutManager.EquippedKevlar;
 		if (equippedKevlar.naked != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Naked)] = (naked = equippedKevlar.naked);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Naked)] = equippedKevlar.naked;
 		}
 		if (equippedKevlar.pants != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Pants)] = (pants = equippedKevlar.pants);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Pants)] = equippedKevlar.pants;
 		}
 		if (equippedKevlar.kevlar != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Kevlar)] = (kevlar = equippedKevlar.kevlar);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Kevlar)] = equippedKevlar.kevlar;
 		}
 		if (equippedKevlar.robo != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.RoboMayhem)] = (roboMayhem = equippedKevlar.robo);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.RoboMayhem)] = equippedKevlar.robo;
 		}
 		HelmetItem equippedHelmet = LoadoutManager.EquippedHelmet;
 		if (equippedHelmet.helmet != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Helmet)] = (helmet = equippedHelmet.helmet);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Helmet)] = equippedHelmet.helmet;
 		}
 		Wigs = new ArmourPiece[HeroArmourHelper.Int(WigId.Count)];
 		if (equippedKevlar.fullWig != null)
@@ -101,19 +101,19 @@ public class HeroCostume : MonoBehaviour
 		}
 		if (kevlarItem.naked != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Naked)] = (naked = kevlarItem.naked);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Naked)] = kevlarItem.naked;
 		}
 		if (kevlarItem.pants != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Pants)] = (pants = kevlarItem.pants);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Pants)] = kevlarItem.pants;
 		}
 		if (kevlarItem.kevlar != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Kevlar)] = (kevlar = kevlarItem.kevlar);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Kevlar)] = kevlarItem.kevlar;
 		}
 		if (kevlarItem.robo != null)
 		{
-			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.RoboMayhem)] = (roboMayhem = kevlarItem.robo);
+			ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.RoboMayhem)] = kevlarItem.robo;
 		}
 		Wigs[HeroArmourHelper.Int(WigId.FullWig)] = (fullWig = kevlarItem.fullWig);
 		Wigs[HeroArmourHelper.Int(WigId.HatWig)] = (hatWig = kevlarItem.hatWig);
@@ -131,7 +131,7 @@ public class HeroCostume : MonoBehaviour
 		{
 			if (helmetItem.helmet != null)
 			{
-				ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Helmet)] = (helmet = helmetItem.helmet);
+				ArmourPieces[HeroArmourHelper.Int(ArmourPieceId.Helmet)] = helmetItem.helmet;
 			}
 			if (this.onCostumeChanged != null)
 			{
