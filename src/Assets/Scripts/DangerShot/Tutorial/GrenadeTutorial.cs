@@ -117,7 +117,7 @@ public class GrenadeTutorial : MonoBehaviour {
 		bubble.Show("ID_TUTORIAL_GRENADE_01", bubblePositionCenter, false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right, PopupAvatarType.Default, 0.5f, true);
 
 		// wait for bubble to get dismissed...
-		while (!bubble.Dismissed) {
+		while (bubble != null && !bubble.Dismissed) {
 			yield return null;
 		}
 
@@ -130,7 +130,7 @@ public class GrenadeTutorial : MonoBehaviour {
 		bubble.Show("ID_TUTORIAL_GRENADE_02", bubblePositionCenter, false, SpeechBubbleTagPosition.Right, SpeechBubbleTagPosition.Right, PopupAvatarType.Default, 0.5f, true);
 
 		// wait for bubble to get dismissed...
-		while (!bubble.Dismissed) {
+		while (bubble != null && !bubble.Dismissed) {
 			yield return null;
 		}
 		waitForGrenadeOutcome = true;
