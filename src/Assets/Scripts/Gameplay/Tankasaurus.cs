@@ -32,7 +32,10 @@ public class Tankasaurus : MonoBehaviour
     {
         for (int i = 0; i < turretEnemyInstances.Count; i++)
         {
-            turretEnemyInstances[i].gameObject.SetActive(true);
+            if (turretEnemyInstances[i] != null)
+            {
+                turretEnemyInstances[i].gameObject.SetActive(true);
+            }
         }
     }
 
