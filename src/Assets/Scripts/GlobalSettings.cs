@@ -22,7 +22,6 @@ public class GlobalSettings : MonoBehaviour
         else
         {
             var setSpeed = newSpeed;
-            lastGlobalMovement = setSpeed;
             globalMovementTarget = setSpeed;
             GlobalMovement = setSpeed;
         }
