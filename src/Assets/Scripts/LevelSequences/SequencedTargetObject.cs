@@ -62,7 +62,8 @@ public class SequencedTargetObject : LevelSequence
 
         if (!targetDestroyed)
         {
-            ParentSequence.EndSequence();
+            if (primaryTarget) ParentSequence.EndSequence();
+            else EndSequence();
             targetDestroyed = true;
         }
     }
