@@ -45,7 +45,8 @@ public class SplashScreenController : MonoBehaviour
 
         yield return new WaitForSeconds (2f);
 
-        yodo1_splash.SetActive (false);
+        if (yodo1_splash != null)
+            yodo1_splash.SetActive (false);
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         SetDefaultMenu.useDefaultMenu = false;
