@@ -7,6 +7,11 @@ public class SkipBriefing : MonoBehaviour
         LevelController.onLevelStart += OnStartLevel;
     }
 
+    void OnDestroy()
+    {
+        LevelController.onLevelStart -= OnStartLevel;
+    }
+
     void OnStartLevel()
     {
         bool levelHasSkip = LevelController.CurrentLevel.levelType == LevelType.Normal || LevelController.CurrentLevel.levelType == LevelType.FinalCutScene;
