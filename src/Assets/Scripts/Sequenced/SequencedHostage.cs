@@ -322,20 +322,26 @@ public class SequencedHostage : LevelSequence
 
         // do a little wait before dropping pickup (allow hostage cinematic to finish and prefab to fade away or something
         float waitForDelay = 1f;
+        Hostage hostage = instance;
+        var pickups = hostage.hostagePickups;
+        Vector3 dropPosition = hostage.transform.position;
         while (waitForDelay > 0f) {
             waitForDelay -= Time.deltaTime;
             yield return null;
+            if (instance == hostage) {
+                dropPosition = hostage.transform.position;
+            }
         }
 
 
-        GameObject dropPrefab = instance.hostagePickups.bonusPickups.GetRandomElement();
+        GameObject dropPrefab = pickups.bonusPickups.GetRandomElement();
         Hero hero = Hero.GetHero ();
         if (!hero.ArmourController.FullArmour && levelArmourDropCount < GameModeController.GetSelectedGameModeDefinition().maxHostageArmourPerLevel && UnityEngine.Random.value < GameModeController.GetSelectedGameModeDefinition().hostageArmourDropChance) {
             levelArmourDropCount++;
-            dropPrefab = instance.hostagePickups.armourPickup;
+            dropPrefab = pickups.armourPickup;
         }
 
-        GameObject droppInstance = (GameObject) ObjectPoolManager.InstantiatePooled( dropPrefab, instance.transform.position + pickupSpawnOffset, Quaternion.identity );
+        GameObject droppInstance = (GameObject) ObjectPoolManager.InstantiatePooled( dropPrefab, dropPosition + pickupSpawnOffset, Quaternion.identity );
 
 
         // wait for it to expire
