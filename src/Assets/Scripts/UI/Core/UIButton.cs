@@ -318,7 +318,7 @@ public class UIButton : MonoBehaviour
 				
 				if(enableKeyAxes)
 				{
-					if(Input.GetAxis(accessName) > 0f)
+					if(!accessWasOn && Input.GetAxis(accessName) > 0f)
 					{
 						accessWasOn = true;
 						OnInputDownInternal();
