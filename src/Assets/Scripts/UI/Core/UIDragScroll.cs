@@ -190,7 +190,7 @@ public class UIDragScroll : MonoBehaviour
 		}
 
 		Vector3 localTravel = localPosition - contents.localPosition;
-		Vector3 worldTravel = contents.localToWorldMatrix * localTravel;
+		Vector3 worldTravel = contents.parent != null ? contents.parent.TransformVector(localTravel) : localTravel;
 		Vector3 worldPosition = contents.position + worldTravel;
 
 		if(rigidbodyNode != null)
@@ -457,7 +457,7 @@ public class UIDragScroll : MonoBehaviour
 		{
 			Vector3 lastWPoint = lastInput.worldPoint;
 			Vector3 wTravel = inputData.worldPoint - lastWPoint;
-			localTravel = contents.worldToLocalMatrix * wTravel;
+			localTravel = contents.parent != null ? contents.parent.InverseTransformVector(wTravel) : wTravel;
 
 			localTravel.x *= scrollAxis.x;
 			localTravel.y *= scrollAxis.y;
@@ -468,6 +468,7 @@ public class UIDragScroll : MonoBehaviour
 			{
 				return;
 			}
+			scrolling = true;
 
 			float speed = 0f;
 
