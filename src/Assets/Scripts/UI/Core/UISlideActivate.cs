@@ -174,7 +174,7 @@ public class UISlideActivate : MonoBehaviour
 		
 		if(enableKeyAxes)
 		{
-			if(Input.GetAxis(accessName) > 0f)
+			if(!accessWasOn && Input.GetAxis(accessName) > 0f)
 			{
 				accessWasOn = true;
 				FireEvent(onActivateEvent);
