@@ -284,7 +284,7 @@ public class RewardCaseOfferPopup : MonoBehaviour
                     }
                 }
             }
-            else if (offerSubText.text != expiringString)
+            else if (offerSubText == null || offerSubText.text != expiringString)
             {
                 if (offerSubText != null)
                 {
