@@ -74,6 +74,10 @@ public class LevelMapController : MonoBehaviour
             DestroyImmediate(skyMaterial);
             skyMaterial = null;
         }
+
+        LoadSaveManager.onPostLoad -= ResetMap;
+        mapMenu.onActivated -= OnTransitionOn;
+        mapMenu.onDeactivated -= OnTransitionOff;
     }
 
     void Awake()
@@ -86,6 +90,10 @@ public class LevelMapController : MonoBehaviour
 
         if (skyRenderer != null)
         {
+            if (skyMaterial != null)
+            {
+                DestroyImmediate(skyMaterial);
+            }
             skyRenderer.sharedMaterial = skyMaterial = new Material(defaultSkyMaterial);
             skyDefaultLocalPosition = skyRenderer.transform.localPosition;
         }
@@ -98,6 +106,9 @@ public class LevelMapController : MonoBehaviour
 
         endT = cameraSpline.GetClosestPointParam(endNode.position, iterations, 0.0f, 1.0f, step);
 
+        LoadSaveManager.onPostLoad -= ResetMap;
+        mapMenu.onActivated -= OnTransitionOn;
+        mapMenu.onDeactivated -= OnTransitionOff;
         LoadSaveManager.onPostLoad += ResetMap;
         mapMenu.onActivated += OnTransitionOn;
         mapMenu.onDeactivated += OnTransitionOff;
