@@ -203,7 +203,7 @@ public class CameraRayExplosionWarhead : Warhead
                         }
                         else
                         {
-                            if (blockHitInfo[j].collider.attachedRigidbody.isKinematic)
+                            if (blockHitInfo[j].collider.attachedRigidbody != null && blockHitInfo[j].collider.attachedRigidbody.isKinematic)
                             {
                                 blocked = true;
                                 break;
@@ -224,6 +224,7 @@ public class CameraRayExplosionWarhead : Warhead
 
                 if (impactInfo.shootable == null)
                 {
+                    impactInfo.rigidbody = collider.attachedRigidbody;
                     impactInfos.Add(impactInfo);
                 }
                 else
@@ -323,7 +324,7 @@ public class CameraRayExplosionWarhead : Warhead
             if (target != null)
             {
                 Vector3 position2 = target.position;
-                if (impactInfos[i].rigidbody != null && (impactInfos[i].shootable.Health != null || !impactInfos[i].rigidbody.isKinematic))
+                if (impactInfos[i].rigidbody != null && ((impactInfos[i].shootable != null && impactInfos[i].shootable.Health != null) || !impactInfos[i].rigidbody.isKinematic))
                 {
                     position2 = impactInfos[i].rigidbody.worldCenterOfMass;
                     SpawnTargetAttachedEffect(target, position2, Quaternion.LookRotation(impactDirection));
