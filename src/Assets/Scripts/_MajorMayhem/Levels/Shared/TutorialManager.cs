@@ -58,8 +58,9 @@ public class TutorialManager
 
     public static void DangerShotLaunched(float time)
     {
-        nextRunNGunDangerShotTime = Time.time + Random.Range(runNGunDangerShotInterval, runNGunDangerShotInterval * 2f);
+        nextRunNGunDangerShotTime = Random.Range(runNGunDangerShotInterval, runNGunDangerShotInterval * 2f);
         nextRunNGunDangerShotTime *= GameModeController.GetSelectedGameModeDefinition().runNGunDangerShotTimeScalar;
+        nextRunNGunDangerShotTime += Time.time;
     }
 
     public static bool ShouldShootDangerBullet(Hero hero)
