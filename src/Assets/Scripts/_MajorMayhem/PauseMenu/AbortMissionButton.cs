@@ -8,6 +8,11 @@ public class AbortMissionButton : MonoBehaviour
         OnStartLevel();
     }
 
+    private void OnDestroy()
+    {
+        LevelController.onLevelStart -= new System.Action(OnStartLevel);
+    }
+
     private void OnStartLevel()
     {
         if (LevelController.CurrentLevel == null)
