@@ -332,7 +332,7 @@ public class MissionObjectivesManager : MonoBehaviour
 
         for (int i = 0; i < objectiveIds.Count; i++)
         {
-            bool isValid = !saveData.completedIds.Contains(objectiveIds[i]) && !saveData.activeIds.Contains(objectiveIds[i]);
+            bool isValid = !objectives[i].IsComplete && !saveData.completedIds.Contains(objectiveIds[i]) && !saveData.activeIds.Contains(objectiveIds[i]);
 
             if (isValid)
             {
