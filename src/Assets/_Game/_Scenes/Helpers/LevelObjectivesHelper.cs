@@ -70,7 +70,7 @@ public class LevelObjectivesHelper : MonoBehaviour
             Objective.TriggerObjectiveEvent("BriefingComplete", 1f);
         }
 
-        if (LevelController.CurrentLevel.sceneIndex == SceneHelper.Index(Scene.MoonBriefing01))
+        if (LevelController.CurrentLevel != null && LevelController.CurrentLevel.sceneIndex == SceneHelper.Index(Scene.MoonBriefing01))
         {
             Objective.TriggerObjectiveEvent("CrashVehicle", 1f);
         }
