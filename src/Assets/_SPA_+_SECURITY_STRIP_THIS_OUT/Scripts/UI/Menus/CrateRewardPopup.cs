@@ -78,6 +78,18 @@ public class CrateRewardPopup : MonoBehaviour {
     }
 
 
+    private static int GetAwardedCount( List<RewardItem> rewardItems, InventoryItem item )
+    {
+        var total = 0;
+        for ( int i = 0 ; i < rewardItems.Count ; i++ ) {
+            if ( rewardItems[i].item == item ) {
+                total += rewardItems[i].count;
+            }
+        }
+        return total;
+    }
+
+
     private IEnumerator OpenCoroutine()
     {
         AudioController.GetInstance().musicSource.AutoStartDefaultTrack(false);
@@ -251,10 +263,14 @@ public class CrateRewardPopup : MonoBehaviour {
                 break;
             }
             var item = GetRandomItem( eliteItems );
-            var itemCount = Mathf.Min( item.GetUpgradePartsAvailable(), numInTiers[(int)ItemRarity.Elite] );
+            var partsLeft = item.GetUpgradePartsAvailable() - GetAwardedCount( rewardsSummary.rewardItems, item );
+            var itemCount = Mathf.Min( partsLeft, numInTiers[(int)ItemRarity.Elite] );
             var count = Random.Range( 1, Mathf.Min(minItemCountPerRarity, itemCount + 1) );
             if ( count > itemCount ) {
                 count = itemCount;
+            }
+            if ( count >= partsLeft ) {
+                eliteItems.Remove( item );
             }
             var found = false;
             for ( int i = 0 ; i < rewardsSummary.rewardItems.Count ; i++ ) {
@@ -279,10 +295,14 @@ public class CrateRewardPopup : MonoBehaviour {
                 break;
             }
             var item = GetRandomItem( epicItems );
-            var itemCount = Mathf.Min( item.GetUpgradePartsAvailable(), numInTiers[(int)ItemRarity.Epic] );
+            var partsLeft = item.GetUpgradePartsAvailable() - GetAwardedCount( rewardsSummary.rewardItems, item );
+            var itemCount = Mathf.Min( partsLeft, numInTiers[(int)ItemRarity.Epic] );
             var count = Random.Range( 1, Mathf.Min(minItemCountPerRarity, itemCount + 1) );
             if ( count > itemCount ) {
                 count = itemCount;
+            }
+            if ( count >= partsLeft ) {
+                epicItems.Remove( item );
             }
             var found = false;
             for ( int i = 0 ; i < rewardsSummary.rewardItems.Count ; i++ ) {
@@ -307,10 +327,14 @@ public class CrateRewardPopup : MonoBehaviour {
                 break;
             }
             var item = GetRandomItem( heroicItems );
-            var itemCount = Mathf.Min( item.GetUpgradePartsAvailable(), numInTiers[(int)ItemRarity.Heroic] );
+            var partsLeft = item.GetUpgradePartsAvailable() - GetAwardedCount( rewardsSummary.rewardItems, item );
+            var itemCount = Mathf.Min( partsLeft, numInTiers[(int)ItemRarity.Heroic] );
             var count = Random.Range( 1, Mathf.Min(minItemCountPerRarity, itemCount + 1) );
             if ( count > itemCount ) {
                 count = itemCount;
+            }
+            if ( count >= partsLeft ) {
+                heroicItems.Remove( item );
             }
             var found = false;
             for ( int i = 0 ; i < rewardsSummary.rewardItems.Count ; i++ ) {
@@ -338,7 +362,8 @@ public class CrateRewardPopup : MonoBehaviour {
                 break;
             }
             var item = GetRandomItem( standardItems );
-            var itemCount = Mathf.Min( item.GetUpgradePartsAvailable(), numInTiers[(int)ItemRarity.Standard] );
+            var partsLeft = item.GetUpgradePartsAvailable() - GetAwardedCount( rewardsSummary.rewardItems, item );
+            var itemCount = Mathf.Min( partsLeft, numInTiers[(int)ItemRarity.Standard] );
             var count = Random.Range( 1, Mathf.Min(minItemCountPerRarity, itemCount + 1) );
             if ( count > itemCount ) {
                 count = itemCount;
@@ -346,6 +371,9 @@ public class CrateRewardPopup : MonoBehaviour {
 
             if ( numRewardSlotsRemaining <= 1 ) {
                 count = itemCount;
+            }
+            if ( count >= partsLeft ) {
+                standardItems.Remove( item );
             }
 
             var found = false;
