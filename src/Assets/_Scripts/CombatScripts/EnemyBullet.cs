@@ -14,7 +14,7 @@ public class EnemyBullet : Projectile
 
 	public override float GetInterceptionTime()
 	{
-		return projectileInfo.targetingInfo.GetInterceptionTime( transform.position, transform.forward * speed );
+		return projectileInfo.targetingInfo.GetInterceptionTime( transform.position, velocity );
 	}
 
 	const float maximumLifetime = 10f;
