@@ -74,7 +74,8 @@ public class FlameParticles : Projectile
 		
 		if(CheckFXCollision(projectileInfo, transform.position, delta))
 		{
-			projectileInfo.warhead.Detonate(projectileInfo, transform.position, transform.rotation);
+			Detonate();
+			return;
 		}
 
 		transform.position = p;
