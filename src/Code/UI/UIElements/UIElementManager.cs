@@ -553,7 +553,10 @@ public class UIElementManager : MonoBehaviour
           {
             case TouchPhase.Began:
               // Removed hover begin on began input as began is never used and there are some bugs with this.
-              hoverElements.Add(hitElement);
+              if (!hoverElements.Contains(hitElement))
+              {
+                hoverElements.Add(hitElement);
+              }
               activeElements.Add(hitElement);
 
               hitElement.InputDown(uiInputData);
