@@ -314,7 +314,7 @@ public class WeaponItem : InventoryItem
 			return GetUpgradeValue (damage, weaponPrefab.baseDamage * Health.GlobalHealthScalar) * GetUpgradeValue (burst, weaponPrefab.burst, 1f) * (1f / weaponPrefab.warmUpDuration);
 		}
 
-		return GetUpgradeValue(damage, weaponPrefab.baseDamage * Health.GlobalHealthScalar) * GetUpgradeValue(burst, weaponPrefab.burst, 1f) * GetCurrentValue(bulletsPerSecond, weaponPrefab.bulletsPerSecond);
+		return GetUpgradeValue(damage, weaponPrefab.baseDamage * Health.GlobalHealthScalar) * GetUpgradeValue(burst, weaponPrefab.burst, 1f) * GetUpgradeValue(bulletsPerSecond, weaponPrefab.bulletsPerSecond);
 	}
 }
 
