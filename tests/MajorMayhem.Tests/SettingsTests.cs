@@ -102,7 +102,7 @@ public class SettingsTests : GameTest
 		QualitySettings.resolutionScalingFixedDPIFactor = 0.5f;
 		try
 		{
-			Engine.Run(2f, 1f / 30f);
+			Engine.Run(2f, 1f / 60f);
 			Assert.Equal(1f, probe.rect.width);
 			QualitySettingsManager.ToggleBatterySaver();
 			Engine.Run(2f, 1f / 30f);

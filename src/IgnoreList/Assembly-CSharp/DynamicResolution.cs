@@ -78,13 +78,14 @@ public class DynamicResolution : MonoBehaviour {
 		}
 		float target = frameRateTarget / Time.smoothDeltaTime;
 
+		FrameTimingManager.CaptureFrameTimings();
 		uint numFrameTimings = FrameTimingManager.GetLatestTimings( maxFramTimings, frameTimings );
 		if ( numFrameTimings > 0 ) {
 			double accumulate = 0;
 			for( int i=0;i<numFrameTimings;i++ ) {
 				accumulate += frameTimings[i].gpuFrameTime;
 			}
-			target = (float)( accumulate / numFrameTimings );
+			target = frameRateTarget / (float)( accumulate / numFrameTimings * 0.001 );
 		}
 
 		if ( resolutionScale > target ) {
