@@ -65,6 +65,7 @@ public class EffectSpawner : MonoBehaviour {
 			activated = true;
 			delayedSpawns.Add( Time.time + delay );
 		} else {
+			activated = true;
 			Spawn();
 		}
 	}
