@@ -12,8 +12,9 @@ public static class PhysicsNoAllocHelper
 				if (flag)
 				{
 					array[i] = newHit;
-					return count + 1;
+					return Mathf.Min(count + 1, array.Length);
 				}
+				return count;
 			}
 			else if (flag)
 			{
@@ -21,7 +22,7 @@ public static class PhysicsNoAllocHelper
 			}
 		}
 		array[0] = newHit;
-		return count + 1;
+		return Mathf.Min(count + 1, array.Length);
 	}
 
 	public static void SortByDistance(ref RaycastHit[] array, int count)
