@@ -274,6 +274,7 @@ public class MusicController : MonoBehaviour
 				musicSource.clip = nextLeadin;
 				nextLeadin = null;
 				musicSource.loop = false;
+				Invoke("CutToNextTrack", musicSource.clip.length);
 			}else
 			{
 				musicSource.clip = nextTrack;
@@ -503,6 +504,7 @@ public class MusicController : MonoBehaviour
 			{
 				CutToNextTrack();
 				fadeState = FadeState.FadeIn;
+				fadeScale = 0;
 
 			}
 			SetMusicVolume();			
