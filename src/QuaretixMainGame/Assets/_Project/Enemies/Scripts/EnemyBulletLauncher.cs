@@ -420,6 +420,10 @@ public class EnemyBulletLauncher : MonoBehaviour
 		}
 		else
 		{
+			if (enemy != null)
+			{
+				enemy.DangerBulletChargingCount--;
+			}
 			dangerShotWarningInstance.DestroyMe();
 		}
 	}
