@@ -114,7 +114,7 @@ public class ExplosionWarhead : Warhead
                     }
                     else
                     {
-                        if (blockHitInfo[b].collider.attachedRigidbody.isKinematic)
+                        if (blockHitInfo[b].collider.attachedRigidbody != null && blockHitInfo[b].collider.attachedRigidbody.isKinematic)
                         {
                             isBlocked = true;
                             break;
@@ -154,7 +154,7 @@ public class ExplosionWarhead : Warhead
                         {
                             added = true;
 
-                            if (otherImpact.shootable.damageMultiplier < impact.shootable.damageMultiplier)
+                            if (otherImpact.shootable == null || otherImpact.shootable.damageMultiplier < impact.shootable.damageMultiplier)
                             {
                                 otherImpact.collider = impact.collider;
                                 otherImpact.shootable = impact.shootable;
