@@ -30,7 +30,10 @@ public class ShopItemManager : MonoBehaviour
 				{
 					if (categories2[k] == cat)
 					{
-						ShopItemManager.scratchList.Add(ShopItemManager.shopItems[j]);
+						if (!ShopItemManager.scratchList.Contains(ShopItemManager.shopItems[j]))
+						{
+							ShopItemManager.scratchList.Add(ShopItemManager.shopItems[j]);
+						}
 						break;
 					}
 				}
