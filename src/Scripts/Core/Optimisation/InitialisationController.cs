@@ -61,7 +61,7 @@ public class InitialisationController : MonoBehaviour {
                     parameters.Instance.gameObject.transform.localPosition = Vector3.zero;
                 }
             }
-            if (parameters.uniquelyTagged && !cacheTagsList.Contains(parameters.Instance.tag)) {
+            if (parameters.uniquelyTagged && parameters.Instance != null && !cacheTagsList.Contains(parameters.Instance.tag)) {
                 cacheTagsList.Add(parameters.Instance.tag);
             }
             parameterList[i] = parameters;
@@ -73,7 +73,7 @@ public class InitialisationController : MonoBehaviour {
         if (instance != null && instance != this) {
             postLoadingCalled = false;
             instance.SpawnPrefabs(initialisationOrder);
-            CachedUniqueTagObjectMap.AquireCachedObjects(cacheTagsList.ToArray());
+            CachedUniqueTagObjectMap.AquireCachedObjects(instance.cacheTagsList.ToArray());
             return;
         }
         instance = this;
