@@ -379,7 +379,7 @@ public partial class Enemy : MonoBehaviour
         if (animationState == EnemyAnimationState.Attack)
         {
             float min = attackInterval.Min;
-            float max = attackInterval.Max - attackInterval.Min;
+            float max = attackInterval.Max;
 
             attackTimer = stateTimer + UnityEngine.Random.Range(min, max) - crossfadeTime;
         }
@@ -535,8 +535,8 @@ public partial class Enemy : MonoBehaviour
         enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Attack)] = enemy.SpawnParameters.attackAnimation;
         enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Idle)] = enemy.SpawnParameters.idleLoopAnimation;
         enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Death)] = enemy.SpawnParameters.deathAnimation;
-        enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Shoot)] = enemy.defaultParameters.shootAnimation;
-        enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Despawn)] = enemy.defaultParameters.despawnAniation;
+        enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Shoot)] = enemy.SpawnParameters.shootAnimation;
+        enemy.overrideController[EnemyAnimationHelper.Name(EnemyAnimationState.Despawn)] = enemy.SpawnParameters.despawnAniation;
 
         enemy.Animator.runtimeAnimatorController = enemy.overrideController;
 
