@@ -364,6 +364,7 @@ public class GameModeController : MonoBehaviour
 	public static void StartSurvivalRun(string adPlacement = "")
     {
 		survivalLevels = SurvivalLevels.GetSurvivalLevels(RJUnbiasedTime.UtcNow());
+		SelectedMode = GameMode.Survival;
 		ResetRunState();
 
         Objective.TriggerObjectiveEvent("SurvivalRunStart");
