@@ -29,7 +29,7 @@ public class LessThanOrEqualToValue : MonoBehaviour, ObjectiveCriteria
     {
         if (target == 0)
             return 1.0f;
-        return objective.value / target;
+        return objective.value <= target ? 1.0f : target / objective.value;
     }
 
     public float GetProgress()
@@ -39,7 +39,7 @@ public class LessThanOrEqualToValue : MonoBehaviour, ObjectiveCriteria
 
     public float GetProgressRemaining()
     {
-        return Mathf.Max(0, target - objective.value);
+        return Mathf.Max(0, objective.value - target);
     }
 
     public float GetObjectiveTarget()
