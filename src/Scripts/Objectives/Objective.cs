@@ -255,7 +255,7 @@ public class Objective : MonoBehaviour
         }
         else
         {
-            return LocalisationManager.GetLocalisedString
+            return LocalisationManager.InsertValueString
             (
                 LocalisationManager.GetLocalisedString("ID_OBJECTIVE_PROGRESS_REMAINING"),
                 new string[] { ObjectiveCriteria.GetProgressRemaining().ToString(pluralFormat) }
