@@ -15,6 +15,6 @@ public class RealTimeParticles : MonoBehaviour
 	
 	void Update()
 	{
-		particles.Simulate(Mathf.Max(0, TimeController.deltaRealtimeCapped - Time.deltaTime));
+		particles.Simulate(Mathf.Max(0, TimeController.deltaRealtimeCapped - Time.deltaTime), true, false);
 	}
 }
