@@ -52,7 +52,7 @@ public class ProgressBar : MonoBehaviour {
 		background.bounds.center=backgroundCenter;
 		background.bounds.extents=backgroundExtents;
 		
-		fill.SetVerticies();
+		background.SetVerticies();
 		
 		Vector3 fillCenter = backgroundCenter;
 		
