@@ -61,7 +61,7 @@ public class InventoryItem : MonoBehaviour
 				return false;
 			}
 
-			return exclude == ExcludeType.Exclude;
+			return exclude == ExcludeType.Exclude || exclude == ExcludeType.ExcludeInRelease;
 		}
 	}
 
