@@ -214,10 +214,10 @@ public class WeaponUIMount : MonoBehaviour
             for (int i = 0; i < filters.Length; i++)
             {
                 Renderer weaponRenderer = filters[i].GetComponent<Renderer>();
-                minimumSortingOrder = Mathf.Min(weaponRenderer.sortingOrder);
 
                 if (weaponRenderer != null)
                 {
+                    minimumSortingOrder = Mathf.Min(minimumSortingOrder, weaponRenderer.sortingOrder);
                     int mipBias = -2;
                     Material weaponMaterialInstance = weaponRenderer.sharedMaterial;
                     if (materialInstances.ContainsKey(weaponRenderer.sharedMaterial))
@@ -267,7 +267,10 @@ public class WeaponUIMount : MonoBehaviour
                     {
                         if (greyScale)
                         {
-                            weaponMaterialInstance.SetFloat("_GreyScalar", 1f);
+                            MaterialPropertyBlock greyBlock = new MaterialPropertyBlock();
+                            weaponRenderer.GetPropertyBlock(greyBlock);
+                            greyBlock.SetFloat("_GreyScalar", 1f);
+                            weaponRenderer.SetPropertyBlock(greyBlock);
                         }
                         else
                         {
