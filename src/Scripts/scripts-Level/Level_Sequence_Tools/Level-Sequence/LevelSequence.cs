@@ -388,6 +388,11 @@ public class LevelSequence : MonoBehaviour
 
 	public void EndSequence()
 	{
+		if (delayedActions.Exists(d => d.action == (System.Action)EndSequenceInternal))
+		{
+			return;
+		}
+
 		float delay = endDelay.RandomRange();
 		DelayAction(delay, EndSequenceInternal);
 	}
