@@ -229,7 +229,7 @@ public class RJLineRenderer : MonoBehaviour {
                // in case of a line renderer that follows a curve that's likely to be a tangent
                forward = (this.points[i + 1] - this.points[i]).normalized;
                if (pointSpace == Space.Self) {
-                  forward = transform.InverseTransformDirection(forward);
+                  forward = transform.TransformDirection(forward);
                }
             }
 
