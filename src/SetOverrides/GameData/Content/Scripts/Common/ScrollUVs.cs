@@ -57,8 +57,8 @@ public class ScrollUVs : MonoBehaviour {
          float xPoint = (time * xTimeScale) % xWrapTime;
 
          float yPoint = (time * yTimeScale) % yWrapTime;
-         uvs.x = Mathf.Lerp(xMin, xMax, xPoint);
-         uvs.y = Mathf.Lerp(yMin, yMax, yPoint);
+         uvs.x = Mathf.Lerp(xMin, xMax, xPoint / xWrapTime);
+         uvs.y = Mathf.Lerp(yMin, yMax, yPoint / yWrapTime);
 
          sharedMaterial.SetTextureOffset(propertyId, uvs);
       }
