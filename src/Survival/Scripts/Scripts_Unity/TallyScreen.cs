@@ -420,7 +420,7 @@ public class TallyScreen : MonoBehaviour
             }
         }
 
-        Objective.TriggerObjectiveEvent(Objective.ObjectiveEvents.MedalsEarned, Mathf.Floor(fillMedals));
+        Objective.TriggerObjectiveEvent(Objective.ObjectiveEvents.MedalsEarned, Mathf.Floor(((star1Percent >= 1) ? 1.0f : 0.0f) + ((star2Percent >= 1) ? 1.0f : 0.0f) + ((star3Percent >= 1) ? 1.0f : 0.0f)));
 
         delay = 0.5f;
 
@@ -490,6 +490,7 @@ public class TallyScreen : MonoBehaviour
         int startMayhem = MayhemMeterManager.Progress;
         int targetMayhem = MayhemMeterManager.Target;
         SetMayhemMeter(startMayhem, targetMayhem);
+        adRewardThricer = false;
         IsTallying = true;
         int score = scoreCounter.IntValue;
 
@@ -634,7 +635,7 @@ public class TallyScreen : MonoBehaviour
                     animator.Play(rewardsDoubledAnimation.name);
                 }
                 SoundEffectManager.PlayUISound(doublerSound, this.gameObject);
-                float waitForDelay = rewardsDoubledAnimation.length;
+                float waitForDelay = (rewardsDoubledAnimation != null) ? rewardsDoubledAnimation.length : 0.0f;
 
                 while (waitForDelay > 0)
                 {
