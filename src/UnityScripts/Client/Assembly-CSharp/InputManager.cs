@@ -201,7 +201,7 @@ public class InputManager : MonoBehaviour
 
 		if(lastTapTimer < 0)
 		{
-			lastTapCount = 1;
+			lastTapCount = 0;
 		}
 		
 		//Move the inputDataList to the oldList in preparation for polling more input data.
