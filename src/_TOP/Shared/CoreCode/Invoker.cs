@@ -122,7 +122,7 @@ public class Invoker
 			Type loadedEnumType;
 
 			if (enumTypeName != null && enumTypeName != "")
-				loadedEnumType = Type.GetType(enumTypeName);
+				loadedEnumType = FindType(enumTypeName);
 			else
 			{
 				if (fallBackType == null)
@@ -147,6 +147,22 @@ public class Invoker
 		    var numericValue = Convert.ChangeType(enumValue, Enum.GetUnderlyingType(enumType));
 
 		    return ((int) numericValue) == value;
+		}
+
+		private static Type FindType(string typeName)
+		{
+			Type type = Type.GetType(typeName);
+			if (type != null)
+				return type;
+
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				type = assembly.GetType(typeName);
+				if (type != null)
+					return type;
+			}
+
+			return null;
 		}
 
 		public void SetEnumParameter(System.Enum enumValue)
