@@ -164,6 +164,9 @@ public class SharedParticleEmitter : MonoBehaviour {
         int particleCount = burst.RandomRangeInt();
 
         if( particleCount == 0 ) {
+            main.startSpeed = startSpeed;
+            systemTransform.localPosition = localPosition;
+            systemTransform.localRotation = localRotation;
             return;
         }
 
