@@ -96,6 +96,11 @@ public class SurvivalMenu : MonoBehaviour
 		SurvivalLevels.onLeaderboardTargetScoresUpdated += OnLeaderboardTargetScoresUpdated;
 	}
 
+	private void OnDestroy()
+	{
+		SurvivalLevels.onLeaderboardTargetScoresUpdated -= OnLeaderboardTargetScoresUpdated;
+	}
+
 	public void OnDisable()
 	{
         LoadSaveManager.onPostLoad -= OnPostLoad;
