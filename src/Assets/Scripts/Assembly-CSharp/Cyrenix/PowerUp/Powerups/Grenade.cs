@@ -71,9 +71,8 @@ public class Grenade : MonoBehaviour
         if (hero != null)
         {
             hero.DeactivateGrenade();
+            CanThrowGrenadeChanged();
         }
-
-        CanThrowGrenadeChanged();
 
         StopAllCoroutines();
     }
