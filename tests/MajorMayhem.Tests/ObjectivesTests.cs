@@ -112,6 +112,14 @@ public class ObjectivesTests : ProgressTest
 		Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Ocean01", 8f, 1f / 30f));
 		Assert.Equal(0f, jumps.value);
 
+		// The next mission's start is counted once: the last level's helper went with its scene.
+		int missionStarts = 0;
+		Objective.onObjectEvent += (id, value) => missionStarts += id == "MissionStart" ? 1 : 0;
+		GameModeController.StartStoryRun();
+		Assert.True(Engine.RunUntil(() => missionStarts > 0, 8f, 1f / 30f));
+		Engine.Run(1f, 1f / 30f);
+		Assert.Equal(1, missionStarts);
+
 		MissionObjectivesManager.RerollIncompleteObjectives();
 		Assert.Equal(new[] { "KILL_IN_SURVIVAL", "UNIQUE_MISSIONS", "KILL_HENCHMEN" }, Names(MissionObjectivesManager.GetCurrentObjectives()));
 

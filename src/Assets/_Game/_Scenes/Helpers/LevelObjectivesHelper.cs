@@ -8,6 +8,12 @@ public class LevelObjectivesHelper : MonoBehaviour
         LevelController.onLevelStart += OnMissionStart;
     }
 
+    private void OnDestroy()
+    {
+        LevelController.onLevelComplete -= OnMissionComplete;
+        LevelController.onLevelStart -= OnMissionStart;
+    }
+
     private void OnMissionStart()
     {
         Objective.TriggerObjectiveEvent("UseWeaponLevel", LoadoutManager.EquippedWeapon.ItemLevel);

@@ -14,6 +14,11 @@ public class SkipTutorial : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        LevelController.onLevelStart -= new System.Action(OnStartLevel);
+    }
+
     private void OnStartLevel()
     {
         if (!DebugMajorMayhem.IsDebugBuild || !(LevelController.CurrentLevel != null) || LevelController.CurrentLevel.levelType == LevelType.Tutorial)
