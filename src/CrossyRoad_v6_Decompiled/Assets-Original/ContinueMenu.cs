@@ -142,6 +142,11 @@ public class ContinueMenu : MonoBehaviour
 		initalFontSize = counter.fontSize;
 	}
 
+	private void OnDestroy()
+	{
+		LevelController.onLevelStart -= ResetRevives;
+	}
+
 	private void ResetRevives()
 	{
 		revives = 0;
