@@ -1,4 +1,4 @@
-// The host's armoury assets (J18): the armoury items as the game loads them (prefabs under Resources "ArmouryItems"),
+// The host's armoury assets: the armoury items as the game loads them (prefabs under Resources "ArmouryItems"),
 // the LoadoutManager, the "ArmouryMenu" and "CostumeMenu" menus with their buttons, the weapon popups and the armoury's
 // avatar, which wears the equipped kevlar and helmet (HeroCostume). Named to follow BootAssets, so boot's managers
 // spawn first.

@@ -1,4 +1,4 @@
-// The host's billing, ad and publisher-SDK assets (J20, J22, J32): the BillingManager with the real-money products
+// The host's billing, ad and publisher-SDK assets: the BillingManager with the real-money products
 // (GameChanger and RewardDoubler, each with its shop card), the AdManager, the free-currency ad buttons of the armoury,
 // the reward doubler's upsell popup, and the title's start panel with the agreement tick box and links (PrivacyHelpers).
 // Named to follow BootAssets, so boot's managers (the SDK among them) spawn first.

@@ -1,4 +1,4 @@
-// The host's boot assets (J1): the persistent managers that InitialisationController spawns in the splash scene,
+// The host's boot assets: the persistent managers that InitialisationController spawns in the splash scene,
 // and the menus the boot ends on ("MainMenu" over its "MainMenuBackground", "HUDSimpleMenu").
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The host's combat assets (J8, J12, J14): the hero's weapon prefabs (Weapon with its projectile and warhead), the
+// The host's combat assets: the hero's weapon prefabs (Weapon with its projectile and warhead), the
 // pooled effects, a shootable crate prop, coins and pickups, the callout prefabs of CalloutManager, the managers the
 // boot spawns (LayerManager, CalloutManager), the action callout of the persistent UI and the score, combo and coin parts
 // of the in-level HUD ("HUDMenu"). Other areas take their prefabs from the public fields: the armoury's WeaponItems

@@ -1,4 +1,4 @@
-// The host's enemy assets (J9, J11): the enemy prefabs as the game's enemy prefab files would hold them (Enemy with its
+// The host's enemy assets: the enemy prefabs as the game's enemy prefab files would hold them (Enemy with its
 // Animator controller of EnemyAnimationState states, whose attack clips call PrepareShot through EnemyAnimator; health,
 // a ragdoll body with body and head shootables, gun, eyes, hat node and prop; EnemyAwards; an EnemyBulletLauncher with
 // its projectiles and DangerShotWarning), their hat, projectile and warning prefabs, the enemy vehicles and the dinosaur

@@ -1,4 +1,4 @@
-// The host's hero assets (J7): the Hero prefab as the game's hero prefab would hold it (CharacterController, the
+// The host's hero assets: the Hero prefab as the game's hero prefab would hold it (CharacterController, the
 // Animator with its controller, the rig's attach points, armour and its default pieces, audio). Its weapon is the one the
 // LoadoutManager has equipped (the armoury's items, the combat weapons).
 using System;

@@ -1,4 +1,4 @@
-// The host's level assets (J6, J7, J28): the objects every level scene holds (the ground and the spline path, the hero,
+// The host's level assets: the objects every level scene holds (the ground and the spline path, the hero,
 // the hero camera rig, the end-of-level podium, the level's music theme and its LevelSequence tree made of the game's
 // Sequenced* steps) and the in-level menus (PauseMenu, ContinueMenu, TallyMenu, and the pause button on the HUDMenu).
 // The UI itself outlives the levels (the menu scene spawns it); the GameModeController is the survival area's. Level design

@@ -1,4 +1,4 @@
-// The host's world map assets (J5, J23): the persistent currency and energy managers; the LevelMapMenu with its
+// The host's world map assets: the persistent currency and energy managers; the LevelMapMenu with its
 // back, medals help and store buttons, energy bar, survival button and 3D map (LevelMapController, one
 // MapLevelSelector per story level along the camera spline, with its icon and pins); the StartLevelPopup and
 // LevelLockedPopup. Buttons are MenuAssets buttons; each map node's button is on the "Map" layer, which the UI's input

@@ -1,4 +1,4 @@
-// The host's UI assets (J2, J3): the generic popups (GenericPopup, PopupBackgroundNoPause, and the support and share
+// The host's UI assets: the generic popups (GenericPopup, PopupBackgroundNoPause, and the support and share
 // popups that MMUIHelpers opens), the menu scene's camera that
 // full-screen menu backgrounds switch off, and the builders of the widgets the game's menus hold (buttons, toggles, input
 // blockers, swipe and screen zones, drag scrolls with scrolling lists, carousels). Each widget is a UIElement with a

@@ -1,4 +1,4 @@
-// The host's motorcycle assets (J30): in the Jungle levels (built by the world's part of the level scene, after its
+// The host's motorcycle assets: in the Jungle levels (built by the world's part of the level scene, after its
 // tile controller) a Motorcycle waits by the path. Its ride is a section of
 // the level's sequence: the MorotcycleMountTrigger step mounts the hero (the bike's HeroMovementStateTrigger seats him
 // and gives him the bike's mounted gun), the world scrolls past (SequencedGlobalMovement) over road tiles

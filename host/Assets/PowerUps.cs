@@ -1,9 +1,9 @@
-// The host's power-up assets (J10, J13): the PowerUp prefabs (air strike, napalm strike, Thor's hammer, grenades, hero
+// The host's power-up assets: the PowerUp prefabs (air strike, napalm strike, Thor's hammer, grenades, hero
 // time, medipack), each a PowerUp with the component that acts on its onActivate; the strikes carry their own weapon
 // (fired from the sky at the tapped target), and a recharge-time upgrade (PowerUpRechargeTimeModifier on its
 // InventoryItem). Nothing in the game equips power-ups (PowerUpItem is an empty shell, the loadout has no power-up slot
 // and the HUD no button), so the level holds none; PowerUp.Initialise and Activate are the entry points. Also the parts
-// of the Hero prefab and continue menu (J10): the hero's hand grenade, RoboMayhem with its armour piece (put on after a
+// of the Hero prefab and continue menu: the hero's hand grenade, RoboMayhem with its armour piece (put on after a
 // revive) and the avatar's companion, who speaks the revive tutorial in the continue menu's speech bubble.
 using System.Collections.Generic;
 using UnityEngine;

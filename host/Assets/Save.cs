@@ -1,4 +1,4 @@
-// The host's assets for the rate prompt and the debug tools (J33, J34); the save itself (J4) needs only the
+// The host's assets for the rate prompt and the debug tools; the save itself needs only the
 // LoadSaveManager of Boot.cs. RateGamePopup lives on a persistent object from the boot (it reads its PlayerPrefs and
 // counts sessions); "RateGamePopup" is its popup, whose Rate, Never and Later buttons call MMUIHelpers. The debug
 // tools sit in the boot (DebugMajorMayhem, DebugSoakTest, DebugTimeControl), the menu scene (SkipTutorial) and the pause

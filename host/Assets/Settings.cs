@@ -1,4 +1,4 @@
-// The host's settings assets: language (J25), sound and music (J26), graphics and performance (J27).
+// The host's settings assets: language, sound and music, graphics and performance.
 // Spawned at boot: the LocalisationManager with the string tables of src/Resources/Localisation, and the
 // AudioController prefab (music, ambience, volume control, the sound effect pool, the mixer and its controllers, the
 // default music theme). The menu scene and each level scene hold an AudioTheme; each level scene holds its lighting.

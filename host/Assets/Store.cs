@@ -1,4 +1,4 @@
-// The host's store assets (J19, J21): the persistent BillingManager (it registers the virtual currencies for saving),
+// The host's store assets: the persistent BillingManager (it registers the virtual currencies for saving),
 // the ShopItemManager holding the currency packs (ShopItem + InAppPurchase + VirtualCurrencyPurchase), the daily
 // blueprints and special offer managers; the StoreMenu popup with its sections in a scrolling list, the top-up popups,
 // the daily blueprints popup and the offer popups. The offered weapons are the armoury's items (Resources "ArmouryItems").

@@ -1,4 +1,4 @@
-// The host's survival assets (J24): the GameModeController and SurvivalLevels spawned at boot (SurvivalLevels holds the
+// The host's survival assets: the GameModeController and SurvivalLevels spawned at boot (SurvivalLevels holds the
 // day's preview images and the completion and leaderboard prize offers), the "SurvivalMenu" (its play and leaderboard
 // buttons), "SurvivalLoadingMenu" (the progress panel between levels) and "SurvivalProgressTally" menus, and the
 // leaderboard popups with their collect and dismiss buttons.

@@ -1,4 +1,4 @@
-// The host's tutorial assets (J29): the in-level SpeechBubble prefab (text in a StretchyBubbleBackground, the
+// The host's tutorial assets: the in-level SpeechBubble prefab (text in a StretchyBubbleBackground, the
 // companion's portrait; a tap after its read time dismisses it) that the tutorials, the continue menu's revive hint and
 // SequencedSpeechBubble steps instance, and the tutorial level's steps (Beach01): the companion's briefing in
 // SequencedSpeechBubble steps, the danger shot lesson (DangerShotTutorial2, with the HUD's cover indicators), the jump

@@ -1,4 +1,4 @@
-// The host's world assets (J31): what every level scene holds around the hero's path. GlobalSettings carries the
+// The host's world assets: what every level scene holds around the hero's path. GlobalSettings carries the
 // world's movement (zero until a SequencedGlobalMovement step blends it); the EvironmentTileController lays the
 // background tiles of its EnvironmentTileSet across its width around the camera, moves them with the camera and the
 // global movement, recycles the tiles that leave and lays new ones, and changes set when a

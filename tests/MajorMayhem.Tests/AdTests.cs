@@ -1,4 +1,4 @@
-// J22: rewarded videos through AdManager (VeldeDex.AD over the Yodo1 ad stand-in) grant their reward once, with the
+// Rewarded videos through AdManager (VeldeDex.AD over the Yodo1 ad stand-in) grant their reward once, with the
 // code's cooldowns and daily caps; interstitials show where the code asks, except to paying players.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J10: the hero wears the equipped kevlar and helmet; each hit knocks one piece off and makes the hero invulnerable for
+// The hero wears the equipped kevlar and helmet; each hit knocks one piece off and makes the hero invulnerable for
 // a while, a bare hit kills and leads to the continue menu; an armour pickup puts a layer back on.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J18: the armoury lists the items; a card assembles or upgrades a weapon with coins and blueprint parts, or refuses when
+// The armoury lists the items; a card assembles or upgrades a weapon with coins and blueprint parts, or refuses when
 // short; the weapon popup equips; the equipped weapon, kevlar and helmet are saved and worn by the armoury's avatar; the
 // armoury's buttons open the costume menu, the settings and the store.
 using System.Linq;

@@ -1,4 +1,4 @@
-// J1: the game boots from the splash scene.
+// The game boots from the splash scene.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J9: bosses and enemy vehicles run their routines to death: the bear robot's attacks (SequencedBoss) while its parts
+// Bosses and enemy vehicles run their routines to death: the bear robot's attacks (SequencedBoss) while its parts
 // live, the train's missiles and reactor (SequencedTrainBoss), the dinosaur tank's bite and turrets, the tank's blast,
 // bikes and boats that crash with their riders, and the jetpack henchman who flies off and explodes.
 using System.Linq;

@@ -1,4 +1,4 @@
-// J8: how hits turn into damage: explosions reach within their radius with a force that falls off, cover blocks them,
+// How hits turn into damage: explosions reach within their radius with a force that falls off, cover blocks them,
 // loose rigidbodies are pushed; lightning's first hit ignores power-shot immunity; arcing shots land within range;
 // and the health rules of Shootable.Impact (headshots, friendly fire, invincibility, caps, one projectile counted once).
 using UnityEngine;

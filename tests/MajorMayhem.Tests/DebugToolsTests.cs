@@ -1,4 +1,4 @@
-// J34: the debug tools work in a debug build (grant currency, skip the tutorial and levels, run a soak) and remove
+// The debug tools work in a debug build (grant currency, skip the tutorial and levels, run a soak) and remove
 // themselves in a release build, the default. DebugTimeControl answers the keypad in the editor only.
 using System;
 using System.Linq;

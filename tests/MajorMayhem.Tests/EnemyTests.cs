@@ -1,4 +1,4 @@
-// J9: the level's waves spawn enemies (SequencedEnemy -> Enemy.Spawn) that track and shoot at the hero through their
+// The level's waves spawn enemies (SequencedEnemy -> Enemy.Spawn) that track and shoot at the hero through their
 // EnemyBulletLauncher; danger shots are warned first and hurt the hero unless he rolls, takes cover or shoots them
 // down; grenades reach him in cover and missiles home onto him; hats and props fly off; enemies die and end their step.
 using System.Collections.Generic;

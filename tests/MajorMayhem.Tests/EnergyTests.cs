@@ -1,4 +1,4 @@
-// J23: energy refills one per 12 minutes up to 10 by the device clock (RJUnbiasedTime), the map counts down to the
+// Energy refills one per 12 minutes up to 10 by the device clock (RJUnbiasedTime), the map counts down to the
 // next one, and energy and its timer are saved. The save holds when energy last charged: moving that timestamp is
 // the device having been off (or its clock set) that long.
 using System;

@@ -1,4 +1,4 @@
-// J7: touches fed through the engine drive the hero: taps aim (with auto-aim) and fire, an empty clip reloads, swipes
+// Touches fed through the engine drive the hero: taps aim (with auto-aim) and fire, an empty clip reloads, swipes
 // jump and roll; the hero follows the level's path and the hero camera follows and shakes.
 using System.Collections.Generic;
 using System.Linq;

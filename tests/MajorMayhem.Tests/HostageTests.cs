@@ -1,4 +1,4 @@
-// J11: a mission's hostage wave (SequencedHostage -> Hostage.Spawn) holds a hostage by a guard; once the guard is down
+// A mission's hostage wave (SequencedHostage -> Hostage.Spawn) holds a hostage by a guard; once the guard is down
 // the hostage is rescued, flies off and drops a pickup; a shot hostage dies; the level's stats and objectives count both.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J3: touches fed to InputManager reach UIElementManager, which raycasts them through the UI camera to the UI widgets.
+// Touches fed to InputManager reach UIElementManager, which raycasts them through the UI camera to the UI widgets.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J25: language and text through the LocalisationManager spawned at boot and the "LanguagePopup" of the popup manager.
+// Language and text through the LocalisationManager spawned at boot and the "LanguagePopup" of the popup manager.
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,4 +1,4 @@
-// J5: the world map: locked levels tell the medals needed or are bought with gems; unlocked ones open the start popup,
+// The world map: locked levels tell the medals needed or are bought with gems; unlocked ones open the start popup,
 // whose Play spends energy and starts the story run, or opens the energy top-up.
 using System.Linq;
 using UnityEngine;

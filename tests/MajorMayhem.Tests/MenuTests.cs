@@ -1,4 +1,4 @@
-// J2: menus move through UIMenuManager's stack with their transitions and events; popups show and dismiss; the back
+// Menus move through UIMenuManager's stack with their transitions and events; popups show and dismiss; the back
 // button asks to leave the game.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J30: in a Jungle level the hero mounts the motorcycle at its trigger, rides it with its mounted gun while the world
+// In a Jungle level the hero mounts the motorcycle at its trigger, rides it with its mounted gun while the world
 // scrolls past (a swipe up jumps the bike), and is thrown off at the dismount trigger while the bike crashes into the
 // water.
 using System.Linq;

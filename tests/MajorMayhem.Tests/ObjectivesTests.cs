@@ -1,4 +1,4 @@
-// J15: mission objectives.
+// Mission objectives.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

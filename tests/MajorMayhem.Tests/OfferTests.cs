@@ -1,4 +1,4 @@
-// J21: SpecialOfferManager and DynamicOfferManager pick an offer, show it with price, discount and countdown, and
+// SpecialOfferManager and DynamicOfferManager pick an offer, show it with price, discount and countdown, and
 // expire it; a free offer grants its gift. The offered weapons are the armoury's that can be bought with gems.
 using System;
 using System.Linq;

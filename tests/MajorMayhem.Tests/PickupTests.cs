@@ -1,4 +1,4 @@
-// J12: coins dropped by kills and damage fly to the HUD coin counter and add to the run's coins; dropped pickups
+// Coins dropped by kills and damage fly to the HUD coin counter and add to the run's coins; dropped pickups
 // blink out when left. (Tapping a pickup needs the Hero: Pickup.OnInputDown reads Hero.GetHero().IsAlive.)
 using UnityEngine;
 using Xunit;

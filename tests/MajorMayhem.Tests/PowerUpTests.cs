@@ -1,4 +1,4 @@
-// J13: a power-up on the hero acts when activated (a strike on the tapped spot, grenades, hero time, a medipack's
+// A power-up on the hero acts when activated (a strike on the tapped spot, grenades, hero time, a medipack's
 // armour) and then recharges for its time; activating one that is recharging, or a medipack at full armour, does nothing.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J16: XP rank (the map's rating badge opens its popup, where the rank goes up) and mayhem meter.
+// XP rank (the map's rating badge opens its popup, where the rank goes up) and mayhem meter.
 using System.Linq;
 using UnityEngine;
 using Xunit;

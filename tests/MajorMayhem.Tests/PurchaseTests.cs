@@ -1,4 +1,4 @@
-// J20: a real-money purchase goes from the shop card (InAppPurchase.InitiatePurcahse) to BillingManager; the store is
+// A real-money purchase goes from the shop card (InAppPurchase.InitiatePurcahse) to BillingManager; the store is
 // not initialised, so the game shows its failure message and grants nothing.
 using UnityEngine;
 using Xunit;

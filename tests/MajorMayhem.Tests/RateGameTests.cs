@@ -1,4 +1,4 @@
-// J33: the rate prompt appears only when its rules allow and remembers rate, never and later. The host runs as the
+// The rate prompt appears only when its rules allow and remembers rate, never and later. The host runs as the
 // Android build, where the prompt is off; these tests run as the iPhone build.
 using System;
 using System.Linq;

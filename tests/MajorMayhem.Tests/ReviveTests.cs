@@ -1,4 +1,4 @@
-// J10: after the hero's death the continue menu counts down; a revive for energy (or gems without energy) or a watched
+// After the hero's death the continue menu counts down; a revive for energy (or gems without energy) or a watched
 // rewarded video puts the hero back at the last checkpoint in full armour, RoboMayhem on; else the run is over.
 using UnityEngine;
 using Xunit;

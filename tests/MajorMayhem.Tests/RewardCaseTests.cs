@@ -1,4 +1,4 @@
-// J17: reward cases.
+// Reward cases.
 using System;
 using System.Linq;
 using CloudSaveStandIn;

@@ -1,4 +1,4 @@
-// J4: the player's progress is saved as JSON, read back by a new process, cleared by a new game, kept per user and
+// The player's progress is saved as JSON, read back by a new process, cleared by a new game, kept per user and
 // merged with a cloud copy by each stat's MergeMethod and the managers' custom merges.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// J14: hits build a combo whose damage times its multiplier rolls into the score when it ends; enemy awards call out
+// Hits build a combo whose damage times its multiplier rolls into the score when it ends; enemy awards call out
 // "DOUBLE KILL" and the like, whose bonus score and multiplier add in; the HUD score rolls up to the run's score.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J32: the start button signs in through GDTYodo1SDK/VeldeDex: refused until the agreement is ticked, then a guest signs
+// The start button signs in through GDTYodo1SDK/VeldeDex: refused until the agreement is ticked, then a guest signs
 // in under the playtime limit and the game goes on; used-up playtime refuses, and running out while playing quits.
 using UnityEngine;
 using Xunit;

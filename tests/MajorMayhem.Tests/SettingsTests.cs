@@ -1,4 +1,4 @@
-// J27: graphics quality, battery saver, dynamic resolution and level lighting through the QualitySettingsManager spawned
+// Graphics quality, battery saver, dynamic resolution and level lighting through the QualitySettingsManager spawned
 // at boot, the settings popup's toggles, the menu scene's camera and the level scenes' lighting.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J26: sound and music through the AudioController prefab spawned at boot, the scenes' AudioThemes and the settings popup.
+// Sound and music through the AudioController prefab spawned at boot, the scenes' AudioThemes and the settings popup.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J19: VirtualCurrencyManager earns and spends coins, gems and energy and saves them; a shortfall opens the top-up
+// VirtualCurrencyManager earns and spends coins, gems and energy and saves them; a shortfall opens the top-up
 // popup; the store shows its sections; the daily blueprints can be bought once a day.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J6: a story run plays its level's sequence, then completes (tally, medals, coins, save) or fails (continue menu).
+// A story run plays its level's sequence, then completes (tally, medals, coins, save) or fails (continue menu).
 using System;
 using System.Linq;
 using UnityEngine;

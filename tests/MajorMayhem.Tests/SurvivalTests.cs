@@ -1,4 +1,4 @@
-// J24: survival mode through the SurvivalMenu, GameModeController and SurvivalLevels spawned at boot: the day's levels
+// Survival mode through the SurvivalMenu, GameModeController and SurvivalLevels spawned at boot: the day's levels
 // played in one run, the score, the best score and the prizes.
 using System;
 using System.Linq;

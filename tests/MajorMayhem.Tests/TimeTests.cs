@@ -1,4 +1,4 @@
-// J28: TimeController pauses (the pause menu through TimeControllerHelper), slows time and blends it back
+// TimeController pauses (the pause menu through TimeControllerHelper), slows time and blends it back
 // (BlendToTimeScale, the level's SequencedSlowMotionEffect, the HeroTime power-up).
 using UnityEngine;
 using Xunit;

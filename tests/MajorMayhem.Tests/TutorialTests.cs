@@ -1,4 +1,4 @@
-// J29: the tutorial level's companion briefs the hero in speech bubbles; DangerShotTutorial2 teaches him to take a danger
+// The tutorial level's companion briefs the hero in speech bubbles; DangerShotTutorial2 teaches him to take a danger
 // shot in cover, JumpTutorial teaches the jump to a hero who ran into the mine (the game stands still while it speaks)
 // and HostageTutorial the rescue of a hostage; each unlocks its flag once done.
 using System.Linq;
@@ -236,7 +236,7 @@ public class TutorialTests : LevelTest
 	}
 }
 
-// J29: the first mission opens with the grenade lesson (catch the enemy's grenade, hold to aim, release to throw it
+// The first mission opens with the grenade lesson (catch the enemy's grenade, hold to aim, release to throw it
 // back) and the missile lesson (the game stands still on the advice, a tap shoots the missile down); each unlocks its
 // flag, and a lesson whose flag is unlocked ends at once.
 public class MissionTutorialTests : LevelTest

@@ -1,4 +1,4 @@
-// J8: the hero's weapons fire by their trigger modes, spend ammo, reload, and their projectiles detonate warheads that
+// The hero's weapons fire by their trigger modes, spend ammo, reload, and their projectiles detonate warheads that
 // lower the target's health by the shot's damage.
 using UnityEngine;
 using Xunit;

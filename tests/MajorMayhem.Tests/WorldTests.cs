@@ -1,4 +1,4 @@
-// J31: GlobalSettings moves the world, the background tiles recycle around the camera and change set on the level's
+// GlobalSettings moves the world, the background tiles recycle around the camera and change set on the level's
 // cue; the sky turns with the world; in the Alpine levels a boulder chases the hero until its stopper.
 using System;
 using System.Collections.Generic;
