@@ -356,120 +356,120 @@ public class RewardCaseManager : MonoBehaviour
 	{
 		for (int i = 0; i < caseSlots.Length; i++)
 		{
-			string text = "CASE_ID_SLOT_" + i;
-			string text2 = "CASE_OPENING_SLOT_" + i;
-			string text3 = "CASE_TIME_SLOT_" + i;
-			if (mergeData.globalData.keys.Contains(text) && primaryData.globalData.keys.Contains(text))
+			string idKey = "CASE_ID_SLOT_" + i;
+			string openingKey = "CASE_OPENING_SLOT_" + i;
+			string timeKey = "CASE_TIME_SLOT_" + i;
+			if (mergeData.globalData.keys.Contains(idKey) && primaryData.globalData.keys.Contains(idKey))
 			{
-				RewardCase caseById = GetCaseById(GlobalDataManager.FromJson<string>(primaryData.globalData.values[primaryData.globalData.keys.IndexOf(text)]));
-				RewardCase caseById2 = GetCaseById(GlobalDataManager.FromJson<string>(mergeData.globalData.values[mergeData.globalData.keys.IndexOf(text)]));
-				bool flag = true;
-				if (caseById == null)
+				RewardCase primaryCase = GetCaseById(GlobalDataManager.FromJson<string>(primaryData.globalData.values[primaryData.globalData.keys.IndexOf(idKey)]));
+				RewardCase mergeCase = GetCaseById(GlobalDataManager.FromJson<string>(mergeData.globalData.values[mergeData.globalData.keys.IndexOf(idKey)]));
+				bool keepPrimary = true;
+				if (primaryCase == null)
 				{
-					flag = false;
+					keepPrimary = false;
 				}
-				else if (caseById != null && caseById2 != null)
+				else if (primaryCase != null && mergeCase != null)
 				{
-					if (caseById.rewards.atLeastOneOfTeir == caseById2.rewards.atLeastOneOfTeir)
+					if (primaryCase.rewards.atLeastOneOfTeir == mergeCase.rewards.atLeastOneOfTeir)
 					{
-						if (caseById.rewards.numRewardItems == caseById2.rewards.numRewardItems)
+						if (primaryCase.rewards.numRewardItems == mergeCase.rewards.numRewardItems)
 						{
-							MinMaxValue coins = caseById.rewards.coins;
-							MinMaxValue coins2 = caseById2.rewards.coins;
-							if (coins.Min == coins2.Min)
+							MinMaxValue primaryCoins = primaryCase.rewards.coins;
+							MinMaxValue mergeCoins = mergeCase.rewards.coins;
+							if (primaryCoins.Min == mergeCoins.Min)
 							{
-								if (!primaryData.globalData.keys.Contains(text3))
+								if (!primaryData.globalData.keys.Contains(timeKey))
 								{
-									flag = false;
+									keepPrimary = false;
 								}
-								else if (mergeData.globalData.keys.Contains(text3) && primaryData.globalData.keys.Contains(text3))
+								else if (mergeData.globalData.keys.Contains(timeKey) && primaryData.globalData.keys.Contains(timeKey))
 								{
-									int index = primaryData.globalData.keys.IndexOf(text3);
-									int index2 = mergeData.globalData.keys.IndexOf(text3);
-									if (primaryData.globalData.values[index].Length < mergeData.globalData.values[index2].Length)
+									int primaryTimeIndex = primaryData.globalData.keys.IndexOf(timeKey);
+									int mergeTimeIndex = mergeData.globalData.keys.IndexOf(timeKey);
+									if (primaryData.globalData.values[primaryTimeIndex].Length < mergeData.globalData.values[mergeTimeIndex].Length)
 									{
-										flag = false;
+										keepPrimary = false;
 									}
 								}
 							}
-							else if (coins.Min < coins2.Min)
+							else if (primaryCoins.Min < mergeCoins.Min)
 							{
-								flag = false;
+								keepPrimary = false;
 							}
 						}
-						else if (caseById.rewards.numRewardItems < caseById2.rewards.numRewardItems)
+						else if (primaryCase.rewards.numRewardItems < mergeCase.rewards.numRewardItems)
 						{
-							flag = false;
+							keepPrimary = false;
 						}
 					}
-					else if ((int)caseById.rewards.atLeastOneOfTeir < (int)caseById2.rewards.atLeastOneOfTeir)
+					else if ((int)primaryCase.rewards.atLeastOneOfTeir < (int)mergeCase.rewards.atLeastOneOfTeir)
 					{
-						flag = false;
+						keepPrimary = false;
 					}
 				}
-				if (!flag)
+				if (!keepPrimary)
 				{
 					continue;
 				}
-				if (primaryData.globalData.keys.Contains(text))
+				if (primaryData.globalData.keys.Contains(idKey))
 				{
-					int index3 = primaryData.globalData.keys.IndexOf(text);
-					if (!mergeData.globalData.keys.Contains(text))
+					int primaryIdIndex = primaryData.globalData.keys.IndexOf(idKey);
+					if (!mergeData.globalData.keys.Contains(idKey))
 					{
-						mergeData.globalData.keys.Add(text);
-						mergeData.globalData.values.Add(primaryData.globalData.values[index3]);
+						mergeData.globalData.keys.Add(idKey);
+						mergeData.globalData.values.Add(primaryData.globalData.values[primaryIdIndex]);
 					}
 					else
 					{
-						int index4 = mergeData.globalData.keys.IndexOf(text);
-						mergeData.globalData.values[index4] = primaryData.globalData.values[index3];
+						int mergeIdIndex = mergeData.globalData.keys.IndexOf(idKey);
+						mergeData.globalData.values[mergeIdIndex] = primaryData.globalData.values[primaryIdIndex];
 					}
 				}
-				else if (mergeData.globalData.keys.Contains(text))
+				else if (mergeData.globalData.keys.Contains(idKey))
 				{
-					int index5 = mergeData.globalData.keys.IndexOf(text);
-					mergeData.globalData.keys.RemoveAt(index5);
-					mergeData.globalData.values.RemoveAt(index5);
+					int mergeIdIndex = mergeData.globalData.keys.IndexOf(idKey);
+					mergeData.globalData.keys.RemoveAt(mergeIdIndex);
+					mergeData.globalData.values.RemoveAt(mergeIdIndex);
 				}
-				if (primaryData.globalData.keys.Contains(text2))
+				if (primaryData.globalData.keys.Contains(openingKey))
 				{
-					int index6 = primaryData.globalData.keys.IndexOf(text2);
-					if (!mergeData.globalData.keys.Contains(text2))
+					int primaryOpeningIndex = primaryData.globalData.keys.IndexOf(openingKey);
+					if (!mergeData.globalData.keys.Contains(openingKey))
 					{
-						mergeData.globalData.keys.Add(text2);
-						mergeData.globalData.values.Add(primaryData.globalData.values[index6]);
+						mergeData.globalData.keys.Add(openingKey);
+						mergeData.globalData.values.Add(primaryData.globalData.values[primaryOpeningIndex]);
 					}
 					else
 					{
-						int index7 = mergeData.globalData.keys.IndexOf(text2);
-						mergeData.globalData.values[index7] = primaryData.globalData.values[index6];
+						int mergeOpeningIndex = mergeData.globalData.keys.IndexOf(openingKey);
+						mergeData.globalData.values[mergeOpeningIndex] = primaryData.globalData.values[primaryOpeningIndex];
 					}
 				}
-				else if (mergeData.globalData.keys.Contains(text2))
+				else if (mergeData.globalData.keys.Contains(openingKey))
 				{
-					int index8 = mergeData.globalData.keys.IndexOf(text2);
-					mergeData.globalData.keys.RemoveAt(index8);
-					mergeData.globalData.values.RemoveAt(index8);
+					int mergeOpeningIndex = mergeData.globalData.keys.IndexOf(openingKey);
+					mergeData.globalData.keys.RemoveAt(mergeOpeningIndex);
+					mergeData.globalData.values.RemoveAt(mergeOpeningIndex);
 				}
-				if (primaryData.globalData.keys.Contains(text3))
+				if (primaryData.globalData.keys.Contains(timeKey))
 				{
-					int index9 = primaryData.globalData.keys.IndexOf(text3);
-					if (!mergeData.globalData.keys.Contains(text3))
+					int primaryTimeIndex = primaryData.globalData.keys.IndexOf(timeKey);
+					if (!mergeData.globalData.keys.Contains(timeKey))
 					{
-						mergeData.globalData.keys.Add(text3);
-						mergeData.globalData.values.Add(primaryData.globalData.values[index9]);
+						mergeData.globalData.keys.Add(timeKey);
+						mergeData.globalData.values.Add(primaryData.globalData.values[primaryTimeIndex]);
 					}
 					else
 					{
-						int index10 = mergeData.globalData.keys.IndexOf(text3);
-						mergeData.globalData.values[index10] = primaryData.globalData.values[index9];
+						int mergeTimeIndex = mergeData.globalData.keys.IndexOf(timeKey);
+						mergeData.globalData.values[mergeTimeIndex] = primaryData.globalData.values[primaryTimeIndex];
 					}
 				}
-				else if (mergeData.globalData.keys.Contains(text3))
+				else if (mergeData.globalData.keys.Contains(timeKey))
 				{
-					int index11 = mergeData.globalData.keys.IndexOf(text3);
-					mergeData.globalData.keys.RemoveAt(index11);
-					mergeData.globalData.values.RemoveAt(index11);
+					int mergeTimeIndex = mergeData.globalData.keys.IndexOf(timeKey);
+					mergeData.globalData.keys.RemoveAt(mergeTimeIndex);
+					mergeData.globalData.values.RemoveAt(mergeTimeIndex);
 				}
 			}
 		}
