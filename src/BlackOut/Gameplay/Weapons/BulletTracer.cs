@@ -83,14 +83,14 @@ public class BulletTracer : Projectile
 
 	private Rect GetFlipBookFrame()
 	{
-		float num = uvSpace.xMin;
-		float num2 = uvSpace.width;
+		float frameX = uvSpace.xMin;
+		float frameWidth = uvSpace.width;
 		if (worldSpaceV)
 		{
-			num += 1f - Vector3.Distance(base.transform.position + end, target) / travelVector.magnitude;
-			num2 *= end.magnitude / travelVector.magnitude;
+			frameX += 1f - Vector3.Distance(base.transform.position + end, target) / travelVector.magnitude;
+			frameWidth *= end.magnitude / travelVector.magnitude;
 		}
-		return new Rect(num, uvSpace.yMin + uvSpace.height * inverseFrameCount * (float)flipBookFrame, num2, uvSpace.height * inverseFrameCount);
+		return new Rect(frameX, uvSpace.yMin + uvSpace.height * inverseFrameCount * (float)flipBookFrame, frameWidth, uvSpace.height * inverseFrameCount);
 	}
 
 	private void Awake()
@@ -175,33 +175,33 @@ public class BulletTracer : Projectile
 			lineWidth = width;
 			Vector3 currentTargetPosition = projectileInfo.targetingInfo.GetCurrentTargetPosition();
 			Vector3 direction = currentTargetPosition - base.transform.position;
-			float num = speed * Time.deltaTime;
+			float step = speed * Time.deltaTime;
 			if (projectileInfo.targetingInfo.targetedShootable != null && (projectileInfo.isSeeker || projectileInfo.targetingInfo.targetedShootable.forceTrackPosition))
 			{
 				base.transform.forward = direction.normalized;
 			}
-			bool flag = false;
-			float num2 = Vector3.Dot(direction, base.transform.forward);
-			if (num >= num2)
+			bool reachedTarget = false;
+			float distanceToTarget = Vector3.Dot(direction, base.transform.forward);
+			if (step >= distanceToTarget)
 			{
-				flag = true;
-				num = num2;
+				reachedTarget = true;
+				step = distanceToTarget;
 			}
-			Vector3 vector2 = base.transform.forward * num;
+			Vector3 move = base.transform.forward * step;
 			if (checkFXCollisions)
 			{
-				Projectile.CheckFXCollision(projectileInfo, base.transform.position, vector2);
+				Projectile.CheckFXCollision(projectileInfo, base.transform.position, move);
 			}
-			base.transform.position += vector2;
+			base.transform.position += move;
 			if (end.magnitude < scaledLength)
 			{
-				end -= vector2;
+				end -= move;
 				if (end.magnitude > scaledLength)
 				{
 					end = end.normalized * scaledLength;
 				}
 			}
-			if (flag)
+			if (reachedTarget)
 			{
 				detonateTime = Time.time;
 				remainingLength = scaledLength - end.magnitude;
@@ -210,21 +210,21 @@ public class BulletTracer : Projectile
 		}
 		else
 		{
-			float num3 = 1f - Mathf.InverseLerp(detonateTime + globalMovementBlendTime, detonateTime, Time.time);
-			float num4 = 1f - Mathf.InverseLerp(detonateTime + fadeDuration, detonateTime, Time.time);
+			float movementBlend = 1f - Mathf.InverseLerp(detonateTime + globalMovementBlendTime, detonateTime, Time.time);
+			float fadeProgress = 1f - Mathf.InverseLerp(detonateTime + fadeDuration, detonateTime, Time.time);
 			float magnitude = end.magnitude;
-			float num5 = speed * Time.deltaTime * (0.1f + 0.9f * (1f - num3));
-			Vector3 vector3 = GlobalSettings.GlobalMovement * GlobalSettings.AirResistance * Mathf.Lerp(0f, globalMovementScalarStart, num3);
-			Vector3 vector4 = GlobalSettings.GlobalMovement * GlobalSettings.AirResistance * Mathf.Lerp(0f, globalMovementScalarEnd, num3) - vector3;
-			base.transform.position += vector3 * Time.deltaTime;
-			end += vector4 * Time.deltaTime;
-			lineWidth += Mathf.Lerp(0f, globalWidthGrowth, num3) * Time.deltaTime;
-			if (magnitude + remainingLength > num5)
+			float tailStep = speed * Time.deltaTime * (0.1f + 0.9f * (1f - movementBlend));
+			Vector3 startDrift = GlobalSettings.GlobalMovement * GlobalSettings.AirResistance * Mathf.Lerp(0f, globalMovementScalarStart, movementBlend);
+			Vector3 endDrift = GlobalSettings.GlobalMovement * GlobalSettings.AirResistance * Mathf.Lerp(0f, globalMovementScalarEnd, movementBlend) - startDrift;
+			base.transform.position += startDrift * Time.deltaTime;
+			end += endDrift * Time.deltaTime;
+			lineWidth += Mathf.Lerp(0f, globalWidthGrowth, movementBlend) * Time.deltaTime;
+			if (magnitude + remainingLength > tailStep)
 			{
-				uvStartDistance += num5;
+				uvStartDistance += tailStep;
 				if (remainingLength > 0f)
 				{
-					remainingLength -= num5;
+					remainingLength -= tailStep;
 					if (remainingLength < 0f)
 					{
 						magnitude += remainingLength;
@@ -233,12 +233,12 @@ public class BulletTracer : Projectile
 				}
 				else if (!clampLengthAsTotalRange)
 				{
-					magnitude -= num5;
+					magnitude -= tailStep;
 				}
 				end = end.normalized * magnitude;
-				fade.SetColor(colourId, Color.Lerp(Color.white, alpha, num4));
+				fade.SetColor(colourId, Color.Lerp(Color.white, alpha, fadeProgress));
 				Renderer.SetPropertyBlock(fade);
-				if (num4 >= 0.99f)
+				if (fadeProgress >= 0.99f)
 				{
 					DestroyMe();
 				}
@@ -296,26 +296,26 @@ public class BulletTracer : Projectile
 			{
 				array = lineRenderer.Points;
 			}
-			float num = end.magnitude * inversePointCount;
-			float num2 = uvStartDistance;
-			int num3 = 0;
+			float segmentLength = end.magnitude * inversePointCount;
+			float uvDistance = uvStartDistance;
+			int pointIndex = 0;
 			Vector2[] uV = lineRenderer.UV;
 			Rect flipBookFrame = GetFlipBookFrame();
 			if (uV != null)
 			{
 				for (int j = 0; j < uV.Length; j += 2)
 				{
-					float value = Mathf.Lerp(flipBookFrame.xMax, flipBookFrame.xMin, num2 * inverseLength);
+					float value = Mathf.Lerp(flipBookFrame.xMax, flipBookFrame.xMin, uvDistance * inverseLength);
 					ref Vector2 reference = ref uV[j];
 					ref Vector2 reference2 = ref uV[j + 1];
 					reference2.x = (reference.x = value);
 					uV[j].y = flipBookFrame.yMax;
 					uV[j + 1].y = flipBookFrame.yMin;
-					if (num3 + 1 < array.Length)
+					if (pointIndex + 1 < array.Length)
 					{
-						num2 += num;
+						uvDistance += segmentLength;
 					}
-					num3++;
+					pointIndex++;
 				}
 			}
 			lineRenderer.UV = uV;
