@@ -24,63 +24,63 @@ public class ApplicationVariables : ScriptableObject
 
 	public static int CompareVersions(string version1, string version2, int versionDepth = -1)
 	{
-		string[] array = version1.Split('.');
-		string[] array2 = version2.Split('.');
-		bool flag = false;
-		int num = array.Length;
-		for (int num2 = array.Length - 1; num2 >= 0; num2--)
+		string[] parts1 = version1.Split('.');
+		string[] parts2 = version2.Split('.');
+		bool seenNonEmpty = false;
+		int partCount1 = parts1.Length;
+		for (int partIndex = parts1.Length - 1; partIndex >= 0; partIndex--)
 		{
-			array[num2] = array[num2].TrimStart(trimStartChars).TrimEnd(trimEndChars);
-			if (num2 > 0 && !flag && string.IsNullOrEmpty(array[num2]))
+			parts1[partIndex] = parts1[partIndex].TrimStart(trimStartChars).TrimEnd(trimEndChars);
+			if (partIndex > 0 && !seenNonEmpty && string.IsNullOrEmpty(parts1[partIndex]))
 			{
-				num--;
+				partCount1--;
 				continue;
 			}
-			flag = true;
+			seenNonEmpty = true;
 		}
-		flag = false;
-		int num3 = array2.Length;
-		for (int num4 = array2.Length - 1; num4 >= 0; num4--)
+		seenNonEmpty = false;
+		int partCount2 = parts2.Length;
+		for (int partIndex = parts2.Length - 1; partIndex >= 0; partIndex--)
 		{
-			array2[num4] = array2[num4].TrimStart(trimStartChars).TrimEnd(trimEndChars);
-			if (num4 > 0 && !flag && string.IsNullOrEmpty(array2[num4]))
+			parts2[partIndex] = parts2[partIndex].TrimStart(trimStartChars).TrimEnd(trimEndChars);
+			if (partIndex > 0 && !seenNonEmpty && string.IsNullOrEmpty(parts2[partIndex]))
 			{
-				num3--;
+				partCount2--;
 				continue;
 			}
-			flag = true;
+			seenNonEmpty = true;
 		}
-		int num5 = Mathf.Max(num, num3) - 1;
+		int maxDepth = Mathf.Max(partCount1, partCount2) - 1;
 		if (versionDepth == -1)
 		{
-			versionDepth = num5;
+			versionDepth = maxDepth;
 		}
 		else
 		{
-			versionDepth = Mathf.Min(versionDepth, num5);
+			versionDepth = Mathf.Min(versionDepth, maxDepth);
 		}
-		for (int i = 0; i < array.Length && i <= versionDepth; i++)
+		for (int i = 0; i < parts1.Length && i <= versionDepth; i++)
 		{
-			if (array2.Length <= i)
+			if (parts2.Length <= i)
 			{
 				return 1;
 			}
-			int num6 = Mathf.Max(array[i].Length, array2[i].Length);
-			for (int j = array[i].Length; j < num6; j++)
+			int paddedLength = Mathf.Max(parts1[i].Length, parts2[i].Length);
+			for (int j = parts1[i].Length; j < paddedLength; j++)
 			{
-				array[i] = "0" + array[i];
+				parts1[i] = "0" + parts1[i];
 			}
-			for (int k = array2[i].Length; k < num6; k++)
+			for (int k = parts2[i].Length; k < paddedLength; k++)
 			{
-				array2[i] = "0" + array2[i];
+				parts2[i] = "0" + parts2[i];
 			}
-			int num7 = array[i].CompareTo(array2[i]);
-			if (num7 != 0)
+			int partComparison = parts1[i].CompareTo(parts2[i]);
+			if (partComparison != 0)
 			{
-				return num7;
+				return partComparison;
 			}
 		}
-		if (versionDepth + 1 > array.Length)
+		if (versionDepth + 1 > parts1.Length)
 		{
 			return -1;
 		}
