@@ -44,12 +44,12 @@ public class CrazyBullet : Projectile
 		lifeTimeLeft = maxLifeTime;
 		speed = projectileInfo.speed;
 		direction = (projectileInfo.targetingInfo.GetCurrentTargetPosition() - base.transform.position).normalized;
-		Vector3 vector = direction * speed;
-		target = projectileInfo.targetingInfo.GetTargetingPosition(base.transform.position, vector);
-		Vector3 vector2 = target - base.transform.position;
-		base.transform.forward = (direction = vector2.normalized);
-		oldDistancetoImpact = vector2.magnitude;
-		base.transform.position = (position = (startPosition = base.transform.position + base.transform.forward * Mathf.Min(vector2.magnitude, length)));
+		Vector3 velocity = direction * speed;
+		target = projectileInfo.targetingInfo.GetTargetingPosition(base.transform.position, velocity);
+		Vector3 toTarget = target - base.transform.position;
+		base.transform.forward = (direction = toTarget.normalized);
+		oldDistancetoImpact = toTarget.magnitude;
+		base.transform.position = (position = (startPosition = base.transform.position + base.transform.forward * Mathf.Min(toTarget.magnitude, length)));
 	}
 
 	public override void OnProjectileUpdate()
@@ -62,45 +62,45 @@ public class CrazyBullet : Projectile
 		speed = Mathf.Clamp(speed, 0f, maxSpeed);
 		Vector3 targetingPosition = projectileInfo.targetingInfo.GetTargetingPosition(position, this.direction * speed);
 		Vector3 direction = targetingPosition - position;
-		float num = speed * Time.deltaTime;
-		bool flag = false;
+		float step = speed * Time.deltaTime;
+		bool tracking = false;
 		if (projectileInfo.targetingInfo.targetedShootable != null && (projectileInfo.isSeeker || projectileInfo.targetingInfo.targetedShootable.forceTrackPosition))
 		{
-			flag = true;
+			tracking = true;
 			this.direction = direction.normalized;
 		}
-		bool flag2 = false;
-		float num2 = direction.magnitude * Vector3.Dot(direction.normalized, this.direction);
-		if (num >= num2)
+		bool hit = false;
+		float distanceToTarget = direction.magnitude * Vector3.Dot(direction.normalized, this.direction);
+		if (step >= distanceToTarget)
 		{
-			if (flag || selfDetonate)
+			if (tracking || selfDetonate)
 			{
-				flag2 = true;
-				num = num2;
+				hit = true;
+				step = distanceToTarget;
 			}
 			else
 			{
 				Ray ray = new Ray(base.transform.position - this.direction.normalized, this.direction.normalized);
-				if (Physics.Raycast(ray, num * 3f, LayerManager.heroShootableLayerMask.layerMask))
+				if (Physics.Raycast(ray, step * 3f, LayerManager.heroShootableLayerMask.layerMask))
 				{
-					flag2 = true;
+					hit = true;
 				}
 			}
 		}
-		bool flag3 = oldDistancetoImpact > 0f && num2 <= 0f;
-		if (!flag2 && flag3)
+		bool passedTarget = oldDistancetoImpact > 0f && distanceToTarget <= 0f;
+		if (!hit && passedTarget)
 		{
 			Ray shotRay = projectileInfo.shotRay;
 			shotRay.origin = base.transform.position + shotRay.direction.normalized * -5f;
 			if (Physics.SphereCast(shotRay, Collider.radius, 15f, LayerManager.heroShootableLayerMask.layerMask))
 			{
-				flag2 = true;
+				hit = true;
 			}
 		}
-		oldDistancetoImpact = num2;
-		if (!flag2)
+		oldDistancetoImpact = distanceToTarget;
+		if (!hit)
 		{
-			position += this.direction * num;
+			position += this.direction * step;
 			float value = Mathf.Min(Vector3.Distance(position, startPosition), Vector3.Distance(position, targetingPosition));
 			float t = Mathf.InverseLerp(0f, 5f, value);
 			Vector3 vector = position + Vector3.Scale(PerlinNoise.NoiseVector3D(frequency * Time.time) - Vector3.one * 0.5f, amplitude * t * 2f);
@@ -108,7 +108,7 @@ public class CrazyBullet : Projectile
 			base.transform.position = vector;
 		}
 		lifeTimeLeft -= Time.deltaTime;
-		if (flag2)
+		if (hit)
 		{
 			Detonate();
 		}
