@@ -88,8 +88,8 @@ public class InventoryItemCarouselElement : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = this.WeaponItem.IsBlueprintUnlocked() && !this.WeaponItem.IsOwned() && !this.WeaponItem.IsBlueprint();
-		bool flag2 = !this.WeaponItem.IsBlueprintUnlocked();
+		bool canBuy = this.WeaponItem.IsBlueprintUnlocked() && !this.WeaponItem.IsOwned() && !this.WeaponItem.IsBlueprint();
+		bool blueprintLocked = !this.WeaponItem.IsBlueprintUnlocked();
 		this.weaponOffer = WeaponOffer.GetActiveOfferForWeapon(this.WeaponItem);
 		if (this.weaponOffer != null && !this.weaponOffer.canRepeat)
 		{
@@ -99,18 +99,18 @@ public class InventoryItemCarouselElement : MonoBehaviour
 		{
 			this.expiredString = LocalisationManager.GetLocalisedString("ID_EXPIRING_OFFER_SUB_TEXT");
 		}
-		bool flag3 = this.weaponOffer != null;
+		bool hasOffer = this.weaponOffer != null;
 		this.priceTag.SetActive(false);
 		this.upgradeIconRenderer.gameObject.SetActive((this.WeaponItem.CanUpgrade || this.WeaponItem.IsOwned()) && !this.WeaponItem.IsMaxLevel);
-		this.lockedIcon.SetActive(flag2 && !flag3);
+		this.lockedIcon.SetActive(blueprintLocked && !hasOffer);
 		if (this.lockedIconName != null)
 		{
 			this.lockedIconName.text = this.WeaponItem.GetLocalisedName();
-			this.lockedIconName.gameObject.SetActive(flag2 || flag);
+			this.lockedIconName.gameObject.SetActive(blueprintLocked || canBuy);
 		}
 		base.StopAllCoroutines();
 		this.specialObject.SetActive(false);
-		if (flag3)
+		if (hasOffer)
 		{
 			this.bar.SetBar(this.WeaponItem.ItemPartsForCurrentLevel, this.WeaponItem.GetUpgradePartsRequired(), this.WeaponItem.CanAffordUpgrade(), "ID_ITEM_BAR_BLUEPRINTS_SHORT");
 			this.bar.Hide();
@@ -124,7 +124,7 @@ public class InventoryItemCarouselElement : MonoBehaviour
 				base.StartCoroutine(this.UpdateSpecial());
 			}
 		}
-		else if (flag)
+		else if (canBuy)
 		{
 			this.bar.SetBar(this.WeaponItem.ItemPartsForCurrentLevel, this.WeaponItem.GetUpgradePartsRequired(), this.WeaponItem.CanAffordUpgrade(), "ID_ITEM_BAR_BLUEPRINTS_SHORT");
 			this.bar.Hide();
@@ -135,7 +135,7 @@ public class InventoryItemCarouselElement : MonoBehaviour
 				this.priceText.text = VirtualCurrencyManager.GetCurrencyIconValue(this.WeaponItem.purchaseCurrency, this.WeaponItem.price, "#,##0");
 			}
 		}
-		else if (flag2)
+		else if (blueprintLocked)
 		{
 			this.bar.SetBar(this.WeaponItem.ItemPartsForCurrentLevel, this.WeaponItem.GetUpgradePartsRequired(), this.WeaponItem.CanAffordUpgrade(), "ID_ITEM_BAR_BLUEPRINTS_SHORT");
 			this.bar.Hide();
@@ -171,7 +171,7 @@ public class InventoryItemCarouselElement : MonoBehaviour
 				this.backgroundRenderers[j].sharedMaterial = this.upgradeAvailableMaterial;
 			}
 		}
-		else if (!flag2 || flag3)
+		else if (!blueprintLocked || hasOffer)
 		{
 			for (int k = 0; k < this.backgroundRenderers.Length; k++)
 			{
@@ -224,9 +224,9 @@ public class InventoryItemCarouselElement : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = this.menuElement.parentMenu.IsOffTheTop(this.menuElement, 0.1f);
-		bool flag2 = this.menuElement.parentMenu.IsOffTheBottom(this.menuElement, 0.1f);
-		if (flag || flag2)
+		bool offTheTop = this.menuElement.parentMenu.IsOffTheTop(this.menuElement, 0.1f);
+		bool offTheBottom = this.menuElement.parentMenu.IsOffTheBottom(this.menuElement, 0.1f);
+		if (offTheTop || offTheBottom)
 		{
 			this.menuElement.CenterOnElement();
 			return;
