@@ -59,35 +59,35 @@ public class ArmourPiece : MonoBehaviour
 		if (flyOffEffect != null)
 		{
 			GameObject gameObject = ObjectPoolManager.InstantiatePooled(flyOffEffect, spawn.position, spawn.rotation);
-			Rigidbody component = gameObject.GetComponent<Rigidbody>();
-			if (component != null)
+			Rigidbody body = gameObject.GetComponent<Rigidbody>();
+			if (body != null)
 			{
-				component.isKinematic = isKinematic;
+				body.isKinematic = isKinematic;
 				if (!isKinematic)
 				{
-					component.AddForce(velocity, ForceMode.VelocityChange);
-					component.angularVelocity = Random.onUnitSphere * 10f;
+					body.AddForce(velocity, ForceMode.VelocityChange);
+					body.angularVelocity = Random.onUnitSphere * 10f;
 				}
 			}
 			if (customFlyOffMesh != null)
 			{
-				MeshFilter component2 = gameObject.GetComponent<MeshFilter>();
-				if (component2 != null)
+				MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
+				if (meshFilter != null)
 				{
-					component2.mesh = customFlyOffMesh;
+					meshFilter.mesh = customFlyOffMesh;
 				}
-				MeshCollider component3 = gameObject.GetComponent<MeshCollider>();
-				if (component3 != null)
+				MeshCollider meshCollider = gameObject.GetComponent<MeshCollider>();
+				if (meshCollider != null)
 				{
-					component3.sharedMesh = customFlyOffMesh;
+					meshCollider.sharedMesh = customFlyOffMesh;
 				}
 			}
 			if (customFlyOffMaterial != null)
 			{
-				Renderer component4 = gameObject.GetComponent<Renderer>();
-				if (component4 != null)
+				Renderer effectRenderer = gameObject.GetComponent<Renderer>();
+				if (effectRenderer != null)
 				{
-					component4.sharedMaterial = customFlyOffMaterial;
+					effectRenderer.sharedMaterial = customFlyOffMaterial;
 				}
 			}
 			return gameObject;
