@@ -151,11 +151,11 @@ public class ComboCounter : MonoBehaviour
 
 	private static float GetMultiplierSoundPitch()
 	{
-		int num = 2;
-		int num2 = Mathf.Min(multiplierAdditionCounter, pitchTable.Length * num);
-		int num3 = 1 + num2 / pitchTable.Length;
-		int num4 = num2 % pitchTable.Length;
-		return pitchTable[num4] * (float)num3;
+		int maxRepeats = 2;
+		int pitchStep = Mathf.Min(multiplierAdditionCounter, pitchTable.Length * maxRepeats);
+		int pitchScale = 1 + pitchStep / pitchTable.Length;
+		int pitchIndex = pitchStep % pitchTable.Length;
+		return pitchTable[pitchIndex] * (float)pitchScale;
 	}
 
 	private static void UpdateHitsDisplay()
@@ -215,12 +215,12 @@ public class ComboCounter : MonoBehaviour
 		}
 		if (comboActive)
 		{
-			float num = 1f + comboTimeoutPulse.Evaluate(ComboDuration() - comboTimer);
-			float num2 = 1f + counterPulse.Evaluate(Time.time - hitTime);
-			float num3 = 1f + counterPulse.Evaluate(Time.time - multiplierTime.FloatValue);
-			hitsScale.localScale = Vector3.one * num2;
-			multiplierScale.localScale = Vector3.one * num3;
-			pulseScale.localScale = Vector3.one * num;
+			float timeoutPulse = 1f + comboTimeoutPulse.Evaluate(ComboDuration() - comboTimer);
+			float hitsPulse = 1f + counterPulse.Evaluate(Time.time - hitTime);
+			float multiplierPulse = 1f + counterPulse.Evaluate(Time.time - multiplierTime.FloatValue);
+			hitsScale.localScale = Vector3.one * hitsPulse;
+			multiplierScale.localScale = Vector3.one * multiplierPulse;
+			pulseScale.localScale = Vector3.one * timeoutPulse;
 		}
 	}
 
