@@ -50,7 +50,7 @@ public class RandomEnemyCollection : MonoBehaviour
       RandomEnemyCollection.collectionChanceTally.Add(this, floatList);
     }
     RandomEnemyCollection.enemyIndicies.Clear();
-    float num1 = 0.0f;
+    float totalChance = 0.0f;
     for (int index = 0; index < this.enemies.Count; ++index)
     {
       if (this.enemies[index].CanSpawn(heroToAttack, spawnPosition, lineOfSight))
@@ -59,18 +59,18 @@ public class RandomEnemyCollection : MonoBehaviour
         if (chance >= 0.0001f)
         {
           floatList[index] += chance;
-          num1 += floatList[index];
+          totalChance += floatList[index];
           RandomEnemyCollection.enemyIndicies.Add(index);
         }
       }
     }
-    float num2 = 0.0f;
-    float num3 = Random.value * num1;
-    for (int index1 = 0; index1 < RandomEnemyCollection.enemyIndicies.Count; ++index1)
+    float cumulativeChance = 0.0f;
+    float roll = Random.value * totalChance;
+    for (int candidate = 0; candidate < RandomEnemyCollection.enemyIndicies.Count; ++candidate)
     {
-      int enemyIndicy = RandomEnemyCollection.enemyIndicies[index1];
-      num2 += floatList[enemyIndicy];
-      if ((double) num2 >= (double) num3)
+      int enemyIndicy = RandomEnemyCollection.enemyIndicies[candidate];
+      cumulativeChance += floatList[enemyIndicy];
+      if ((double) cumulativeChance >= (double) roll)
       {
         floatList[enemyIndicy] = 0.0f;
         return this.enemies[enemyIndicy].enemyPrefab;
