@@ -135,28 +135,28 @@ public struct TargetingInfo
 
 	public float GetRelativeSpeed(Vector3 position, Vector3 velocity)
 	{
-		Vector3 vector = GetCurrentTargetPosition() - position;
-		Vector3 vector2 = GetRelativeVelocity(velocity);
-		return Vector3.Dot(vector.normalized, vector2);
+		Vector3 toTarget = GetCurrentTargetPosition() - position;
+		Vector3 relativeVelocity = GetRelativeVelocity(velocity);
+		return Vector3.Dot(toTarget.normalized, relativeVelocity);
 	}
 
 	public float GetInterceptionTime(Vector3 position, Vector3 velocity, int iterations = 3)
 	{
 		Vector3 currentTargetPosition = GetCurrentTargetPosition();
 		Vector3 currentTargetVelocity = GetCurrentTargetVelocity();
-		Vector3 vector = currentTargetPosition - position;
-		Vector3 vector2 = velocity - currentTargetVelocity;
-		float num = Vector3.Dot(vector.normalized, vector2);
-		float num2 = Vector3.Distance(position, currentTargetPosition);
+		Vector3 toTarget = currentTargetPosition - position;
+		Vector3 relativeVelocity = velocity - currentTargetVelocity;
+		float closingSpeed = Vector3.Dot(toTarget.normalized, relativeVelocity);
+		float distance = Vector3.Distance(position, currentTargetPosition);
 		for (int i = 0; i < iterations - 1; i++)
 		{
-			float num3 = num2 / num;
-			num2 = Vector3.Distance(position + velocity * num3, currentTargetPosition + currentTargetVelocity * num3);
+			float interceptTime = distance / closingSpeed;
+			distance = Vector3.Distance(position + velocity * interceptTime, currentTargetPosition + currentTargetVelocity * interceptTime);
 		}
-		if (num <= 0f)
+		if (closingSpeed <= 0f)
 		{
 			return 0f;
 		}
-		return num2 / num;
+		return distance / closingSpeed;
 	}
 }
