@@ -102,17 +102,17 @@ public class EnemyArcingBullet : Projectile
 		{
 			Deflected = true;
 			Intercepted(base.transform.position);
-			Vector3 vector = Camera.main.transform.InverseTransformVector(velocity);
-			vector.y = Mathf.Abs(vector.y);
-			vector.x *= -1f;
-			vector.z *= 0.5f;
-			vector = vector.normalized * velocity.magnitude;
-			velocity = Camera.main.transform.TransformVector(vector);
+			Vector3 localVelocity = Camera.main.transform.InverseTransformVector(velocity);
+			localVelocity.y = Mathf.Abs(localVelocity.y);
+			localVelocity.x *= -1f;
+			localVelocity.z *= 0.5f;
+			localVelocity = localVelocity.normalized * velocity.magnitude;
+			velocity = Camera.main.transform.TransformVector(localVelocity);
 			base.transform.forward = velocity.normalized;
 			Rigidbody.gameObject.layer = defaultLayer;
 			target = base.transform.position + base.transform.forward * speed * flightTime;
-			Vector3 vector2 = target - base.transform.position;
-			startPosition = (position = (base.transform.position = base.transform.position + base.transform.forward * Mathf.Min(vector2.magnitude, bulletLength)));
+			Vector3 toTarget = target - base.transform.position;
+			startPosition = (position = (base.transform.position = base.transform.position + base.transform.forward * Mathf.Min(toTarget.magnitude, bulletLength)));
 			currentFlightTime = 0f;
 		}
 	}
@@ -138,17 +138,17 @@ public class EnemyArcingBullet : Projectile
 		Vector3 vector = target - base.transform.position;
 		velocity = vector.normalized * speed + projectileInfo.targetingInfo.initialVelocity;
 		target += projectileInfo.targetingInfo.initialVelocity * (Vector3.Distance(target, base.transform.position) / speed);
-		Vector3 vector2 = target - base.transform.position;
+		Vector3 toLeadTarget = target - base.transform.position;
 		base.transform.forward = velocity.normalized;
-		base.transform.position = base.transform.position + vector2.normalized * bulletLength;
+		base.transform.position = base.transform.position + toLeadTarget.normalized * bulletLength;
 		Rigidbody.angularVelocity = Vector3.zero;
 		Rigidbody.velocity = Vector3.zero;
 		lifeTimeLeftTimer = 10f;
 		Rigidbody.gameObject.layer = GetTravelLayer();
-		detectCollisionTimer = vector2.magnitude / speed * 0.8f;
+		detectCollisionTimer = toLeadTarget.magnitude / speed * 0.8f;
 		vector = target - base.transform.position;
-		Vector3 vector3 = (base.transform.position = (startPosition = base.transform.position + base.transform.forward * Mathf.Min(vector.magnitude, bulletLength)));
-		vector = vector3;
+		Vector3 launchPosition = (base.transform.position = (startPosition = base.transform.position + base.transform.forward * Mathf.Min(vector.magnitude, bulletLength)));
+		vector = launchPosition;
 		position = vector;
 		startPosition = vector;
 		startDistance = Vector3.Distance(position, target);
