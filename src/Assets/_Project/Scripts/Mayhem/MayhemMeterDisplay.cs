@@ -91,18 +91,18 @@ public class MayhemMeterDisplay : MonoBehaviour
 		while (remainingMayhem > 0 || targetMayhem == startMayhem)
 		{
 			int endMayhem = Mathf.Min(startMayhem + remainingMayhem, targetMayhem);
-			float num = (float)startMayhem / (float)targetMayhem;
-			float num2 = (float)endMayhem / (float)targetMayhem;
-			float num3 = num;
-			if ((1f - num) * MayhemMeterChargeSoundLength < 0.5f)
+			float startFill = (float)startMayhem / (float)targetMayhem;
+			float endFill = (float)endMayhem / (float)targetMayhem;
+			float soundStartFill = startFill;
+			if ((1f - startFill) * MayhemMeterChargeSoundLength < 0.5f)
 			{
-				num3 = 1f - 0.5f / MayhemMeterChargeSoundLength;
+				soundStartFill = 1f - 0.5f / MayhemMeterChargeSoundLength;
 			}
 			float tallyTime;
-			float startTime = (tallyTime = (num2 - num3) * MayhemMeterChargeSoundLength);
+			float startTime = (tallyTime = (endFill - soundStartFill) * MayhemMeterChargeSoundLength);
 			delay = startTime;
 			chargeSource.PlayStandard(barChargeSound, base.gameObject);
-			chargeSource.AudioSource.time = num3 * MayhemMeterChargeSoundLength;
+			chargeSource.AudioSource.time = soundStartFill * MayhemMeterChargeSoundLength;
 			particles.emitOnUpdate = true;
 			startTime = Time.realtimeSinceStartup;
 			while (delay > 0f)
@@ -116,8 +116,8 @@ public class MayhemMeterDisplay : MonoBehaviour
 			chargeSource.Stop();
 			SetMayhemMeter(endMayhem, targetMayhem);
 			particles.emitOnUpdate = false;
-			int num4 = endMayhem - startMayhem;
-			remainingMayhem -= num4;
+			int mayhemAdded = endMayhem - startMayhem;
+			remainingMayhem -= mayhemAdded;
 			if (endMayhem != targetMayhem)
 			{
 				continue;
