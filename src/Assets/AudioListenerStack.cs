@@ -15,29 +15,29 @@ public class AudioListenerStack : MonoBehaviour
 
 	private static void UpdateListenerStack()
 	{
-		for (int num = listeners.Count - 1; num >= 0; num--)
+		for (int listenerIndex = listeners.Count - 1; listenerIndex >= 0; listenerIndex--)
 		{
-			if (listeners[num] == null)
+			if (listeners[listenerIndex] == null)
 			{
-				listeners.RemoveAt(num);
+				listeners.RemoveAt(listenerIndex);
 			}
 		}
 		listeners.Sort((AudioListenerStack x, AudioListenerStack y) => x.stackPriority.CompareTo(y.stackPriority));
-		for (int num2 = listeners.Count - 1; num2 >= 0; num2--)
+		for (int listenerIndex = listeners.Count - 1; listenerIndex >= 0; listenerIndex--)
 		{
-			if (listeners[num2] != null)
+			if (listeners[listenerIndex] != null)
 			{
-				listeners[num2].listener.enabled = num2 == listeners.Count - 1;
+				listeners[listenerIndex].listener.enabled = listenerIndex == listeners.Count - 1;
 			}
-			if (listeners[num2].disableCameras == null)
+			if (listeners[listenerIndex].disableCameras == null)
 			{
 				continue;
 			}
-			for (int i = 0; i < listeners[num2].disableCameras.Length; i++)
+			for (int i = 0; i < listeners[listenerIndex].disableCameras.Length; i++)
 			{
-				if (listeners[num2].disableCameras[i] != null)
+				if (listeners[listenerIndex].disableCameras[i] != null)
 				{
-					listeners[num2].disableCameras[i].enabled = num2 == listeners.Count - 1;
+					listeners[listenerIndex].disableCameras[i].enabled = listenerIndex == listeners.Count - 1;
 				}
 			}
 		}
