@@ -19,16 +19,16 @@ public class HeroJetpack : MonoBehaviour
 
 	public void OnTriggerEnter(Collider collider)
 	{
-		CharacterController component = collider.GetComponent<CharacterController>();
-		if (component != null)
+		CharacterController characterController = collider.GetComponent<CharacterController>();
+		if (characterController != null)
 		{
-			Hero component2 = component.GetComponent<Hero>();
-			if (component2 != null && (component2.IsAlive || component2.IsReviving))
+			Hero hero = characterController.GetComponent<Hero>();
+			if (hero != null && (hero.IsAlive || hero.IsReviving))
 			{
-				base.transform.SetParent(component2.GetAttachPoint(HeroAttachPointId.Chest));
-				component2.ControlVisibility(base.gameObject);
+				base.transform.SetParent(hero.GetAttachPoint(HeroAttachPointId.Chest));
+				hero.ControlVisibility(base.gameObject);
 				base.transform.localPosition = Vector3.zero;
-				base.transform.localRotation = Quaternion.Euler(component2.GetJetpackRotationOffset());
+				base.transform.localRotation = Quaternion.Euler(hero.GetJetpackRotationOffset());
 			}
 		}
 	}
