@@ -131,16 +131,16 @@ public class Tank : MonoBehaviour
 	{
 		if (enemy.IsAlive)
 		{
-			float num = Mathf.InverseLerp(0.3f, 0f, CameraExtensions.OutsideViewportFactor(Camera.main, bodyRigidbody.transform.position));
-			Vector3 vector = enemy.transform.InverseTransformPoint(tankEngineSound.transform.position);
-			float num2 = (vector - lastPosition).magnitude * TimeController.inverseFixedDeltaTime;
-			tankEngineSound.pitch = Mathf.MoveTowards(tankEngineSound.pitch, tankEnginePitch.Evaluate(num2), intertia * Time.deltaTime);
-			tankEngineSound.volume = Mathf.Max(tankEngineVolume.Evaluate(num2) * num, tankEngineSound.volume - intertia * Time.deltaTime);
-			Quaternion quaternion = Quaternion.Inverse(enemy.transform.rotation) * tankEngineSound.transform.rotation;
-			num2 += Quaternion.Angle(lastRotation, quaternion) * TimeController.inverseFixedDeltaTime;
-			tankTracksSound.volume = tankTracksVolume.Evaluate(num2) * num;
-			lastPosition = vector;
-			lastRotation = quaternion;
+			float onScreenFactor = Mathf.InverseLerp(0.3f, 0f, CameraExtensions.OutsideViewportFactor(Camera.main, bodyRigidbody.transform.position));
+			Vector3 engineLocalPosition = enemy.transform.InverseTransformPoint(tankEngineSound.transform.position);
+			float motion = (engineLocalPosition - lastPosition).magnitude * TimeController.inverseFixedDeltaTime;
+			tankEngineSound.pitch = Mathf.MoveTowards(tankEngineSound.pitch, tankEnginePitch.Evaluate(motion), intertia * Time.deltaTime);
+			tankEngineSound.volume = Mathf.Max(tankEngineVolume.Evaluate(motion) * onScreenFactor, tankEngineSound.volume - intertia * Time.deltaTime);
+			Quaternion engineLocalRotation = Quaternion.Inverse(enemy.transform.rotation) * tankEngineSound.transform.rotation;
+			motion += Quaternion.Angle(lastRotation, engineLocalRotation) * TimeController.inverseFixedDeltaTime;
+			tankTracksSound.volume = tankTracksVolume.Evaluate(motion) * onScreenFactor;
+			lastPosition = engineLocalPosition;
+			lastRotation = engineLocalRotation;
 		}
 	}
 }
