@@ -213,8 +213,8 @@ public class TimeController : MonoBehaviour
 
     public static void PauseStatic(bool pause, bool pauseSound)
     {
-        bool flag = Paused;
-        bool flag2 = SoundPaused;
+        bool wasPaused = Paused;
+        bool wasSoundPaused = SoundPaused;
         if (pause)
         {
             pauseCounter++;
@@ -231,7 +231,7 @@ public class TimeController : MonoBehaviour
                 pauseSoundCounter--;
             }
         }
-        if (pauseCounter > 0 && !flag)
+        if (pauseCounter > 0 && !wasPaused)
         {
             if (!DebugSoakTest.IsEnabled)
             {
@@ -240,16 +240,16 @@ public class TimeController : MonoBehaviour
             timeScaleWhenPaused = Time.timeScale;
             Time.timeScale = 0f;
         }
-        else if (pauseCounter <= 0 && flag)
+        else if (pauseCounter <= 0 && wasPaused)
         {
             SetSleepTimeout();
             Time.timeScale = timeScaleWhenPaused;
         }
-        if (pauseSoundCounter > 0 && !flag2)
+        if (pauseSoundCounter > 0 && !wasSoundPaused)
         {
             AudioListener.pause = (audioPaused = true);
         }
-        else if (pauseSoundCounter <= 0 && flag2)
+        else if (pauseSoundCounter <= 0 && wasSoundPaused)
         {
             AudioListener.pause = (audioPaused = false);
         }
