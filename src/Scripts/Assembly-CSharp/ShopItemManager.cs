@@ -53,13 +53,13 @@ public class ShopItemManager : MonoBehaviour
 				}
 				if (one.categories.Contains(categories[k]) && two.categories.Contains(categories[k]))
 				{
-					int num = one.categories.IndexOf(categories[k]);
-					int num2 = two.categories.IndexOf(categories[k]);
-					if (num == num2)
+					int oneIndex = one.categories.IndexOf(categories[k]);
+					int twoIndex = two.categories.IndexOf(categories[k]);
+					if (oneIndex == twoIndex)
 					{
 						return one.priority.CompareTo(two.priority);
 					}
-					return num.CompareTo(num2);
+					return oneIndex.CompareTo(twoIndex);
 				}
 			}
 			return 0;
