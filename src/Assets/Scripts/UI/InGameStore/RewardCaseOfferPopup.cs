@@ -110,8 +110,8 @@ public class RewardCaseOfferPopup : MonoBehaviour
 
         mount.MountInstanceOfPrefab(rewardCase.gameObject, false);
         caseName.text = rewardCase.GetLocalisedName();
-        int num = (int)rewardCase.rewards.atLeastOneOfTeir;
-        caseName.color = tierDefinition[num].textGradient.topLeft;
+        int tierIndex = (int)rewardCase.rewards.atLeastOneOfTeir;
+        caseName.color = tierDefinition[tierIndex].textGradient.topLeft;
 
         if (weaponTierBackgroundBlock == null)
         {
@@ -120,15 +120,15 @@ public class RewardCaseOfferPopup : MonoBehaviour
 
         for (int i = 0; i < tierIcons.Length; i++)
         {
-            tierIcons[i].sharedMaterial = tierDefinition[num].iconMaterial;
+            tierIcons[i].sharedMaterial = tierDefinition[tierIndex].iconMaterial;
         }
 
-        teirText.color = tierDefinition[num].textColor;
-        teirText.text = LocalisationManager.GetLocalisedString("ID_CASE_POPUP_TEIR_TEXT", new string[] { tierDefinition[num].GetLocalisedPlural(rewardCase.rewards.TotalOfTeir, true)});
+        teirText.color = tierDefinition[tierIndex].textColor;
+        teirText.text = LocalisationManager.GetLocalisedString("ID_CASE_POPUP_TEIR_TEXT", new string[] { tierDefinition[tierIndex].GetLocalisedPlural(rewardCase.rewards.TotalOfTeir, true)});
         coinsCount.text = LocalisationManager.GetLocalisedString("ID_CASE_COINS_COUNT", new string[] { rewardCase.rewards.coins.Min.ToString(), rewardCase.rewards.coins.Max.ToString() });
 
-        int num2 = Mathf.Min(rewardCase.rewards.numRewardItems, LoadoutManager.GetBlueprintsAvailable(ItemRarity.All));
-        blueprintsCount.text = LocalisationManager.GetLocalisedString("ID_CASE_BLUEPRINTS_COUNT", new string[] { num2.ToStringLookup() });
+        int blueprintsInCase = Mathf.Min(rewardCase.rewards.numRewardItems, LoadoutManager.GetBlueprintsAvailable(ItemRarity.All));
+        blueprintsCount.text = LocalisationManager.GetLocalisedString("ID_CASE_BLUEPRINTS_COUNT", new string[] { blueprintsInCase.ToStringLookup() });
 
         callToAction = LocalisationManager.GetLocalisedString("ID_SPECIAL_OFFER_CALL_TO_ACTION_" + (UnityEngine.Random.Range(0, 3) + 1).ToString("D2"));
 
