@@ -102,9 +102,9 @@ public class Projectile : MonoBehaviour
 
 	public float GetTravelToTargetT()
 	{
-		Vector3 vector = base.transform.position - launchPosition;
-		Vector3 vector2 = projectileInfo.targetingInfo.GetTargetingPosition() - launchPosition;
-		return Mathf.InverseLerp(vector2.magnitude, 0f, Vector3.Dot(vector2.normalized, vector.normalized) * vector.magnitude);
+		Vector3 travelled = base.transform.position - launchPosition;
+		Vector3 toTarget = projectileInfo.targetingInfo.GetTargetingPosition() - launchPosition;
+		return Mathf.InverseLerp(toTarget.magnitude, 0f, Vector3.Dot(toTarget.normalized, travelled.normalized) * travelled.magnitude);
 	}
 
 	public void FixedUpdate()
