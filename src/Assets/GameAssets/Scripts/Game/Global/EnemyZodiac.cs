@@ -147,13 +147,13 @@ public class EnemyZodiac : MonoBehaviour
 			if (inAir)
 			{
 				gear = Mathf.Min(gear, 3);
-				float num = 0.1f;
-				pitch = Mathf.MoveTowards(pitch, enginePitch.Max + airTimeExtraPitch + Mathf.Sin(Time.time * 50f) * num, Time.deltaTime * 3f);
+				float wobbleAmplitude = 0.1f;
+				pitch = Mathf.MoveTowards(pitch, enginePitch.Max + airTimeExtraPitch + Mathf.Sin(Time.time * 50f) * wobbleAmplitude, Time.deltaTime * 3f);
 			}
 			else
 			{
-				float num2 = 1f / (float)gear;
-				pitch = Mathf.MoveTowards(pitch, enginePitch.Max, num2 * Time.deltaTime);
+				float pitchRate = 1f / (float)gear;
+				pitch = Mathf.MoveTowards(pitch, enginePitch.Max, pitchRate * Time.deltaTime);
 				if (gear < gears && enginePitch.GetT(pitch) > 0.9f)
 				{
 					gear++;
