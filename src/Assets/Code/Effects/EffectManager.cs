@@ -37,14 +37,14 @@ public class EffectManager : MonoBehaviour
 		{
 			return default(EffectInstance);
 		}
-		EffectDefinition component = gameObject.GetComponent<EffectDefinition>();
-		if (component != null)
+		EffectDefinition effectDefinition = gameObject.GetComponent<EffectDefinition>();
+		if (effectDefinition != null)
 		{
-			return SpawnEffect(component, position, rotation, attach);
+			return SpawnEffect(effectDefinition, position, rotation, attach);
 		}
 		EffectInstance result = default(EffectInstance);
-		RecycleObject component2 = gameObject.GetComponent<RecycleObject>();
-		result.spawnObjectInstance = ((!(component2 != null) || !component2.pooled) ? Object.Instantiate(gameObject, position, rotation) : ObjectPoolManager.InstantiatePooled(gameObject, position, rotation));
+		RecycleObject recycleObject = gameObject.GetComponent<RecycleObject>();
+		result.spawnObjectInstance = ((!(recycleObject != null) || !recycleObject.pooled) ? Object.Instantiate(gameObject, position, rotation) : ObjectPoolManager.InstantiatePooled(gameObject, position, rotation));
 		if (attach != null)
 		{
 			result.attachedEffectInstance = result.spawnObjectInstance.GetComponent<AttachedEffect>();
