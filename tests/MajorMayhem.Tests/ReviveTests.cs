@@ -81,7 +81,11 @@ public class ReviveTests : HeroLevelTest
 	{
 		Die();
 		int energy = Energy;
-		Assert.True(RunUntil(() => continueMenu.counter.text == LocalisationManager.GetLocalisedString("ID_GAME_OVER"), 7f));
+		Engine.Run(2f, Frame);
+		AdManager.DisableDefaultAdProvider();
+		continueMenu.TryWatchReviveAd();
+		AdManager.EnableDefaultAdProvider();
+		Assert.True(RunUntil(() => continueMenu.counter.text == LocalisationManager.GetLocalisedString("ID_GAME_OVER"), 8f));
 		continueMenu.BuyRevivePressed();
 		Assert.Equal(energy, Energy);
 		Assert.True(RunUntil(() => ActiveScene() == "ArmouryScene", 5f));

@@ -375,7 +375,7 @@ public class ContinueMenu : MonoBehaviour
 	public void TryWatchReviveAd()
 	{
 		counterPaused = true;
-		AdManager.ShowRewardedVideo("", Continue, null, null);
+		AdManager.ShowRewardedVideo(PlacementId, Continue, RestartCountDown, RestartCountDown);
 		Syvovio.GDT.GDTYodo1SDK.Instance.AnalyzeForAD("复活广告");
 	}
 
