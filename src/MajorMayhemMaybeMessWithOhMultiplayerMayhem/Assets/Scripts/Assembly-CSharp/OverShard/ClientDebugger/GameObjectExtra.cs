@@ -24,11 +24,11 @@ public class GameObjectExtra : MonoBehaviour
 		bool flag = this.disabledLayerCounter < 0;
 		if (disabled)
 		{
-			this.disabledLayerCounter++;
+			this.disabledLayerCounter--;
 		}
 		else
 		{
-			this.disabledLayerCounter--;
+			this.disabledLayerCounter++;
 		}
 		if (this.disabledLayerCounter > 0)
 		{
@@ -43,7 +43,7 @@ public class GameObjectExtra : MonoBehaviour
 			base.gameObject.layer = LayerManager.disabledLayer;
 			if (recursively)
 			{
-				base.gameObject.SetLayerRecursively(this.layer);
+				base.gameObject.SetLayerRecursively(LayerManager.disabledLayer);
 			}
 		}
 		else if (flag)
