@@ -891,6 +891,7 @@ public class LoadSaveManager : MonoBehaviour
 			if (lastCouldSaveData != null && cloudPrivateData.userId != lastCouldSaveData.userId)
 			{
 				Debug.LogError("LoadSaveManager: lastCouldSaveData user Id Mismatch! This is a bug! Not merging data");
+				return false;
 			}
 			else
 			{
