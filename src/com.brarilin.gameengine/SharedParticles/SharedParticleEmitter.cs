@@ -175,12 +175,12 @@ public class SharedParticleEmitter : MonoBehaviour {
         if( uniformScreenSize && Camera.main != null ) {
             sizeFactor = 1.0f / uniformScreenSizeBaseDistance * Vector3.Distance( this.transform.position, Camera.main.transform.position );
             systemTransform.localScale = Vector3.one * sizeFactor;
-            main.startSpeed = startSpeed * sizeFactor;
+            main.startSpeed = main.startSpeed.constant * sizeFactor;
             main.startSize = startSize * sizeFactor;
         } else {
             sizeFactor = particleSystemScale;
             systemTransform.localScale = Vector3.one * sizeFactor;
-            main.startSpeed = startSpeed * sizeFactor;
+            main.startSpeed = main.startSpeed.constant * sizeFactor;
             main.startSize = startSize * sizeFactor;
         }
 
