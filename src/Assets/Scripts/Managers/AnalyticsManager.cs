@@ -1,19 +1,24 @@
 using System;
-using System.IO;
+using System.Reflection;
 
 public static class AnalyticsManager
 {
 	static int appBuildDate;
 
-	// The build date as yyyyMMdd, taken from the game assembly's build time.
+	// The build date as yyyyMMdd, recorded in the game assembly when it is built.
 	public static int AppBuildDate
 	{
 		get
 		{
 			if (appBuildDate == 0)
 			{
-				DateTime built = File.GetLastWriteTimeUtc(typeof(AnalyticsManager).Assembly.Location);
-				appBuildDate = built.Year * 10000 + built.Month * 100 + built.Day;
+				foreach (AssemblyMetadataAttribute data in typeof(AnalyticsManager).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+				{
+					if (data.Key == "BuildDate")
+					{
+						appBuildDate = int.Parse(data.Value);
+					}
+				}
 			}
 			return appBuildDate;
 		}
