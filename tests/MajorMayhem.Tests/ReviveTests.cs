@@ -83,7 +83,7 @@ public class ReviveTests : HeroLevelTest
 		int energy = Energy;
 		Engine.Run(2f, Frame);
 		AdManager.DisableDefaultAdProvider();
-		continueMenu.TryWatchReviveAd();
+		Touches.Press(continueMenu.adWatchButton.transform);
 		AdManager.EnableDefaultAdProvider();
 		Assert.True(RunUntil(() => continueMenu.counter.text == LocalisationManager.GetLocalisedString("ID_GAME_OVER"), 8f));
 		continueMenu.BuyRevivePressed();

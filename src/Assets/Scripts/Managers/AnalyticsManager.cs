@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 
 public static class AnalyticsManager
